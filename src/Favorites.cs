@@ -1,0 +1,9 @@
+/// <summary>
+/// Has no members beyond an empty constructor.
+/// </summary>
+internal class Favorites
+{
+	public Favorites()
+	{
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour; Start and Update are empty.
+/// </summary>
+public class IndoorInteractionPoint : MonoBehaviour
+{
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

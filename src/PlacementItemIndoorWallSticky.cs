@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Places on walls only; keeps the base drop behaviour.
+/// </summary>
+public class PlacementItemIndoorWallSticky : PlacementItemIndoor
+{
+    protected override LayerMask TargetLayerMask { get { return Layers.Interior_Location_Wall; } }
+}       

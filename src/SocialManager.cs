@@ -1,0 +1,14 @@
+using PlayFab.ClientModels;
+using UnityEngine;
+using PlayFab;
+using PlayFab.ProfilesModels;
+using PlayFab.DataModels;
+using PlayFab.GroupsModels;
+using Newtonsoft.Json;
+
+/// <summary>
+/// An empty component with no members of its own.
+/// </summary>
+public class SocialManager : MonoBehaviour
+{
+}
