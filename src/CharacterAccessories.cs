@@ -125,7 +125,7 @@ public class CharacterAccessories : MonoBehaviour
                     // Returned to the inventory as unplaced so it can be found by later previews.
                     GameMaster.InventoryManager.SetItemUnplaced(appliedItem.InstanceId_Hash);
 
-                    PlayFab.PlayFabManager.AddEvent(new PlayFab.PlayFabEvent_AccessoryPlacedOrRemoved(appliedItem.InstanceId, _item.InstanceId, false));
+                    PlayFabManager.AddEvent(new PlayFabEvent_AccessoryPlacedOrRemoved(appliedItem.InstanceId, _item.InstanceId, false));
 
                     equipmentData[keyValuePair.Key].AppliedItem = null;
 
@@ -136,7 +136,7 @@ public class CharacterAccessories : MonoBehaviour
                 {
                     GameMaster.InventoryManager.SetItemPlaced(inventoryPreview.InstanceId_Hash);
 
-                    PlayFab.PlayFabManager.AddEvent(new PlayFab.PlayFabEvent_AccessoryPlacedOrRemoved(inventoryPreview.InstanceId, _item.InstanceId, true));
+                    PlayFabManager.AddEvent(new PlayFabEvent_AccessoryPlacedOrRemoved(inventoryPreview.InstanceId, _item.InstanceId, true));
 
                     accessoryCount++;
 

@@ -121,7 +121,7 @@ public class CharacterRoamOutdoor : CharacterRoam {
                 Landscape.GridPlotIDs plotID = targetLandscape.GetGridPlotID(x, y);
                 bool plotUnlocked = GameMaster.PlacementManagerLandscape.GetPlotUnlockedStatus(plotID) == PlacementItemLandscapePlot.PlotStates.Unlocked;
 
-                if (gridState == Landscape.GridStates.None && plotUnlocked) {
+                if (gridState == Landscape.GridStates.Free && plotUnlocked) {
                     possibleGridPos.Add(new Vector2Int(x, y));
                 }
             }

@@ -33,7 +33,7 @@ public class RewardCollection
 	public bool displayedOnly = false;
 	public Dictionary<int, List<RewardResult>> rewards;
 
-	public RewardResult GetReward(RewardReason _reason, int _index) {
+	public RewardResult GetReward(RewardReason _reason, int _index = 0) {
 		if (rewards.ContainsKey((int)_reason)) {
 			// Only the reason is checked. An index out of range for an existing reason throws
 			// instead of returning null.

@@ -14,7 +14,7 @@ public class CoreLoopDatabase : ScriptableObject
 	//-----------------------------------------------------------------------------------
     [Serializable] public class PanelInfo {
 		public Sprite		sprite = null;
-		public LocIDs		locID = LocIDs.undefined;
+		public LocIDs		locID = LocIDs.None;
 	}
 
 	/// <summary>

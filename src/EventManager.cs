@@ -1,5 +1,4 @@
 using PlayFab.ClientModels;
-using PlayFab.Events;
 using ClockStone;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ClockStone;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Spawns pooled currency fly-out objects, advances them each fixed step, and returns them to the

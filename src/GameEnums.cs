@@ -26,6 +26,8 @@ public enum MinigameSoundsUI
     Perfect = 2,
     RoundUp = 3,
     GoodTry = 4,
+    EmoteHappy = 5,
+    EmoteSad = 6,
 }
 
 public enum MinigameStates

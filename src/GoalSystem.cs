@@ -526,8 +526,8 @@ public class Goal
                     break;
                 case GoalTypes.PlaceSpecificItem:
                 case GoalTypes.PlaceItemCategory:
-                    // Goals for a category with no specific item always open the Decorations tab.
-                    UIMaster.StoreScreen.OpenOnTab(itemData != null && itemData.ItemClass == ItemTypes.Building ? UI_Store.Tabs.Buildings : UI_Store.Tabs.Decorations);
+                    // Goals for a category with no specific item always open the Decor tab.
+                    UIMaster.StoreScreen.OpenOnTab(itemData != null && itemData.ItemClass == ItemTypes.Building ? UI_Store.Tabs.Buildings : UI_Store.Tabs.Decor);
                     break;
                 case GoalTypes.Hatch:
                     break;

@@ -200,7 +200,7 @@ public class LandscapeGiggleTree : LandscapeSelectableItem
         ItemUpgrade iUpgrade = GetItemUpgrade();
 
         ItemUpgrade.UpgradeResults result = iUpgrade.AttemptUpgrade(Currency.Coins);
-        if (result == ItemUpgrade.UpgradeResults.Success)
+        if (result == ItemUpgrade.UpgradeResults.Started)
         {
             UIMaster.ItemPopupMenu.UpgradeGiggleTree(null);
             PanelManager.Instance.DisableScreen(PanelID.GiggleTree);

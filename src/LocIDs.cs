@@ -2,7 +2,7 @@
 /// Every key's numeric value is fixed, so new keys go at the end only. Inserting, removing or
 /// reordering a member shifts the value of every member after it. From Confirm_Yes onward each
 /// member is one more than the one above it: Confirm_Yes is 2, Confirm_No is 3, Play is 6, and the
-/// last member is 1081.
+/// last member is 1082.
 /// </summary>
 public enum LocIDs
 {
@@ -1165,9 +1165,13 @@ public enum LocIDs
     Popup_HouseFull_Title,
     Popup_HouseFull_Body,
     /// <summary>
-    /// Popup_Maintenence_Title is 1080 and Popup_Maintenence_Body is 1081, the highest value in the
-    /// enum. The next key added after it will take 1082.
+    /// Popup_Maintenence_Title is 1080 and Popup_Maintenence_Body is 1081.
     /// </summary>
     Popup_Maintenence_Title,
-    Popup_Maintenence_Body
+    Popup_Maintenence_Body,
+    /// <summary>
+    /// Speed_Up_With_Desc is 1082, the highest value in the enum. The next key added after it will
+    /// take 1083.
+    /// </summary>
+    Speed_Up_With_Desc
 }

@@ -6,6 +6,7 @@ public class MinigameFruit : MinigameObject
 	{
 		Good,
 		Bad,
+		NotANutrition,
 	}
 	
 	public enum FruitIDs

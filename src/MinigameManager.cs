@@ -208,7 +208,7 @@ public class MinigameManager : MonoBehaviour
     public static void GoToEggHatch(RewardResult _reward, bool _becameVIP = false)
     {
         UIMaster.SpinningBlocker.Hide();
-        if (PlayerDataManager.HatchPlayerData.profileData.playerData.vipStatus == VIPStatus.NotClaimed && _becameVIP)
+        if (PlayerDataManager.HatchPlayerData.profileData.playerData.vipStatus == VIPStatus.None && _becameVIP)
         {
             PlayerDataManager.HatchPlayerData.profileData.playerData.vipStatus = VIPStatus.Claimed;
         }
@@ -268,7 +268,7 @@ public class MinigameManager : MonoBehaviour
         // Queue popup for reward
         UIMaster.PopupManager.PopupOrQueue(new Popup.PopupInfo
         (
-            _popupCallback: (PopupReturnData _data) =>
+            _confirmAction: (PopupReturnData _data) =>
             {
                 GoToEggHatch_Internal(character);
             }
@@ -289,7 +289,7 @@ public class MinigameManager : MonoBehaviour
         bool becameVip = PlayerDataManager.PendingHatchData != null ? PlayerDataManager.PendingHatchData.becameVIP : false;
 
         // Commit rewards
-        RewardManager.QueueReward(RewardReason.Hatching, rewards);
+        RewardManager.QueueReward(RewardReason.Hatching, (RewardRequest)rewards);
         MinigameManager.SetGenericReward(rewards);
 
         // VIP Initialise

@@ -1,4 +1,4 @@
-using Landscape;
+using static Landscape;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -8,7 +8,7 @@ using UnityEngine;
 public abstract class PlacementItemIndoor : PlacementItem {
     protected override LayerMask TargetLayerMask
     {
-        get { return Layers.Interior_Location_Floor; }
+        get { return 1 << (int)Layers.Interior_Location_Floor; }
     }
 
     public enum DropState
@@ -250,7 +250,7 @@ public abstract class PlacementItemIndoor : PlacementItem {
             foundHit = true;
         }
         else
-        if (Physics.Linecast(lastPos, newPos, out rayCastHit, Layers.Interior_Location_Stackable))
+        if (Physics.Linecast(lastPos, newPos, out rayCastHit, 1 << (int)Layers.Interior_Location_Stackable))
         {            
             //check stack able object
             PlacementItemIndoor stackTempItem = rayCastHit.collider.GetComponentInParent<PlacementItemIndoor>();

@@ -5,7 +5,7 @@ public class PlacementItemIndoorHatchimal : PlacementItemIndoorFloor
     /// <summary>
     /// Characters may also land on bedding as well as floor.
     /// </summary>
-    protected override LayerMask TargetLayerMask { get { return Layers.Interior_Location_Floor | Layers.Interior_Hatchimal_Bedding; } }
+    protected override LayerMask TargetLayerMask { get { return 1 << (int)Layers.Interior_Location_Floor | 1 << (int)Layers.Interior_Hatchimal_Bedding; } }
 
     [Header("Indoor Character - Hierarcy")]
     [SerializeField] private Transform artContainer;

@@ -67,7 +67,7 @@ public class PlacementItemIndoorPolyvinylChloride : PlacementItemIndoor {
         UI_InvSelection.InventoryTouchTypes touchTypeResult = BuildMenu.GetTouchedPositionType();
 
         //check the world to check where even in world = touched
-        if (touchTypeResult == UI_InvSelection.InventoryTouchTypes.World && Physics.Raycast(_screenToWorldRay, out raycastHit, _rayDistance, TargetLayerMask))
+        if (touchTypeResult == UI_InvSelection.InventoryTouchTypes.None && Physics.Raycast(_screenToWorldRay, out raycastHit, _rayDistance, TargetLayerMask))
         {
             //check if previous coming from inv, re-preview paper
             if (draggedOutOfWorld && GameMaster.PlacementManagerIndoor.GetPreviewPaper(paperType) != this)

@@ -5,5 +5,5 @@ using UnityEngine;
 /// </summary>
 public class PlacementItemIndoorWallSticky : PlacementItemIndoor
 {
-    protected override LayerMask TargetLayerMask { get { return Layers.Interior_Location_Wall; } }
+    protected override LayerMask TargetLayerMask { get { return 1 << (int)Layers.Interior_Location_Wall; } }
 }       

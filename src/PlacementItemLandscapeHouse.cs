@@ -175,7 +175,7 @@ public class PlacementItemLandscapeHouse : PlacementItemLandscape
             {
                 targetTrans = ArtRoot.transform,
                 offsetVec3 = UIOffset,
-                OnTouchedDown = () => { Upgrader.UpgradeComplete(force: true); }
+                OnTouchedDown = () => { Upgrader.UpgradeComplete(true); }
             });
         }
     }
@@ -381,7 +381,7 @@ public class PlacementItemLandscapeHouse : PlacementItemLandscape
     {
         base.OnDropped(_result);
 
-        if (_result == DropResult.InLandscape)
+        if (_result == DropResult.Success)
         {
             // Dropping a level-0 house into the landscape starts construction right away.
             if (Upgrader.CurrentLevel == 0)

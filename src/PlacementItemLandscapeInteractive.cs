@@ -128,7 +128,7 @@ public class PlacementItemLandscapeInteractive : PlacementItemLandscape
         base.OnDropped(_result);
 
         //only need to setup interactions when dropped in the landscape
-        if (_result == DropResult.InLandscape)
+        if (_result == DropResult.Success)
         {
             myInteractionObject.Subscribe();
         }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Rendering;
-using GameEvents;
-using HatchiTools;
 using PlayFab.ClientModels;
 using Newtonsoft.Json;
 
@@ -254,7 +252,7 @@ public class PlacementManagerIndoor : PlacementManager
 
 		// On 4:3 screens the per-level limits are widened or narrowed by the fixed wide-screen
 		// offsets added edge by edge.
-		if (AspectRatio.Ratio == AspectRatio.Ratios.Landscape_4_3)
+		if (AspectRatio.Ratio == AspectRatio.ASPECT_RATIO.Landscape_4_3)
 		{
 			return new PinchZoom.CameraLimits
 			{

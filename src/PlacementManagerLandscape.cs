@@ -49,9 +49,9 @@ public class PlacementManagerLandscape : PlacementManager
     return plotObjects[_plotID].plot;
   }
 
-  public override HatchimalsEnums.EnvironmentTypes CurrentEnvironmentType
+  public override EnvironmentTypes CurrentEnvironmentType
   {
-    get { return HatchimalsEnums.EnvironmentTypes.Outdoor; }
+    get { return EnvironmentTypes.Outdoor; }
   }
 
   protected override Camera MyCamera
@@ -451,8 +451,8 @@ public class PlacementManagerLandscape : PlacementManager
   public void ItemDropped(PlacementItemLandscape _item)
   {
     PlacementItemLandscape lsItem = _item;
-    // Items that don't snap to the grid are always accepted. Snapping items go through the
-    // non-accepting ItemDropped overload when their cells are not Free.
+    // Items that don't snap to the grid are always accepted. Snapping items whose cells are not
+    // Free are dropped as not placed.
     if (lsItem.parentLandscape.CanPlaceHere(_item) == Landscape.GridStates.Free ||
         !lsItem.SnapToGrid)
     {
@@ -467,7 +467,7 @@ public class PlacementManagerLandscape : PlacementManager
     }
     else
     {
-      lsItem.parentLandscape.ItemDropped(lsItem);
+      lsItem.parentLandscape.ItemDropped(lsItem, false);
     }
   }
 
@@ -482,7 +482,7 @@ public class PlacementManagerLandscape : PlacementManager
     buildingCount = 0;
     foreach (PlacementItem item in AllPlacedItems)
     {
-      if (item.InvItem.ItemInfo.ItemClass == HatchimalsEnums.ItemTypes.Building)
+      if (item.InvItem.ItemInfo.ItemClass == ItemTypes.Building)
       {
         ++buildingCount;
       }
@@ -508,7 +508,7 @@ public class PlacementManagerLandscape : PlacementManager
   {
     int visitorsPerPlot = CharacterManager.NumberOfVisitors;
     InventoryFilter filter = new InventoryFilter();
-    filter.SetItemTypeFilter(HatchimalsEnums.ItemTypes.Character);
+    filter.SetItemTypeFilter(ItemTypes.Character);
     ItemData[] fullCharList = GameMaster.InventoryManager.FilterItemDefaults(filter).ToArray();
 
     for (int i = 0; i < landscapes.Length; i++)
@@ -642,7 +642,7 @@ public class PlacementManagerLandscape : PlacementManager
   public override CantPlaceReason CanSpawnItem(ItemData _item)
   {
     // assume item exists
-    if (_item.ItemClass == HatchimalsEnums.ItemTypes.Building &&
+    if (_item.ItemClass == ItemTypes.Building &&
         !GameMaster.PlacementManagerLandscape.CanPlaceBuilding)
     {
       return CantPlaceReason.MaxHouses;
@@ -759,7 +759,7 @@ public class PlacementManagerLandscape : PlacementManager
 
   protected override void DownloadInstance(Action<RetrieveSaveDataResult> _complete, Action<HatchiPlayFabError> _failed)
   {
-    PlayerDataManager.DownloadSaveData(HatchimalsEnums.EnvironmentTypes.Outdoor, _complete, _failed);
+    PlayerDataManager.DownloadSaveData(EnvironmentTypes.Outdoor, _complete, _failed);
   }
 
   #endregion

@@ -69,7 +69,7 @@ public class Popup : MonoBehaviour
 
         public string[] substrings;
 
-        public PopupCallbackData(LocIDs _labelId, string[] _substrings)
+        public PopupCallbackData(LocIDs _labelId, string[] _substrings = null)
         {
             labelId = _labelId;
             substrings = _substrings;
@@ -103,7 +103,7 @@ public class Popup : MonoBehaviour
 
         public UnityEvent confirmEvent;
 
-        public PopupInfo(Action<PopupReturnData> _confirmAction)
+        public PopupInfo(Action<PopupReturnData> _confirmAction = null)
         {
             confirmAction = _confirmAction;
         }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DG.Tweening;
 
 public class Popup_WorldID : Popup {
 	public UILocLabelBase worldIDLabel;
@@ -9,7 +8,7 @@ public class Popup_WorldID : Popup {
 	[System.Serializable]
 	public class WorldIDPopupInfo : Popup.PopupInfo {
 		public string worldID;
-		public WorldIDPopupInfo(string _worldID, Action<PopupReturnData> _yesAction) : base(_yesAction){
+		public WorldIDPopupInfo(string _worldID, Action<PopupReturnData> _yesAction = null) : base(_yesAction){
 			// Popup ID is fixed here; callers supply only the world ID and action.
 			popupId = Popup.PopupIDs.WorldID;
 			worldID = _worldID;

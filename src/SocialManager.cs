@@ -1,9 +1,6 @@
 using PlayFab.ClientModels;
 using UnityEngine;
 using PlayFab;
-using PlayFab.ProfilesModels;
-using PlayFab.DataModels;
-using PlayFab.GroupsModels;
 using Newtonsoft.Json;
 
 /// <summary>

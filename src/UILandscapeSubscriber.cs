@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HatchiFramework.Utilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -123,13 +122,13 @@ public class UILandscapeSubscriber : MonoBehaviour
         }
     }
 
-    public UILandscapeItemBase Subscribe<T>(UILandscapeItemBase.UILandscapeInitData _initData) where T : UILandscapeItemBase
+    public T Subscribe<T>(UILandscapeItemBase.UILandscapeInitData _initData) where T : UILandscapeItemBase
     {
         //Cancel If Already Subscribed
         if (uiLandscapeObjects.TryGetValue(typeof(T), out UILandscapeItemBase tempUIChat))
         {
             // A repeat subscribe returns the existing icon and keeps the first init data.
-            return tempUIChat;
+            return (T)tempUIChat;
         }
 
 
@@ -138,7 +137,7 @@ public class UILandscapeSubscriber : MonoBehaviour
         // The init data is stored before the icon is created, because the same object is passed
         // back on unsubscribe.
         uiLandscapeObjects[typeof(T)] = (UILandscapeItemBase)UIMaster.UILandscapeInterface.SubscribeItem<T>(_initData);
-        return uiLandscapeObjects[typeof(T)];
+        return (T)uiLandscapeObjects[typeof(T)];
     }
 
     public void Unsubscribe<T>() where T : UILandscapeItemBase

@@ -52,7 +52,7 @@ public class UIMinigame : MonoBehaviour
         screenEOR.SetActive(false);
         screenGenericInGame.SetActive(false);
         // Music changes only when a minigame is selected.
-        if (MinigameManager.CurrentMinigame != Minigame.None)
+        if (MinigameManager.CurrentMinigame != MinigameTypes.None)
         {
             BGMusicManager.SetMusic(BGMusicManager.Music.MinigameSelect);
         }

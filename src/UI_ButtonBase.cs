@@ -18,7 +18,7 @@ public class UI_ButtonBase : MonoBehaviour, IPointerDownHandler
         public InventoryItem Item;
         public PlacementItem PlacementItem;
 
-        public ButtonInitData(InventoryItem _item, ItemData _data, PlacementItem _placementItem)
+        public ButtonInitData(InventoryItem _item, ItemData _data, PlacementItem _placementItem = null)
         {
             Data = _data;
             Item = _item;

@@ -102,7 +102,7 @@ public class UI_CodeScanning : MonoBehaviour
 
 		// On 4:3 or narrower aspect ratios the submit button is moved under a separate anchor; the
 		// parent change keeps local layout values (worldPositionStays is false).
-		if (AspectRatio.Ratio <= AspectRatio.ASPECT_RATIO.Is4x3)
+		if (AspectRatio.Ratio <= AspectRatio.ASPECT_RATIO.Landscape_4_3)
 		{
 			scanSubmitButton.SetParent(scanSubmit43Location, false);
 		}
@@ -406,7 +406,7 @@ public class UI_CodeScanning : MonoBehaviour
 
 	public void ReturnToPreviousScreen()
 	{
-		PanelManager.Instance.SwitchToScreen(PanelID.CodeScanning, isFriendCode ? PanelID.Profile : PanelID.Shop);
+		PanelManager.Instance.SwitchToScreen(PanelID.CodeScanning, isFriendCode ? PanelID.Profile : PanelID.Store);
 	}
 
 	public void AddCharacter(string _character)

@@ -2,7 +2,6 @@ using ClockStone;
 using System.Collections.Generic;
 using MeldaRia;
 using UnityEngine;
-using HatchiCustom;
 
 public class UI_CurrencyFlyoutManager : MonoBehaviour {
 

@@ -1,4 +1,3 @@
-using PSDebug;
 using UnityEngine;
 
 /// <summary>
@@ -156,7 +155,7 @@ public class UI_DailyLogin : MonoBehaviour
 		if (!PanelManager.Instance.IsScreenEnabled(PanelID.MinigameBase) &&
 			!PanelManager.Instance.IsScreenEnabled(PanelID.MiniGameSelect))
 		{
-			return UI_PanelQueue.TriggerPanel(PanelID.DailyRewards, PanelID.GoalCompletedPopup, PanelID.PlayerLevelUp);
+			return UI_PanelQueue.TriggerPanel(new PanelID[] { PanelID.DailyRewards, PanelID.GoalCompletedPopup, PanelID.PlayerLevelUp });
 		}
 
 		return false;

@@ -1,7 +1,6 @@
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using HatchiCustom;
 using MeldaRia;
 
 public class UI_Debug : MonoBehaviour {

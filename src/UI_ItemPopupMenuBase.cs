@@ -1,12 +1,9 @@
 using ClockStone;
-using I2.Loc;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
 
 using UnityEngine.UI;
-using Developer;
-using TouchScript.Gestures;
 
 public class UI_ItemPopupMenuBase : MonoBehaviour
 {
@@ -633,7 +630,7 @@ public class UI_ItemPopupMenuBase : MonoBehaviour
     public void ToggleHouseGlitter()
     {
         selectedHouse.ToggleGlitter(glitterStartSounds, glitterStopSounds);
-        toggleGlitterTxt.SetNewLocID(selectedHouse.IsGlitterOn ? LocIDs.PopupButton_DisableGlitter : LocIDs.PopupButton_EnableGlitter, true);
+        toggleGlitterTxt.SetNewLocID(selectedHouse.IsGlitterOn ? LocIDs.TurnGlitterOff : LocIDs.TurnGlitterOn, true);
     }
     #endregion
     #region Plot
@@ -650,7 +647,7 @@ public class UI_ItemPopupMenuBase : MonoBehaviour
 
         if (titleLabel != null)
         {
-            titleLabel.SetTextDirectly(LocManager.instance.Get(LocIDs.PhysicalInvUpgradeMenuTitle_Plot));
+            titleLabel.SetTextDirectly(LocManager.instance.Get(LocIDs.UnlockPlot_Title));
         }
 
         if (unlockGigTreeLevelLabel != null)

@@ -295,7 +295,7 @@ public class UI_MainMenu : MonoBehaviour
 		yield return null;
 
 		// Load the CodeScanning data
-		UIMaster.CodeScanning.Init();
+		UIMaster.CodeScanning.Init(false);
 		UIMaster.LoadingScreen.SetProgress(1);
 		yield return null;
 

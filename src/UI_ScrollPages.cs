@@ -157,11 +157,11 @@ public class UI_ScrollPages : MonoBehaviour
         // the iPhone X count.
         switch (AspectRatio.Ratio)
         {
-            case AspectRatio.Ratios.Landscape_4_3:
+            case AspectRatio.ASPECT_RATIO.Landscape_4_3:
                 itemsPerPage = numButtons4_3;
                 break;
-            case AspectRatio.Ratios.Landscape_16_10:
-            case AspectRatio.Ratios.Landscape_16_9:
+            case AspectRatio.ASPECT_RATIO.Landscape_16_10:
+            case AspectRatio.ASPECT_RATIO.Landscape_16_9:
                 itemsPerPage = numButtons16_9;
                 break;
             default:

@@ -359,7 +359,7 @@ public class UI_Store : UI_FilterableMenu
         OnValidatePurchaseFailed);
   }
 
-  void OnValidatePurchaseSuccess(PlayFab.ClientModels.ValidatePurchaseResult _result)
+  void OnValidatePurchaseSuccess(ValidatePurchaseResult _result)
   {
     // The fpp_01 flag is saved to player prefs before the inventory refresh, so the tab stays
     // hidden after restart; a save failure ends the purchase through MarkFPPPurchaseFailed.
@@ -388,8 +388,8 @@ public class UI_Store : UI_FilterableMenu
     GameMaster.InventoryManager.RetrievedInventoryFromPlayFab(_r, false);
     UIMaster.SpinningBlocker.Hide();
 
-    RewardManager.QueueReward(RewardReason.ConsumeItem, rewardResult);
-    RewardManager.ShowNextReward(RewardReason.ConsumeItem, onComplete: GameMaster.InventoryManager.CheckForForceConsumeItems);
+    RewardManager.QueueReward(RewardReason.ConsumeItem, (RewardRequest)rewardResult);
+    RewardManager.ShowNextReward(RewardReason.ConsumeItem, _shownAction: GameMaster.InventoryManager.CheckForForceConsumeItems);
   }
 
   void RefreshInventoryAfterIAPFailed(HatchiPlayFabError _e)
@@ -430,7 +430,7 @@ public class UI_Store : UI_FilterableMenu
     // Bundles therefore skip goals, XP and onPurchaseSuccess.
     if (_purchaseResult.bundleReward != null)
     {
-      RewardManager.QueueReward(RewardReason.None, _purchaseResult.bundleReward, true);
+      RewardManager.QueueReward(RewardReason.None, (RewardRequest)_purchaseResult.bundleReward, true);
       _purchaseResult.bundleReward.AddItemsToAccount();
     }
     else if (_purchaseResult.item != null)
@@ -480,7 +480,7 @@ public class UI_Store : UI_FilterableMenu
     }
 
     if (pages.Initted)
-      pages.ResetPage();
+      pages.ResetPage(true);
 
     onPurchaseSuccess?.Invoke();
   }

@@ -2,7 +2,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine;
 using PlayFab.ClientModels;
 using PlayFab.Json;
-using PlayFab.CloudScriptModels;
 using PlayFab;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine;
 using PlayFab.ClientModels;
 using PlayFab.Json;
-using PlayFab.CloudScriptModels;
 using System;
 using PlayFab;
 using UnityEngine.UI;
@@ -142,7 +141,7 @@ public class UI_TestAppCodeScanning : MonoBehaviour
                     {
                         // A fake result stands in for the server reply so self-friending shows on
                         // the results screen like a success.
-                        FriendRedeemed(new RedeemFriendResult { result = RedeemFriendResult.FriendCodeInputResult.WrongAccount, friendId = "0", friendName = "YOURSELF (normally this won't be allowed in-game)" });
+                        FriendRedeemed(new RedeemFriendResult { result = 0, friendId = "0", friendName = "YOURSELF (normally this won't be allowed in-game)" });
                     }
                     else
                     {

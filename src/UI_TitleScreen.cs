@@ -159,7 +159,7 @@ public class UI_TitleScreen : MonoBehaviour
         UIMaster.SpinningBlocker.Show(LocIDs.LoadingMessage_DownloadingEggs);
     	// The blocker stays up through the cloud-script version check; the handler in GameMaster
     	// continues from there.
-    	GameMaster.PlayFabManager.GetCloudScriptVersion(GameMaster.instance.OnPlayFabLoggedIn);
+    	GameMaster.PlayFabManager.GetCloudScriptVersion(GameMaster.instance.OnPlayFabLoggedIn, OnLoginFailed);
     }
     private void OnLoginFailed(HatchiPlayFabError _e)
     {
@@ -388,8 +388,7 @@ public class UI_TitleScreen : MonoBehaviour
 
 		UIMaster.SpinningBlocker.Show(LocIDs.LoadingMessage_CheckingForEggs);
 
-		// Only the success path is passed, so a failed login leaves the spinning blocker shown.
-		GameMaster.PlayFabManager.Login(SelectedWorld, OnLoggedIn);
+		GameMaster.PlayFabManager.Login(SelectedWorld, OnLoggedIn, OnLoginFailed);
 	}
 
 	public void OnCloseCreateWorldPressed()

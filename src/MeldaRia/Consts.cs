@@ -18,6 +18,9 @@ namespace MeldaRia
 
         public static readonly Quaternion identity = Quaternion.identity;
 
+        public const float Half = 0.5f;
+        public const float One = 1f;
+
         /// <summary>
         /// One shared WaitForSeconds lets coroutines yield a one-second wait without creating a new
         /// object each time.

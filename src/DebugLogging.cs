@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// A tagged logger for one part of the game: every message is prefixed with the tag, and loggers
+/// of type Console also write to the on-device DebugConsole.
+/// </summary>
+public class DebugLogging
+{
+    public enum DebugTypes
+    {
+        /// <summary>The Unity log only.</summary>
+        None,
+        /// <summary>The Unity log and the DebugConsole.</summary>
+        Console
+    }
+
+    private readonly DebugTypes type;
+    private readonly string tag;
+
+    public DebugLogging(DebugTypes _type, string _tag)
+    {
+        type = _type;
+        tag = _tag;
+    }
+
+    public void Log(string _message)
+    {
+        Debug.Log(tag + " " + _message);
+        ToConsole(_message);
+    }
+
+    public void LogWarning(string _message)
+    {
+        Debug.LogWarning(tag + " " + _message);
+        ToConsole(_message);
+    }
+
+    public void LogError(string _message)
+    {
+        Debug.LogError(tag + " " + _message);
+        ToConsole(_message);
+    }
+
+    private void ToConsole(string _message)
+    {
+        if (type == DebugTypes.Console)
+        {
+            DebugConsole.Log(tag + " " + _message);
+        }
+    }
+}

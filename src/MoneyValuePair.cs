@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class MoneyValuePair
+{
+    public Currency currencyType;
+    public int amount;
+}

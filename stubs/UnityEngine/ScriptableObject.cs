@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine (UnityEngine): ScriptableObject, a data asset (loaded from Resources/<path>.json by Resources.Load). Draws nothing.
+using System;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        /// <summary>A new instance; Awake and OnEnable run at once, as in Unity.</summary>
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.SendCreated();
+            return so;
+        }
+
+        /// <summary>Awake and OnEnable, sent when the asset comes into being (after its fields are filled, for a loaded one).</summary>
+        internal void SendCreated()
+        {
+            Send("Awake");
+            Send("OnEnable");
+        }
+
+        private void Send(string method)
+        {
+            for (Type t = GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
+            {
+                System.Reflection.MethodInfo m = t.GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (m == null)
+                    continue;
+                try
+                {
+                    m.Invoke(this, null);
+                }
+                catch (System.Reflection.TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException ?? e);
+                }
+                return;
+            }
+        }
+    }
+}

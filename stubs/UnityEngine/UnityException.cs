@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine (UnityEngine): UnityException, the engine's exception type.
+using System;
+
+namespace UnityEngine
+{
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message)
+        {
+        }
+    }
+}
