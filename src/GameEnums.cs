@@ -133,15 +133,20 @@ public enum PlacementModification
 }
 
 /// <summary>
-/// Each value is a single bit, so types can be OR-ed into a mask, e.g. Wall | Floor = 6. No member
-/// is 0, so a default-initialised field holds no named type.
+/// Each value is a single bit, so types can be OR-ed into a mask, e.g. Wall | Floor = 6. NONE (0)
+/// and ALL (every bit) are the two "no filter" values that FilterExtensions reads.
 /// </summary>
 public enum PlacementTypes
 {
+    NONE = 0,
     NA = 1,
     Wall = 2,
     Floor = 4,
     Ceiling = 8,
+    /// <summary>
+    /// Every member above ORed together; FilterExtensions reads ALL and NONE as "no filter".
+    /// </summary>
+    ALL = 15,
 }
 
 public enum PlayFabEventTypes
@@ -190,11 +195,16 @@ public enum RarityColorTypes
 /// </summary>
 public enum RarityTypes
 {
+    NONE = 0,
     Common = 1,
     Rare = 2,
     UltraRare = 4,
     FTUE = 8,
     Count = 16,
+    /// <summary>
+    /// Every member from Common to FTUE ORed together; Count is left out.
+    /// </summary>
+    ALL = 15,
 }
 
 public enum RewardAnimTypes
@@ -271,26 +281,36 @@ public enum ScreenCoverIDs
 }
 
 /// <summary>
-/// Single bits with no zero member, as in PlacementTypes.
+/// Single bits, with NONE and ALL, as in PlacementTypes.
 /// </summary>
 public enum SeasonTypes
 {
+    NONE = 0,
     NA = 1,
     Season1 = 2,
     Season2 = 4,
     Season3 = 8,
     Season4 = 16,
+    /// <summary>
+    /// Every member above ORed together; FilterExtensions reads ALL and NONE as "no filter".
+    /// </summary>
+    ALL = 31,
 }
 
 /// <summary>
-/// Single bits with no zero member, as in PlacementTypes.
+/// Single bits, with NONE and ALL, as in PlacementTypes.
 /// </summary>
 public enum SizeTypes
 {
+    NONE = 0,
     NA = 1,
     Small = 2,
     Medium = 4,
     Large = 8,
+    /// <summary>
+    /// Every member above ORed together; FilterExtensions reads ALL and NONE as "no filter".
+    /// </summary>
+    ALL = 15,
 }
 
 public enum SpecialEventTypes
@@ -313,6 +333,7 @@ public enum StickerTypes
 
 public enum ThemeTypes
 {
+    NONE = 0,
     NA = 1,
     Forest = 2,
     Ocean = 4,
@@ -325,6 +346,10 @@ public enum ThemeTypes
     /// 127.
     /// </summary>
     Count = 128,
+    /// <summary>
+    /// Every theme from NA to Snow ORed together; Count is left out.
+    /// </summary>
+    ALL = 127,
 }
 
 public enum UIBackgroundIDs

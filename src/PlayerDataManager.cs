@@ -11,7 +11,8 @@ using UnityEngine;
 /// "profileData" (ProfilePlayerData), "PlayerPrefs" (PlayerPrefsData, the one section the client
 /// writes back), "miscData" (MiscData), "goals" ({"activeChapters": [ChapterSaveData],
 /// "claimedChapters": [ChapterSaveData]}), "achievements" ({key: AchievementSaveData}),
-/// "redeemedCodes" ([string]) and "upgradesAndMoney" (as below).
+/// "redeemedCodes" ([string]), "PlayerLevels" ({"Player": LevelSaveData}) and "upgradesAndMoney"
+/// (as below).
 /// A world's save comes when its environment is downloaded: allItems is JSON of world instance id
 /// to item save data, instanceData (outdoors) is JSON of the world's custom data dictionary, and
 /// upgradesAndMoney is JSON {"upgrades": {instanceId: UpgraderData}, "moneyGenerators":
@@ -26,6 +27,7 @@ public static class PlayerDataManager
     private const string goalsKey = "goals";
     private const string achievementsKey = "achievements";
     private const string redeemedCodesKey = "redeemedCodes";
+    private const string playerLevelsKey = "PlayerLevels";
     private const string upgradesAndMoneyKey = "upgradesAndMoney";
 
     private static Dictionary<string, ItemUpgrade.UpgraderData> upgradeSaveData = new Dictionary<string, ItemUpgrade.UpgraderData>();
@@ -76,6 +78,10 @@ public static class PlayerDataManager
         public ActiveGoalData goals = new ActiveGoalData();
         public Dictionary<AchievementTypes, HatchiAchievement> achievements = new Dictionary<AchievementTypes, HatchiAchievement>();
         public List<string> redeemedCodes = new List<string>();
+        /// <summary>
+        /// Levels by track; "Player" is the player's level.
+        /// </summary>
+        public Dictionary<string, LevelSaveData> levelData = new Dictionary<string, LevelSaveData>();
         /// <summary>
         /// Null until the outdoor world is downloaded.
         /// </summary>
@@ -134,6 +140,7 @@ public static class PlayerDataManager
         HatchPlayerData.playerPrefs = Parse(records, playerPrefsKey, HatchPlayerData.playerPrefs);
         HatchPlayerData.miscData = Parse(records, miscDataKey, HatchPlayerData.miscData);
         HatchPlayerData.redeemedCodes = Parse(records, redeemedCodesKey, HatchPlayerData.redeemedCodes);
+        HatchPlayerData.levelData = Parse(records, playerLevelsKey, HatchPlayerData.levelData);
 
         UserDataRecord upgradesAndMoney;
         if (records.TryGetValue(upgradesAndMoneyKey, out upgradesAndMoney))

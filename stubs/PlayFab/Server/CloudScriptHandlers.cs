@@ -39,14 +39,18 @@ namespace PlayFab.Server
             }
             catch (Refusal refusal)
             {
-                answer = new { hErr = refusal.Code, hErrMsg = refusal.Message, category = refusal.Category };
+                // A refused call changes nothing: what it changed in memory is dropped by reading the file again.
+                state = null;
+                return Answer(new { hErr = refusal.Code, hErrMsg = refusal.Message, category = refusal.Category });
             }
             catch (Failure failure)
             {
-                answer = new { hErr = ((int)failure.Error.Error).ToString(), hErrMsg = failure.Message, category = "PlayFab" };
+                state = null;
+                return Answer(new { hErr = ((int)failure.Error.Error).ToString(), hErrMsg = failure.Message, category = "PlayFab" });
             }
             catch (Exception e)
             {
+                state = null;
                 return new ExecuteCloudScriptResult
                 {
                     Error = new ScriptExecutionError { Error = "JavascriptException", Message = e.Message, StackTrace = e.StackTrace },
@@ -54,9 +58,15 @@ namespace PlayFab.Server
                 };
             }
             Save();
+            return Answer(answer);
+        }
+
+        /// <summary>The function's answer as the client receives it: a JsonObject in FunctionResult.</summary>
+        static ExecuteCloudScriptResult Answer(object _answer)
+        {
             return new ExecuteCloudScriptResult
             {
-                FunctionResult = answer == null ? null : JsonObject.FromToken(JToken.Parse(JsonConvert.SerializeObject(answer), new JsonLoadSettings()) ),
+                FunctionResult = _answer == null ? null : JsonObject.FromToken(JToken.Parse(JsonConvert.SerializeObject(_answer))),
                 Logs = new List<LogStatement>(),
             };
         }
@@ -293,17 +303,21 @@ namespace PlayFab.Server
             };
         }
 
-        /// <summary>The pet an egg hatches: the first of its listed pets (or of all catalog pets) not owned yet, else the first.</summary>
+        /// <summary>
+        /// The pet an egg hatches: the first of the egg's "Pets" (custom data, comma separated; else every
+        /// catalog pet) that the player doesn't own yet, else the first.
+        /// </summary>
         static CatalogItem PetToHatch(ServerPlayer _player, CatalogItem _egg)
         {
-            List<CatalogItem> pets = _egg != null && _egg.Bundle != null && _egg.Bundle.BundledItems != null
-                ? _egg.Bundle.BundledItems.Select(FindCatalogItem).Where(c => c != null).ToList()
+            string listed = _egg != null && CustomData(_egg).TryGetValue("Pets", out string pets) ? pets : null;
+            List<CatalogItem> candidates = listed != null
+                ? listed.Split(',').Select(id => FindCatalogItem(id.Trim())).Where(c => c != null).ToList()
                 : Catalog.Where(c => c.ItemClass == "Character").ToList();
-            if (pets.Count == 0)
+            if (candidates.Count == 0)
             {
                 throw Refuse(PlayFabErrorCode.ItemNotFound, "No pet to hatch.", "Egg");
             }
-            return pets.FirstOrDefault(pet => !_player.Inventory.Any(i => i.ItemId == pet.ItemId)) ?? pets[0];
+            return candidates.FirstOrDefault(pet => !_player.Inventory.Any(i => i.ItemId == pet.ItemId)) ?? candidates[0];
         }
 
         static ItemInstance OwnedInstance(ServerPlayer _player, string _instanceId, string _category)
@@ -316,7 +330,7 @@ namespace PlayFab.Server
             return instance;
         }
 
-        /// <summary>Takes uses from an instance; one with none left (or with no uses) leaves the inventory.</summary>
+        /// <summary>Takes uses from an instance; one with none left (or with no uses) leaves the inventory and the world.</summary>
         static void TakeUses(ServerPlayer _player, ItemInstance _instance, int _count)
         {
             _instance.RemainingUses = (_instance.RemainingUses ?? 1) - _count;
@@ -325,6 +339,14 @@ namespace PlayFab.Server
                 _player.Inventory.Remove(_instance);
                 _player.PlacedCounts.Remove(_instance.ItemInstanceId);
                 _instance.RemainingUses = 0;
+                // A sold or used-up item also leaves the world and the rooms it was placed in.
+                foreach (EnvironmentRecord world in _player.Rooms.Values.Append(_player.Outdoor))
+                {
+                    foreach (string placed in world.allItems.Where(i => i.Value.TryGetValue("b", out string b) && b == _instance.ItemInstanceId).Select(i => i.Key).ToList())
+                    {
+                        world.allItems.Remove(placed);
+                    }
+                }
             }
         }
 

@@ -212,7 +212,8 @@ namespace PlayFab.Server
             player.Misc.friendCode = NewFriendCode();
             player.Misc.loginData.hasUnclaimed = true;
             player.Statistics["PlayerLevel"] = 0;
-            if (catalog == null) { var unused = Catalog; }
+            // The starting balances of the catalog file's InitialDeposit.
+            List<CatalogItem> loaded = Catalog;
             foreach (KeyValuePair<string, int> deposit in catalog.InitialDeposit)
             {
                 player.VirtualCurrency[deposit.Key] = deposit.Value;
