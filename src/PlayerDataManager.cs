@@ -11,7 +11,8 @@ using UnityEngine;
 /// "profileData" (ProfilePlayerData), "PlayerPrefs" (PlayerPrefsData, the one section the client
 /// writes back), "miscData" (MiscData), "goals" ({"activeChapters": [ChapterSaveData],
 /// "claimedChapters": [ChapterSaveData]}), "achievements" ({key: AchievementSaveData}),
-/// "redeemedCodes" ([string]), "PlayerLevels" ({"Player": LevelSaveData}) and "upgradesAndMoney"
+/// "redeemedCodes" ([string]), "PlayerLevels" ({"Player": LevelSaveData}), "FTUE" (FTUESaveData) and
+/// "upgradesAndMoney"
 /// (as below).
 /// A world's save comes when its environment is downloaded: allItems is JSON of world instance id
 /// to item save data, instanceData (outdoors) is JSON of the world's custom data dictionary, and
@@ -29,6 +30,7 @@ public static class PlayerDataManager
     private const string redeemedCodesKey = "redeemedCodes";
     private const string playerLevelsKey = "PlayerLevels";
     private const string upgradesAndMoneyKey = "upgradesAndMoney";
+    private const string ftueKey = "FTUE";
 
     private static Dictionary<string, ItemUpgrade.UpgraderData> upgradeSaveData = new Dictionary<string, ItemUpgrade.UpgraderData>();
     private static Dictionary<string, MoneyGenerator.MoneyGeneratorData> moneyGeneratorSaveData = new Dictionary<string, MoneyGenerator.MoneyGeneratorData>();
@@ -90,6 +92,10 @@ public static class PlayerDataManager
         /// Rooms by house instance id, each added when the room is downloaded.
         /// </summary>
         public Dictionary<int, IndoorSaveData> roomSaveData = new Dictionary<int, IndoorSaveData>();
+        /// <summary>
+        /// The tutorial screens completed so far.
+        /// </summary>
+        public FTUESaveData ftueData = new FTUESaveData();
     }
 
     /// <summary>
@@ -141,6 +147,7 @@ public static class PlayerDataManager
         HatchPlayerData.miscData = Parse(records, miscDataKey, HatchPlayerData.miscData);
         HatchPlayerData.redeemedCodes = Parse(records, redeemedCodesKey, HatchPlayerData.redeemedCodes);
         HatchPlayerData.levelData = Parse(records, playerLevelsKey, HatchPlayerData.levelData);
+        HatchPlayerData.ftueData = Parse(records, ftueKey, HatchPlayerData.ftueData);
 
         UserDataRecord upgradesAndMoney;
         if (records.TryGetValue(upgradesAndMoneyKey, out upgradesAndMoney))

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
-using UnityEngine.Rendering;
 using PlayFab.ClientModels;
 
 /// Manages swapping between scenes.

@@ -10,7 +10,8 @@ namespace UnityEngine
     /// </summary>
     public class AnimationCurve
     {
-        private Keyframe[] m_Keys;
+        /// <summary>In a data file: {"keys": [{"time": 0, "value": 0}, ...]}, in time order.</summary>
+        [SerializeField, Newtonsoft.Json.JsonProperty("keys")] private Keyframe[] m_Keys;
 
         public AnimationCurve() { m_Keys = new Keyframe[0]; }
 

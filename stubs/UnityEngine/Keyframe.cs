@@ -14,11 +14,11 @@ namespace UnityEngine
             this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
+        public float time;
+        public float value;
         /// <summary>Slope arriving at this key.</summary>
-        public float inTangent { get; set; }
+        public float inTangent;
         /// <summary>Slope leaving this key.</summary>
-        public float outTangent { get; set; }
+        public float outTangent;
     }
 }

@@ -42,7 +42,7 @@ namespace UnityEngine.Purchasing
     {
         static Store store;
         static readonly List<KeyValuePair<int, Action>> due = new List<KeyValuePair<int, Action>>();
-        static Frames frames;
+        static bool hooked;
 
         /// <summary>
         /// Sets up the store with the builder's products and calls listener.OnInitialized on a
@@ -98,38 +98,41 @@ namespace UnityEngine.Purchasing
             return JsonConvert.SerializeObject(new { Store = "StandIn", TransactionID = token, Payload = payload });
         }
 
+        /// <summary>
+        /// Runs the action at the start of the next frame.
+        /// </summary>
         static void Later(Action action)
         {
-            if (frames == null)
+            if (!hooked)
             {
-                frames = new GameObject("UnityPurchasing").AddComponent<Frames>();
+                EngineHost.BeforeUpdate += RunDue;
+                hooked = true;
             }
             due.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
         }
 
         /// <summary>
-        /// Runs the actions queued on an earlier frame.
+        /// Runs the actions queued on an earlier frame. Actions from before a host reset (the frame
+        /// count went back) are dropped.
         /// </summary>
         static void RunDue()
         {
-            while (true)
+            KeyValuePair<int, Action>[] now = due.ToArray();
+            due.Clear();
+            foreach (KeyValuePair<int, Action> item in now)
             {
-                int index = due.FindIndex(d => d.Key < Time.frameCount);
-                if (index < 0)
+                if (item.Key >= Time.frameCount)
                 {
-                    return;
+                    continue;
                 }
-                Action action = due[index].Value;
-                due.RemoveAt(index);
-                action();
-            }
-        }
-
-        class Frames : MonoBehaviour
-        {
-            void Update()
-            {
-                RunDue();
+                try
+                {
+                    item.Value();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
         }
 

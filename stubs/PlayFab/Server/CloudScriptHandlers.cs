@@ -142,13 +142,21 @@ namespace PlayFab.Server
             };
         }
 
-        /// <summary>A new (UTC) day since the last daily reward was claimed leaves one to claim.</summary>
+        /// <summary>
+        /// A new (UTC) day since the last daily reward was claimed leaves one to claim; a missed day
+        /// starts the streak again from the first row.
+        /// </summary>
         static void StartNewDay(ServerPlayer _player)
         {
             LoginRecord login = _player.Misc.loginData;
-            if (!login.hasUnclaimed && DayOf(NowMs()) > DayOf(login.lastCollectTime))
+            long today = DayOf(NowMs());
+            if (!login.hasUnclaimed && today > DayOf(login.lastCollectTime))
             {
                 login.hasUnclaimed = true;
+                if (login.lastCollectTime > 0 && today - DayOf(login.lastCollectTime) > 1)
+                {
+                    login.streak = 0;
+                }
             }
         }
 
@@ -653,7 +661,10 @@ namespace PlayFab.Server
             return added;
         }
 
-        /// <summary>The day's reward: LoginRewardData row (claims so far, wrapping) names a RewardData reward.</summary>
+        /// <summary>
+        /// The day's reward: the LoginRewardData row at the streak (the client's index of the row to
+        /// claim) names a RewardData reward; after the last row the streak starts again.
+        /// </summary>
         static object ClaimDailyRewardHandler(ServerPlayer _player, Dictionary<string, string> _p)
         {
             StartNewDay(_player);
@@ -663,9 +674,9 @@ namespace PlayFab.Server
             {
                 throw Refuse(PlayFabErrorCode.InvalidParams, "No daily reward to claim.", "Reward");
             }
-            RewardRecord reward = NamedReward((string)rows[login.total % rows.Count]["rewardName"]);
+            RewardRecord reward = NamedReward((string)rows[login.streak % rows.Count]["rewardName"]);
             long now = NowMs();
-            login.streak = DayOf(now) - DayOf(login.lastCollectTime) == 1 ? login.streak + 1 : 1;
+            login.streak = (login.streak + 1) % rows.Count;
             login.total++;
             login.lastCollectTime = now;
             login.hasUnclaimed = false;

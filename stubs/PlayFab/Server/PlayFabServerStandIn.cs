@@ -431,7 +431,7 @@ namespace PlayFab.Server
             if (_xp == 0) return;
             _player.Level.xp += _xp;
             List<int> required = LevelXPRequirements();
-            while (_player.Level.level < required.Count - 1 && required[_player.Level.level] > 0 && _player.Level.xp >= required[_player.Level.level])
+            while (_player.Level.level < required.Count && _player.Level.xp >= required[_player.Level.level])
             {
                 _player.Level.xp -= required[_player.Level.level];
                 _player.Level.level++;
