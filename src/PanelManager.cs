@@ -12,7 +12,7 @@ public class PanelManager : MonoBehaviour
 
     public Panel[] panels;
 
-    /// <summary>The same object as UIMaster.PopupManager.</summary>
+    /// <summary>The same object as UIMaster.PopupManager (found under this object when unset).</summary>
     public PopupManager popupManager;
 
     /// <summary>
@@ -28,6 +28,12 @@ public class PanelManager : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+
+        if (popupManager == null)
+        {
+            PopupManager[] found = GetComponentsInChildren<PopupManager>(true);
+            popupManager = found.Length > 0 ? found[0] : null;
+        }
 
         if (panels == null || panels.Length == 0)
         {

@@ -8,7 +8,6 @@ namespace ClockStone
     {
         readonly List<AudioObject> playing = new List<AudioObject>();
         readonly Dictionary<string, AudioItem> items = new Dictionary<string, AudioItem>();
-        float globalVolume = 1f;
 
         public static AudioObject Play(string audioID)
         {
@@ -79,7 +78,6 @@ namespace ClockStone
 
         public static void SetGlobalVolume(float volume)
         {
-            Instance.globalVolume = volume;
             Debug.Log("Sound volume: " + volume);
         }
 

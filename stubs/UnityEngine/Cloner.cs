@@ -104,6 +104,36 @@ namespace UnityEngine
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
+        /// <summary>
+        /// As Unity's serializer does for a new component: a serialized field of the game's own
+        /// left null gets an empty string, array or list, or a new instance of its [Serializable]
+        /// class (filled the same way, to Unity's depth limit).
+        /// </summary>
+        internal static void FillSerializedDefaults(object obj, int depth = 0)
+        {
+            for (Type t = obj.GetType(); t != null && !IsEngineBase(t) && !IsEngineType(t); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(InstanceFields))
+                {
+                    if (!IsCopied(f) || f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(f.FieldType))
+                        continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string))
+                        f.SetValue(obj, "");
+                    else if (ft.IsArray)
+                        f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(obj, Activator.CreateInstance(ft));
+                    else if (depth < 7 && !ft.IsValueType && ft.GetConstructor(InstanceFields | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
+                    {
+                        object value = Activator.CreateInstance(ft, true);
+                        FillSerializedDefaults(value, depth + 1);
+                        f.SetValue(obj, value);
+                    }
+                }
+            }
+        }
+
         private static bool IsEngineBase(Type t)
         {
             return t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour)

@@ -92,6 +92,7 @@ namespace UnityEngine
                 if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
                     AddComponent(req.m_Type0);
             Component c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerializedDefaults(c);
             AttachComponent(c);
             return c;
         }

@@ -11,5 +11,11 @@ namespace UnityEngine
 
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+        /// <summary>Unity's built-in layer names; a name not among them gives -1.</summary>
+        public static int NameToLayer(string layerName)
+        {
+            return System.Array.IndexOf(new[] { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" }, layerName);
+        }
     }
 }

@@ -52,6 +52,7 @@ namespace UnityEngine
                 ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
                 so.name = name;
                 JsonConvert.PopulateObject(File.ReadAllText(file + ".json"), so, UnityFieldsResolver.Settings);
+                Cloner.FillSerializedDefaults(so);
                 so.SendCreated();
                 return so;
             }
