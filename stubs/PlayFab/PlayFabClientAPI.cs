@@ -1,6 +1,6 @@
-// Stand-in for the PlayFab client SDK: the client calls the scripts make. Each call is answered by the
-// in-process server stand-in (PlayFab.Server.PlayFabServerStandIn) on a later frame of the engine loop,
-// through its success or its error callback, like a web request.
+// Stand-in for the PlayFab client SDK: the client calls the scripts make. Each call is run at once by the
+// in-process server stand-in (PlayFab.Server.PlayFabServerStandIn) and answered on a later frame of the
+// engine loop, through its success or its error callback, like a web request.
 using System;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
@@ -11,7 +11,7 @@ namespace PlayFab
 {
     public static class PlayFabClientAPI
     {
-        static readonly List<Action> pending = new List<Action>();
+        static List<Action> pending = new List<Action>();
 
         /// <summary>PlayFab id of the player signed in by the last login or registration.</summary>
         static string signedInPlayFabId;
@@ -62,28 +62,32 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// Queues the call. On the next frame the server runs it and the success callback gets its
-        /// result, or the error callback gets the PlayFabError it threw.
+        /// The server runs the call now, as a request reaches it even if the app closes next; on
+        /// the next frame the success callback gets its result, or the error callback gets the
+        /// PlayFabError it threw.
         /// </summary>
         static void Answer<T>(Func<T> _serve, Action<T> _success, Action<PlayFabError> _error, bool _needsLogin = true)
         {
+            T result = default(T);
+            PlayFabError failed = null;
+            try
+            {
+                if (_needsLogin && string.IsNullOrEmpty(signedInPlayFabId))
+                {
+                    throw new PlayFabServerStandIn.Failure(PlayFabErrorCode.NotAuthenticated, "Not signed in.");
+                }
+                result = _serve();
+            }
+            catch (PlayFabServerStandIn.Failure failure)
+            {
+                failed = failure.Error;
+            }
             pending.Add(() =>
             {
-                T result;
-                try
-                {
-                    if (_needsLogin && string.IsNullOrEmpty(signedInPlayFabId))
-                    {
-                        throw new PlayFabServerStandIn.Failure(PlayFabErrorCode.NotAuthenticated, "Not signed in.");
-                    }
-                    result = _serve();
-                }
-                catch (PlayFabServerStandIn.Failure failure)
-                {
-                    _error?.Invoke(failure.Error);
-                    return;
-                }
-                _success?.Invoke(result);
+                if (failed != null)
+                    _error?.Invoke(failed);
+                else
+                    _success?.Invoke(result);
             });
 
             // Subscribing again each time keeps the queue drained even if the host was reset.

@@ -30,7 +30,7 @@ namespace UnityEngine
 
         // ---- host entry points ----
 
-        /// <summary>Destroys every object and scene, forgets registered scenes, resets Time and re-reads PlayerPrefs.</summary>
+        /// <summary>Destroys every object and scene, forgets registered scenes and prefabs, resets Time and re-reads PlayerPrefs.</summary>
         public static void Reset()
         {
             deferred = null;
@@ -55,6 +55,15 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build)
         {
             SceneManager.builders[name] = build;
+        }
+
+        /// <summary>
+        /// Registers the code that makes the prefabs under a Resources folder (no prefab files exist
+        /// here): build gets the path and gives the prefab's root object, or null.
+        /// </summary>
+        public static void RegisterPrefabs(string folder, Func<string, GameObject> build)
+        {
+            Resources.prefabBuilders[folder] = build;
         }
 
         /// <summary>Runs one frame.</summary>

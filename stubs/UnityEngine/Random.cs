@@ -35,6 +35,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A random point inside the circle of radius 1.</summary>
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                double phi = rng.NextDouble() * 2.0 * Math.PI;
+                float r = (float)Math.Sqrt(Value01());
+                return new Vector2(r * (float)Math.Cos(phi), r * (float)Math.Sin(phi));
+            }
+        }
+
         // Uniform in [0, 1], both ends included.
         private static float Value01() => rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources, loading from the Resources folder beside the program: <path>.json fills a ScriptableObject, .txt/.csv/.json/.bytes files are TextAssets, other asset types (art) with no file are blank placeholders; no prefabs exist, so a GameObject or component path gives null.
+// Stand-in for the Unity engine (UnityEngine): Resources, loading from the Resources folder beside the program: <path>.json fills a ScriptableObject, .txt/.csv/.json/.bytes files are TextAssets, other asset types (art) with no file are blank placeholders; no prefab files exist, so a GameObject or component path gives null unless the host registered code that makes the prefabs of its folder (EngineHost.RegisterPrefabs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,9 @@ namespace UnityEngine
     {
         private static readonly string[] TextExtensions = { ".txt", ".csv", ".json", ".bytes" };
         private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Func<string, GameObject>> prefabBuilders = new Dictionary<string, Func<string, GameObject>>();
+        private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        private static GameObject prefabHolder;
 
         private static string Root
         {
@@ -63,7 +66,14 @@ namespace UnityEngine
                         return new TextAsset(name, File.ReadAllBytes(file + ext));
                 return null;
             }
-            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
+            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
+            {
+                GameObject prefab = Prefab(path);
+                if (prefab == null)
+                    return null;
+                return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+            }
+            if (type.IsAbstract)
                 return null;
             try
             {
@@ -75,6 +85,40 @@ namespace UnityEngine
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The prefab the host's code makes for the path (once), kept under an inactive holder so
+        /// that, like an asset, it never runs; its clones do.
+        /// </summary>
+        private static GameObject Prefab(string path)
+        {
+            GameObject prefab;
+            if (prefabs.TryGetValue(path, out prefab) && prefab)
+                return prefab;
+            foreach (KeyValuePair<string, Func<string, GameObject>> builder in prefabBuilders)
+            {
+                if (!path.StartsWith(builder.Key + "/"))
+                    continue;
+                if (!prefabHolder)
+                {
+                    prefabHolder = new GameObject("Resources (prefabs)");
+                    prefabHolder.SetActive(false);
+                }
+                // Built with activation held back until it sits under the holder.
+                EngineHost.BuildDeferred(() =>
+                {
+                    prefab = builder.Value(path);
+                    if (prefab != null)
+                        prefab.transform.SetParent(prefabHolder.transform, false);
+                });
+                if (prefab == null)
+                    return null;
+                prefab.name = Path.GetFileName(path);
+                prefabs[path] = prefab;
+                return prefab;
+            }
+            return null;
         }
 
         /// <summary>The TextAssets in a folder (files directly inside it).</summary>
@@ -113,6 +157,9 @@ namespace UnityEngine
         internal static void ClearCache()
         {
             cache.Clear();
+            prefabs.Clear();
+            prefabBuilders.Clear();
+            prefabHolder = null;
         }
     }
 }
