@@ -66,7 +66,7 @@ public class CharacterAccessories : MonoBehaviour
         // Loops over a copy of the dictionary.
         foreach (KeyValuePair<ClothingTypes, EquipedData> keyValuePair in new Dictionary<ClothingTypes, EquipedData>(equipmentData))
         {
-            Destroy(keyValuePair.Value.Locator);
+            Destroy(keyValuePair.Value.Locator.gameObject);
         }
     }
 

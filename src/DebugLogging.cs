@@ -1,14 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// A tagged logger for one part of the game: every message is prefixed with the tag, and loggers
-/// of type Console also write to the on-device DebugConsole.
+/// A tagged logger for one part of the game: every message is prefixed with the tag. Loggers of
+/// type None are quiet (only errors reach the Unity log); loggers of type Console write to the
+/// Unity log and to the on-device DebugConsole.
 /// </summary>
 public class DebugLogging
 {
     public enum DebugTypes
     {
-        /// <summary>The Unity log only.</summary>
+        /// <summary>Errors only, to the Unity log.</summary>
         None,
         /// <summary>The Unity log and the DebugConsole.</summary>
         Console
@@ -25,14 +26,20 @@ public class DebugLogging
 
     public void Log(string _message)
     {
-        Debug.Log(tag + " " + _message);
-        ToConsole(_message);
+        if (type == DebugTypes.Console)
+        {
+            Debug.Log(tag + " " + _message);
+            DebugConsole.Log(tag + " " + _message);
+        }
     }
 
     public void LogWarning(string _message)
     {
-        Debug.LogWarning(tag + " " + _message);
-        ToConsole(_message);
+        if (type == DebugTypes.Console)
+        {
+            Debug.LogWarning(tag + " " + _message);
+            DebugConsole.Log(tag + " " + _message);
+        }
     }
 
     public void LogError(string _message)

@@ -64,9 +64,8 @@ public class Flyout3DManager : MonoBehaviour
 
     public void ForceEndAll()
     {
-        // Collect may recycle the flyout and shrink this list while iterating, which would skip
-        // entries.
-        for (int i = 0; i < activeFlyouts.Count; i++)
+        // Backwards, since Collect recycles the flyout and so shrinks this list.
+        for (int i = activeFlyouts.Count - 1; i >= 0; i--)
         {
             activeFlyouts[i].Collect();
         }

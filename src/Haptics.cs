@@ -31,7 +31,7 @@ public static class Haptics
             Init();
         }
 
-		if(!deviceHapticValid)
+		if(!AreHapticsEnabled())
 			return;
 		
 		MMVibrationManager.Haptic(_type);

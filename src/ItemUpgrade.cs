@@ -187,7 +187,7 @@ public class ItemUpgrade : MonoBehaviour
 
         // Experience is based on the time of the level being finished, before the increment below,
         // rounded up to whole minutes. For example, 150 seconds becomes 3 minutes.
-        float upgradeTime = Mathf.Ceil((float)UpgradeData[CurrentLevel].upgradeTime * (1f/60f));
+        float upgradeTime = Mathf.Ceil((float)UpgradeData[CurrentLevel].upgradeTime / 60f);
         int upgradeXPAmount = (int)(TitleDataManager.HatchTitleData.miscData.xpPerUpgradeMinute * upgradeTime);
         UIMaster.CurrencyFlyoutManager.StartFlyoutFromWorldPos(UI_CurrencyFlyoutManager.FlyoutTypes.XP, transform, upgradeXPAmount, upgradeXPAmount, CurrencyManager.CurrencyModifyReasons.UpgradeComplete);
 

@@ -46,7 +46,7 @@ public class LandscapeHighlightArrows : MonoBehaviour
         arrowMaterials = new Material[arrows.Length];
         for (int i = 0; i < arrows.Length; ++i)
         {
-            arrowMaterials[i] = arrows[i].GetComponentInChildren<Renderer>().material;
+            arrowMaterials[i] = arrows[i].GetComponentInChildren<Renderer>(true).material;
         }
         // A material copy, so tinting and texture scaling affect only this grid.
         gridmaterial = Instantiate<Material>(gridRenderer.sharedMaterial);

@@ -267,7 +267,7 @@ public class MinigameDanceParty : MinigameBase
 
 			// After the last note's beat ends, playback hands control to the player by advancing
 			// the round state.
-			if( danceTimer > noteTime )
+			if( danceTimer >= noteTime )
 			{
 				danceTimer = 0f;
 				notesPlayedBack++;

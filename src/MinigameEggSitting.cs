@@ -129,7 +129,7 @@ public class MinigameEggSitting : MinigameBase
 			{
 				EggSittingHatchimal hatch = GameObject.Instantiate( hatchimalPrefab ).GetComponent<EggSittingHatchimal>();
 				hatch.Init( (int)ActivityType.Egg );
-				hatch.SetLocator( loc );
+				hatch.SetLocator( loc, true );
 
 				hatch.transform.rotation = Quaternion.LookRotation( hatch.transform.position - GameMaster.ActiveCamera.transform.position, MeldaRia.Consts.Vec3Up );
 

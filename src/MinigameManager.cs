@@ -289,7 +289,7 @@ public class MinigameManager : MonoBehaviour
         bool becameVip = PlayerDataManager.PendingHatchData != null ? PlayerDataManager.PendingHatchData.becameVIP : false;
 
         // Commit rewards
-        RewardManager.QueueReward(RewardReason.Hatching, (RewardRequest)rewards);
+        RewardManager.QueueReward(RewardReason.Hatching, (RewardRequest)rewards, false);
         MinigameManager.SetGenericReward(rewards);
 
         // VIP Initialise

@@ -641,7 +641,7 @@ public class PinchZoom : MonoBehaviour
                     return;
                 }
 
-                Vector2 newTouchMidPos = ((oldTouchPositions[0] + oldTouchPositions[1]) ?? Vector2.zero) * 0.5f;
+                Vector2 newTouchMidPos = ((newTouchPositions[0] + newTouchPositions[1]) ?? Vector2.zero) * 0.5f;
                 Vector2 touchDelta = oldTouchMidPos - newTouchMidPos;
 
                 Pan(touchDelta);

@@ -497,8 +497,8 @@ public class PlacementManagerIndoor : PlacementManager
 	public override void ExitAccessoryCustomisation()
 	{
 		base.ExitAccessoryCustomisation();
-		AssignedHatchimal.CharacterAccessories.Refresh(AssignedHatchimal.InvItem as InventoryItem_Hatchimal);
 		AssignedHatchimal.gameObject.SetActive(true);
+		AssignedHatchimal.CharacterAccessories.Refresh(AssignedHatchimal.InvItem as InventoryItem_Hatchimal);
 	}
 
 	protected override void OnItemModified(PlacementItem _item, PlacementModification _modification)

@@ -40,9 +40,9 @@ public abstract class UILocLabelBase : MonoBehaviour
 
         if (isTranslated)
         {
-            // The fetched text is kept in rawText, and Refresh shows a non-empty rawText before
-            // reading the table.
-            if (LocManager.instance.Get(csvLineNo, out rawText))
+            // Only checks the row: the text is read again on each Refresh, so a language change
+            // reaches the label (rawText holds text set directly).
+            if (LocManager.instance.Get(csvLineNo, out string _))
             {
                 Refresh();
             }

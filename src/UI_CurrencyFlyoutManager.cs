@@ -248,7 +248,7 @@ public class UI_CurrencyFlyoutManager : MonoBehaviour {
                     break;
             }
 
-            if (_reason == CurrencyManager.CurrencyModifyReasons.BuildingFlyout) {
+            if (_reason == CurrencyManager.CurrencyModifyReasons.BuildingFlyout && _flyoutType == FlyoutTypes.Coins) {
                 GameMaster.AchievementManager.ProgressAchievement(AchievementTypes.CoinCollector, _amountToAdd);
             }
 

@@ -104,10 +104,9 @@ public class UI_GoalPopups : MonoBehaviour
 	public void OnGoalPopupAnimComplete()
 	{
 		// The animation event is the only thing that moves the queue forward. If a show clip has
-		// no event, the object stays active and the queue stalls.
-		if (popupQueue.Count > 0)
-			CheckShowNext();
-		else
-			gameObject.SetActive(false);
+		// no event, the object stays active and the queue stalls. The object goes off first, as
+		// CheckShowNext only shows a popup while none is up.
+		gameObject.SetActive(false);
+		CheckShowNext();
 	}
 }

@@ -237,6 +237,8 @@ public class UI_ScrollPages : MonoBehaviour
 
     private void RefreshDots(bool _countChanged = true)
     {
+        // The dots are made again whenever their number no longer matches the pages.
+        _countChanged = _countChanged || spawnedPaginatorDots.Count != GetNumPages();
         if (_countChanged)
         {
             while (spawnedPaginatorDots.Count > 0)

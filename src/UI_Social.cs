@@ -358,8 +358,7 @@ public class UI_Social : MonoBehaviour
             case FavoritePanels.Hatchimal:
 
                 List<InventoryItem> allHatchimals = GameMaster.InventoryManager.FilterItems(hatchimalFilter);
-                // If no favourite is pending or saved, this dereferences null.
-                string favoriteId = FavoriteHatchimal.hatchimalId;
+                string favoriteId = FavoriteHatchimal != null ? FavoriteHatchimal.hatchimalId : null;
 
                 for (int i = 0; i < allHatchimals.Count; i++)
                 {
@@ -807,12 +806,11 @@ public class UI_Social : MonoBehaviour
 
     public void SetHatchimalPreview(FavoriteHatchimalData _data)
     {
-        // Dereferences _data, even though the loop below allows _data to be null.
-        ItemData data = GameMaster.InventoryManager.GetItemDefaults(_data.hatchimalId);
+        ItemData data = _data != null ? GameMaster.InventoryManager.GetItemDefaults(_data.hatchimalId) : null;
 
         ProfileHeirarchy heirarchy = GetActiveProfileHeirarchy();
         heirarchy.favoriteHatchiPreview.SetItemPreview(data);
-        heirarchy.favoriteHatchiPreview.SetClothing(_data.clothing);
+        heirarchy.favoriteHatchiPreview.SetClothing(_data != null ? _data.clothing : null);
         // If no item data is found, the label falls back to the localised no-favourite text.
         heirarchy.hatchimalNameLabel.SetNewLocID(data != null ? data.DisplayName : LocIDs.Social_NoFavHatchimalText);
 
@@ -918,15 +916,14 @@ public class UI_Social : MonoBehaviour
 
     public void ViewProfile(string _playFabId)
     {
-        UIMaster.SpinningBlocker.Show();
-        // The player's own ID uses the cached profile, so no fetch is made. The spinner shown
-        // above is not hidden on this path.
+        // The player's own ID uses the cached profile, so no fetch is made.
         if (_playFabId == GameMaster.PlayFabManager.LoginDetails.playFabId)
         {
             SetProfileView(ProfileView.Mine, myProfile);
         }
         else
         {
+            UIMaster.SpinningBlocker.Show();
             GameMaster.PlayFabManager.GetProfileDetails(_playFabId, ViewProfileSuccess, ViewProfileError);
         }
     }

@@ -173,9 +173,10 @@ public class UI_Store : UI_FilterableMenu
 
     tabs.SetTabActive((int)Tabs.FPP, showFPPTab);
 
-    if (!showFPPTab)
+    if (!showFPPTab && tabs.SelectedTab == tabs.Tabs[(int)Tabs.FPP])
     {
-      // When the FPP tab is hidden the first tab is forced, so a hidden tab cannot stay selected.
+      // When the FPP tab is hidden while selected the first tab is forced, so a hidden tab cannot
+      // stay selected.
       SelectTab(0);
     }
   }
@@ -437,6 +438,8 @@ public class UI_Store : UI_FilterableMenu
     {
       GameMaster.InventoryManager.AddedFromPlayFab(_purchaseResult.item, _purchaseResult.amountPurchased, true);
       var itemDef = GameMaster.InventoryManager.GetItemDefaults(_purchaseResult.item.ItemId);
+      // The goals and XP count what was paid, which the popup path never previewed.
+      cachedPreviewCost = _purchaseResult.purchaseCost;
       CompletePurchaseEffects(itemDef);
     }
 

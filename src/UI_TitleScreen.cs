@@ -329,7 +329,7 @@ public class UI_TitleScreen : MonoBehaviour
 	{
 		PlayFabManager.PlayFabLoginDetails details = new PlayFabManager.PlayFabLoginDetails();
 		details.worldId = importInput.text;
-		details.password = "ACCOUNT_PASSWORD_PLACEHOLDER";
+		details.password = "YOUR_ACCOUNT_PASSWORD";
 
 		GameMaster.PlayFabManager.Login(details, (_r) => { ImportWorldSuccess(_r, GameMaster.PlayFabManager.LoginDetails); }, ImportWorldFailed);
 	}

@@ -29,6 +29,11 @@ namespace UnityEngine
             return gameObject.GetComponentInChildren<T>(false);
         }
 
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return gameObject.GetComponentInChildren<T>(includeInactive);
+        }
+
         public T GetComponentInParent<T>()
         {
             return gameObject.GetComponentInParent<T>();

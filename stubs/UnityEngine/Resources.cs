@@ -64,7 +64,8 @@ namespace UnityEngine
                 foreach (string ext in TextExtensions)
                     if (File.Exists(file + ext))
                         return new TextAsset(name, File.ReadAllBytes(file + ext));
-                return null;
+                // Any asset at the path: a prefab, when the host makes one there.
+                return type == typeof(Object) ? Prefab(path) : null;
             }
             if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
             {

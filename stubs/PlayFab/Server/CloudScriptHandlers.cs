@@ -384,11 +384,13 @@ namespace PlayFab.Server
             int level = startingLevel;
             int xp = startingXP + score;
             List<JToken> levels = LevelTrack(track);
-            while (level < levels.Count - 1 && (int)levels[level]["xpRequired"] > 0 && xp >= (int)levels[level]["xpRequired"])
+            // As the client's reward track reads it: level N's row is the XP that completes it and the
+            // reward given then; the last row can be completed too.
+            while (level < levels.Count && (int)levels[level]["xpRequired"] > 0 && xp >= (int)levels[level]["xpRequired"])
             {
                 xp -= (int)levels[level]["xpRequired"];
-                level++;
                 levelUps.Add(GiveReward(_player, NamedReward((string)levels[level]["rewardName"])));
+                level++;
             }
             _player.Statistics[track + "Level"] = level;
             _player.Statistics[track + "XP"] = xp;

@@ -50,6 +50,10 @@ namespace PlayFab.Server
         const string demoPassword = "YOUR_ACCOUNT_PASSWORD";
         const string demoPlayFabId = "YOUR_DEMO_PLAYFAB_ID";
 
+        // The code-test app's account (the ids UI_TestApp signs in with).
+        const string testAppWorldId = "CODETESTAPP";
+        const string testAppPassword = "TEST_APP_PASSWORD";
+
         #region Test hooks
         /// <summary>Test hook: the stored player of this world, or null.</summary>
         public static ServerPlayer FindPlayer(string _worldId)
@@ -99,6 +103,10 @@ namespace PlayFab.Server
                         demo.Level.levelForDisplaying = "30";
                         demo.Statistics["PlayerLevel"] = 29;
                         state.Players.Add(demo);
+                    }
+                    if (!state.Players.Any(p => p.WorldId == testAppWorldId))
+                    {
+                        state.Players.Add(NewPlayer(testAppWorldId, testAppPassword, "CODETESTAPP"));
                     }
                 }
                 return state;

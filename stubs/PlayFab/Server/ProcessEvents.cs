@@ -132,7 +132,7 @@ namespace PlayFab.Server
 
         /// <summary>
         /// Events carry the position as JSON of a Vector3; the save holds the text HatchiConvert reads:
-        /// "x,y" for an outdoor grid cell, "x,y,z" indoors (invariant culture). The grid cell is the
+        /// {"x":X,"y":Y} for an outdoor grid cell, {"x":X,"y":Y,"z":Z} indoors. The grid cell is the
         /// Vector3's (x, z), or (x, y) when the cell was written into y.
         /// </summary>
         static string PositionString(string _json, bool _indoors)
@@ -143,10 +143,10 @@ namespace PlayFab.Server
             float x = (float)v["x"], y = (float)v["y"], z = (float)v["z"];
             if (_indoors)
             {
-                return string.Join(",", new[] { x, y, z }.Select(f => f.ToString(CultureInfo.InvariantCulture)));
+                return JsonConvert.SerializeObject(new { x, y, z });
             }
             int cellY = (int)Math.Round(z != 0 ? z : y);
-            return (int)Math.Round(x) + "," + cellY;
+            return JsonConvert.SerializeObject(new { x = (int)Math.Round(x), y = cellY });
         }
 
         static bool ModifyCurrency(ServerPlayer _player, Dictionary<string, string> _d)
@@ -242,7 +242,10 @@ namespace PlayFab.Server
             return true;
         }
 
-        /// <summary>Puts an owned accessory in (or takes it out of) its clothing slot on an owned pet.</summary>
+        /// <summary>
+        /// Puts an owned accessory in (or takes it out of) its clothing slot on an owned pet; a worn
+        /// accessory counts as placed, so it can't be worn twice.
+        /// </summary>
         static bool AccessoryPlacedOrRemoved(ServerPlayer _player, Dictionary<string, string> _d)
         {
             ItemInstance accessory = _player.Inventory.FirstOrDefault(i => i.ItemInstanceId == _d["itemId"]);
@@ -258,8 +261,22 @@ namespace PlayFab.Server
                 return false;
             }
             string[] slots = ClothingSlots(pet);
-            if (bool.Parse(_d["placed"])) slots[slot] = accessory.ItemInstanceId;
-            else if (slots[slot] == accessory.ItemInstanceId) slots[slot] = string.Empty;
+            _player.PlacedCounts.TryGetValue(accessory.ItemInstanceId, out int placed);
+            if (bool.Parse(_d["placed"]))
+            {
+                if (placed >= (accessory.RemainingUses ?? 1))
+                {
+                    return false;
+                }
+                slots[slot] = accessory.ItemInstanceId;
+                _player.PlacedCounts[accessory.ItemInstanceId] = placed + 1;
+            }
+            else if (slots[slot] == accessory.ItemInstanceId)
+            {
+                slots[slot] = string.Empty;
+                if (placed <= 1) _player.PlacedCounts.Remove(accessory.ItemInstanceId);
+                else _player.PlacedCounts[accessory.ItemInstanceId] = placed - 1;
+            }
             pet.CustomData = pet.CustomData ?? new Dictionary<string, string>();
             pet.CustomData["hatAccDress"] = string.Join("|", slots.Take(3));
             pet.CustomData["shirtPantHeld"] = string.Join("|", slots.Skip(3));

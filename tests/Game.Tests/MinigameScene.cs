@@ -1,0 +1,467 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Malee;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Animations;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// What the minigames need around a booted game, built in code as the scenes would hold it: the
+/// minigame screens in the Base UI (common, per game, select, rewards, the egg popup), the effects
+/// the games emit, and the Minigames scene (a MinigameSpawner) with the four minigame prefabs it
+/// loads by path ("Minigames/..."). Call Setup after Boot.NewWorld.
+/// </summary>
+public static class MinigameScene
+{
+    /// <summary>Where the dance floor, the garden and the egg stand, out of the Base cameras' view.</summary>
+    public static readonly Vector3 Stage = new Vector3(0f, 500f, 0f);
+
+    static Transform prefabs;
+    static GameObject fruitCharacter, defaultCharacter, pet;
+    static readonly List<MinigameFruit> fruits = new List<MinigameFruit>();
+
+    public static void Setup()
+    {
+        Transform canvas = UIMaster.instance.transform;
+        prefabs = Child("MinigamePrefabs", GameMaster.instance.transform, false).transform;
+        fruits.Clear();
+
+        // The UI camera, which the currency flyouts start from (kept disabled: it only does maths).
+        Camera uiCamera = Add<Camera>(Child("UICamera", canvas));
+        uiCamera.enabled = false;
+        Set(UIMaster.instance, "uiCamera", uiCamera);
+
+        // Screens: the menu's buttons and the currency bar, which the games switch off and on.
+        Fill(UIMaster.MainMenu, 0);
+        Screen<UICurrencyBar>(PanelID.Currency, "currencyBar", null);
+        PanelManager.Instance.EnableScreen(PanelID.Currency);
+        Screen<UI_InvSelection>(PanelID.InventorySelection, "buildMenu", null);
+        UIMinigameRewardEntry entry = Prefab<UIMinigameRewardEntry>("RewardEntry");
+        Add<RectTransform>(entry.gameObject);
+        Flyouts(UIMaster.CurrencyFlyoutManager);
+        UI_GoalPopups goalPopups = Add<UI_GoalPopups>(Child("GoalPopups", canvas, false));
+        Fill(goalPopups, 0);
+        Set(UIMaster.instance, "goalPopups", goalPopups);
+        Screen<UIMinigameCommon>(PanelID.MinigameBase, "minigameCommon", c =>
+        {
+            Add<Animator>(c.gameObject);
+            UI_CurrencyFlyoutManager flyouts = Add<UI_CurrencyFlyoutManager>(Child("Flyouts", c.transform));
+            foreach (string pfx in new[] { "coinAwardPFXPrefab", "gemAwardPFXPrefab", "xpAwardPFXPrefab" })
+                Set(flyouts, pfx, Particles(pfx));
+            Fill(flyouts, 0);
+            Set(c, "minigameFlyoutManager", flyouts);
+            Set(c, "rewardEntryPrefab", entry);
+            Set(c, "shiftBarProgressWeight", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+            Set(c, "shiftBarDuration", 0.2f);
+            Set(c, "initialWait", 0.5f);
+            Set(c, "genericRewardWait", 0.5f);
+            Set(c, "levelUpTime", 0.5f);
+        });
+        Screen<UIMinigameDanceParty>(PanelID.MinigameDanceParty, "minigameDanceParty", null);
+        Screen<UIMinigameFruitCatching>(PanelID.MinigameFruitCatching, "minigameFruitCatching", null);
+        Screen<UIMinigameEggSitting>(PanelID.MinigameEggSitting, "minigameEggSitting", null);
+        Screen<UIMinigameHatching>(PanelID.MinigameHatching, "minigameHatching", null);
+        Screen<UI_MinigameSelect>(PanelID.MiniGameSelect, null, null);
+        UIRewardCard card = Prefab<UIRewardCard>("RewardCard");
+        Screen<UIRewards>(PanelID.Rewards, "rewardScreen", r =>
+        {
+            Set(r, "rewardCardPrefab", card);
+            Set(r, "rewardCardContainer2", Child("Container2", Child("Row2", r.transform).transform).transform);
+            Set(r, "maxRewardCardPerRow", 4);
+        });
+        Popup egg = Add<Popup>(Child("PopupEggReceieved", UIMaster.PopupManager.transform, false));
+        egg.popupId = Popup.PopupIDs.EggReceieved;
+        Fill(egg, 1);
+        Set(egg, "confirmButton", new Popup.PopupButtonData { button = Add<SuperButton>(Child("Confirm", egg.transform)) });
+
+        // Effects the games emit: the points flyout, the fruit auras and the reward chest.
+        GameObject score = Child("ScoreFlyout", prefabs);
+        Add<RectTransform>(score);
+        Add<Animator>(score);
+        Add<TextMeshProUGUI>(Child("Label", score.transform));
+        UnityEngine.Object.DestroyImmediate(GameMaster.instance.GetComponentInChildren<FXMaster>());
+        GameObject fxObject = Child("FXMaster", GameMaster.instance.transform, false);
+        FXMaster fx = Add<FXMaster>(fxObject);
+        FXPoolArray pools = new FXPoolArray();
+        pools.Add(new FXPool { fXType = FXTypes.Flyout_Feedback_Score, prefab = score, poolSize = 4 });
+        Set(fx, "pools", pools);
+        fxObject.SetActive(true);
+        foreach (GlobalResourcesDatabase.NutritionData nutrition in DataLoader.GlobalResources.nutritionData)
+            nutrition.auraFX = Child("Aura", prefabs);
+        GameObject chest = Child("Chest", prefabs);
+        Set(Add<AnimationEventRelay>(chest), "eventRelays", new UnityEvent[] { new UnityEvent() });
+        DataLoader.GlobalResources.GetChestData(ChestTypes.Pink).openAnim = chest;
+
+        // Prefabs the minigames instantiate.
+        defaultCharacter = Character("DefaultCharacter", prefabs);
+        fruitCharacter = FruitCharacter();
+        pet = Pet();
+        foreach (MinigameFruit.FruitIDs id in Enum.GetValues(typeof(MinigameFruit.FruitIDs)))
+            if (id != MinigameFruit.FruitIDs.None && id != MinigameFruit.FruitIDs.COUNT)
+                fruits.Add(Fruit(id));
+
+        EngineHost.RegisterScene("Minigames", BuildScene);
+        EngineHost.RegisterPrefabs("Minigames", MinigamePrefab);
+    }
+
+    /// <summary>The Minigames scene: the spawner and its camera.</summary>
+    static void BuildScene()
+    {
+        GameObject root = new GameObject("MinigameSpawner");
+        Camera camera = Add<Camera>(Child("Camera", root.transform));
+        camera.transform.position = new Vector3(0f, 0f, -20f);
+        MinigameSpawner spawner = Add<MinigameSpawner>(root);
+        spawner.minigameCamera = camera;
+        spawner.minigamePrefabDirs = new[] { "Minigames/HatchingEgg", "Minigames/DanceParty", "Minigames/EggSitting", "Minigames/FruitCatching" };
+    }
+
+    static GameObject MinigamePrefab(string path)
+    {
+        switch (path)
+        {
+            case "Minigames/DanceParty": return DanceParty();
+            case "Minigames/FruitCatching": return FruitCatching();
+            case "Minigames/EggSitting": return EggSitting();
+            case "Minigames/HatchingEgg": return Hatching();
+        }
+        return null;
+    }
+
+    static MinigameBase.ConditionData Condition(MinigameBase.MinigameConditions condition, bool loss, float value = 0f)
+    {
+        return new MinigameBase.ConditionData { condition = condition, displayed = true, isLossCondition = loss, value = value };
+    }
+
+    static T Game<T>(string name, params MinigameBase.ConditionData[] conditions) where T : MinigameBase
+    {
+        GameObject go = new GameObject(name);
+        T game = Add<T>(go);
+        Set(game, "conditionData", conditions);
+        return game;
+    }
+
+    /// <summary>A camera of the game's own, looking at the stage from five units away.</summary>
+    static void StageCamera(MinigameBase game)
+    {
+        Camera camera = Add<Camera>(Child("Camera", game.transform));
+        camera.transform.position = Stage + new Vector3(0f, 0f, -5f);
+        Set(game, "overridecamera", camera);
+    }
+
+    static GameObject DanceParty()
+    {
+        MinigameDanceParty game = Game<MinigameDanceParty>("DanceParty",
+            Condition(MinigameBase.MinigameConditions.Lives, true, 3), Condition(MinigameBase.MinigameConditions.Rounds, false));
+        StageCamera(game);
+        DancePartyNote[] notes = new DancePartyNote[3];
+        GameObject[] lights = new GameObject[3];
+        for (int i = 0; i < notes.Length; i++)
+        {
+            GameObject note = Child("Note" + i, game.transform);
+            note.transform.position = Stage + new Vector3(2f * (i - 1), 0f, 0f);
+            Add<BoxCollider>(note);
+            notes[i] = Add<DancePartyNote>(note);
+            Set(notes[i], "myCharacter", Character("Dancer", note.transform).GetComponent<CharacterArt>());
+            lights[i] = Child("Light" + i, game.transform, false);
+        }
+        Set(game, "notes", notes);
+        Set(game, "noteLights", lights);
+        Set(game, "noteSound", new[] { "MG_Note_0", "MG_Note_1", "MG_Note_2" });
+        Set(game, "BPM", AnimationCurve.Linear(0f, 120f, 10f, 120f));
+        Set(game, "curtainObject", Child("Curtain", game.transform).transform);
+        return game.gameObject;
+    }
+
+    static GameObject FruitCatching()
+    {
+        MinigameFruitCatching game = Game<MinigameFruitCatching>("FruitCatching",
+            Condition(MinigameBase.MinigameConditions.Lives, true, 3), Condition(MinigameBase.MinigameConditions.Time, true, 60));
+        Set(game, "hasRoundIntroExitTime", true);
+        Set(game, "roundIntroTime", 0.5f);
+        Transform characterRoot = Child("CharacterRoot", game.transform).transform;
+        characterRoot.position = new Vector3(0f, -6f, 0f);
+        Set(game, "characterRoot", characterRoot);
+        Set(game, "fruitRoot", Child("FruitRoot", game.transform).transform);
+        Set(game, "characterPrefab", fruitCharacter.GetComponent<FruitCatchingCharacter>());
+        Set(game, "fruitPrefabs", fruits.ToArray());
+        Set(game, "difficultyLevels", new[] { 100, 300 });
+        // One row of the kit a game, so that the tests' own fruit falls alone.
+        Set(game, "spawnInterval", 1000f);
+        return game.gameObject;
+    }
+
+    static GameObject FruitCharacter()
+    {
+        GameObject go = Child("FruitCharacter", prefabs);
+        FruitCatchingCharacter character = Add<FruitCatchingCharacter>(go);
+        BoxCollider2D mouth = Add<BoxCollider2D>(go);
+        mouth.isTrigger = true;
+        mouth.size = new Vector2(0.8f, 1f);
+        Set(character, "targetCollider", mouth);
+        Set(character, "maxSpeed", 0.5f);
+        Set(character, "defultCharacter", defaultCharacter.GetComponent<CharacterArt>());
+        Fill(character, 1);
+        return go;
+    }
+
+    static MinigameFruit Fruit(MinigameFruit.FruitIDs id)
+    {
+        GameObject go = Child("Fruit_" + id, prefabs);
+        MinigameFruit fruit = Add<MinigameFruit>(go);
+        bool bad = id == MinigameFruit.FruitIDs.Apple_Rotten || id == MinigameFruit.FruitIDs.Rotten_Pumpkin;
+        Set(fruit, "nutritionType", bad ? MinigameFruit.NutritionTypes.Bad : MinigameFruit.NutritionTypes.Good);
+        Set(fruit, "fruitID", id);
+        Set(fruit, "pointValue", bad ? 0 : 10);
+        GameObject body = Child("Body", go.transform);
+        Add<Rigidbody2D>(body);
+        Add<BoxCollider2D>(body);
+        Set(fruit, "tranShadowImg", Add<SpriteRenderer>(Child("Shadow", go.transform)).transform);
+        Fill(fruit, 0);
+        return fruit;
+    }
+
+    static GameObject EggSitting()
+    {
+        MinigameEggSitting game = Game<MinigameEggSitting>("EggSitting", Condition(MinigameBase.MinigameConditions.Time, true, 60));
+        Set(game, "hasRoundIntroExitTime", true);
+        StageCamera(game);
+        MinigameEggSitting.ActivityType[] activities = { MinigameEggSitting.ActivityType.Egg, MinigameEggSitting.ActivityType.Egg,
+            MinigameEggSitting.ActivityType.Swing, MinigameEggSitting.ActivityType.Pool, MinigameEggSitting.ActivityType.Bed, MinigameEggSitting.ActivityType.Tree };
+        EggSittingLocator[] locators = new EggSittingLocator[activities.Length];
+        for (int i = 0; i < locators.Length; i++)
+        {
+            GameObject spot = Child("Locator_" + activities[i], game.transform);
+            spot.transform.position = Stage + new Vector3(-2.5f + i, i % 2 == 0 ? 1f : -1f, 0f);
+            locators[i] = Add<EggSittingLocator>(spot);
+            Set(locators[i], "activity", activities[i]);
+        }
+        Set(game, "locators", locators);
+        Set(game, "hatchimalPrefab", pet);
+        Set(game, "eggSpawningFrequency", AnimationCurve.Linear(0f, 5f, 100f, 5f));
+        return game.gameObject;
+    }
+
+    static GameObject Pet()
+    {
+        GameObject go = Child("Pet", prefabs);
+        Add<BoxCollider>(go).size = new Vector3(0.5f, 0.5f, 0.5f);
+        EggSittingHatchimal hatchimal = Add<EggSittingHatchimal>(go);
+        Set(hatchimal, "myCharacter", Character("Art", go.transform).GetComponent<CharacterArt>());
+        Set(hatchimal, "activityTimeMin", 0.5f);
+        Set(hatchimal, "activityTimeMax", 0.5f);
+        Set(hatchimal, "emotionDeltaUp", 0.05f);
+        Set(hatchimal, "emotionDeltaDown", 0.05f);
+        foreach (string sprite in new[] { "spriteHappy", "spriteNormal", "spriteSad", "spriteSwing", "spritePool", "spriteBed", "spriteTree" })
+            Set(hatchimal, sprite, Resources.Load<Sprite>("Sprites/EggSitting_" + sprite));
+        Fill(hatchimal, 0);
+        return go;
+    }
+
+    static GameObject Hatching()
+    {
+        MinigameHatching game = Game<MinigameHatching>("HatchingEgg");
+        Set(game, "hasInitialCountdownRound", false);
+        Set(game, "timeBetweenMinigames", 0.5f);
+        Set(game, "nearTiltTargetThreshold", 5f);
+        Set(game, "winTiltCount", 2);
+        StageCamera(game);
+        GameObject rollTarget = Child("RollTarget", game.transform);
+        Set(game, "rollTarget", rollTarget);
+        Set(game, "rollTargetPivot", Child("Pivot", rollTarget.transform).transform);
+        GameObject hierarchy = Child("Egg", game.transform, false);
+        Set(game, "eggHierarchy", hierarchy);
+        EggHatchingArt egg = Add<EggHatchingArt>(hierarchy);
+        egg.mainCollider = Add<BoxCollider>(Child("EggCollider", hierarchy.transform));
+        egg.mainCollider.transform.position = Stage;
+        egg.mainCollider.GetComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 1f);
+        string[] rows = { "tapCollidersTop", "tapCollidersMiddle", "tapCollidersBottom" };
+        for (int i = 0; i < rows.Length; i++)
+        {
+            BoxCollider tap = Add<BoxCollider>(Child(rows[i], hierarchy.transform, false));
+            tap.transform.position = Stage + new Vector3(0f, 0.7f - 0.7f * i, -1f);
+            tap.size = new Vector3(0.4f, 0.4f, 0.1f);
+            Set(egg, rows[i], new Collider[] { tap });
+        }
+        Set(egg, "maxEggRollAngle", 30f);
+        Set(egg, "tiltXPosOffset", AnimationCurve.Linear(0f, 0f, 1f, 0.5f));
+        Set(egg, "tiltYPosOffset", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+        Set(egg, "eggWobbleCurve", AnimationCurve.Linear(0f, 1f, 1f, 1f));
+        Set(egg, "wobbleDuration", 1f);
+        Set(egg, "partySuppliesRarityGradients", new[] { new Gradient(), new Gradient(), new Gradient() });
+        Set(egg, "tapSuccessPFXPrefab", Particles("TapSuccessPFX"));
+        Set(egg, "tapPFXPrefab", Particles("TapPFX"));
+        Fill(egg, 0);
+        Set(game, "egg", egg);
+        Fill(game, 0);
+        return game.gameObject;
+    }
+
+    /// <summary>The Base currency flyouts' destinations and award effects, which the boot path leaves out.</summary>
+    static void Flyouts(UI_CurrencyFlyoutManager flyouts)
+    {
+        Fill(flyouts, 0);
+        foreach (string pfx in new[] { "coinAwardPFX", "gemAwardPFX", "xpAwardPFX" })
+            if (!Get<ParticleSystem>(flyouts, pfx))
+                Set(flyouts, pfx, Add<ParticleSystem>(Child(pfx, flyouts.transform)));
+    }
+
+    static GameObject Particles(string name)
+    {
+        GameObject go = Child(name, prefabs);
+        Add<ParticleSystem>(go);
+        return go;
+    }
+
+    /// <summary>Character art as the pets' prefabs hold it: an animator, joints and the spine bone.</summary>
+    static GameObject Character(string name, Transform parent)
+    {
+        GameObject go = Child(name, parent);
+        CharacterArt art = Add<CharacterArt>(go);
+        Set(art, "charAnim", Add<Animator>(go));
+        Transform joints = Child("Joints", go.transform).transform;
+        Set(art, "jointsRoot", joints);
+        Set(art, "cachedBoneData", new[] { new CharacterArt.BoneData { Name = "c_spine_00_JNT_SKL", Bone = Child("c_spine_00_JNT_SKL", joints).transform } });
+        return go;
+    }
+
+    /// <summary>
+    /// The pet's art prefab (Resources/PlacementItems/...) as the game holds it, with the spine bone
+    /// the hatching camera looks at.
+    /// </summary>
+    public static void GiveSpineBone(string itemId)
+    {
+        CharacterArt art = ResourceManager.GetCharacterArt(GameMaster.InventoryManager.GetItemDefaults(itemId).PlacementData.ItemObjectResource);
+        Set(art, "cachedBoneData", new[] { new CharacterArt.BoneData { Name = "c_spine_00_JNT_SKL", Bone = Child("c_spine_00_JNT_SKL", art.JointsRoot).transform } });
+    }
+
+    // ---- screens and helpers ----
+
+    /// <summary>A screen of the Base UI: a Panel with its script, off, known to PanelManager and UIMaster.</summary>
+    static T Screen<T>(PanelID id, string uiMasterField, Action<T> setup) where T : MonoBehaviour
+    {
+        GameObject go = Child(id.ToString(), UIMaster.instance.transform, false);
+        Add<Panel>(go).id = id;
+        T screen = Add<T>(go);
+        setup?.Invoke(screen);
+        Fill(screen, 1);
+        Panel[] panels = PanelManager.Instance.panels;
+        if (panels.Length <= (int)id)
+            Array.Resize(ref panels, (int)id + 1);
+        panels[(int)id] = go.GetComponent<Panel>();
+        PanelManager.Instance.panels = panels;
+        if (uiMasterField != null)
+            Set(UIMaster.instance, uiMasterField, screen);
+        return screen;
+    }
+
+    static T Prefab<T>(string name) where T : MonoBehaviour
+    {
+        T prefab = Add<T>(Child(name, prefabs));
+        Fill(prefab, 0);
+        return prefab;
+    }
+
+    /// <summary>
+    /// Gives each serialized object reference still empty its own child object (a label, a button,
+    /// an animator...), as the scene's hierarchy would; depth goes on into the scripts made.
+    /// </summary>
+    static void Fill(MonoBehaviour target, int depth)
+    {
+        // Only the game's own scripts' fields (the engine's UI classes keep theirs).
+        for (Type t = target.GetType(); t.Namespace == null; t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsNotSerialized)
+                    continue;
+                if (f.GetValue(target) is UnityEngine.Object current && current)
+                    continue;
+                Type type = f.FieldType == typeof(UILocLabelBase) ? typeof(UILocLabelText)
+                    : f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType;
+                if (type == typeof(GameObject))
+                    f.SetValue(target, Child(f.Name, target.transform));
+                else if (type == typeof(Transform))
+                    f.SetValue(target, Child(f.Name, target.transform).transform);
+                else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Camera))
+                {
+                    GameObject go = Child(f.Name, target.transform);
+                    if (type == typeof(UILocLabelText))
+                        Add<Text>(go);
+                    Component c = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
+                    f.SetValue(target, c);
+                    if (depth > 0 && c is MonoBehaviour mb && mb.GetType().Namespace == null)
+                        Fill(mb, depth - 1);
+                }
+            }
+        }
+    }
+
+    public static T Add<T>(GameObject go) where T : Component
+    {
+        return go.AddComponent<T>();
+    }
+
+    public static GameObject Child(string name, Transform parent, bool active = true)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(active);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>Sets a serialized field, private or inherited, as a scene file does.</summary>
+    public static void Set(object target, string field, object value)
+    {
+        Field(target, field).SetValue(target, value);
+    }
+
+    /// <summary>Reads a field the screen shows or the game keeps, private or inherited.</summary>
+    public static T Get<T>(object target, string field)
+    {
+        return (T)Field(target, field).GetValue(target);
+    }
+
+    static FieldInfo Field(object target, string field)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+                return f;
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    // ---- the player's side ----
+
+    /// <summary>A tap at a world point, seen through the game's camera: press for a frame, release for a frame.</summary>
+    public static void Tap(Vector3 world)
+    {
+        Press(world);
+        Release(world);
+    }
+
+    public static void Press(Vector3 world)
+    {
+        Input.SetMouse(GameMaster.ActiveCamera.WorldToScreenPoint(world), true);
+        EngineHost.Step();
+    }
+
+    public static void Release(Vector3 world)
+    {
+        Input.SetMouse(GameMaster.ActiveCamera.WorldToScreenPoint(world), false);
+        EngineHost.Step();
+    }
+
+    /// <summary>Loads the minigame as the select screen does and runs until it shows its start screen.</summary>
+    public static T Load<T>(MinigameTypes type) where T : MinigameBase
+    {
+        MinigameManager.LoadAndPlayMinigame(type);
+        Xunit.Assert.True(EngineHost.RunUntil(() => MinigameManager.CurrentState == MinigameStates.PreBegin
+            && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f), "the minigame did not load");
+        return (T)MinigameManager.CurrentMinigameBase;
+    }
+}

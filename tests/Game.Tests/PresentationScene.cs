@@ -1,0 +1,364 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Zoo;
+
+/// <summary>
+/// What the presentation tests need beyond the Base scene, built as the scenes hold it: the world
+/// camera rig (PinchZoom) and the fingers that drive it, a house's room with its pet and the
+/// customise screen that dresses it, the 3D coin flyouts and the effect pools.
+/// </summary>
+public static class PresentationScene
+{
+    // ---- the camera ----
+
+    /// <summary>
+    /// The world's camera rig, as the world scenes hold it: PinchZoom and its ShakeEffect on the
+    /// root (pan and yaw), a tilt pivot, the zoom along the pivot's z, the shake offset and the
+    /// camera 50 units behind the pivot looking at it, so a larger zoom is closer. Outdoors the
+    /// camera sees in perspective; indoors it is orthographic. Pan limits ±10, zoom 12..30 from
+    /// 20, yaw -60..-20 from -40. The build menu it asks about sits closed beside it.
+    /// </summary>
+    public static PinchZoom CameraRig(bool _orthographic = false, Transform _parent = null)
+    {
+        if (UIMaster.InvSelection == null)
+        {
+            GameObject buildMenu = Child("BuildMenu", UIMaster.CanvasRectTransform);
+            buildMenu.SetActive(false);
+            Set(UIMaster.instance, "buildMenu", buildMenu.AddComponent<UI_InvSelection>());
+        }
+
+        GameObject rig = new GameObject("PinchZoom");
+        rig.SetActive(false);
+        rig.transform.SetParent(_parent, false);
+        PinchZoom pinch = rig.AddComponent<PinchZoom>();
+        Transform tilt = Child("Tilt", rig.transform).transform;
+        Transform zoom = Child("Zoom", tilt).transform;
+        Transform shake = Child("Shake", zoom).transform;
+        Camera cam = Child("Camera", shake).AddComponent<Camera>();
+        cam.transform.localPosition = new Vector3(0f, 0f, -50f);
+        cam.orthographic = _orthographic;
+        rig.GetComponent<ShakeEffect>().shakeTransform = shake;
+        Set(pinch, "childCamera", cam);
+        Set(pinch, "zoomTransform", zoom);
+        Set(pinch, "rotateTransform", tilt);
+        Set(pinch, "zoomPivotTiltCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+        Set(pinch, "minZoomPivotTilt", 45f);
+        Set(pinch, "maxZoomPivotTilt", 45f);
+        Set(pinch, "startingRot", -40f);
+        rig.transform.localEulerAngles = new Vector3(0f, -40f, 0f);
+        Set(pinch, "defaultPanningLimits", new PinchZoom.CameraLimits { left = -10f, right = 10f, top = 10f, bottom = -10f });
+        rig.SetActive(true);
+        return pinch;
+    }
+
+    /// <summary>The rig's zoom: the orthographic size, or the zoom pivot's distance.</summary>
+    public static float Zoom(PinchZoom _pinch)
+    {
+        return _pinch.ChildCamera.orthographic ? _pinch.ChildCamera.orthographicSize : _pinch.ChildCamera.transform.parent.parent.localPosition.z;
+    }
+
+    /// <summary>The fingers on the screen now (none: all lifted), then a frame.</summary>
+    public static void Fingers(params Vector2[] _positions)
+    {
+        Touch[] touches = new Touch[_positions.Length];
+        for (int i = 0; i < touches.Length; i++)
+            touches[i] = new Touch { fingerId = i, position = _positions[i] };
+        UnityEngine.Input.SetTouches(touches);
+        EngineHost.Step();
+    }
+
+    /// <summary>
+    /// A gesture as a hand makes it: the first finger lands, then the others, then all move in
+    /// _steps frames from _from to _to and lift.
+    /// </summary>
+    public static void Drag(Vector2[] _from, Vector2[] _to, int _steps = 4)
+    {
+        Fingers(_from[0]);
+        Fingers(_from);
+        for (int s = 1; s <= _steps; s++)
+        {
+            Vector2[] now = new Vector2[_from.Length];
+            for (int i = 0; i < now.Length; i++)
+                now[i] = _from[i] + (_to[i] - _from[i]) * ((float)s / _steps);
+            Fingers(now);
+        }
+        Fingers();
+    }
+
+    // ---- the room and the customise screen ----
+
+    /// <summary>The tint of the room's light with the lights off.</summary>
+    public static readonly Color LightsOffTint = new Color(0.3f, 0.3f, 0.4f, 1f);
+
+    /// <summary>
+    /// Enters the room of house _houseId (level 1) with the pet living there, as the house's
+    /// popup does: the Interior scene with the room, its camera and the accessory room, the pet
+    /// prefabs dressable (a locator a clothing type), the customise screen and the main menu's
+    /// buttons. Runs until the pet stands in the room.
+    /// </summary>
+    public static PlacementManagerIndoor EnterRoom(int _houseId, InventoryItem_Hatchimal _pet)
+    {
+        MainMenuButtons();
+        CustomiseScreen();
+        PetPrefabs();
+        EngineHost.RegisterScene("Interior", BuildRoom);
+        PlacementManagerIndoor.HouseData.Init(_houseId, 1, _pet.InstanceId);
+        SceneHandlingManager.SwitchToScene(SceneHandlingManager.Scenes.Interior);
+        EngineHost.RunUntil(() => GameMaster.PlacementManagerIndoor != null && GameMaster.PlacementManagerIndoor.HasAssignedHatchimal
+            && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f);
+        EngineHost.Run(0.5f);
+        return GameMaster.PlacementManagerIndoor;
+    }
+
+    /// <summary>The Interior scene: the camera (orthographic) first, then the placement manager.</summary>
+    static void BuildRoom()
+    {
+        GameObject root = new GameObject("Interior");
+        CameraRig(true, root.transform);
+
+        GameObject pmGo = Child("PlacementManager", root.transform);
+        pmGo.SetActive(false);
+        PlacementManagerIndoor pm = pmGo.AddComponent<PlacementManagerIndoor>();
+        PinchZoom.CameraLimits limits = new PinchZoom.CameraLimits { left = -2f, right = 2f, top = 1f, bottom = -1f };
+        pm.levels = new[] { new PlacementManagerIndoor.IndoorSceneLevel { interiorArt = RoomArt(), pinchZoomLimitsView = limits, pinchZoomLimitsEdit = limits } };
+        pm.zoomTime = 0.5f;
+        pm.viewOrth = 20f;
+        pm.editOrth = 14f;
+        Set(pm, "aoCardMaterial", Resources.Load<Material>("Rooms/AOCard"));
+        Set(pm, "lightsOffTint", LightsOffTint);
+        Set(pm, "placementPFX", pmGo.AddComponent<ParticleSystem>());
+        AccessoryRoom accessoryRoom = Child("AccessoryRoom", Prefabs).AddComponent<AccessoryRoom>();
+        accessoryRoom.hatchimalPreview = Child("Preview", accessoryRoom.transform).AddComponent<UI_3DPreview>();
+        Set(pm, "accessoryArtPrefab", accessoryRoom);
+        pmGo.SetActive(true);
+    }
+
+    /// <summary>A room's art: the wall and floor, their colliders, and the pet's preview spot.</summary>
+    static InteriorRoomArt RoomArt()
+    {
+        InteriorRoomArt art = Child("Room", Prefabs).AddComponent<InteriorRoomArt>();
+        art.colliderWall = Child("Wall", art.transform).AddComponent<BoxCollider>();
+        art.colliderWall.size = new Vector3(6f, 3.5f, 0.1f);
+        art.colliderItemPlane = Child("ItemPlane", art.transform).AddComponent<BoxCollider>();
+        art.meshWall = art.colliderWall.gameObject.AddComponent<MeshRenderer>();
+        art.meshFloor = Child("Floor", art.transform).AddComponent<MeshRenderer>();
+        art.hatchimalPreview = Child("PetPreview", art.transform).AddComponent<UI_3DPreview>();
+        return art;
+    }
+
+    /// <summary>
+    /// The pets as their prefabs hold them: the art of each can wear accessories (a locator a
+    /// clothing type), and the indoor pet holds the art, a collider and its sleeping effect.
+    /// </summary>
+    static void PetPrefabs()
+    {
+        foreach (ItemData item in DataLoader.ItemDatabase.GetAllItems())
+        {
+            if (item.ItemClass != ItemTypes.Character)
+                continue;
+            CharacterArt art = ResourceManager.GetCharacterArt(item.PlacementData.ItemObjectResource);
+            if (art.GetComponent<CharacterAccessories>())
+                continue;
+            CharacterAccessories accessories = art.gameObject.AddComponent<CharacterAccessories>();
+            ClothingTypes[] types = { ClothingTypes.Hat, ClothingTypes.Accessory, ClothingTypes.Dress, ClothingTypes.Shirt, ClothingTypes.Pant, ClothingTypes.Held };
+            Set(accessories, "locatorData", Array.ConvertAll(types, t => new CharacterAccessories.LocatorData { Type = t, Locator = Child("Locator_" + t, art.transform).transform }));
+        }
+
+        GameObject pet = Child("IndoorPet", Prefabs);
+        pet.AddComponent<BoxCollider>();
+        PlacementItemIndoorHatchimal placement = pet.AddComponent<PlacementItemIndoorHatchimal>();
+        Set(placement, "artContainer", Child("Art", pet.transform).transform);
+        Set(placement, "pfxSleeping", Child("Sleeping", pet.transform).AddComponent<ParticleSystem>());
+        Set(DataLoader.CharacterDatabase, "indoorHatchimal", pet);
+    }
+
+    /// <summary>
+    /// The customise screen (PanelID.Customise): a tab a clothing type (hats first), the paged
+    /// list of accessory buttons, the sockets.
+    /// </summary>
+    static void CustomiseScreen()
+    {
+        GameObject panel = Panel(PanelID.Customise);
+        UI_Customise customise = panel.AddComponent<UI_Customise>();
+        Set(customise, "filtersDefaults", true);
+
+        UI_ItemSocket socket = Child("Socket", Prefabs).AddComponent<UI_ItemSocket>();
+        Set(socket, "previewImage", socket.gameObject.AddComponent<Image>());
+        Set(customise, "socketPrefab", socket);
+        Set(customise, "socketsRoot", Child("Sockets", panel.transform).transform);
+
+        UITabGroup tabs = Child("Tabs", panel.transform).AddComponent<UITabGroup>();
+        foreach (ClothingTypes type in new[] { ClothingTypes.Hat, ClothingTypes.Accessory, ClothingTypes.Shirt, ClothingTypes.Held, ClothingTypes.Pant, ClothingTypes.Dress })
+        {
+            GameObject tab = Child(type.ToString(), tabs.transform);
+            tab.AddComponent<UITab>();
+            UI_InventoryFilter filter = tab.AddComponent<UI_InventoryFilter>();
+            Set(filter, "filterData", new ExposedFilterData { ItemTypeFilter = ItemTypes.Clothing, ClothingTypesFilter = type });
+            Set(filter, "associatedMenu", customise);
+        }
+        Set(customise, "tabs", tabs);
+
+        GameObject pagesGo = Child("Pages", panel.transform);
+        UI_ScrollPages pages = pagesGo.AddComponent<UI_ScrollPages>();
+        UI_AccessoryButton button = Child("AccessoryButton", Prefabs).AddComponent<UI_AccessoryButton>();
+        Set(button, "icon", button.gameObject.AddComponent<Image>());
+        Set(button, "selectedHierarchy", Child("Selected", button.transform));
+        Set(pages, "buttonPrefab", button.gameObject);
+        Set(pages, "buttonParent", Child("Buttons", pagesGo.transform).transform);
+        Set(pages, "buttonContainerController", pagesGo.AddComponent<UI_InvButtonCntr>());
+        Set(pages, "prevPageButton", Child("Prev", pagesGo.transform).AddComponent<Button>());
+        Set(pages, "nextPageButton", Child("Next", pagesGo.transform).AddComponent<Button>());
+        Set(pages, "paginatorContainer", Child("Dots", pagesGo.transform).transform);
+        UI_PageButton dot = Child("Dot", Prefabs).AddComponent<UI_PageButton>();
+        Set(dot, "currentRoot", Child("Current", dot.transform));
+        Set(dot, "notCurrentRoot", Child("NotCurrent", dot.transform));
+        Set(pages, "paginatorDotPrefab", dot);
+        Set(customise, "pages", pages);
+
+        Set(UIMaster.instance, "customiseScreen", customise);
+    }
+
+    /// <summary>The main menu's buttons and the currency bar's, which the Base scene leaves out.</summary>
+    static void MainMenuButtons()
+    {
+        foreach (FieldInfo f in typeof(UI_MainMenu).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            if (f.FieldType == typeof(SuperButton) && f.GetValue(UIMaster.MainMenu) == null)
+                f.SetValue(UIMaster.MainMenu, Child(f.Name, UIMaster.MainMenu.transform).AddComponent<SuperButton>());
+        GameObject barGo = Child("CurrencyBar", UIMaster.CanvasRectTransform);
+        barGo.SetActive(false);
+        UICurrencyBar bar = barGo.AddComponent<UICurrencyBar>();
+        foreach (FieldInfo f in typeof(UICurrencyBar).GetFields(BindingFlags.Instance | BindingFlags.Public))
+            if (f.FieldType == typeof(SuperButton))
+                f.SetValue(bar, Child(f.Name, barGo.transform).AddComponent<SuperButton>());
+        Set(UIMaster.instance, "currencyBar", bar);
+    }
+
+    /// <summary>The customise screen's tab of a clothing type.</summary>
+    public static UITab Tab(ClothingTypes _type)
+    {
+        foreach (UI_InventoryFilter filter in UIMaster.CustomiseScreen.GetComponentsInChildren<UI_InventoryFilter>())
+            if (filter.FilterData.ClothingTypesFilter == _type)
+                return filter.GetComponent<UITab>();
+        return null;
+    }
+
+    /// <summary>The accessory button of the customise screen's current page that shows this item (null: the blank one).</summary>
+    public static UI_AccessoryButton AccessoryButton(string _itemId)
+    {
+        foreach (UI_AccessoryButton button in UIMaster.CustomiseScreen.GetComponentsInChildren<UI_AccessoryButton>())
+            if (button.itemData?.ItemId == _itemId)
+                return button;
+        return null;
+    }
+
+    // ---- flyouts and effects ----
+
+    /// <summary>The flyout layer, where a tap collects a 3D flyout.</summary>
+    public const int FlyoutLayer = 16;
+
+    /// <summary>
+    /// The 3D coin flyout prefab of Flyout3DManager (a coin with a collider on the flyout layer),
+    /// and what the currency flyouts it hands on to need beyond the Base scene: the UI camera, the
+    /// currency bar's icons they fly to and the award effects.
+    /// </summary>
+    public static void Flyouts()
+    {
+        GameObject coin = Child("CoinFlyout3D", Prefabs);
+        coin.layer = FlyoutLayer;
+        coin.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+        Set(GameMaster.Flyout3DManager, "flyoutPrefabs", new[] { coin.AddComponent<Flyout3D>() });
+
+        Transform canvas = UIMaster.CanvasRectTransform;
+        UI_CurrencyFlyoutManager flyouts = UIMaster.CurrencyFlyoutManager;
+        Set(UIMaster.instance, "uiCamera", Child("UICamera", canvas).AddComponent<Camera>());
+        foreach (string type in new[] { "Coin", "Gem", "XP" })
+        {
+            Set(flyouts, "flyout" + type + "Destination", Child(type + "Icon", canvas).transform);
+            Set(flyouts, type.ToLowerInvariant() + "AwardPFX", Child(type + "AwardPFX", flyouts.transform).AddComponent<ParticleSystem>());
+        }
+    }
+
+    /// <summary>The 3D flyouts waiting in the world.</summary>
+    public static Flyout3D[] ActiveFlyouts()
+    {
+        return GameMaster.Flyout3DManager.GetComponentsInChildren<Flyout3D>();
+    }
+
+    /// <summary>
+    /// FXMaster with a pool of two copies for each effect given: emitted effects follow their
+    /// target when _follows is true. Its pools are made in Start, on the next frame.
+    /// </summary>
+    public static FXMaster Effects(bool _follows, params FXTypes[] _types)
+    {
+        GameObject go = new GameObject("FXMaster");
+        go.SetActive(false);
+        FXMaster fx = go.AddComponent<FXMaster>();
+        FXPoolArray pools = new FXPoolArray();
+        foreach (FXTypes type in _types)
+            pools.Add(new FXPool { fXType = type, prefab = Child(type.ToString(), Prefabs), poolSize = 2, followsTarget = _follows });
+        Set(fx, "pools", pools);
+        go.SetActive(true);
+        EngineHost.Step();
+        return fx;
+    }
+
+    // ---- helpers ----
+
+    /// <summary>A screen of the canvas, off, known to PanelManager.</summary>
+    static GameObject Panel(PanelID _id)
+    {
+        GameObject go = Child(_id.ToString(), UIMaster.CanvasRectTransform);
+        go.SetActive(false);
+        go.AddComponent<Panel>().id = _id;
+        PanelManager panels = PanelManager.Instance;
+        if (panels.panels.Length <= (int)_id)
+            Array.Resize(ref panels.panels, (int)_id + 1);
+        panels.panels[(int)_id] = go.GetComponent<Panel>();
+        return go;
+    }
+
+    static Transform prefabs;
+
+    /// <summary>
+    /// An inactive holder in the Base scene, so that prefabs made here never run and outlive the
+    /// scenes, as assets.
+    /// </summary>
+    static Transform Prefabs
+    {
+        get
+        {
+            if (!prefabs)
+            {
+                prefabs = new GameObject("PresentationPrefabs").transform;
+                prefabs.gameObject.SetActive(false);
+                if (GameMaster.instance != null)
+                    prefabs.SetParent(GameMaster.instance.transform, false);
+            }
+            return prefabs;
+        }
+    }
+
+    static GameObject Child(string _name, Transform _parent)
+    {
+        GameObject go = new GameObject(_name);
+        go.transform.SetParent(_parent, false);
+        return go;
+    }
+
+    /// <summary>Sets a serialized field, private or inherited, as a scene file does.</summary>
+    public static void Set(object _target, string _field, object _value)
+    {
+        for (Type t = _target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(_target, _value);
+                return;
+            }
+        }
+        throw new MissingFieldException(_target.GetType().Name, _field);
+    }
+}

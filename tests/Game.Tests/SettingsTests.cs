@@ -1,0 +1,371 @@
+using System;
+using System.Collections.Generic;
+using ClockStone;
+using MoreMountains.NiceVibrations;
+using PlayFab.Server;
+using SwrveUnity;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Scenes = SceneHandlingManager.Scenes;
+using Screens = FTUE_Consts.ScreenLabels;
+
+/// <summary>
+/// Settings and the game's plumbing: language, sound and haptics, the FAQ behind the parental gate,
+/// saving and syncing the event queue, changing scene, and the tutorial's steps.
+/// </summary>
+public class SettingsTests : GameTest
+{
+    static PanelManager Panels { get { return PanelManager.Instance; } }
+
+    static string WorldId { get { return GameMaster.PlayFabManager.LoginDetails.worldId; } }
+
+    static List<PlayFabEvent> QueuedEvents()
+    {
+        return SettingsScene.Get<List<PlayFabEvent>>(GameMaster.PlayFabManager, "events");
+    }
+
+    // ---- job 10: change language ----
+
+    [Fact]
+    public void ChangingLanguageRefreshesLabelsAndIsKept()
+    {
+        Boot.NewWorld();
+        UILocLabelBase label = SettingsScene.TranslatedLabel(LocIDs.Current_Language_Name);
+        LocNotifier flags = new GameObject("Flags").AddComponent<LocNotifier>();
+        EngineHost.Step();
+        Assert.Equal("English", SettingsScene.Text(label));
+
+        flags.ChangeToNextLanguage();
+        Assert.Equal(LocLanguages.French, LocManager.instance.currentLanguage);
+        Assert.Equal("Français", SettingsScene.Text(label));
+
+        flags.ChangeLanguage((int)LocLanguages.Japanese);
+        Assert.Equal("日本語", SettingsScene.Text(label));
+        Assert.Equal(0, Debug.ErrorCount);
+
+        // Saved at once: the next launch starts in the chosen language.
+        EngineHost.Reset();
+        Boot.Launch();
+        Assert.Equal(LocLanguages.Japanese, LocManager.instance.currentLanguage);
+    }
+
+    [Fact]
+    public void LanguageStepsWrapAroundBothEnds()
+    {
+        Boot.Launch();
+        LocNotifier flags = new GameObject("Flags").AddComponent<LocNotifier>();
+
+        flags.ChangeToPreviousLanguage();
+        Assert.Equal(LocLanguages.Arabic, LocManager.instance.currentLanguage);
+
+        flags.ChangeToNextLanguage();
+        Assert.Equal(LocLanguages.English, LocManager.instance.currentLanguage);
+    }
+
+    // ---- job 11: music, sound and haptics ----
+
+    [Fact]
+    public void MusicSoundAndHapticsTogglesAreKeptBetweenRuns()
+    {
+        Boot.NewWorld();
+        UI_Settings settings = SettingsScene.Settings();
+        Panels.EnableScreen(PanelID.Settings);
+        Assert.False(SettingsScene.Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
+        Assert.True(SettingsScene.Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);   // haptics start off
+
+        settings.ToggleMusic();
+        settings.ToggleSFX();
+        settings.ToggleHaptics();
+
+        Assert.False(GameMaster.AudioMixerControl.IsMusicEnabled());
+        Assert.False(GameMaster.AudioMixerControl.IsSFXEnabled());
+        Assert.True(Haptics.AreHapticsEnabled());
+        Assert.True(SettingsScene.Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
+        Assert.True(SettingsScene.Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
+        Assert.False(SettingsScene.Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
+        Assert.Equal(0, Debug.ErrorCount);
+
+        // The next run shows the same choices.
+        EngineHost.Quit();
+        EngineHost.Reset();
+        Boot.Launch();
+        settings = SettingsScene.Settings();
+        Panels.EnableScreen(PanelID.Settings);
+        Assert.True(SettingsScene.Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
+        Assert.True(SettingsScene.Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
+        Assert.False(SettingsScene.Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
+    }
+
+    [Fact]
+    public void HapticsArePlayedOnlyWhileSwitchedOn()
+    {
+        Boot.Launch();
+        UI_Settings settings = SettingsScene.Settings();
+        Panels.EnableScreen(PanelID.Settings);
+
+        Assert.DoesNotContain("Haptic:", SettingsScene.Logged(() => Haptics.Play(HapticTypes.Success)));
+        settings.ToggleHaptics();
+        Assert.Contains("Haptic: Success", SettingsScene.Logged(() => Haptics.Play(HapticTypes.Success)));
+        settings.ToggleHaptics();
+        Assert.DoesNotContain("Haptic:", SettingsScene.Logged(() => Haptics.Play(HapticTypes.Success)));
+    }
+
+    // ---- job 12: FAQ behind the parental gate, privacy, terms and release notes ----
+
+    [Fact]
+    public void FaqOpensPastTheParentalGate()
+    {
+        Boot.NewWorld();
+        UI_Settings settings = SettingsScene.Settings();
+        UI_ParentalGate gate = SettingsScene.ParentalGate();
+        Panels.EnableScreen(PanelID.Settings);
+
+        settings.ShowFAQs();
+        Assert.True(Panels.IsScreenEnabled(PanelID.ParentalGate));
+
+        string log = SettingsScene.Logged(() => SettingsScene.EnterYear(gate, DateTime.Now.Year - 30));
+        Assert.Contains("Helpshift: would open the FAQ list", log);
+        EngineHost.Run(0.5f);
+        Assert.False(Panels.IsScreenEnabled(PanelID.ParentalGate));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void ParentalGatePassesOnlyFromThirteenAndLocksTheKeypadOnAWrongYear()
+    {
+        Boot.Launch();
+        UI_ParentalGate gate = SettingsScene.ParentalGate();
+        CanvasGroup keypad = SettingsScene.Get<CanvasGroup>(gate, "keypadCanvasGroup");
+        int passed = 0;
+        gate.Show(() => passed++);
+
+        SettingsScene.EnterYear(gate, DateTime.Now.Year - 12);
+        Assert.Equal(0, passed);
+        Assert.True(Panels.IsScreenEnabled(PanelID.ParentalGate));
+        Assert.False(keypad.interactable);
+        Assert.Equal("_", SettingsScene.Text(SettingsScene.Get<UILocLabelBase[]>(gate, "digitLabels")[0]));
+
+        gate.OnWobbleComplete();
+        Assert.True(keypad.interactable);
+        SettingsScene.EnterYear(gate, DateTime.Now.Year - 13);
+        Assert.Equal(1, passed);
+    }
+
+    [Fact]
+    public void ClosingTheParentalGateDropsItsAction()
+    {
+        Boot.Launch();
+        UI_ParentalGate gate = SettingsScene.ParentalGate();
+        int passed = 0;
+
+        gate.Show(() => passed++);
+        gate.OnClosePressed();
+        EngineHost.Run(0.5f);
+        Assert.False(Panels.IsScreenEnabled(PanelID.ParentalGate));
+
+        gate.Show();
+        SettingsScene.EnterYear(gate, DateTime.Now.Year - 30);
+        Assert.Equal(0, passed);
+    }
+
+    [Fact]
+    public void PrivacyTermsAndReleaseNotesShowTheirPopups()
+    {
+        Boot.NewWorld();
+        SettingsScene.TextPopups();
+        UI_Settings settings = SettingsScene.Settings();
+        Panels.EnableScreen(PanelID.Settings);
+
+        settings.ShowPrivacy();
+        Assert.Equal(Popup.PopupIDs.PrivacyPolicy, SettingsScene.ShownPopup().popupId);
+        Panels.popupManager.PopupConfirmed();
+
+        settings.ShowTerms();
+        Assert.Equal(Popup.PopupIDs.TermsOfService, SettingsScene.ShownPopup().popupId);
+        Panels.popupManager.PopupConfirmed();
+
+        settings.ShowReleaseNotes();
+        Popup notes = SettingsScene.ShownPopup();
+        Assert.Equal(Popup.PopupIDs.ReleaseNotes, notes.popupId);
+        Assert.StartsWith("Release notes", SettingsScene.Text(SettingsScene.Get<UILocLabelBase>(notes, "messageText")));
+        Assert.True(Panels.IsScreenEnabled(PanelID.Popups));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    // ---- job 13: save and sync ----
+
+    [Fact]
+    public void PausingSendsTheQueuedEventsToTheServer()
+    {
+        Boot.NewWorld();
+        int coins = PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"];
+        CurrencyManager.AddItem(Currency.Coins, CurrencyManager.CurrencyModifyReasons.Debug, 50);
+        Assert.NotEmpty(QueuedEvents());
+
+        EngineHost.Pause(true);
+        EngineHost.Run(0.5f);
+
+        // Client: the queue is empty, every event answered, and Executed ran (the tutorial
+        // bookmark's Executed hands the server's answer to analytics, which the save sends too).
+        Assert.Empty(QueuedEvents());
+        Assert.Empty(SettingsScene.Get<Dictionary<string, PlayFabEvent>>(GameMaster.PlayFabManager, "pendingEvents"));
+        Assert.Contains(SwrveComponent.Instance.SDK.sentEvents, e => e.Key.EndsWith(".FTUE.FTUE_Screen") && e.Value["bookmark"] == "WaitForLoadingScreen");
+        Assert.Equal(coins + 50, CurrencyManager.GetItemCount(Currency.Coins));
+        // Server: the coins and the bookmark are stored.
+        ServerPlayer player = PlayFabServerStandIn.FindPlayer(WorldId);
+        Assert.Equal(coins + 50, player.VirtualCurrency["CO"]);
+        Assert.Contains("WaitForLoadingScreen", player.Ftue.bookmarks);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void AnEventTheServerRefusesIsRevertedOnTheClient()
+    {
+        Boot.NewWorld();
+        int coins = CurrencyManager.GetItemCount(Currency.Coins);
+        CurrencyManager.AddItem(Currency.Coins, CurrencyManager.CurrencyModifyReasons.Debug, -(coins + 10));
+        Assert.Equal(-10, CurrencyManager.GetItemCount(Currency.Coins));
+
+        EngineHost.Quit();
+        EngineHost.Run(0.5f);
+
+        Assert.Equal(coins, PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"]);
+        Assert.Equal(coins, CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.DoesNotContain(QueuedEvents(), e => e is PlayFabEvent_ModifyCurrency);   // the undo is not sent again
+    }
+
+    [Fact]
+    public void ALongQueueIsSentWithoutWaitingForASave()
+    {
+        Boot.NewWorld();
+        int coins = PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"];
+
+        for (int i = 0; i < 200; i++)
+            CurrencyManager.AddItem(Currency.Coins, CurrencyManager.CurrencyModifyReasons.Debug, -1);
+        EngineHost.Run(0.5f);
+
+        Assert.True(PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"] < coins);
+        Assert.True(QueuedEvents().Count < 200);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    // ---- job 14: change scene ----
+
+    [Fact]
+    public void SwitchingSceneGoesThroughTheLoadingScreen()
+    {
+        Boot.NewWorld();
+        SceneHandlerNotifier door = new GameObject("Door").AddComponent<SceneHandlerNotifier>();
+        SettingsScene.Set(door, "loadingScene", Scenes.Interior);
+
+        door.LoadScene();
+        Assert.True(Panels.IsScreenEnabled(PanelID.LoadingScreen));
+        Assert.True(EngineHost.RunUntil(() => SceneHandlingManager.CurrentScene == Scenes.Interior
+            && !Panels.IsScreenEnabled(PanelID.LoadingScreen), 5f));
+
+        Assert.True(SceneManager.GetSceneByName("Interior").isLoaded);
+        Assert.False(SceneManager.GetSceneByName("Outdoor").isLoaded);
+        Assert.Equal("Interior", SceneManager.GetActiveScene().name);
+        Assert.True(AudioController.IsPlaying("Building_ArriveIndoor"));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void ReturningToTheMenuReloadsTheBaseSceneOnTheTitleScreen()
+    {
+        Boot.NewWorld();
+        string worldId = WorldId;
+
+        SceneHandlingManager.ReturnToMenu();
+        Assert.True(EngineHost.RunUntil(() => PanelManager.Instance != null && Panels.IsScreenEnabled(PanelID.SplashScreen), 5f));
+        EngineHost.Run(1f);
+
+        Assert.Equal(Scenes.None, SceneHandlingManager.CurrentScene);
+        Assert.False(SceneManager.GetSceneByName("Outdoor").isLoaded);
+        Assert.False(Panels.IsScreenEnabled(PanelID.MainMenu));
+        Assert.Equal(worldId, GameMaster.PlayFabManager.LoginDetails.worldId);   // the world is still remembered
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    // ---- job 15: tutorial steps ----
+
+    [Fact]
+    public void TutorialStepsAreCompletedSavedAndResumed()
+    {
+        Boot.NewWorld();
+        FTUEManager ftue = GameMaster.FTUEManager;
+        Assert.Equal(Screens.ScanningFirstCode, ftue.CurrentScreen.screenLabel);   // the loading screen's step is done
+
+        GameObject go = new GameObject("Step");
+        go.SetActive(false);
+        FTUEAdvance step = go.AddComponent<FTUEAdvance>();
+        SettingsScene.Set(step, "screenToAdvance", Screens.ScanningFirstCode);
+        go.SetActive(true);
+        step.CompleteScreenIfMatching();
+
+        Assert.Equal(Screens.HatchingFirstEgg, ftue.CurrentScreen.screenLabel);
+        Assert.Contains("ScanningFirstCode", PlayerDataManager.HatchPlayerData.ftueData.bookmarks);
+        EngineHost.Pause(true);
+        EngineHost.Run(0.5f);
+        Assert.Equal(new[] { "WaitForLoadingScreen", "ScanningFirstCode" }, PlayFabServerStandIn.FindPlayer(WorldId).Ftue.bookmarks);
+        Assert.Equal(0, Debug.ErrorCount);
+
+        // The next run picks the tutorial up where it was left.
+        EngineHost.Quit();
+        EngineHost.Reset();
+        Boot.Resume();
+        Assert.Equal(Screens.HatchingFirstEgg, GameMaster.FTUEManager.CurrentScreen.screenLabel);
+    }
+
+    [Fact]
+    public void OnlyTheCurrentTutorialScreenIsCompleted()
+    {
+        Boot.NewWorld();
+        FTUEManager ftue = GameMaster.FTUEManager;
+        int queued = QueuedEvents().Count;
+
+        Assert.False(ftue.CompleteScreenIfMatching(Screens.HatchingFirstEgg));   // a later screen
+        Assert.False(ftue.CompleteScreenIfMatching(Screens.WaitForLoadingScreen));   // a done one
+
+        Assert.Equal(Screens.ScanningFirstCode, ftue.CurrentScreen.screenLabel);
+        Assert.Equal(queued, QueuedEvents().Count);
+    }
+
+    [Fact]
+    public void ButtonsAndObjectsAreDisabledDuringTheTutorial()
+    {
+        Boot.NewWorld();
+        GameObject menu = new GameObject("Menu");
+        menu.SetActive(false);
+        SuperButton shop = SettingsScene.Button("Shop", menu.transform);
+        SuperButton house = SettingsScene.Button("House", menu.transform);
+        GameObject hint = SettingsScene.Child("TutorialHint", menu.transform);
+        GameObject goals = SettingsScene.Child("Goals", menu.transform);
+        DisableSuperButtonDuringFTUE wholeTutorial = menu.AddComponent<DisableSuperButtonDuringFTUE>();
+        SettingsScene.Set(wholeTutorial, "objectsToDisable", new[] { shop });
+        DisableSuperButtonDuringFTUE laterScreens = menu.AddComponent<DisableSuperButtonDuringFTUE>();
+        SettingsScene.Set(laterScreens, "objectsToDisable", new[] { house });
+        SettingsScene.Set(laterScreens, "firstLabelToApply", Screens.HatchingFirstEgg);
+        SettingsScene.Set(laterScreens, "lastLabelToApply", Screens.PlacingHouse);
+        DisableObjectsDuringFTUE swap = menu.AddComponent<DisableObjectsDuringFTUE>();
+        swap.objectsToEnable = new[] { hint };
+        swap.objectsToDisable = new[] { goals };
+
+        menu.SetActive(true);
+        EngineHost.Step();
+        Assert.False(shop.interactable);
+        Assert.True(house.interactable);   // its screens are not reached yet
+        Assert.True(hint.activeSelf);
+        Assert.False(goals.activeSelf);
+
+        GameMaster.FTUEManager.CompleteAllChapters(true);
+        menu.SetActive(false);
+        menu.SetActive(true);
+        EngineHost.Run(0.5f);
+        Assert.True(shop.interactable);
+        Assert.False(hint.activeSelf);
+        Assert.True(goals.activeSelf);
+        Assert.True(PlayFabServerStandIn.FindPlayer(WorldId).Ftue.allComplete);
+    }
+}

@@ -1,0 +1,425 @@
+using System.Linq;
+using PlayFab.Server;
+using UnityEngine;
+using Xunit;
+using Zoo;
+
+/// <summary>The world jobs: load, place, move/store/sell, tap, houses, rooms, plots and the tree, pets.</summary>
+public class WorldTests : GameTest
+{
+    /// <summary>Ground points over cells of the first plot (Plot_01: the grid's columns 0-3, rows 0-5).</summary>
+    static readonly Vector3 OnFirstPlot = WorldScene.Ground(3, 4), ElsewhereOnFirstPlot = WorldScene.Ground(1, 1);
+
+    [Fact]
+    public void LoadsTheSavedOutdoorWorld()
+    {
+        WorldScene.NewWorld("S1_Forest_Tree");
+        PlacementItem placed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Tree"), OnFirstPlot, UI_InvSelection.Tabs.Decor);
+        Vector2Int cell = WorldScene.GridPos(placed);
+        string treeUpgrader = OutdoorMaster.instance.giggleTree.Upgrader.InstanceID;
+        EngineHost.Quit();
+
+        EngineHost.Reset();
+        WorldScene.Register();
+        Boot.Resume();
+
+        PlacementItem loaded = Assert.Single(GameMaster.PlacementManager.AllPlacedItems);
+        Assert.Equal("S1_Forest_Tree", loaded.InvItem.ItemInfo.ItemId);
+        Assert.Equal(cell, WorldScene.GridPos(loaded));
+        Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(loaded));
+        Assert.Equal(0, loaded.InvItem.AmountUnplaced);
+        Assert.Equal(treeUpgrader, OutdoorMaster.instance.giggleTree.Upgrader.InstanceID);
+        Assert.Equal(PlacementItemLandscapePlot.PlotStates.Unlocked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_01));
+        Assert.Equal(PlacementItemLandscapePlot.PlotStates.Available, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_02));
+        Assert.Equal(PlacementItemLandscapePlot.PlotStates.Locked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_03));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void PlacesAnItemFromTheBuildMenu()
+    {
+        WorldScene.NewWorld("S1_Forest_Tree");
+        InventoryItem tree = WorldScene.Owned("S1_Forest_Tree");
+
+        PlacementItemLandscape placed = (PlacementItemLandscape)WorldScene.DragFromBuildMenu(tree, OnFirstPlot, UI_InvSelection.Tabs.Decor);
+
+        Assert.Contains(placed, GameMaster.PlacementManager.AllPlacedItems);
+        Assert.Equal(0, tree.AmountUnplaced);
+        Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(placed));
+        Assert.Equal(new[] { PlayFabEventTypes.PlaceItem, PlayFabEventTypes.MoveItem }, WorldScene.QueuedEvents.Select(e => e.eventType).Where(t => t != PlayFabEventTypes.ProgressAchievement && t != PlayFabEventTypes.ProgressGoal));
+        WorldScene.Sync();
+        ServerPlayer server = WorldScene.Server;
+        var saved = server.Outdoor.allItems[placed.WorldInstanceID.ToString()];
+        Assert.Equal(tree.InstanceId, saved["b"]);
+        Assert.Equal(WorldScene.GridPos(placed), HatchiConvert.StringToVector2Int(saved["d"]));
+        Assert.Equal(1, server.PlacedCounts[tree.InstanceId]);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void MovesAPlacedItem()
+    {
+        WorldScene.NewWorld("S1_Forest_Tree");
+        PlacementItem tree = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Tree"), OnFirstPlot, UI_InvSelection.Tabs.Decor);
+        UIMaster.InvSelection.HideInventory();
+        WorldScene.Sync();
+        Vector2Int from = WorldScene.GridPos(tree);
+
+        WorldScene.HoldAndDrag(tree, ElsewhereOnFirstPlot);
+
+        Vector2Int to = WorldScene.GridPos(tree);
+        Assert.NotEqual(from, to);
+        Assert.Equal(Landscape.GridStates.Free, WorldScene.Island.GetGridState(from.x, from.y));
+        Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(tree));
+        Assert.Contains(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.MoveItem);
+        WorldScene.Sync();
+        Assert.Equal(to, HatchiConvert.StringToVector2Int(WorldScene.Server.Outdoor.allItems[tree.WorldInstanceID.ToString()]["d"]));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void StoresAPlacedItemBackInTheBuildMenu()
+    {
+        WorldScene.NewWorld("S1_Forest_Tree");
+        InventoryItem owned = WorldScene.Owned("S1_Forest_Tree");
+        PlacementItem tree = WorldScene.DragFromBuildMenu(owned, OnFirstPlot, UI_InvSelection.Tabs.Decor);
+        WorldScene.Sync();
+
+        WorldScene.Hold(tree);
+        WorldScene.Touch(WorldScene.BuildMenuScreenPoint);
+        WorldScene.Release();
+
+        Assert.True(tree == null);
+        Assert.Empty(GameMaster.PlacementManager.AllPlacedItems);
+        Assert.Equal(1, owned.AmountUnplaced);
+        Assert.Contains(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.RemoveItem);
+        WorldScene.Sync();
+        Assert.Empty(WorldScene.Server.Outdoor.allItems);
+        Assert.False(WorldScene.Server.PlacedCounts.ContainsKey(owned.InstanceId));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void SellsAPlacedItemInTheTrash()
+    {
+        WorldScene.NewWorld("S1_Forest_Tree");
+        InventoryItem owned = WorldScene.Owned("S1_Forest_Tree");
+        PlacementItem tree = WorldScene.DragFromBuildMenu(owned, OnFirstPlot, UI_InvSelection.Tabs.Decor);
+        WorldScene.Sync();
+        int coins = CurrencyManager.GetItemCount(Currency.Coins);
+
+        WorldScene.Hold(tree);
+        WorldScene.Touch(WorldScene.TrashScreenPoint);
+        WorldScene.Release();
+        Assert.IsType<PopupSellItem>(WorldScene.ShownPopup);
+        WorldScene.ConfirmPopup();
+        EngineHost.Run(0.5f);
+
+        Assert.Empty(GameMaster.PlacementManager.AllPlacedItems);
+        Assert.Null(WorldScene.Owned("S1_Forest_Tree"));
+        Assert.Equal(coins + 25, CurrencyManager.GetItemCount(Currency.Coins));
+        WorldScene.Sync();
+        Assert.DoesNotContain(WorldScene.Server.Inventory, i => i.ItemId == "S1_Forest_Tree");
+        Assert.Equal(coins + 25, WorldScene.Server.VirtualCurrency["CO"]);
+        Assert.Empty(WorldScene.Server.Outdoor.allItems);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void BuildsAHousePutsAPetInItAndGoesInside()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Draggle");
+        int coins = CurrencyManager.GetItemCount(Currency.Coins);
+
+        // Placing a house starts its construction, paid in coins; the gems skip finishes it.
+        PlacementItemLandscapeHouse house = (PlacementItemLandscapeHouse)WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2), UI_InvSelection.Tabs.Buildings);
+        UIMaster.InvSelection.HideInventory();
+        Assert.True(house.IsConstructing);
+        Assert.Equal(coins - 100, CurrencyManager.GetItemCount(Currency.Coins));
+        WorldScene.Tap(house.transform.position + Vector3.up * 0.5f);
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.BuildingMenuPopup));
+        UIMaster.ItemPopupMenu.SkipPressed();
+        WorldScene.ConfirmPopup();
+        EngineHost.Run(0.5f);
+        Assert.Equal(1, house.Upgrader.CurrentLevel);
+        Assert.False(house.IsConstructing);
+
+        // The pet dragged from the build menu onto the house moves in.
+        InventoryItem pet = WorldScene.Owned("S1_Draggle");
+        WorldScene.DragFromBuildMenu(pet, house.transform.position + Vector3.up * 0.5f, UI_InvSelection.Tabs.Hatchimals);
+        Assert.Equal(pet, house.MyHatchimal.InvItem);
+        Assert.Contains(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.HatchimalPlacedInHouse);
+        WorldScene.Sync();
+        ServerPlayer server = WorldScene.Server;
+        Assert.Equal(pet.InstanceId, server.Outdoor.allItems[house.WorldInstanceID.ToString()]["hatchiId"]);
+        Assert.Equal(1, server.Upgrades[house.Upgrader.InstanceID].CurrentLevel);
+        Assert.Equal(coins - 100, server.VirtualCurrency["CO"]);
+
+        // In through the house's popup, and out again through the main menu.
+        int houseId = house.WorldInstanceID;
+        UIMaster.InvSelection.HideInventory();
+        WorldScene.Tap(house.transform.position + Vector3.up * 0.5f);
+        UIMaster.ItemPopupMenu.GoInsidePressed();
+        Boot.RunToMainMenu();
+        Assert.Equal(SceneHandlingManager.Scenes.Interior, SceneHandlingManager.CurrentScene);
+        Assert.Equal(houseId, PlacementManagerIndoor.HouseData.houseInstanceId);
+        Assert.Equal(pet, GameMaster.PlacementManagerIndoor.AssignedHatchimal.InvItem);
+        UIMaster.MainMenu.LoadOutdoorScene();
+        Boot.RunToMainMenu();
+        Assert.Equal(SceneHandlingManager.Scenes.Outdoor, SceneHandlingManager.CurrentScene);
+        house = (PlacementItemLandscapeHouse)GameMaster.PlacementManager.GetRegisteredItem(houseId);
+        Assert.Equal(pet, house.MyHatchimal.InvItem);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TapsAPlacedItem()
+    {
+        WorldScene.NewWorld("S1_Forest_Tree");
+        PlacementItem tree = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Tree"), OnFirstPlot, UI_InvSelection.Tabs.Decor);
+        UIMaster.InvSelection.HideInventory();
+        WorldScene.Sync();
+
+        WorldScene.Tap(tree.transform.position + Vector3.up * 0.5f);
+
+        Assert.Equal(tree, GameMaster.PlacementManager.SelectedPlacementItem);
+        Assert.Equal(1f, GameMaster.AchievementManager.GetAchievement(AchievementTypes.Explorer).Progress);
+        WorldScene.Sync();
+        Assert.Equal(1f, WorldScene.Server.Achievements[((int)AchievementTypes.Explorer).ToString()].progress);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TappingTheGroundClosesTheHousePopup()
+    {
+        WorldScene.NewWorld("S1_Forest_House");
+        PlacementItem house = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_House"), OnFirstPlot, UI_InvSelection.Tabs.Buildings);
+        UIMaster.InvSelection.HideInventory();
+        WorldScene.Tap(house.transform.position + Vector3.up * 0.5f);
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.BuildingMenuPopup));
+
+        WorldScene.Tap(WorldScene.FirstPlotCentre + new Vector3(0f, 0f, 8f));
+        EngineHost.Run(0.5f);
+
+        Assert.Null(GameMaster.PlacementManager.SelectedPlacementItem);
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.BuildingMenuPopup));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void UnlocksAPlotAndUpgradesTheGiggleTree()
+    {
+        WorldScene.NewWorld();
+        PlacementItemLandscapePlot plot = WorldScene.Outdoor.GetPlotLocator(Landscape.GridPlotIDs.Plot_02);
+        int gems = CurrencyManager.GetItemCount(Currency.Gems);
+
+        // The next plot, paid in gems, is unlocked at once.
+        plot.AttemptUnlock(Currency.Gems);
+        Assert.Equal(PlacementItemLandscapePlot.PlotStates.Unlocked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_02));
+        Assert.Equal(gems - 10, CurrencyManager.GetItemCount(Currency.Gems));
+        Assert.Equal(PlacementItemLandscapePlot.PlotStates.Locked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_03));
+
+        // The tree's upgrade, started in coins on its screen and finished with the gems skip,
+        // raises the plot limit.
+        int coins = CurrencyManager.GetItemCount(Currency.Coins);
+        PanelManager.Instance.EnableScreen(PanelID.GiggleTree);
+        UIMaster.GiggleTree.UpgradePressed();
+        LandscapeGiggleTree tree = OutdoorMaster.instance.giggleTree;
+        Assert.True(tree.Upgrader.IsUpgrading);
+        Assert.Equal(coins - 250, CurrencyManager.GetItemCount(Currency.Coins));
+        tree.AttemptUpgradeSpeedUp();
+        EngineHost.Run(0.5f);
+        Assert.Equal(1, tree.Level);
+        Assert.Equal(PlacementItemLandscapePlot.PlotStates.Available, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_03));
+
+        WorldScene.Sync();
+        ServerPlayer server = WorldScene.Server;
+        Assert.Equal(1, server.Upgrades[plot.Upgrader.InstanceID].CurrentLevel);
+        Assert.Equal(1, server.Upgrades[tree.Upgrader.InstanceID].CurrentLevel);
+        Assert.Equal(coins - 250, server.VirtualCurrency["CO"]);
+        Assert.Equal(CurrencyManager.GetItemCount(Currency.Gems), server.VirtualCurrency["GE"]);
+        Assert.Contains(plot.Upgrader.InstanceID, server.Outdoor.customData["Plots"]);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void PetsRoamAndUseTheSwing()
+    {
+        Random.InitState(1);
+        WorldScene.NewWorld("S1_Forest_Swing");
+        VisitorHatchimalOutdoor visitor = Assert.Single(Object.FindObjectsOfType<VisitorHatchimalOutdoor>());
+        CharacterRoam roamer = visitor.GetComponent<CharacterRoam>();
+        Vector3 start = roamer.transform.position;
+        WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Swing"), WorldScene.Ground(2, 2), UI_InvSelection.Tabs.Decor);
+        UIMaster.InvSelection.HideInventory();
+
+        Assert.True(EngineHost.RunUntil(() => roamer.IsInInteractionObject(), 90f), "the visitor never used the swing");
+        Assert.NotEqual(start, roamer.PreInteractionPosition);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TimeAwayIsSpentOnTheSwing()
+    {
+        WorldScene.NewWorld("S1_Forest_Swing");
+        WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Swing"), WorldScene.Ground(2, 2), UI_InvSelection.Tabs.Decor);
+        EngineHost.Quit();
+        WorldScene.SetTimeAway(System.TimeSpan.FromHours(2));
+
+        EngineHost.Reset();
+        WorldScene.Register();
+        Boot.Resume();
+
+        Popup shown = WorldScene.ShownPopup;
+        Assert.Equal(Popup.PopupIDs.Visitors, shown.popupId);
+        Assert.Equal("4", ((UILocLabelBase)WorldScene.GetField(shown, "messageText")).substituteStrings[0]);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void DecoratesTheRoom()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Draggle", "S1_Forest_Wallpaper", "S1_Forest_Bed");
+        PlacementItemLandscapeHouse house = WorldScene.BuildHouse(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2));
+        WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Draggle"), house.transform.position + Vector3.up * 0.5f, UI_InvSelection.Tabs.Hatchimals);
+        WorldScene.GoInside(house);
+        PlacementManagerIndoor room = GameMaster.PlacementManagerIndoor;
+
+        // The wallpaper dragged into the room papers the wall.
+        PlacementItem paper = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Wallpaper"), new Vector3(0f, 0f, 1f), UI_InvSelection.Tabs.WallPaper);
+        Assert.Equal(paper, room.GetAppliedPaper(PaperingTypes.Wall));
+        Assert.Equal(((PlacementItemIndoorPolyvinylChloride)paper).material.name, room.GetComponentInChildren<InteriorRoomArt>().meshWall.sharedMaterial.name);
+
+        // A bed, and the house's pet put on it to sleep.
+        PlacementItem bed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Bed"), new Vector3(-2f, 0f, 0f), UI_InvSelection.Tabs.Furniture);
+        UIMaster.InvSelection.HideInventory();
+        EngineHost.Run(1.5f);
+        PlacementItemIndoorHatchimal pet = room.AssignedHatchimal;
+        WorldScene.HoldAndDrag(pet, bed.transform.position + Vector3.up * 0.5f);
+        EngineHost.Run(1.5f);
+        Assert.True(pet.CharacterArt.CharAnim.GetBool(CharacterArt.animHashSleep));
+        Assert.Equal(bed.transform.position.y + 0.55f, pet.transform.position.y, 2);
+
+        WorldScene.Sync();
+        var saved = WorldScene.Server.Rooms[house.WorldInstanceID.ToString()].allItems;
+        Assert.Equal(new[] { paper.WorldInstanceID.ToString(), bed.WorldInstanceID.ToString() }, saved.Keys.OrderBy(k => k));
+        Assert.Equal(bed.transform.position, HatchiConvert.StringToVector3(saved[bed.WorldInstanceID.ToString()]["d"]));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void AHouseOverTheGiggleTreesLimitIsRefused()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Forest_House", "S1_Forest_House", "S1_Forest_House");
+        foreach (Vector2Int cell in new[] { new Vector2Int(1, 1), new Vector2Int(3, 1), new Vector2Int(1, 4) })
+            WorldScene.DragFromBuildMenu(WorldScene.Unplaced("S1_Forest_House"), WorldScene.Ground(cell.x, cell.y), UI_InvSelection.Tabs.Buildings);
+
+        UI_DraggableButton fourth = UIMaster.InvSelection.GetComponentsInChildren<UI_DraggableButton>().First(b => b.invItem == WorldScene.Unplaced("S1_Forest_House"));
+        UnityEngine.Input.SetMouse(WorldScene.BuildMenuScreenPoint, true);
+        fourth.OnPointerDown(null);
+        EngineHost.Step();
+
+        Assert.Null(GameMaster.PlacementManager.TouchedPlacementItem);
+        Assert.Equal(3, GameMaster.PlacementManager.AllPlacedItems.Count);
+        Assert.Equal(Popup.PopupIDs.Default, WorldScene.ShownPopup.popupId);
+        Assert.Equal("3", ((UILocLabelBase)WorldScene.GetField(WorldScene.ShownPopup, "messageText")).substituteStrings[0]);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TheGiggleTreeUpgradeNeedsItsCoins()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Forest_House", "S1_Forest_House");
+        foreach (Vector2Int cell in new[] { new Vector2Int(1, 1), new Vector2Int(3, 1), new Vector2Int(1, 4) })
+            WorldScene.DragFromBuildMenu(WorldScene.Unplaced("S1_Forest_House"), WorldScene.Ground(cell.x, cell.y), UI_InvSelection.Tabs.Buildings);
+        Assert.Equal(200, CurrencyManager.GetItemCount(Currency.Coins));
+
+        PanelManager.Instance.EnableScreen(PanelID.GiggleTree);
+        UIMaster.GiggleTree.UpgradePressed();
+
+        Assert.False(OutdoorMaster.instance.giggleTree.Upgrader.IsUpgrading);
+        Assert.Equal(200, CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.Equal(Popup.PopupIDs.YesNo, WorldScene.ShownPopup.popupId);
+        Assert.DoesNotContain(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.UpgradeBuildingStarted && e.data["instanceId"] == OutdoorMaster.instance.giggleTree.Upgrader.InstanceID);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void APlotPastTheGiggleTreesLimitStaysLocked()
+    {
+        WorldScene.NewWorld();
+        PlacementItemLandscapePlot plot = WorldScene.Outdoor.GetPlotLocator(Landscape.GridPlotIDs.Plot_03);
+        int coins = CurrencyManager.GetItemCount(Currency.Coins);
+
+        GameMaster.PlacementManager.SelectItem(plot);
+        UIMaster.ItemPopupMenu.UnlockPressed();
+
+        Assert.Equal(Popup.PopupIDs.Default, WorldScene.ShownPopup.popupId);
+        Assert.Equal("2", ((UILocLabelBase)WorldScene.GetField(WorldScene.ShownPopup, "messageText")).substituteStrings[0]);
+        Assert.False(plot.Upgrader.IsUpgrading);
+        Assert.Equal(PlacementItemLandscapePlot.PlotStates.Locked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_03));
+        Assert.Equal(coins, CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void ADropOnAnOccupiedCellPutsTheItemBack()
+    {
+        WorldScene.NewWorld("S1_Forest_Tree", "S1_Forest_Tree");
+        PlacementItem first = WorldScene.DragFromBuildMenu(WorldScene.Unplaced("S1_Forest_Tree"), OnFirstPlot, UI_InvSelection.Tabs.Decor);
+        PlacementItem second = WorldScene.DragFromBuildMenu(WorldScene.Unplaced("S1_Forest_Tree"), ElsewhereOnFirstPlot, UI_InvSelection.Tabs.Decor);
+        UIMaster.InvSelection.HideInventory();
+        WorldScene.Sync();
+        Vector2Int home = WorldScene.GridPos(second);
+
+        WorldScene.HoldAndDrag(second, OnFirstPlot);
+
+        Assert.Equal(home, WorldScene.GridPos(second));
+        Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(second));
+        Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(first));
+        WorldScene.Sync();
+        Assert.Equal(home, HatchiConvert.StringToVector2Int(WorldScene.Server.Outdoor.allItems[second.WorldInstanceID.ToString()]["d"]));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void APetCannotMoveIntoAHouseBeingBuilt()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Draggle");
+        PlacementItemLandscapeHouse house = (PlacementItemLandscapeHouse)WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2), UI_InvSelection.Tabs.Buildings);
+        InventoryItem pet = WorldScene.Owned("S1_Draggle");
+
+        WorldScene.DragFromBuildMenu(pet, house.transform.position + Vector3.up * 0.5f, UI_InvSelection.Tabs.Hatchimals);
+
+        Assert.True(house.IsConstructing);
+        Assert.Null(house.MyHatchimal);
+        Assert.Equal(1, pet.AmountUnplaced);
+        Assert.DoesNotContain(GameMaster.PlacementManager.AllPlacedItems, i => i.InvItem == pet);
+        Assert.DoesNotContain(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.HatchimalPlacedInHouse);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void ARoomIsLoadedWithItsFurnitureAndPaper()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Forest_Wallpaper", "S1_Forest_Bed");
+        PlacementItemLandscapeHouse house = WorldScene.BuildHouse(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2));
+        WorldScene.GoInside(house);
+        PlacementItem paper = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Wallpaper"), new Vector3(0f, 0f, 1f), UI_InvSelection.Tabs.WallPaper);
+        PlacementItem bed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Bed"), new Vector3(-2f, 0f, 0f), UI_InvSelection.Tabs.Furniture);
+        EngineHost.Run(1.5f);
+        Vector3 bedAt = bed.transform.position;
+        int paperId = paper.WorldInstanceID, bedId = bed.WorldInstanceID, houseId = house.WorldInstanceID;
+        UIMaster.MainMenu.LoadOutdoorScene();
+        Boot.RunToMainMenu();
+
+        WorldScene.GoInside((PlacementItemLandscapeHouse)GameMaster.PlacementManager.GetRegisteredItem(houseId));
+
+        PlacementManagerIndoor room = GameMaster.PlacementManagerIndoor;
+        Assert.Equal(paperId, room.GetAppliedPaper(PaperingTypes.Wall).WorldInstanceID);
+        Assert.Equal(room.GetAppliedPaper(PaperingTypes.Wall).material.name, room.GetComponentInChildren<InteriorRoomArt>().meshWall.sharedMaterial.name);
+        Assert.Equal(bedAt, room.GetRegisteredItem(bedId).transform.position);
+        Assert.Equal(2, room.AllPlacedItems.Count);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+}
