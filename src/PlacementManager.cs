@@ -1033,6 +1033,7 @@ public abstract class PlacementManager : MonoBehaviour
         {
             accessoryScene = GameObject.Instantiate(accessoryArtPrefab);
         }
+        accessoryScene.gameObject.SetActive(true);
         accessoryScene.hatchimalPreview.SetItemPreview(_hatchimal.ItemInfo);
 
         var accessories = accessoryScene.hatchimalPreview.PreviewItemTrans.GetComponent<CharacterAccessories>();
@@ -1042,7 +1043,6 @@ public abstract class PlacementManager : MonoBehaviour
 
         BGMusicManager.SetMusic(BGMusicManager.Music.CustomiseWardrobe);
         
-        accessoryScene.gameObject.SetActive(true);
         Set3DWorldVisibility(false);
         GameMaster.PinchZoom.gameObject.SetActive(false);
 

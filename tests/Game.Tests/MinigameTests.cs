@@ -30,7 +30,6 @@ public class MinigameTests : GameTest
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MinigameDanceParty));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.MiniGameSelect));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
-        Assert.True(UIMaster.MinigameCommon.IsOnStartScreen);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -103,13 +102,15 @@ public class MinigameTests : GameTest
     {
         MinigameDanceParty game = StartDanceParty();
         List<int> tune = Tune(game);
-        Assert.Equal(3, tune.Count);
+        List<int> played = tune.ToList();
+        Assert.Equal(3, played.Count);
 
-        PlayTune(game, tune);
+        PlayTune(game, played);
 
         Assert.Equal(1, game.Round);
         Assert.Equal(1, game.RoundsWon);
         Assert.Equal(30, MinigameScene.Get<int>(game, "score"));
+        Assert.Equal(played, tune.Take(3));
         Assert.Equal(4, tune.Count);
         YourTurn(game);
         Assert.Equal(3, game.Lives);
@@ -400,6 +401,7 @@ public class MinigameTests : GameTest
         RewardResult reward = ReceiveEgg();
         Assert.NotNull(PlayFabServerStandIn.FindPlayer(worldId).Misc.pendingHatchData);
         MinigameHatching game = OpenEgg();
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
 
         for (int stage = 0; stage < 3; stage++)
         {

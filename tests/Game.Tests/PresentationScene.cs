@@ -106,8 +106,8 @@ public static class PresentationScene
         EngineHost.RegisterScene("Interior", BuildRoom);
         PlacementManagerIndoor.HouseData.Init(_houseId, 1, _pet.InstanceId);
         SceneHandlingManager.SwitchToScene(SceneHandlingManager.Scenes.Interior);
-        EngineHost.RunUntil(() => GameMaster.PlacementManagerIndoor != null && GameMaster.PlacementManagerIndoor.HasAssignedHatchimal
-            && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f);
+        Xunit.Assert.True(EngineHost.RunUntil(() => GameMaster.PlacementManagerIndoor != null && GameMaster.PlacementManagerIndoor.HasAssignedHatchimal
+            && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f), "the room did not load");
         EngineHost.Run(0.5f);
         return GameMaster.PlacementManagerIndoor;
     }
@@ -255,9 +255,6 @@ public static class PresentationScene
 
     // ---- flyouts and effects ----
 
-    /// <summary>The flyout layer, where a tap collects a 3D flyout.</summary>
-    public const int FlyoutLayer = 16;
-
     /// <summary>
     /// The 3D coin flyout prefab of Flyout3DManager (a coin with a collider on the flyout layer),
     /// and what the currency flyouts it hands on to need beyond the Base scene: the UI camera, the
@@ -266,7 +263,7 @@ public static class PresentationScene
     public static void Flyouts()
     {
         GameObject coin = Child("CoinFlyout3D", Prefabs);
-        coin.layer = FlyoutLayer;
+        coin.layer = 16;
         coin.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
         Set(GameMaster.Flyout3DManager, "flyoutPrefabs", new[] { coin.AddComponent<Flyout3D>() });
 
@@ -287,21 +284,19 @@ public static class PresentationScene
     }
 
     /// <summary>
-    /// FXMaster with a pool of two copies for each effect given: emitted effects follow their
-    /// target when _follows is true. Its pools are made in Start, on the next frame.
+    /// FXMaster with a pool of two copies of an effect that follows its target. Its pools are
+    /// made in Start, on the next frame.
     /// </summary>
-    public static FXMaster Effects(bool _follows, params FXTypes[] _types)
+    public static void Effects(FXTypes _type)
     {
         GameObject go = new GameObject("FXMaster");
         go.SetActive(false);
         FXMaster fx = go.AddComponent<FXMaster>();
         FXPoolArray pools = new FXPoolArray();
-        foreach (FXTypes type in _types)
-            pools.Add(new FXPool { fXType = type, prefab = Child(type.ToString(), Prefabs), poolSize = 2, followsTarget = _follows });
+        pools.Add(new FXPool { fXType = _type, prefab = Child(_type.ToString(), Prefabs), poolSize = 2, followsTarget = true });
         Set(fx, "pools", pools);
         go.SetActive(true);
         EngineHost.Step();
-        return fx;
     }
 
     // ---- helpers ----

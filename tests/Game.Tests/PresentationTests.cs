@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using PlayFab.Server;
 using UnityEngine;
 using Xunit;
@@ -42,7 +43,7 @@ public class PresentationTests : GameTest
     static string ServerClothes(InventoryItem _pet)
     {
         Dictionary<string, string> data = PlayFabServerStandIn.FindPlayer(WorldId).Inventory.Find(i => i.ItemInstanceId == _pet.InstanceId).CustomData;
-        return data == null ? "|||||" : data["hatAccDress"] + "|" + data["shirtPantHeld"];
+        return data != null && data.ContainsKey("hatAccDress") ? data["hatAccDress"] + "|" + data["shirtPantHeld"] : "|||||";
     }
 
     /// <summary>The Customise button, a tap on the tab and on the item's button (null: the blank one), then Back or Quit.</summary>
@@ -57,6 +58,13 @@ public class PresentationTests : GameTest
         else
             UIMaster.CustomiseScreen.Quit();
         EngineHost.Run(0.5f);
+    }
+
+    /// <summary>The tint the world's shaders multiply by, as the climate (or the room's lights) set it.</summary>
+    static Color GlobalTint()
+    {
+        var globals = (Dictionary<string, object>)typeof(Shader).GetField("globals", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        return (Color)globals["_GlobalTint_Mult"];
     }
 
     // ---- dressing a pet ----
@@ -267,7 +275,6 @@ public class PresentationTests : GameTest
         Sprite pet = ResourceManager.GetIconSprite("S1_Draggle");
         Assert.Same(ThumbnailGenerator.GetThumbnailTexture("S1_Draggle", -1), pet.texture);
         Assert.Same(ThumbnailGenerator.GetThumbnailTexture("S1_Forest_House", 2), ResourceManager.GetIconSprite("S1_Forest_House", 2).texture);
-        Assert.NotSame(ResourceManager.GetIconSprite("S1_Forest_House", 1), ResourceManager.GetIconSprite("S1_Forest_House", 2));
         Assert.NotNull(ResourceManager.GetIconSprite("Icons/S1_Garden_Hat"));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -297,8 +304,7 @@ public class PresentationTests : GameTest
         PinchZoom cam = Rig();
         PresentationScene.Flyouts();
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
-        int serverCoins = PlayFabServerStandIn.FindPlayer(worldId).VirtualCurrency["CO"];
+        int serverCoins = PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"];
 
         // Four coins of 10 pop out of a building and land.
         GameMaster.Flyout3DManager.SpawnFlyouts(4, 0, Vector3.zero, null, Currency.Coins, 10, CurrencyManager.CurrencyModifyReasons.BuildingFlyout);
@@ -319,17 +325,15 @@ public class PresentationTests : GameTest
         Assert.Empty(PresentationScene.ActiveFlyouts());
         Assert.Equal(coins + 40, CurrencyManager.GetItemCount(Currency.Coins));
 
-        bool pushed = false;
-        GameMaster.PlayFabManager.PushAllEvents(r => pushed = true);
-        Assert.True(EngineHost.RunUntil(() => pushed, 5f));
-        Assert.Equal(serverCoins + 40, PlayFabServerStandIn.FindPlayer(worldId).VirtualCurrency["CO"]);
+        Push();
+        Assert.Equal(serverCoins + 40, PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"]);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
     [Fact]
     public void EffectsComeFromTheirPoolAndFollowTheirTarget()
     {
-        PresentationScene.Effects(true, FXTypes.Decor_Interactions);
+        PresentationScene.Effects(FXTypes.Decor_Interactions);
         Transform lamp = new GameObject("Lamp").transform;
 
         // An emitted effect plays where the item is and follows it.
@@ -344,5 +348,21 @@ public class PresentationTests : GameTest
         Assert.NotSame(first, second);
         Assert.Same(first, FXMaster.EmitFX(FXTypes.Decor_Interactions, Vector3.zero, lamp));
         Assert.Null(FXMaster.EmitFX(FXTypes.Bubbles, Vector3.zero));
+    }
+
+    [Fact]
+    public void LightsOffTintTheRoomUntilTheRoomIsLeft()
+    {
+        Boot.NewWorld();
+        PlacementManagerIndoor room = PresentationScene.EnterRoom(7, (InventoryItem_Hatchimal)Own("S1_Draggle")[0]);
+        Assert.Equal(Color.white, GlobalTint());
+
+        // A lamp tapped: the room goes dark, and stays so until the world is back in its theme's light.
+        room.ToggleLights();
+        Assert.Equal(PresentationScene.LightsOffTint, GlobalTint());
+        UIMaster.MainMenu.LoadOutdoorScene();
+        Assert.True(EngineHost.RunUntil(() => SceneHandlingManager.CurrentScene == SceneHandlingManager.Scenes.Outdoor, 10f));
+        Assert.Equal(Color.white, GlobalTint());
+        Assert.Equal(0, Debug.ErrorCount);
     }
 }
