@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Malee;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -17,7 +15,7 @@ using UnityEngine.UI;
 public static class MinigameScene
 {
     /// <summary>Where the dance floor, the garden and the egg stand, out of the Base cameras' view.</summary>
-    public static readonly Vector3 Stage = new Vector3(0f, 500f, 0f);
+    static readonly Vector3 Stage = new Vector3(0f, 500f, 0f);
 
     static Transform prefabs;
     static GameObject fruitCharacter, defaultCharacter, pet;
@@ -29,22 +27,24 @@ public static class MinigameScene
         prefabs = Child("MinigamePrefabs", GameMaster.instance.transform, false).transform;
         fruits.Clear();
 
-        // The UI camera, which the currency flyouts start from (kept disabled: it only does maths).
+        // What the Base UI holds beyond the boot path that the minigames reach: the UI camera (the
+        // currency flyouts start from it; disabled, it only does maths), the flyouts' destinations
+        // and award effects, the menu's buttons, the currency bar, the build menu, the goal popups.
         Camera uiCamera = Add<Camera>(Child("UICamera", canvas));
         uiCamera.enabled = false;
         Set(UIMaster.instance, "uiCamera", uiCamera);
-
-        // Screens: the menu's buttons and the currency bar, which the games switch off and on.
+        Flyouts(UIMaster.CurrencyFlyoutManager);
         Fill(UIMaster.MainMenu, 0);
         Screen<UICurrencyBar>(PanelID.Currency, "currencyBar", null);
         PanelManager.Instance.EnableScreen(PanelID.Currency);
         Screen<UI_InvSelection>(PanelID.InventorySelection, "buildMenu", null);
-        UIMinigameRewardEntry entry = Prefab<UIMinigameRewardEntry>("RewardEntry");
-        Add<RectTransform>(entry.gameObject);
-        Flyouts(UIMaster.CurrencyFlyoutManager);
         UI_GoalPopups goalPopups = Add<UI_GoalPopups>(Child("GoalPopups", canvas, false));
         Fill(goalPopups, 0);
         Set(UIMaster.instance, "goalPopups", goalPopups);
+
+        // The minigame screens, the rewards screen and the egg popup.
+        UIMinigameRewardEntry entry = Prefab<UIMinigameRewardEntry>("RewardEntry");
+        Add<RectTransform>(entry.gameObject);
         Screen<UIMinigameCommon>(PanelID.MinigameBase, "minigameCommon", c =>
         {
             Add<Animator>(c.gameObject);
