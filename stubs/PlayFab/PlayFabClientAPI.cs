@@ -43,7 +43,7 @@ namespace PlayFab
 
         public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest _request, Action<ValidateGooglePlayPurchaseResult> _success, Action<PlayFabError> _error)
         {
-            Answer<ValidateGooglePlayPurchaseResult>(() => throw PlayFabServerStandIn.ReceiptRefused(), _success, _error);
+            Answer(() => PlayFabServerStandIn.ValidateGooglePlayPurchase(signedInPlayFabId, _request), _success, _error);
         }
 
         public static void ValidateIOSReceipt(ValidateIOSReceiptRequest _request, Action<ValidateIOSReceiptResult> _success, Action<PlayFabError> _error)

@@ -2,6 +2,7 @@ using System.IO;
 using PlayFab.Server;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 /// <summary>
 /// The account jobs of the title screen and the settings: create, import, view, forget and delete
@@ -13,19 +14,19 @@ public class AccountTests : GameTest
 
     static GameObject TitleObject(string _field)
     {
-        return SettingsScene.Get<GameObject>(Title, _field);
+        return Get<GameObject>(Title, _field);
     }
 
     static string TitleLabel(string _field)
     {
-        return SettingsScene.Text(SettingsScene.Get<UILocLabelBase>(Title, _field));
+        return Text(Get<UILocLabelBase>(Title, _field));
     }
 
     /// <summary>The title screen offers a new world (no world is selected) instead of resuming one.</summary>
     static bool NewWorldOffered()
     {
-        return SettingsScene.Get<GameObject[]>(Title, "enableOnNoAccounts")[0].activeSelf
-            && !SettingsScene.Get<GameObject[]>(Title, "disableOnNoAccounts")[0].activeSelf;
+        return Get<GameObject[]>(Title, "enableOnNoAccounts")[0].activeSelf
+            && !Get<GameObject[]>(Title, "disableOnNoAccounts")[0].activeSelf;
     }
 
     /// <summary>Runs while the Base scene reloads, then checks the title screen is up.</summary>
@@ -40,10 +41,10 @@ public class AccountTests : GameTest
     static string NewWorldAndRelaunch()
     {
         Boot.NewWorld();
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
+        string worldId = WorldId;
         EngineHost.Quit();
         EngineHost.Reset();
-        AccountScene.Launch();
+        Boot.Launch();
         return worldId;
     }
 
@@ -53,7 +54,7 @@ public class AccountTests : GameTest
         string worldId = NewWorldAndRelaunch();
         string worldName = PlayFabServerStandIn.FindPlayer(worldId).DisplayName;
 
-        Assert.Equal(worldId, GameMaster.PlayFabManager.LoginDetails.worldId);
+        Assert.Equal(worldId, WorldId);
         Assert.Equal(worldName, TitleLabel("playerNameLabel"));
         Assert.True(TitleObject("worldSettingsRoot").activeSelf);
         Assert.Contains(worldId, TitleLabel("worldDetailsText"));
@@ -64,27 +65,27 @@ public class AccountTests : GameTest
     [Fact]
     public void CreateANewWorldWithTheChosenName()
     {
-        AccountScene.Launch();
+        Boot.Launch();
         Title.OnTapToPlayPressed();
         Assert.True(TitleObject("createRoot").activeSelf);
         Assert.False(TitleObject("tapToPlayHierarchy").activeSelf);
 
-        UI_WorldNameSelector[] columns = SettingsScene.Get<UI_WorldNameSelector[]>(Title, "worldName");
+        UI_WorldNameSelector[] columns = Get<UI_WorldNameSelector[]>(Title, "worldName");
         Title.OnWorldNameShufflePressed();
-        string next = SettingsScene.Text(SettingsScene.Get<UILocLabelBase>(columns[0], "nextLabel"));
-        string prev = SettingsScene.Text(SettingsScene.Get<UILocLabelBase>(columns[2], "prevLabel"));
+        string next = Text(Get<UILocLabelBase>(columns[0], "nextLabel"));
+        string prev = Text(Get<UILocLabelBase>(columns[2], "prevLabel"));
         columns[0].ScrollUp();
         columns[2].ScrollDown();
         Title.OnWorldNameChanged();
         Assert.Equal(next, columns[0].Value);
         Assert.Equal(prev, columns[2].Value);
         string shown = columns[0].Value + " " + columns[1].Value + " " + columns[2].Value;
-        Assert.Equal(shown, SettingsScene.Get<TMPro.TextMeshProUGUI>(Title, "tmpWorldName").text);
+        Assert.Equal(shown, Get<TMPro.TextMeshProUGUI>(Title, "tmpWorldName").text);
 
         Title.CreateNewWorldPressed();
         Boot.RunToMainMenu();
 
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
+        string worldId = WorldId;
         Assert.Equal(shown.Replace(" ", ""), PlayFabServerStandIn.FindPlayer(worldId).DisplayName);
         Assert.False(TitleObject("createRoot").activeSelf);
         Assert.Equal(0, Debug.ErrorCount);
@@ -93,11 +94,11 @@ public class AccountTests : GameTest
     [Fact]
     public void WorldNameWheelsWrapAround()
     {
-        AccountScene.Launch();
+        Boot.Launch();
         Title.OnTapToPlayPressed();
-        UI_WorldNameSelector column = SettingsScene.Get<UI_WorldNameSelector[]>(Title, "worldName")[1];
+        UI_WorldNameSelector column = Get<UI_WorldNameSelector[]>(Title, "worldName")[1];
         string first = column.Value;
-        int count = SettingsScene.Get<string[]>(column, "options").Length;
+        int count = Get<string[]>(column, "options").Length;
 
         for (int i = 0; i < count; i++)
             column.ScrollUp();
@@ -116,11 +117,11 @@ public class AccountTests : GameTest
 
         Title.OnImportWorldPressed();
         Assert.True(TitleObject("importRoot").activeSelf);
-        SettingsScene.Get<UnityEngine.UI.InputField>(Title, "importInput").text = worldId;
+        Get<UnityEngine.UI.InputField>(Title, "importInput").text = worldId;
         Title.OnImportWorldConfirmPressed();
         EngineHost.Run(0.5f);
 
-        Assert.Equal(worldId, GameMaster.PlayFabManager.LoginDetails.worldId);
+        Assert.Equal(worldId, WorldId);
         Assert.False(TitleObject("importRoot").activeSelf);
         Assert.True(TitleObject("tapToPlayHierarchy").activeSelf);
         Assert.Equal(PlayFabServerStandIn.FindPlayer(worldId).DisplayName, TitleLabel("playerNameLabel"));
@@ -131,15 +132,15 @@ public class AccountTests : GameTest
     [Fact]
     public void ImportOfAnUnknownIdIsRefused()
     {
-        AccountScene.Launch();
+        Boot.Launch();
         Title.OnImportWorldPressed();
-        SettingsScene.Get<UnityEngine.UI.InputField>(Title, "importInput").text = "12345";
+        Get<UnityEngine.UI.InputField>(Title, "importInput").text = "12345";
         Title.OnImportWorldConfirmPressed();
         EngineHost.Run(0.5f);
 
         Assert.Null(GameMaster.PlayFabManager.LoginDetails);
         Assert.True(TitleObject("importRoot").activeSelf);
-        Assert.NotNull(AccountScene.Showing(Popup.PopupIDs.NetworkError));
+        Assert.NotNull(ShownPopup(Popup.PopupIDs.NetworkError));
     }
 
     [Fact]
@@ -148,14 +149,14 @@ public class AccountTests : GameTest
         string worldId = NewWorldAndRelaunch();
 
         Title.ForgetWorldPressed();
-        Popup popup = AccountScene.Showing(Popup.PopupIDs.ForgetWorld);
-        UnityEngine.UI.InputField input = SettingsScene.Get<UnityEngine.UI.InputField>(popup, "inputField");
-        GameObject confirm = SettingsScene.Get<Popup.PopupButtonData>(popup, "confirmButton").button.gameObject;
+        Popup popup = ShownPopup(Popup.PopupIDs.ForgetWorld);
+        UnityEngine.UI.InputField input = Get<UnityEngine.UI.InputField>(popup, "inputField");
+        GameObject confirm = Get<Popup.PopupButtonData>(popup, "confirmButton").button.gameObject;
         input.text = worldId.Substring(1);
         Assert.False(confirm.activeSelf);
         input.text = worldId;
         Assert.True(confirm.activeSelf);
-        AccountScene.Tap(Popup.PopupIDs.ForgetWorld);
+        TapPopup(Popup.PopupIDs.ForgetWorld);
         EngineHost.Run(0.2f);
 
         Assert.Null(GameMaster.PlayFabManager.LoginDetails);
@@ -171,7 +172,7 @@ public class AccountTests : GameTest
         string worldId = NewWorldAndRelaunch();
 
         Title.DeleteWorldPressed();
-        AccountScene.Tap(Popup.PopupIDs.YesNo);
+        TapPopup(Popup.PopupIDs.YesNo);
         EngineHost.Run(0.5f);
 
         Assert.Null(PlayFabServerStandIn.FindPlayer(worldId));
@@ -184,14 +185,14 @@ public class AccountTests : GameTest
     [Fact]
     public void TheDemoWorldCannotBeDeleted()
     {
-        AccountScene.Launch();
+        Boot.Launch();
         Title.ViewWorld(PlayFabManager.DemoWorldDetails);
 
         Title.DeleteWorldPressed();
 
-        Popup popup = AccountScene.Showing(Popup.PopupIDs.Default);
-        Assert.Equal((int)LocIDs.Title_CantDeleteDemoWorld, SettingsScene.Get<UILocLabelBase>(popup, "messageText").csvLineNo);
-        Assert.Null(AccountScene.Showing(Popup.PopupIDs.YesNo));
+        Popup popup = ShownPopup(Popup.PopupIDs.Default);
+        Assert.Equal((int)LocIDs.Title_CantDeleteDemoWorld, Get<UILocLabelBase>(popup, "messageText").csvLineNo);
+        Assert.Null(ShownPopup(Popup.PopupIDs.YesNo));
         Assert.NotNull(PlayFabServerStandIn.FindPlayer(PlayFabManager.DemoWorldDetails.worldId));
     }
 
@@ -199,14 +200,14 @@ public class AccountTests : GameTest
     public void PlayTheDemoWorld()
     {
         Boot.NewWorld();
-        SettingsScene.Settings().LoadDemoWorld();
+        Settings().LoadDemoWorld();
         RunToTitle();
         Assert.Equal("DEMOWORLD", TitleLabel("playerNameLabel"));
 
         Title.LoadDemoWorld();
         Boot.RunToMainMenu();
 
-        Assert.Equal(PlayFabManager.DemoWorldDetails.worldId, GameMaster.PlayFabManager.LoginDetails.worldId);
+        Assert.Equal(PlayFabManager.DemoWorldDetails.worldId, WorldId);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -214,13 +215,12 @@ public class AccountTests : GameTest
     public void ShowMyWorldId()
     {
         Boot.NewWorld();
-        AccountScene.AddPopupButtons();
 
-        SettingsScene.Settings().TransferWorld();
+        Settings().TransferWorld();
 
-        Popup_WorldID popup = (Popup_WorldID)AccountScene.Showing(Popup.PopupIDs.WorldID);
-        Assert.Equal(GameMaster.PlayFabManager.LoginDetails.worldId, SettingsScene.Text(popup.worldIDLabel));
-        AccountScene.Tap(Popup.PopupIDs.WorldID);
+        Popup_WorldID popup = (Popup_WorldID)ShownPopup(Popup.PopupIDs.WorldID);
+        Assert.Equal(WorldId, Text(popup.worldIDLabel));
+        TapPopup(Popup.PopupIDs.WorldID);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Popups));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -229,10 +229,10 @@ public class AccountTests : GameTest
     public void DeleteTheAccountAndReset()
     {
         Boot.NewWorld();
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
+        string worldId = WorldId;
         PlayerPrefs.SetInt("HapticsEnabled", 1);
 
-        SettingsScene.Settings().DeletePlayerPrefs();
+        Settings().DeletePlayerPrefs();
         RunToTitle();
 
         Assert.Null(PlayFabServerStandIn.FindPlayer(worldId));
@@ -247,18 +247,17 @@ public class AccountTests : GameTest
     public void AFailedAccountDeleteIsTriedFiveTimesThenShown()
     {
         Boot.NewWorld();
-        AccountScene.AddPopupButtons();
         GameMaster.PlayFabManager.DeleteAccount(null, null);
         EngineHost.Run(0.2f);
         int errorsShown = 0;
         HatchiErrorUtils.OnErrorShown += () => errorsShown++;
 
-        SettingsScene.Settings().DeletePlayerPrefs();
+        Settings().DeletePlayerPrefs();
         EngineHost.Run(1f);
 
         // Each failed call shows the network error (PlayFabManager), and the fifth is shown again.
         Assert.Equal(6, errorsShown);
-        Assert.NotNull(AccountScene.Showing(Popup.PopupIDs.NetworkError));
+        Assert.NotNull(ShownPopup(Popup.PopupIDs.NetworkError));
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
     }
 
@@ -266,9 +265,9 @@ public class AccountTests : GameTest
     public void FactoryResetForgetsTheWorld()
     {
         Boot.NewWorld();
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
+        string worldId = WorldId;
 
-        SettingsScene.Settings().FactoryReset();
+        Settings().FactoryReset();
         RunToTitle();
 
         Assert.Null(GameMaster.PlayFabManager.LoginDetails);
@@ -281,14 +280,16 @@ public class AccountTests : GameTest
     public void ReturnToTitleKeepsTheWorld()
     {
         Boot.NewWorld();
-        AccountScene.AddPopupButtons();
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
+        string worldId = WorldId;
 
-        SettingsScene.Settings().ReturnToTitle();
-        AccountScene.Tap(Popup.PopupIDs.YesNo);
+        Settings().ReturnToTitle();
+        TapPopup(Popup.PopupIDs.YesNo);
         RunToTitle();
 
-        Assert.Equal(worldId, GameMaster.PlayFabManager.LoginDetails.worldId);
+        // The Base scene is loaded again alone, and the world is still remembered.
+        Assert.Equal(SceneHandlingManager.Scenes.None, SceneHandlingManager.CurrentScene);
+        Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Outdoor").isLoaded);
+        Assert.Equal(worldId, WorldId);
         Assert.False(NewWorldOffered());
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -296,15 +297,15 @@ public class AccountTests : GameTest
     [Fact]
     public void EscapeClosesTheOpenPanelThenQuits()
     {
-        AccountScene.Launch();
+        Boot.Launch();
         Title.OnTapToPlayPressed();
 
         PressEscape();
         Assert.False(TitleObject("createRoot").activeSelf);
-        Assert.Null(AccountScene.Showing(Popup.PopupIDs.YesNo));
+        Assert.Null(ShownPopup(Popup.PopupIDs.YesNo));
 
         PressEscape();
-        AccountScene.Tap(Popup.PopupIDs.YesNo);
+        TapPopup(Popup.PopupIDs.YesNo);
         Assert.True(EngineHost.QuitRequested);
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -314,13 +315,13 @@ public class AccountTests : GameTest
     [InlineData(false, false)]
     public void MaintenanceOrAnUnsupportedVersionQuits(bool _maintenance, bool _versionSupported)
     {
-        AccountScene.Launch();
+        Boot.Launch();
 
         GameMaster.instance.OnPlayFabLoggedIn(new CheckInitialVersion { isMaintenenceInProgress = _maintenance, isVersionSupported = _versionSupported });
-        Popup popup = AccountScene.Showing(Popup.PopupIDs.Default);
+        Popup popup = ShownPopup(Popup.PopupIDs.Default);
         LocIDs title = _maintenance ? LocIDs.Popup_Maintenence_Title : LocIDs.Error_UnsupportedVersion_Title;
-        Assert.Equal((int)title, SettingsScene.Get<UILocLabelBase>(popup, "titleText").csvLineNo);
-        AccountScene.Tap(Popup.PopupIDs.Default);
+        Assert.Equal((int)title, Get<UILocLabelBase>(popup, "titleText").csvLineNo);
+        TapPopup(Popup.PopupIDs.Default);
 
         Assert.True(EngineHost.QuitRequested);
         Assert.Equal(0, Debug.ErrorCount);

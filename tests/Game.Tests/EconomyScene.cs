@@ -1,74 +1,38 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static BaseScene;
+using static Scene;
 
 /// <summary>
 /// The screens of the store and progression jobs, built in code as the scene would hold them and
-/// added to the booted Base scene: the currency bar, the store with its item pages and IAP page,
-/// the parental gate, the goals screens, the player level screens, and a placed building with its
-/// upgrader and money generator. Each builder sets the serialized references its scripts read,
-/// registers the panel with PanelManager and hands the screen to UIMaster.
+/// added to the booted Base scene: the store with its item pages and IAP page, the goals screen,
+/// the player level screens, and a placed building with its upgrader and money generator. Each
+/// builder sets the serialized references its scripts read, registers the panel with PanelManager
+/// and hands the screen to UIMaster.
 /// </summary>
 public static class EconomyScene
 {
-    /// <summary>Prefabs wait under an inactive holder, as assets would.</summary>
-    static Transform Prefabs
-    {
-        get
-        {
-            GameObject holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            return holder.transform;
-        }
-    }
-
     /// <summary>
-    /// Everything below, added to the booted Base scene: the currency bar, the store (with the
-    /// parental gate and the closed build menu), the rewards screen, the goal screens and popups,
-    /// the player level screens, what currency flyouts fly to, and buttons on the popups.
+    /// Everything below, added to the booted Base scene with the currency bar shown: the store,
+    /// the goals screen, the player level screens, and the coins that buildings drop collecting
+    /// themselves after a second.
     /// </summary>
     public static void Build()
     {
-        CurrencyBar();
+        PanelManager.Instance.EnableScreen(PanelID.Currency);
         Store();
-        RewardScreen();
         Goals();
         PlayerLevel();
-        FlyoutTargets();
-        PopupButtons();
-    }
-
-    /// <summary>The top bar with the coin, gem and level buttons, shown as the Currency panel.</summary>
-    static UICurrencyBar CurrencyBar()
-    {
-        GameObject panel = Panel(PanelID.Currency);
-        UICurrencyBar bar = Add<UICurrencyBar>(panel);
-        bar.btnPlayerLevel = Button("PlayerLevel", panel.transform);
-        bar.btnVisitors = Button("Visitors", panel.transform);
-        bar.btnCurrencyRegular = Button("Coins", panel.transform);
-        bar.btnCurrencyPremium = Button("Gems", panel.transform);
-        bar.btnVIP = Button("VIP", panel.transform);
-        bar.enableWhenVIP = Child("VIPBadge", panel.transform);
-        Set(bar, "coinFlyoutTarget", Child("CoinTarget", panel.transform).transform);
-        Set(bar, "gemFlyoutTarget", Child("GemTarget", panel.transform).transform);
-        Set(bar, "levelText", Add<TextMeshProUGUI>(Child("Level", panel.transform)));
-        Set(bar, "xpText", Add<Text>(Child("XP", panel.transform)));
-        GameObject slider = Child("LevelBar", panel.transform);
-        Add<Image>(slider);
-        Set(bar, "levelSlider", Add<ImageFillFixedDelta>(slider));
-        Set(bar, "visitorsTextLabel", Add<Text>(Child("Visitors", panel.transform)));
-        Set(UIMaster.instance, "currencyBar", bar);
-        PanelManager.Instance.EnableScreen(PanelID.Currency);
-        return bar;
+        Set(GameMaster.Flyout3DManager, "defaultFlyoutInfo", new FlyoutData { lifetime = 1f });
     }
 
     /// <summary>
     /// The store: its eight tabs (the item tabs filter the catalog by item type), the page of
     /// store buttons, the amount preview, the Gems tab's IAP page, and the popups its purchases
-    /// show. Needs the currency bar.
+    /// show.
     /// </summary>
     static UI_Store Store()
     {
@@ -113,11 +77,11 @@ public static class EconomyScene
         Set(store, "showWhenGems", new[] { gemsPage });
 
         Set(UIMaster.instance, "storeScreen", store);
-        // The build menu, closed: purchases refresh it only while it is open.
-        Set(UIMaster.instance, "buildMenu", Add<UI_InvSelection>(Panel(PanelID.InventorySelection)));
-        Set(UIMaster.instance, "parentalGate", ParentalGate());
         AddPopup<Popup>(Popup.PopupIDs.PurchaseSuccessful);
-        AddPopup<PopupHouseLevelUp>(Popup.PopupIDs.PurchaseConfirmation);
+        // The coins-or-gems popup, with its gems and cancel buttons.
+        PopupHouseLevelUp coinsOrGems = AddPopup<PopupHouseLevelUp>(Popup.PopupIDs.PurchaseConfirmation);
+        Set(coinsOrGems, "gemsButton", new Popup.PopupButtonData { button = Button("Gems", coinsOrGems.transform) });
+        Set(coinsOrGems, "cancelButton", new Popup.PopupButtonData { button = Button("Cancel", coinsOrGems.transform) });
         return store;
     }
 
@@ -140,92 +104,7 @@ public static class EconomyScene
         return go;
     }
 
-    /// <summary>A paged list of buttons made from the prefab, with its page turner and dots.</summary>
-    static UI_ScrollPages Pages(GameObject _buttonPrefab, Transform _parent)
-    {
-        GameObject go = Child("Pages", _parent, false);
-        UI_ScrollPages pages = Add<UI_ScrollPages>(go);
-        GameObject container = Child("Buttons", go.transform);
-        UI_InvButtonCntr turner = Add<UI_InvButtonCntr>(container);
-        Set(turner, "anim", Add<Animator>(container));
-        Set(pages, "buttonContainerController", turner);
-        Set(pages, "buttonPrefab", _buttonPrefab);
-        Set(pages, "buttonParent", container.transform);
-        Set(pages, "prevPageButton", Add<Button>(Child("Prev", go.transform)));
-        Set(pages, "nextPageButton", Add<Button>(Child("Next", go.transform)));
-        Set(pages, "paginatorContainer", Child("Dots", go.transform).transform);
-        GameObject dot = Child("Dot", Prefabs);
-        UI_PageButton dotScript = Add<UI_PageButton>(dot);
-        Set(dotScript, "currentRoot", Child("Current", dot.transform));
-        Set(dotScript, "notCurrentRoot", Child("NotCurrent", dot.transform));
-        Set(pages, "paginatorDotPrefab", dotScript);
-        go.SetActive(true);
-        return pages;
-    }
-
-    /// <summary>The birth-year keypad shown before a real-money purchase.</summary>
-    static UI_ParentalGate ParentalGate()
-    {
-        GameObject panel = Panel(PanelID.ParentalGate);
-        UI_ParentalGate gate = Add<UI_ParentalGate>(panel);
-        Set(gate, "anim", Add<Animator>(panel));
-        Set(gate, "closeButton", Button("Close", panel.transform));
-        Set(gate, "digitLabels", Enumerable.Range(0, 4).Select(i => Label("Digit" + i, panel.transform)).ToArray());
-        Set(gate, "keypadCanvasGroup", Add<CanvasGroup>(Child("Keypad", panel.transform)));
-        Set(gate, "backspaceButton", Button("Backspace", panel.transform));
-        return gate;
-    }
-
-    /// <summary>
-    /// What currency flyouts need and the Base scene does not hold: the 3D coin that full buildings
-    /// drop, the UI camera, the currency bar's coin, gem and XP icons they fly to, and the particle
-    /// systems of the award effects.
-    /// </summary>
-    static void FlyoutTargets()
-    {
-        GameObject coin = Child("Coin3D", Prefabs);
-        Set(GameMaster.Flyout3DManager, "flyoutPrefabs", new[] { Add<Flyout3D>(coin) });
-        Set(GameMaster.Flyout3DManager, "defaultFlyoutInfo", new FlyoutData { lifetime = 1f });
-
-        Transform canvas = UIMaster.CanvasRectTransform;
-        UI_CurrencyFlyoutManager flyouts = UIMaster.CurrencyFlyoutManager;
-        Set(UIMaster.instance, "uiCamera", Add<Camera>(Child("UICamera", canvas)));
-        foreach (string type in new[] { "Coin", "Gem", "XP" })
-        {
-            Set(flyouts, "flyout" + type + "Destination", Child(type + "Icon", canvas).transform);
-            string effect = type.ToLowerInvariant() + "AwardPFX";
-            Transform made = flyouts.transform.Cast<Transform>().First(t => t.name.StartsWith(effect + "Prefab"));
-            Set(flyouts, effect, Add<ParticleSystem>(made.gameObject));
-        }
-    }
-
-    /// <summary>The rewards screen with its card prefab.</summary>
-    static void RewardScreen()
-    {
-        GameObject card = Child("RewardCard", Prefabs);
-        UIRewardCard cardScript = Add<UIRewardCard>(card);
-        Set(cardScript, "animCard", Add<Animator>(card));
-        Set(cardScript, "labelReward", Label("Amount", card.transform));
-        foreach (string type in new[] { "goCoinReward", "goGemReward", "goXpReward", "goItemReward" })
-            Set(cardScript, type, Child(type, card.transform));
-        Set(cardScript, "imgItemIcon", Add<Image>(Child("Icon", card.transform)));
-
-        GameObject panel = Panel(PanelID.Rewards);
-        UIRewards rewards = Add<UIRewards>(panel);
-        Set(rewards, "sbtnClaim", Button("Claim", panel.transform));
-        Set(rewards, "cardPoolContainer", Child("CardPool", panel.transform).transform);
-        Set(rewards, "rewardCardPrefab", cardScript);
-        Set(rewards, "rewardCardContainer", Child("Row1", panel.transform).transform);
-        Set(rewards, "rewardCardContainer2", Child("Row2", Child("Row2Root", panel.transform).transform).transform);
-        Set(rewards, "maxRewardCardPerRow", 4);
-        Set(rewards, "chestRoot", Child("Chest", panel.transform).transform);
-        Set(UIMaster.instance, "rewardScreen", rewards);
-    }
-
-    /// <summary>
-    /// The goals screen (a card a chapter, a card a goal of the chapter shown), the goal update
-    /// popups, the chapter-complete popup, and the goals button of the main menu.
-    /// </summary>
+    /// <summary>The goals screen: a card a chapter, a card a goal of the chapter shown.</summary>
     static void Goals()
     {
         GameObject chapter = Child("GoalChapter", Prefabs);
@@ -257,25 +136,6 @@ public static class EconomyScene
         Set(goals, "chapterTitleLabel", Label("ChapterTitle", panel.transform));
         Set(goals, "chapterIntroLabel", Label("ChapterIntro", panel.transform));
         Set(UIMaster.instance, "goals", goals);
-
-        GameObject popupsGo = Child("GoalPopups", UIMaster.CanvasRectTransform, false);
-        UI_GoalPopups popups = Add<UI_GoalPopups>(popupsGo);
-        Set(popups, "anim", Add<Animator>(popupsGo));
-        Set(popups, "chapterUpdateHierarchy", Child("ChapterUpdate", popupsGo.transform));
-        Set(popups, "chapterUpdateTitleLabel", Label("ChapterUpdateTitle", popupsGo.transform));
-        Set(popups, "newChapterHierarchy", Child("NewChapter", popupsGo.transform));
-        Set(popups, "newChapterTitleLabel", Label("NewChapterTitle", popupsGo.transform));
-        Set(popups, "newChapterDescriptionLabel", Label("NewChapterDescription", popupsGo.transform));
-        Set(UIMaster.instance, "goalPopups", popups);
-
-        GameObject completed = Panel(PanelID.GoalCompletedPopup);
-        UI_GoalCompletedPopup completedScript = Add<UI_GoalCompletedPopup>(completed);
-        foreach (string label in new[] { "titleLabel", "outroLabel", "rewardCoinsLabel", "rewardGemsLabel", "rewardXPLabel" })
-            Set(completedScript, label, Label(label, completed.transform));
-        Set(completedScript, "npcImage", Add<Image>(Child("NPC", completed.transform)));
-        Set(UIMaster.instance, "goalCompletedPopup", completedScript);
-
-        Set(UIMaster.MainMenu, "btnGoals", Button("Goals", UIMaster.MainMenu.transform));
     }
 
     /// <summary>The player level screen and the level-up popup, each listing items by level.</summary>
@@ -327,23 +187,6 @@ public static class EconomyScene
         return building;
     }
 
-    /// <summary>
-    /// Confirm buttons on the popups (the Base scene's have none), and the gems and cancel buttons
-    /// of the coins-or-gems popup.
-    /// </summary>
-    static void PopupButtons()
-    {
-        foreach (Popup popup in UIMaster.PopupManager.GetComponentsInChildren<Popup>(true))
-        {
-            Get<Popup.PopupButtonData>(popup, "confirmButton").button = Button("Confirm", popup.transform);
-            if (popup is PopupHouseLevelUp)
-            {
-                Get<Popup.PopupButtonData>(popup, "gemsButton").button = Button("Gems", popup.transform);
-                Get<Popup.PopupButtonData>(popup, "cancelButton").button = Button("Cancel", popup.transform);
-            }
-        }
-    }
-
     // ---- the player's taps ----
 
     /// <summary>The store button showing this catalog item on the current page, or null.</summary>
@@ -353,109 +196,11 @@ public static class EconomyScene
         return pages.GetRootsOnPage<UI_StoreButton>()?.FirstOrDefault(b => b.itemData != null && b.itemData.ItemId == _itemId);
     }
 
-    /// <summary>The popup showing now, or null.</summary>
-    public static Popup ShownPopup()
-    {
-        return UIMaster.PopupManager.GetComponentsInChildren<Popup>(true).FirstOrDefault(p => p.gameObject.activeSelf);
-    }
-
-    /// <summary>Taps a button (confirmButton, gemsButton, cancelButton) of the popup showing now.</summary>
-    public static void TapPopup(string _button = "confirmButton")
-    {
-        Popup popup = ShownPopup();
-        if (popup == null)
-            throw new InvalidOperationException("No popup is showing.");
-        Get<Popup.PopupButtonData>(popup, _button).button.onClick.Invoke();
-    }
-
-    /// <summary>The message row of the popup showing now.</summary>
-    public static LocIDs PopupMessage()
-    {
-        return (LocIDs)Get<UILocLabelBase>(ShownPopup(), "messageText").csvLineNo;
-    }
-
-    /// <summary>Types a birth year on the parental gate's keypad.</summary>
-    public static void EnterYear(int _year)
-    {
-        foreach (char digit in _year.ToString("0000"))
-            UIMaster.ParentalGate.OnDigitButtonPressed(digit - '0');
-    }
-
     /// <summary>Runs frames until the server's answer is in and the spinner is gone.</summary>
     public static void RunUntilIdle()
     {
         EngineHost.Step();
         EngineHost.RunUntil(() => !PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker), 5f);
         EngineHost.Step();
-    }
-
-    // ---- helpers ----
-
-    static void AddPopup<T>(Popup.PopupIDs _id) where T : Popup
-    {
-        GameObject go = Child("Popup" + _id, UIMaster.PopupManager.transform, false);
-        T popup = Add<T>(go);
-        popup.popupId = _id;
-        Set(popup, "titleText", Label("Title", go.transform));
-        Set(popup, "messageText", Label("Message", go.transform));
-    }
-
-    /// <summary>A screen under the canvas, off, known to PanelManager by its id.</summary>
-    static GameObject Panel(PanelID _id)
-    {
-        GameObject go = Child(_id.ToString(), UIMaster.CanvasRectTransform, false);
-        Add<Panel>(go).id = _id;
-        PanelManager manager = PanelManager.Instance;
-        if (manager.panels.Length <= (int)_id)
-            Array.Resize(ref manager.panels, (int)_id + 1);
-        manager.panels[(int)_id] = go.GetComponent<Panel>();
-        return go;
-    }
-
-    static T Add<T>(GameObject _go) where T : Component
-    {
-        return _go.AddComponent<T>();
-    }
-
-    static GameObject Child(string _name, Transform _parent, bool _active = true)
-    {
-        GameObject go = new GameObject(_name);
-        go.transform.SetParent(_parent, false);
-        go.SetActive(_active);
-        return go;
-    }
-
-    static SuperButton Button(string _name, Transform _parent)
-    {
-        return Add<SuperButton>(Child(_name, _parent));
-    }
-
-    static UILocLabelBase Label(string _name, Transform _parent)
-    {
-        GameObject go = Child(_name, _parent);
-        Add<Text>(go);
-        return Add<UILocLabelText>(go);
-    }
-
-    /// <summary>Sets a serialized field, private or inherited, as a scene file does.</summary>
-    public static void Set(object _target, string _field, object _value)
-    {
-        Field(_target, _field).SetValue(_target, _value);
-    }
-
-    public static T Get<T>(object _target, string _field)
-    {
-        return (T)Field(_target, _field).GetValue(_target);
-    }
-
-    static FieldInfo Field(object _target, string _field)
-    {
-        for (Type t = _target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f;
-        }
-        throw new MissingFieldException(_target.GetType().Name, _field);
     }
 }

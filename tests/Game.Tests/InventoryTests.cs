@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using PlayFab.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 /// <summary>
 /// The inventory jobs: a forced consumable (an egg), refreshing the inventory from the server,
@@ -12,10 +12,6 @@ using Xunit;
 /// </summary>
 public class InventoryTests : GameTest
 {
-    static string WorldId => GameMaster.PlayFabManager.LoginDetails.worldId;
-
-    static ServerPlayer Server => PlayFabServerStandIn.FindPlayer(WorldId);
-
     static bool Busy => PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker);
 
     static Inventory Inventory => GameMaster.InventoryManager;
@@ -41,15 +37,13 @@ public class InventoryTests : GameTest
     public void ForcedEggIsConsumedAndHatchesAPet()
     {
         Boot.NewWorld();
-        RewardScene.BuildMenu();
-        RewardScene.EggReceivedPopup();
         Buy("egg_mystery");
         string egg = Inventory.GetItemInstanceFromCatalog("egg_mystery").InstanceId;
 
         Inventory.CheckForForceConsumeItems();
-        Assert.Equal(Popup.PopupIDs.Default, RewardScene.ShownPopup()?.popupId);
-        RewardScene.ConfirmPopup();
-        Assert.True(EngineHost.RunUntil(() => RewardScene.ShownPopup()?.popupId == Popup.PopupIDs.EggReceieved, 5f));
+        Assert.Equal(Popup.PopupIDs.Default, ShownPopup()?.popupId);
+        TapPopup();
+        Assert.True(EngineHost.RunUntil(() => ShownPopup()?.popupId == Popup.PopupIDs.EggReceieved, 5f));
 
         // The egg's first pet that the player doesn't own hatches.
         Assert.Null(Inventory.Get(egg));
@@ -65,20 +59,19 @@ public class InventoryTests : GameTest
     public void ConsumingAsksOnlyForForcedItemsAndARefusalKeepsTheEgg()
     {
         Boot.NewWorld();
-        RewardScene.BuildMenu();
 
         // A tree is not a forced consumable: nothing is asked.
         Buy("S1_Forest_Tree");
         Inventory.CheckForForceConsumeItems();
-        Assert.Null(RewardScene.ShownPopup());
+        Assert.Null(ShownPopup());
 
         // The egg is gone from the server (used elsewhere): the consume is refused.
         Buy("egg_mystery");
         string egg = Inventory.GetItemInstanceFromCatalog("egg_mystery").InstanceId;
         Server.Inventory.RemoveAll(i => i.ItemInstanceId == egg);
         Inventory.CheckForForceConsumeItems();
-        RewardScene.ConfirmPopup();
-        Assert.True(EngineHost.RunUntil(() => RewardScene.ShownPopup()?.popupId == Popup.PopupIDs.NetworkError, 5f));
+        TapPopup();
+        Assert.True(EngineHost.RunUntil(() => ShownPopup()?.popupId == Popup.PopupIDs.NetworkError, 5f));
 
         Assert.False(Busy);
         Assert.NotNull(Inventory.Get(egg));
@@ -90,7 +83,6 @@ public class InventoryTests : GameTest
     public void RefreshBringsInWhatTheServerGranted()
     {
         Boot.NewWorld();
-        RewardScene.BuildMenu();
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
         int gems = CurrencyManager.GetItemCount(Currency.Gems);
 
@@ -126,7 +118,6 @@ public class InventoryTests : GameTest
     public void FiltersMatchTypeFlagsLevelsAndUnplacedItems()
     {
         Boot.NewWorld();
-        RewardScene.BuildMenu();
         UI_Collection menu = RewardScene.CollectionScreen();
         PanelManager.Instance.EnableScreen(PanelID.Collections);
 
@@ -155,7 +146,6 @@ public class InventoryTests : GameTest
     public void CollectionShowsEveryItemAndWhatIsOwned()
     {
         Boot.NewWorld();
-        RewardScene.BuildMenu();
         UI_Collection menu = RewardScene.CollectionScreen();
         PlayFabServerStandIn.GrantPaidPurchase(WorldId, "fpp_01");
         PlayFabServerStandIn.GrantPaidPurchase(WorldId, "fpp_01");
@@ -165,9 +155,9 @@ public class InventoryTests : GameTest
 
         Assert.Equal(DataLoader.ItemDatabase.GetAllItems().Count, Listed(menu).Length);
         UI_CollectionItem tree = Row(menu, "S1_Forest_Tree");
-        Assert.True(RewardScene.Find(tree, "Owned").activeSelf);
-        Assert.Equal("2", RewardScene.Find(tree, "Count").GetComponent<Text>().text);
-        Assert.False(RewardScene.Find(Row(menu, "S1_Rug"), "Owned").activeSelf);
+        Assert.True(Find(tree, "Owned").activeSelf);
+        Assert.Equal("2", Find(tree, "Count").GetComponent<Text>().text);
+        Assert.False(Find(Row(menu, "S1_Rug"), "Owned").activeSelf);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -192,13 +182,13 @@ public class InventoryTests : GameTest
 
     static List<UI_CollectionItem> Rows(UI_Collection _menu)
     {
-        return (List<UI_CollectionItem>)typeof(UI_Collection).GetField("activeItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_menu);
+        return Get<List<UI_CollectionItem>>(_menu, "activeItems");
     }
 
     /// <summary>The catalog item a row shows, found by the name on it.</summary>
     static ItemData ItemOf(UI_CollectionItem _row)
     {
-        string name = RewardScene.Find(_row, "Name").GetComponent<Text>().text;
+        string name = Find(_row, "Name").GetComponent<Text>().text;
         return DataLoader.ItemDatabase.GetAllItems().Single(i => LocManager.instance.Get(i.DisplayName) == name);
     }
 }

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
+using static BaseScene;
+using static Scene;
 
 /// <summary>
 /// What the minigames need around a booted game, built in code as the scenes would hold it: the
-/// minigame screens in the Base UI (common, per game, select, rewards, the egg popup), the effects
+/// minigame screens in the Base UI (common, per game, select), the effects
 /// the games emit, and the Minigames scene (a MinigameSpawner) with the four minigame prefabs it
 /// loads by path ("Minigames/..."). Call Setup after Boot.NewWorld.
 /// </summary>
@@ -17,33 +17,17 @@ public static class MinigameScene
     /// <summary>Where the dance floor, the garden and the egg stand, out of the Base cameras' view.</summary>
     static readonly Vector3 Stage = new Vector3(0f, 500f, 0f);
 
-    static Transform prefabs;
     static GameObject fruitCharacter, defaultCharacter, pet;
     static readonly List<MinigameFruit> fruits = new List<MinigameFruit>();
 
     public static void Setup()
     {
-        Transform canvas = UIMaster.instance.transform;
-        prefabs = Child("MinigamePrefabs", GameMaster.instance.transform, false).transform;
         fruits.Clear();
-
-        // What the Base UI holds beyond the boot path that the minigames reach: the UI camera (the
-        // currency flyouts start from it; disabled, it only does maths), the flyouts' destinations
-        // and award effects, the menu's buttons, the currency bar, the build menu, the goal popups.
-        Camera uiCamera = Add<Camera>(Child("UICamera", canvas));
-        uiCamera.enabled = false;
-        Set(UIMaster.instance, "uiCamera", uiCamera);
-        Flyouts(UIMaster.CurrencyFlyoutManager);
-        Fill(UIMaster.MainMenu, 0);
-        Screen<UICurrencyBar>(PanelID.Currency, "currencyBar", null);
         PanelManager.Instance.EnableScreen(PanelID.Currency);
-        Screen<UI_InvSelection>(PanelID.InventorySelection, "buildMenu", null);
-        UI_GoalPopups goalPopups = Add<UI_GoalPopups>(Child("GoalPopups", canvas, false));
-        Fill(goalPopups, 0);
-        Set(UIMaster.instance, "goalPopups", goalPopups);
 
-        // The minigame screens, the rewards screen and the egg popup.
+        // The minigame screens.
         UIMinigameRewardEntry entry = Prefab<UIMinigameRewardEntry>("RewardEntry");
+        Wire(entry);
         Add<RectTransform>(entry.gameObject);
         Screen<UIMinigameCommon>(PanelID.MinigameBase, "minigameCommon", c =>
         {
@@ -51,7 +35,7 @@ public static class MinigameScene
             UI_CurrencyFlyoutManager flyouts = Add<UI_CurrencyFlyoutManager>(Child("Flyouts", c.transform));
             foreach (string pfx in new[] { "coinAwardPFXPrefab", "gemAwardPFXPrefab", "xpAwardPFXPrefab" })
                 Set(flyouts, pfx, Particles(pfx));
-            Fill(flyouts, 0);
+            Wire(flyouts);
             Set(c, "minigameFlyoutManager", flyouts);
             Set(c, "rewardEntryPrefab", entry);
             Set(c, "shiftBarProgressWeight", AnimationCurve.Linear(0f, 0f, 1f, 1f));
@@ -65,20 +49,9 @@ public static class MinigameScene
         Screen<UIMinigameEggSitting>(PanelID.MinigameEggSitting, "minigameEggSitting", null);
         Screen<UIMinigameHatching>(PanelID.MinigameHatching, "minigameHatching", null);
         Screen<UI_MinigameSelect>(PanelID.MiniGameSelect, null, null);
-        UIRewardCard card = Prefab<UIRewardCard>("RewardCard");
-        Screen<UIRewards>(PanelID.Rewards, "rewardScreen", r =>
-        {
-            Set(r, "rewardCardPrefab", card);
-            Set(r, "rewardCardContainer2", Child("Container2", Child("Row2", r.transform).transform).transform);
-            Set(r, "maxRewardCardPerRow", 4);
-        });
-        Popup egg = Add<Popup>(Child("PopupEggReceieved", UIMaster.PopupManager.transform, false));
-        egg.popupId = Popup.PopupIDs.EggReceieved;
-        Fill(egg, 1);
-        Set(egg, "confirmButton", new Popup.PopupButtonData { button = Add<SuperButton>(Child("Confirm", egg.transform)) });
 
         // Effects the games emit: the points flyout, the fruit auras and the reward chest.
-        GameObject score = Child("ScoreFlyout", prefabs);
+        GameObject score = Child("ScoreFlyout", Prefabs);
         Add<RectTransform>(score);
         Add<Animator>(score);
         Add<TextMeshProUGUI>(Child("Label", score.transform));
@@ -90,13 +63,13 @@ public static class MinigameScene
         Set(fx, "pools", pools);
         fxObject.SetActive(true);
         foreach (GlobalResourcesDatabase.NutritionData nutrition in DataLoader.GlobalResources.nutritionData)
-            nutrition.auraFX = Child("Aura", prefabs);
-        GameObject chest = Child("Chest", prefabs);
+            nutrition.auraFX = Child("Aura", Prefabs);
+        GameObject chest = Child("Chest", Prefabs);
         Set(Add<AnimationEventRelay>(chest), "eventRelays", new UnityEvent[] { new UnityEvent() });
         DataLoader.GlobalResources.GetChestData(ChestTypes.Pink).openAnim = chest;
 
         // Prefabs the minigames instantiate.
-        defaultCharacter = Character("DefaultCharacter", prefabs);
+        defaultCharacter = Character("DefaultCharacter", Prefabs);
         fruitCharacter = FruitCharacter();
         pet = Pet();
         foreach (MinigameFruit.FruitIDs id in Enum.GetValues(typeof(MinigameFruit.FruitIDs)))
@@ -195,7 +168,7 @@ public static class MinigameScene
 
     static GameObject FruitCharacter()
     {
-        GameObject go = Child("FruitCharacter", prefabs);
+        GameObject go = Child("FruitCharacter", Prefabs);
         FruitCatchingCharacter character = Add<FruitCatchingCharacter>(go);
         BoxCollider2D mouth = Add<BoxCollider2D>(go);
         mouth.isTrigger = true;
@@ -203,13 +176,13 @@ public static class MinigameScene
         Set(character, "targetCollider", mouth);
         Set(character, "maxSpeed", 0.5f);
         Set(character, "defultCharacter", defaultCharacter.GetComponent<CharacterArt>());
-        Fill(character, 1);
+        Wire(character, 1);
         return go;
     }
 
     static MinigameFruit Fruit(MinigameFruit.FruitIDs id)
     {
-        GameObject go = Child("Fruit_" + id, prefabs);
+        GameObject go = Child("Fruit_" + id, Prefabs);
         MinigameFruit fruit = Add<MinigameFruit>(go);
         bool bad = id == MinigameFruit.FruitIDs.Apple_Rotten || id == MinigameFruit.FruitIDs.Rotten_Pumpkin;
         Set(fruit, "nutritionType", bad ? MinigameFruit.NutritionTypes.Bad : MinigameFruit.NutritionTypes.Good);
@@ -219,7 +192,7 @@ public static class MinigameScene
         Add<Rigidbody2D>(body);
         Add<BoxCollider2D>(body);
         Set(fruit, "tranShadowImg", Add<SpriteRenderer>(Child("Shadow", go.transform)).transform);
-        Fill(fruit, 0);
+        Wire(fruit);
         return fruit;
     }
 
@@ -246,7 +219,7 @@ public static class MinigameScene
 
     static GameObject Pet()
     {
-        GameObject go = Child("Pet", prefabs);
+        GameObject go = Child("Pet", Prefabs);
         Add<BoxCollider>(go).size = new Vector3(0.5f, 0.5f, 0.5f);
         EggSittingHatchimal hatchimal = Add<EggSittingHatchimal>(go);
         Set(hatchimal, "myCharacter", Character("Art", go.transform).GetComponent<CharacterArt>());
@@ -256,7 +229,7 @@ public static class MinigameScene
         Set(hatchimal, "emotionDeltaDown", 0.05f);
         foreach (string sprite in new[] { "spriteHappy", "spriteNormal", "spriteSad", "spriteSwing", "spritePool", "spriteBed", "spriteTree" })
             Set(hatchimal, sprite, Resources.Load<Sprite>("Sprites/EggSitting_" + sprite));
-        Fill(hatchimal, 0);
+        Wire(hatchimal);
         return go;
     }
 
@@ -293,24 +266,15 @@ public static class MinigameScene
         Set(egg, "partySuppliesRarityGradients", new[] { new Gradient(), new Gradient(), new Gradient() });
         Set(egg, "tapSuccessPFXPrefab", Particles("TapSuccessPFX"));
         Set(egg, "tapPFXPrefab", Particles("TapPFX"));
-        Fill(egg, 0);
+        Wire(egg);
         Set(game, "egg", egg);
-        Fill(game, 0);
+        Wire(game);
         return game.gameObject;
-    }
-
-    /// <summary>The Base currency flyouts' destinations and award effects, which the boot path leaves out.</summary>
-    static void Flyouts(UI_CurrencyFlyoutManager flyouts)
-    {
-        Fill(flyouts, 0);
-        foreach (string pfx in new[] { "coinAwardPFX", "gemAwardPFX", "xpAwardPFX" })
-            if (!Get<ParticleSystem>(flyouts, pfx))
-                Set(flyouts, pfx, Add<ParticleSystem>(Child(pfx, flyouts.transform)));
     }
 
     static GameObject Particles(string name)
     {
-        GameObject go = Child(name, prefabs);
+        GameObject go = Child(name, Prefabs);
         Add<ParticleSystem>(go);
         return go;
     }
@@ -342,97 +306,12 @@ public static class MinigameScene
     /// <summary>A screen of the Base UI: a Panel with its script, off, known to PanelManager and UIMaster.</summary>
     static T Screen<T>(PanelID id, string uiMasterField, Action<T> setup) where T : MonoBehaviour
     {
-        GameObject go = Child(id.ToString(), UIMaster.instance.transform, false);
-        Add<Panel>(go).id = id;
-        T screen = Add<T>(go);
+        T screen = Add<T>(Panel(id));
         setup?.Invoke(screen);
-        Fill(screen, 1);
-        Panel[] panels = PanelManager.Instance.panels;
-        if (panels.Length <= (int)id)
-            Array.Resize(ref panels, (int)id + 1);
-        panels[(int)id] = go.GetComponent<Panel>();
-        PanelManager.Instance.panels = panels;
+        Wire(screen, 1);
         if (uiMasterField != null)
             Set(UIMaster.instance, uiMasterField, screen);
         return screen;
-    }
-
-    static T Prefab<T>(string name) where T : MonoBehaviour
-    {
-        T prefab = Add<T>(Child(name, prefabs));
-        Fill(prefab, 0);
-        return prefab;
-    }
-
-    /// <summary>
-    /// Gives each serialized object reference still empty its own child object (a label, a button,
-    /// an animator...), as the scene's hierarchy would; depth goes on into the scripts made.
-    /// </summary>
-    static void Fill(MonoBehaviour target, int depth)
-    {
-        // Only the game's own scripts' fields (the engine's UI classes keep theirs).
-        for (Type t = target.GetType(); t.Namespace == null; t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsNotSerialized)
-                    continue;
-                if (f.GetValue(target) is UnityEngine.Object current && current)
-                    continue;
-                Type type = f.FieldType == typeof(UILocLabelBase) ? typeof(UILocLabelText)
-                    : f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType;
-                if (type == typeof(GameObject))
-                    f.SetValue(target, Child(f.Name, target.transform));
-                else if (type == typeof(Transform))
-                    f.SetValue(target, Child(f.Name, target.transform).transform);
-                else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Camera))
-                {
-                    GameObject go = Child(f.Name, target.transform);
-                    if (type == typeof(UILocLabelText))
-                        Add<Text>(go);
-                    Component c = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
-                    f.SetValue(target, c);
-                    if (depth > 0 && c is MonoBehaviour mb && mb.GetType().Namespace == null)
-                        Fill(mb, depth - 1);
-                }
-            }
-        }
-    }
-
-    public static T Add<T>(GameObject go) where T : Component
-    {
-        return go.AddComponent<T>();
-    }
-
-    public static GameObject Child(string name, Transform parent, bool active = true)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(active);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    /// <summary>Sets a serialized field, private or inherited, as a scene file does.</summary>
-    public static void Set(object target, string field, object value)
-    {
-        Field(target, field).SetValue(target, value);
-    }
-
-    /// <summary>Reads a field the screen shows or the game keeps, private or inherited.</summary>
-    public static T Get<T>(object target, string field)
-    {
-        return (T)Field(target, field).GetValue(target);
-    }
-
-    static FieldInfo Field(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f;
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     // ---- the player's side ----

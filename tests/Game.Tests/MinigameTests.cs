@@ -3,6 +3,7 @@ using System.Linq;
 using PlayFab.Server;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 /// <summary>The minigame jobs (choose, play, the four games, rewards), through a booted game.</summary>
 public class MinigameTests : GameTest
@@ -76,7 +77,7 @@ public class MinigameTests : GameTest
 
     static void PlayTune(MinigameDanceParty game, IEnumerable<int> tune)
     {
-        DancePartyNote[] notes = MinigameScene.Get<DancePartyNote[]>(game, "notes");
+        DancePartyNote[] notes = Get<DancePartyNote[]>(game, "notes");
         foreach (int note in tune.ToList())
             MinigameScene.Tap(notes[note].transform.position);
     }
@@ -95,7 +96,7 @@ public class MinigameTests : GameTest
         Assert.True(EngineHost.RunUntil(() => game.RoundState == MinigameBase.MinigameState.InProgress, 10f));
     }
 
-    static List<int> Tune(MinigameDanceParty game) => MinigameScene.Get<List<int>>(game, "noteSounds");
+    static List<int> Tune(MinigameDanceParty game) => Get<List<int>>(game, "noteSounds");
 
     [Fact]
     public void DancePartyRepeatingTheTuneWinsTheRound()
@@ -109,7 +110,7 @@ public class MinigameTests : GameTest
 
         Assert.Equal(1, game.Round);
         Assert.Equal(1, game.RoundsWon);
-        Assert.Equal(30, MinigameScene.Get<int>(game, "score"));
+        Assert.Equal(30, Get<int>(game, "score"));
         Assert.Equal(played, tune.Take(3));
         Assert.Equal(4, tune.Count);
         YourTurn(game);
@@ -121,7 +122,7 @@ public class MinigameTests : GameTest
     public void DancePartyWrongNotesCostLivesUntilTheGameEnds()
     {
         MinigameDanceParty game = StartDanceParty();
-        DancePartyNote[] notes = MinigameScene.Get<DancePartyNote[]>(game, "notes");
+        DancePartyNote[] notes = Get<DancePartyNote[]>(game, "notes");
 
         for (int lives = 2; lives >= 0; lives--)
         {
@@ -154,7 +155,7 @@ public class MinigameTests : GameTest
         return game;
     }
 
-    static FruitCatchingCharacter Catcher(MinigameFruitCatching game) => MinigameScene.Get<FruitCatchingCharacter>(game, "playerCharacter");
+    static FruitCatchingCharacter Catcher(MinigameFruitCatching game) => Get<FruitCatchingCharacter>(game, "playerCharacter");
 
     /// <summary>Drops a fruit from five units above the character's mouth and lets it fall.</summary>
     static void Drop(MinigameFruitCatching game, MinigameFruit.FruitIDs fruit)
@@ -175,7 +176,7 @@ public class MinigameTests : GameTest
         Assert.Equal(game.MaxX, character.transform.position.x, 3);
 
         Drop(game, MinigameFruit.FruitIDs.Apple);
-        Assert.Equal(10, MinigameScene.Get<int>(game, "score"));
+        Assert.Equal(10, Get<int>(game, "score"));
         Drop(game, MinigameFruit.FruitIDs.Apple_Rotten);
         Assert.Equal(2, game.Lives);
         Assert.Equal(0, Debug.ErrorCount);
@@ -188,13 +189,13 @@ public class MinigameTests : GameTest
 
         Drop(game, MinigameFruit.FruitIDs.Apple);
         Drop(game, MinigameFruit.FruitIDs.Gold_Apple);
-        Assert.Equal(10 + 2 * 10, MinigameScene.Get<int>(game, "score"));
-        Assert.Equal(1, MinigameScene.Get<int>(game, "goldFruitsCaught"));
+        Assert.Equal(10 + 2 * 10, Get<int>(game, "score"));
+        Assert.Equal(1, Get<int>(game, "goldFruitsCaught"));
 
         game.SpawnFruit(MinigameFruit.FruitIDs.Apple, new Vector3(game.MinX, 0f, 0f));
         EngineHost.Run(1.5f);
         Drop(game, MinigameFruit.FruitIDs.Apple);
-        Assert.Equal(30 + 10, MinigameScene.Get<int>(game, "score"));
+        Assert.Equal(30 + 10, Get<int>(game, "score"));
         Assert.Equal(3, game.Lives);
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -220,7 +221,7 @@ public class MinigameTests : GameTest
     {
         MinigameFruitCatching game = StartFruitCatching();
         FruitCatchingKitList kits = DataLoader.FruitCatchingKitList;
-        FruitCatchingKit Kit() => MinigameScene.Get<FruitCatchingKit>(game, "currentFruitKit");
+        FruitCatchingKit Kit() => Get<FruitCatchingKit>(game, "currentFruitKit");
         Assert.Same(kits.GetRandomKit(FruitCatchingKitList.FruitKitType.Easy), Kit());
 
         game.SetScore(400);
@@ -243,7 +244,7 @@ public class MinigameTests : GameTest
         return game;
     }
 
-    static EggSittingLocator[] Spots(MinigameEggSitting game) => MinigameScene.Get<EggSittingLocator[]>(game, "locators");
+    static EggSittingLocator[] Spots(MinigameEggSitting game) => Get<EggSittingLocator[]>(game, "locators");
 
     /// <summary>Drags the pet (by touch, through the game's camera) onto a spot.</summary>
     static void Drag(EggSittingHatchimal pet, Vector3 to)
@@ -256,10 +257,10 @@ public class MinigameTests : GameTest
     /// <summary>The activity the pet's icon asks for.</summary>
     static MinigameEggSitting.ActivityType Wish(EggSittingHatchimal pet)
     {
-        Sprite icon = MinigameScene.Get<SpriteRenderer>(pet, "iconActivity").sprite;
+        Sprite icon = Get<SpriteRenderer>(pet, "iconActivity").sprite;
         foreach (MinigameEggSitting.ActivityType activity in new[] { MinigameEggSitting.ActivityType.Swing, MinigameEggSitting.ActivityType.Pool,
             MinigameEggSitting.ActivityType.Bed, MinigameEggSitting.ActivityType.Tree })
-            if (icon == MinigameScene.Get<Sprite>(pet, "sprite" + activity))
+            if (icon == Get<Sprite>(pet, "sprite" + activity))
                 return activity;
         return MinigameEggSitting.ActivityType.None;
     }
@@ -282,7 +283,7 @@ public class MinigameTests : GameTest
 
         Assert.False(pet);
         Assert.True(spots.Last().IsFree);
-        Assert.Equal(2, MinigameScene.Get<int>(game, "score"));
+        Assert.Equal(2, Get<int>(game, "score"));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -356,7 +357,7 @@ public class MinigameTests : GameTest
             && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f));
         MinigameHatching game = (MinigameHatching)MinigameManager.CurrentMinigameBase;
         EngineHost.Run(0.5f);
-        MinigameScene.Get<EggHatchingArt>(game, "egg").IntroAnimComplete();
+        Get<EggHatchingArt>(game, "egg").IntroAnimComplete();
         Assert.Equal(MinigameBase.MinigameState.InProgress, game.RoundState);
         return game;
     }
@@ -365,7 +366,7 @@ public class MinigameTests : GameTest
     static void PlayStage(MinigameHatching game)
     {
         MinigameHatching.States stage = game.CurrentState;
-        EggHatchingArt egg = MinigameScene.Get<EggHatchingArt>(game, "egg");
+        EggHatchingArt egg = Get<EggHatchingArt>(game, "egg");
         if (stage == MinigameHatching.States.Rubbing)
         {
             Vector3 centre = GameMaster.ActiveCamera.WorldToScreenPoint(egg.mainCollider.transform.position);
@@ -379,7 +380,7 @@ public class MinigameTests : GameTest
         else if (stage == MinigameHatching.States.Tapping)
         {
             foreach (string row in new[] { "tapCollidersTop", "tapCollidersMiddle", "tapCollidersBottom" })
-                MinigameScene.Tap(MinigameScene.Get<Collider[]>(egg, row)[0].transform.position);
+                MinigameScene.Tap(Get<Collider[]>(egg, row)[0].transform.position);
         }
         else
         {
@@ -397,9 +398,8 @@ public class MinigameTests : GameTest
     [Fact]
     public void HatchingAnEggThroughItsThreeStages()
     {
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
         RewardResult reward = ReceiveEgg();
-        Assert.NotNull(PlayFabServerStandIn.FindPlayer(worldId).Misc.pendingHatchData);
+        Assert.NotNull(Server.Misc.pendingHatchData);
         MinigameHatching game = OpenEgg();
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
 
@@ -412,12 +412,12 @@ public class MinigameTests : GameTest
         Assert.True(EngineHost.RunUntil(() => MinigameManager.CurrentState == MinigameStates.EOR, 2f));
         EngineHost.Run(0.5f);
         Assert.Null(PlayerDataManager.HatchPlayerData.miscData.pendingHatchData);
-        Assert.Null(PlayFabServerStandIn.FindPlayer(worldId).Misc.pendingHatchData);
+        Assert.Null(Server.Misc.pendingHatchData);
         Assert.Equal(reward.items[0].ItemId, game.UnlockedCharacter.ItemId);
         Assert.True(GameMaster.InventoryManager.GetDefaultOwnedCount(game.UnlockedCharacter.ItemId_Hash) > 0);
 
         // Next, then the rewards (a chest, opened by its animation), claimed: back to the world.
-        SuperButton next = MinigameScene.Get<SuperButton>(UIMaster.MinigameHatching, "nextButton");
+        SuperButton next = Get<SuperButton>(UIMaster.MinigameHatching, "nextButton");
         Assert.True(EngineHost.RunUntil(() => next.gameObject.activeSelf, 5f));
         UIMaster.MinigameHatching.HatchingRewards();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
@@ -471,8 +471,8 @@ public class MinigameTests : GameTest
                 PlayStage(game);
                 Assert.True(EngineHost.RunUntil(() => game.CurrentState == MinigameHatching.States.Tapping, 2f));
             }
-            EggHatchingArt egg = MinigameScene.Get<EggHatchingArt>(game, "egg");
-            Vector3 Point(string row) => MinigameScene.Get<Collider[]>(egg, row)[0].transform.position;
+            EggHatchingArt egg = Get<EggHatchingArt>(game, "egg");
+            Vector3 Point(string row) => Get<Collider[]>(egg, row)[0].transform.position;
 
             for (int tap = 0; tap < 3; tap++)
                 MinigameScene.Tap(Point("tapCollidersTop"));
@@ -495,7 +495,7 @@ public class MinigameTests : GameTest
     {
         UIMaster.MinigameCommon.Quit();
         Assert.True(EngineHost.RunUntil(() => MinigameManager.CurrentState == MinigameStates.EOR, 5f));
-        GameObject next = MinigameScene.Get<GameObject>(UIMaster.MinigameCommon, "eorNextButton");
+        GameObject next = Get<GameObject>(UIMaster.MinigameCommon, "eorNextButton");
         for (int presses = 0; presses < 2; presses++)
         {
             Assert.True(EngineHost.RunUntil(() => next.activeSelf, 10f), "no Next button");
@@ -507,7 +507,6 @@ public class MinigameTests : GameTest
     [Fact]
     public void MinigameRewardsAreRolledShownAndAdded()
     {
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
         MinigameDanceParty game = StartDanceParty();
         PlayTune(game, Tune(game));
@@ -518,7 +517,7 @@ public class MinigameTests : GameTest
         Assert.Equal(3, MinigameManager.EORData.genericReward.coins);
         Assert.Equal(coins + 3, CurrencyManager.GetItemCount(Currency.Coins));
         Assert.Equal(30, PlayerDataManager.HatchPlayerData.playerPrefs.highscores[MinigameTypes.DanceParty]);
-        ServerPlayer player = PlayFabServerStandIn.FindPlayer(worldId);
+        ServerPlayer player = Server;
         Assert.Equal(coins + 3, player.VirtualCurrency["CO"]);
         Assert.Equal(30, player.Statistics["Minigame1XP"]);
         Assert.Contains("\"DanceParty\":30", player.UserData["PlayerPrefs"].Replace(" ", ""));
@@ -529,20 +528,19 @@ public class MinigameTests : GameTest
     [Fact]
     public void MinigameLevelUpGivesTheLevelsReward()
     {
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
         MinigameDanceParty game = StartDanceParty();
         PlayTune(game, Tune(game));
         YourTurn(game);
         PlayTune(game, Tune(game));
-        Assert.Equal(70, MinigameScene.Get<int>(game, "score"));
+        Assert.Equal(70, Get<int>(game, "score"));
 
         QuitAndCollect();
 
         // 70 XP completes level 0 (50 XP, reward Coins_Small: 100 coins) and leaves 20; the score gives 7 coins.
         Assert.Single(MinigameManager.EORData.levelUpRewards);
         Assert.Equal(coins + 107, CurrencyManager.GetItemCount(Currency.Coins));
-        ServerPlayer player = PlayFabServerStandIn.FindPlayer(worldId);
+        ServerPlayer player = Server;
         Assert.Equal(coins + 107, player.VirtualCurrency["CO"]);
         Assert.Equal(1, player.Statistics["Minigame1Level"]);
         Assert.Equal(20, player.Statistics["Minigame1XP"]);
@@ -559,7 +557,7 @@ public class MinigameTests : GameTest
         UIMaster.MinigameCommon.Quit();
 
         Assert.Equal(100, PlayerDataManager.HatchPlayerData.playerPrefs.highscores[MinigameTypes.DanceParty]);
-        Assert.Equal("100", MinigameScene.Get<UnityEngine.UI.Text>(UIMaster.MinigameCommon, "txtHighscore").text);
+        Assert.Equal("100", Get<UnityEngine.UI.Text>(UIMaster.MinigameCommon, "txtHighscore").text);
         Assert.Equal(0, Debug.ErrorCount);
     }
 }

@@ -1,13 +1,14 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Zoo;
+using static BaseScene;
+using static Scene;
 
 /// <summary>
 /// What the presentation tests need beyond the Base scene, built as the scenes hold it: the world
 /// camera rig (PinchZoom) and the fingers that drive it, a house's room with its pet and the
-/// customise screen that dresses it, the 3D coin flyouts and the effect pools.
+/// customise screen that dresses it, and the effect pools.
 /// </summary>
 public static class PresentationScene
 {
@@ -18,20 +19,11 @@ public static class PresentationScene
     /// root (pan and yaw), a tilt pivot, the zoom along the pivot's z, the shake offset and the
     /// camera 50 units behind the pivot looking at it, so a larger zoom is closer. Outdoors the
     /// camera sees in perspective; indoors it is orthographic. Pan limits ±10, zoom 12..30 from
-    /// 20, yaw -60..-20 from -40. The build menu it asks about sits closed beside it.
+    /// 20, yaw -60..-20 from -40.
     /// </summary>
     public static PinchZoom CameraRig(bool _orthographic = false, Transform _parent = null)
     {
-        if (UIMaster.InvSelection == null)
-        {
-            GameObject buildMenu = Child("BuildMenu", UIMaster.CanvasRectTransform);
-            buildMenu.SetActive(false);
-            Set(UIMaster.instance, "buildMenu", buildMenu.AddComponent<UI_InvSelection>());
-        }
-
-        GameObject rig = new GameObject("PinchZoom");
-        rig.SetActive(false);
-        rig.transform.SetParent(_parent, false);
+        GameObject rig = Child("PinchZoom", _parent, false);
         PinchZoom pinch = rig.AddComponent<PinchZoom>();
         Transform tilt = Child("Tilt", rig.transform).transform;
         Transform zoom = Child("Zoom", tilt).transform;
@@ -95,12 +87,11 @@ public static class PresentationScene
     /// <summary>
     /// Enters the room of house _houseId (level 1) with the pet living there, as the house's
     /// popup does: the Interior scene with the room, its camera and the accessory room, the pet
-    /// prefabs dressable (a locator a clothing type), the customise screen and the main menu's
-    /// buttons. Runs until the pet stands in the room.
+    /// prefabs dressable (a locator a clothing type) and the customise screen. Runs until the pet
+    /// stands in the room.
     /// </summary>
     public static PlacementManagerIndoor EnterRoom(int _houseId, InventoryItem_Hatchimal _pet)
     {
-        MainMenuButtons();
         CustomiseScreen();
         PetPrefabs();
         EngineHost.RegisterScene("Interior", BuildRoom);
@@ -200,39 +191,12 @@ public static class PresentationScene
         }
         Set(customise, "tabs", tabs);
 
-        GameObject pagesGo = Child("Pages", panel.transform);
-        UI_ScrollPages pages = pagesGo.AddComponent<UI_ScrollPages>();
         UI_AccessoryButton button = Child("AccessoryButton", Prefabs).AddComponent<UI_AccessoryButton>();
         Set(button, "icon", button.gameObject.AddComponent<Image>());
         Set(button, "selectedHierarchy", Child("Selected", button.transform));
-        Set(pages, "buttonPrefab", button.gameObject);
-        Set(pages, "buttonParent", Child("Buttons", pagesGo.transform).transform);
-        Set(pages, "buttonContainerController", pagesGo.AddComponent<UI_InvButtonCntr>());
-        Set(pages, "prevPageButton", Child("Prev", pagesGo.transform).AddComponent<Button>());
-        Set(pages, "nextPageButton", Child("Next", pagesGo.transform).AddComponent<Button>());
-        Set(pages, "paginatorContainer", Child("Dots", pagesGo.transform).transform);
-        UI_PageButton dot = Child("Dot", Prefabs).AddComponent<UI_PageButton>();
-        Set(dot, "currentRoot", Child("Current", dot.transform));
-        Set(dot, "notCurrentRoot", Child("NotCurrent", dot.transform));
-        Set(pages, "paginatorDotPrefab", dot);
-        Set(customise, "pages", pages);
+        Set(customise, "pages", Pages(button.gameObject, panel.transform));
 
         Set(UIMaster.instance, "customiseScreen", customise);
-    }
-
-    /// <summary>The main menu's buttons and the currency bar's, which the Base scene leaves out.</summary>
-    static void MainMenuButtons()
-    {
-        foreach (FieldInfo f in typeof(UI_MainMenu).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-            if (f.FieldType == typeof(SuperButton) && f.GetValue(UIMaster.MainMenu) == null)
-                f.SetValue(UIMaster.MainMenu, Child(f.Name, UIMaster.MainMenu.transform).AddComponent<SuperButton>());
-        GameObject barGo = Child("CurrencyBar", UIMaster.CanvasRectTransform);
-        barGo.SetActive(false);
-        UICurrencyBar bar = barGo.AddComponent<UICurrencyBar>();
-        foreach (FieldInfo f in typeof(UICurrencyBar).GetFields(BindingFlags.Instance | BindingFlags.Public))
-            if (f.FieldType == typeof(SuperButton))
-                f.SetValue(bar, Child(f.Name, barGo.transform).AddComponent<SuperButton>());
-        Set(UIMaster.instance, "currencyBar", bar);
     }
 
     /// <summary>The customise screen's tab of a clothing type.</summary>
@@ -255,28 +219,6 @@ public static class PresentationScene
 
     // ---- flyouts and effects ----
 
-    /// <summary>
-    /// The 3D coin flyout prefab of Flyout3DManager (a coin with a collider on the flyout layer),
-    /// and what the currency flyouts it hands on to need beyond the Base scene: the UI camera, the
-    /// currency bar's icons they fly to and the award effects.
-    /// </summary>
-    public static void Flyouts()
-    {
-        GameObject coin = Child("CoinFlyout3D", Prefabs);
-        coin.layer = 16;
-        coin.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-        Set(GameMaster.Flyout3DManager, "flyoutPrefabs", new[] { coin.AddComponent<Flyout3D>() });
-
-        Transform canvas = UIMaster.CanvasRectTransform;
-        UI_CurrencyFlyoutManager flyouts = UIMaster.CurrencyFlyoutManager;
-        Set(UIMaster.instance, "uiCamera", Child("UICamera", canvas).AddComponent<Camera>());
-        foreach (string type in new[] { "Coin", "Gem", "XP" })
-        {
-            Set(flyouts, "flyout" + type + "Destination", Child(type + "Icon", canvas).transform);
-            Set(flyouts, type.ToLowerInvariant() + "AwardPFX", Child(type + "AwardPFX", flyouts.transform).AddComponent<ParticleSystem>());
-        }
-    }
-
     /// <summary>The 3D flyouts waiting in the world.</summary>
     public static Flyout3D[] ActiveFlyouts()
     {
@@ -297,63 +239,5 @@ public static class PresentationScene
         Set(fx, "pools", pools);
         go.SetActive(true);
         EngineHost.Step();
-    }
-
-    // ---- helpers ----
-
-    /// <summary>A screen of the canvas, off, known to PanelManager.</summary>
-    static GameObject Panel(PanelID _id)
-    {
-        GameObject go = Child(_id.ToString(), UIMaster.CanvasRectTransform);
-        go.SetActive(false);
-        go.AddComponent<Panel>().id = _id;
-        PanelManager panels = PanelManager.Instance;
-        if (panels.panels.Length <= (int)_id)
-            Array.Resize(ref panels.panels, (int)_id + 1);
-        panels.panels[(int)_id] = go.GetComponent<Panel>();
-        return go;
-    }
-
-    static Transform prefabs;
-
-    /// <summary>
-    /// An inactive holder in the Base scene, so that prefabs made here never run and outlive the
-    /// scenes, as assets.
-    /// </summary>
-    static Transform Prefabs
-    {
-        get
-        {
-            if (!prefabs)
-            {
-                prefabs = new GameObject("PresentationPrefabs").transform;
-                prefabs.gameObject.SetActive(false);
-                if (GameMaster.instance != null)
-                    prefabs.SetParent(GameMaster.instance.transform, false);
-            }
-            return prefabs;
-        }
-    }
-
-    static GameObject Child(string _name, Transform _parent)
-    {
-        GameObject go = new GameObject(_name);
-        go.transform.SetParent(_parent, false);
-        return go;
-    }
-
-    /// <summary>Sets a serialized field, private or inherited, as a scene file does.</summary>
-    public static void Set(object _target, string _field, object _value)
-    {
-        for (Type t = _target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(_target, _value);
-                return;
-            }
-        }
-        throw new MissingFieldException(_target.GetType().Name, _field);
     }
 }

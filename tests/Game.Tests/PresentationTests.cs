@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using PlayFab.Server;
 using UnityEngine;
 using Xunit;
 using Zoo;
+using static Scene;
 
 /// <summary>
 /// The presentation jobs: dressing a pet, the world camera, item icons, 3D flyouts, effects and
@@ -19,30 +19,17 @@ public class PresentationTests : GameTest
     /// <summary>The camera's turn about the vertical, -180..180.</summary>
     static float Yaw(PinchZoom _cam) => _cam.transform.localEulerAngles.y > 180f ? _cam.transform.localEulerAngles.y - 360f : _cam.transform.localEulerAngles.y;
 
-    static string WorldId => GameMaster.PlayFabManager.LoginDetails.worldId;
-
     /// <summary>Items given on the server (as a paid purchase would), then the inventory refreshed.</summary>
     static List<InventoryItem> Own(params string[] _itemIds)
     {
-        foreach (string id in _itemIds)
-            PlayFabServerStandIn.GrantPaidPurchase(WorldId, id);
-        GameMaster.InventoryManager.RefreshInventory();
-        InventoryItem item = null;
-        Assert.True(EngineHost.RunUntil(() => GameMaster.InventoryManager.FindItemWithDefaultID(_itemIds[_itemIds.Length - 1], out item), 5f));
+        Give(_itemIds);
         return new List<string>(_itemIds).ConvertAll(id => { GameMaster.InventoryManager.FindItemWithDefaultID(id, out InventoryItem found); return found; });
-    }
-
-    static void Push()
-    {
-        bool pushed = false;
-        GameMaster.PlayFabManager.PushAllEvents(r => pushed = true);
-        Assert.True(EngineHost.RunUntil(() => pushed, 5f));
     }
 
     /// <summary>The pet's clothing slots as the server holds them: hat, accessory, dress, shirt, pants, held.</summary>
     static string ServerClothes(InventoryItem _pet)
     {
-        Dictionary<string, string> data = PlayFabServerStandIn.FindPlayer(WorldId).Inventory.Find(i => i.ItemInstanceId == _pet.InstanceId).CustomData;
+        Dictionary<string, string> data = Server.Inventory.Find(i => i.ItemInstanceId == _pet.InstanceId).CustomData;
         return data != null && data.ContainsKey("hatAccDress") ? data["hatAccDress"] + "|" + data["shirtPantHeld"] : "|||||";
     }
 
@@ -82,7 +69,7 @@ public class PresentationTests : GameTest
         Assert.True(room.AssignedHatchimal.gameObject.activeSelf);
         Assert.Equal("S1_Garden_Hat", room.AssignedHatchimal.CharacterAccessories.GetAppliedItem(ClothingTypes.Hat).ItemId);
         Assert.Equal(0, owned[1].AmountUnplaced);
-        Push();
+        Sync();
         Assert.Equal(owned[1].InstanceId + "|||||", ServerClothes(owned[0]));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -96,12 +83,12 @@ public class PresentationTests : GameTest
 
         Dress(ClothingTypes.Shirt, "S1_Forest_Shirt");
         Dress(ClothingTypes.Dress, "S1_Forest_Dress");
-        Push();
+        Sync();
         Assert.Equal("||" + owned[2].InstanceId + "|||", ServerClothes(owned[0]));
         Assert.Equal(1, owned[1].AmountUnplaced);
 
         Dress(ClothingTypes.Dress, null);
-        Push();
+        Sync();
         Assert.Equal("|||||", ServerClothes(owned[0]));
         Assert.Equal(1, owned[2].AmountUnplaced);
         Assert.Equal(0, Debug.ErrorCount);
@@ -119,7 +106,7 @@ public class PresentationTests : GameTest
 
         Assert.Null(room.AssignedHatchimal.CharacterAccessories.GetEquipedItem(ClothingTypes.Hat));
         Assert.Null(room.AssignedHatchimal.CharacterAccessories.GetEquipedItem(ClothingTypes.Dress));
-        Push();
+        Sync();
         Assert.Equal("|||||", ServerClothes(owned[0]));
         Assert.Equal(1, owned[1].AmountUnplaced);
         Assert.Equal(0, Debug.ErrorCount);
@@ -302,9 +289,8 @@ public class PresentationTests : GameTest
     {
         Boot.NewWorld();
         PinchZoom cam = Rig();
-        PresentationScene.Flyouts();
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
-        int serverCoins = PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"];
+        int serverCoins = Server.VirtualCurrency["CO"];
 
         // Four coins of 10 pop out of a building and land.
         GameMaster.Flyout3DManager.SpawnFlyouts(4, 0, Vector3.zero, null, Currency.Coins, 10, CurrencyManager.CurrencyModifyReasons.BuildingFlyout);
@@ -325,8 +311,8 @@ public class PresentationTests : GameTest
         Assert.Empty(PresentationScene.ActiveFlyouts());
         Assert.Equal(coins + 40, CurrencyManager.GetItemCount(Currency.Coins));
 
-        Push();
-        Assert.Equal(serverCoins + 40, PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"]);
+        Sync();
+        Assert.Equal(serverCoins + 40, Server.VirtualCurrency["CO"]);
         Assert.Equal(0, Debug.ErrorCount);
     }
 

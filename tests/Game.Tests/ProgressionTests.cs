@@ -3,6 +3,7 @@ using PlayFab.Server;
 using UnityEngine;
 using Zoo;
 using Xunit;
+using static Scene;
 
 /// <summary>
 /// The progression jobs: coins from a money generator, upgrading a building and speeding it up,
@@ -10,8 +11,6 @@ using Xunit;
 /// </summary>
 public class ProgressionTests : GameTest
 {
-    static ServerPlayer Server => PlayFabServerStandIn.FindPlayer(GameMaster.PlayFabManager.LoginDetails.worldId);
-
     /// <summary>A new world past its tutorial, with the economy screens.</summary>
     static void World()
     {
@@ -19,13 +18,6 @@ public class ProgressionTests : GameTest
         EconomyScene.Build();
         GameMaster.FTUEManager.CompleteAllChapters(true);
         EngineHost.Run(0.5f);
-    }
-
-    /// <summary>Sends the queued events and waits for the server's answer.</summary>
-    static void Sync()
-    {
-        GameMaster.PlayFabManager.PushAllEvents();
-        EconomyScene.RunUntilIdle();
     }
 
     [Fact]
@@ -157,7 +149,7 @@ public class ProgressionTests : GameTest
         Assert.Equal(ItemUpgrade.UpgradeResults.Started, tree.AttemptUpgrade(Currency.Coins));
         CurrencyManager.AddItem(Currency.Gems, CurrencyManager.CurrencyModifyReasons.PlayFabIgnored, -60);
         tree.AttemptSpeedUp();
-        Assert.Equal(LocIDs.Popup_NoGems_Description, EconomyScene.PopupMessage());
+        Assert.Equal(LocIDs.Popup_NoGems_Description, PopupMessage());
         Assert.True(tree.IsUpgrading);
 
         // 150 coins left, less the 100 spent elsewhere, are short of the house's 100.
@@ -185,11 +177,11 @@ public class ProgressionTests : GameTest
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Goals));
         for (int i = 0; i < 4; i++)
         {
-            GoalCards().First(g => !EconomyScene.Get<Goal>(g, "goal").IsCompleted).OnSkipButtonPressed();
-            EconomyScene.TapPopup("gemsButton");
+            GoalCards().First(g => !Get<Goal>(g, "goal").IsCompleted).OnSkipButtonPressed();
+            TapPopup(_button: "gemsButton");
             EngineHost.Step();
         }
-        Assert.All(GoalCards(), g => Assert.True(EconomyScene.Get<Goal>(g, "goal").IsCompleted));
+        Assert.All(GoalCards(), g => Assert.True(Get<Goal>(g, "goal").IsCompleted));
         PanelManager.Instance.NavigateBack();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.GoalCompletedPopup));
         UIMaster.GoalCompletedPopup.Claim();
@@ -221,7 +213,7 @@ public class ProgressionTests : GameTest
     /// <summary>The goals screen's card of this goal.</summary>
     static UI_Goal GoalCard(string _goalId)
     {
-        return GoalCards().Single(g => EconomyScene.Get<Goal>(g, "goal").goalId == _goalId);
+        return GoalCards().Single(g => Get<Goal>(g, "goal").goalId == _goalId);
     }
 
     [Fact]
@@ -244,7 +236,7 @@ public class ProgressionTests : GameTest
         EngineHost.Step();
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Goals));
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Store));
-        Assert.Equal(UI_Store.Tabs.Decor.ToString(), EconomyScene.Get<UITabGroup>(UIMaster.StoreScreen, "tabs").SelectedTab.name);
+        Assert.Equal(UI_Store.Tabs.Decor.ToString(), Get<UITabGroup>(UIMaster.StoreScreen, "tabs").SelectedTab.name);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -315,7 +307,7 @@ public class ProgressionTests : GameTest
         Assert.Equal(20, PlayerProfileManager.CurrentXP);
         Assert.Equal(250, PlayerProfileManager.RequiredXP);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.PlayerLevelUp));
-        UI_ScrollPages unlocked = EconomyScene.Get<UI_ScrollPages>(UIMaster.PlayerLevelUp, "scrollPage");
+        UI_ScrollPages unlocked = Get<UI_ScrollPages>(UIMaster.PlayerLevelUp, "scrollPage");
         Assert.Equal(new[] { "S1_Forest_Swing" }, unlocked.GetRootsOnPage<UI_ButtonBase>().Select(b => b.itemData.ItemId));
 
         UIMaster.PlayerLevelUp.CloseAndSyncGoals();
@@ -335,7 +327,7 @@ public class ProgressionTests : GameTest
         GameMaster.PlayerProfileManager.AddXP(400, CurrencyManager.CurrencyModifyReasons.StorePurchase);
         Assert.Equal(2, PlayerProfileManager.CurrentLevel);
         Assert.Equal(50, PlayerProfileManager.CurrentXP);
-        UI_ScrollPages unlocked = EconomyScene.Get<UI_ScrollPages>(UIMaster.PlayerLevelUp, "scrollPage");
+        UI_ScrollPages unlocked = Get<UI_ScrollPages>(UIMaster.PlayerLevelUp, "scrollPage");
         Assert.Equal(new[] { "S1_Forest_Shirt", "S1_Forest_Swing" }, unlocked.GetRootsOnPage<UI_ButtonBase>().Select(b => b.itemData.ItemId).OrderBy(id => id));
 
         // The track has five levels: XP past the last one raises no more.
@@ -358,10 +350,10 @@ public class ProgressionTests : GameTest
         PanelManager.Instance.EnableScreen(PanelID.PlayerLevel);
 
         UI_PlayerLevel screen = PanelManager.Instance.panels[(int)PanelID.PlayerLevel].GetComponent<UI_PlayerLevel>();
-        Assert.Equal("1", EconomyScene.Get<TMPro.TMP_Text>(screen, "currentLevelText").text);
-        Assert.Equal("2", EconomyScene.Get<TMPro.TMP_Text>(screen, "nextLevelText").text);
-        Assert.Equal("30/100", EconomyScene.Get<TMPro.TMP_Text>(screen, "XPText").text);
-        Transform items = EconomyScene.Get<Transform>(screen, "availItemsParent");
+        Assert.Equal("1", Get<TMPro.TMP_Text>(screen, "currentLevelText").text);
+        Assert.Equal("2", Get<TMPro.TMP_Text>(screen, "nextLevelText").text);
+        Assert.Equal("30/100", Get<TMPro.TMP_Text>(screen, "XPText").text);
+        Transform items = Get<Transform>(screen, "availItemsParent");
         Assert.Equal(new[] { "S1_Forest_Swing" }, items.GetComponentsInChildren<UI_ButtonBase>().Select(b => b.itemData.ItemId));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Currency));
         Assert.Equal(0, Debug.ErrorCount);

@@ -1,10 +1,10 @@
 using System.Linq;
-using System.Reflection;
 using PlayFab.Server;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 using Zoo;
+using static Scene;
 
 /// <summary>
 /// The reward jobs: achievements, the daily login reward, the rewards screen and the core-loop
@@ -12,10 +12,6 @@ using Zoo;
 /// </summary>
 public class RewardTests : GameTest
 {
-    static string WorldId => GameMaster.PlayFabManager.LoginDetails.worldId;
-
-    static ServerPlayer Server => PlayFabServerStandIn.FindPlayer(WorldId);
-
     static bool Busy => PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker);
 
     static bool Shown(PanelID _id) => PanelManager.Instance.IsScreenEnabled(_id);
@@ -25,7 +21,6 @@ public class RewardTests : GameTest
     {
         Boot.NewWorld();
         RewardScene.AchievementsScreen();
-        RewardScene.FlyoutTargets();
         int gems = CurrencyManager.GetItemCount(Currency.Gems);
 
         // Explorer's first level needs 5 and pays 5 gems.
@@ -49,7 +44,6 @@ public class RewardTests : GameTest
     {
         Boot.NewWorld();
         RewardScene.AchievementsScreen();
-        RewardScene.FlyoutTargets();
         int gems = CurrencyManager.GetItemCount(Currency.Gems);
         HatchiAchievement explorer = GameMaster.AchievementManager.GetAchievement(AchievementTypes.Explorer);
 
@@ -110,9 +104,7 @@ public class RewardTests : GameTest
     public void DailyRewardIsOfferedAndClaimed()
     {
         Boot.NewWorld();
-        UI_DailyLogin daily = RewardScene.DailyLoginScreen();
-        RewardScene.RewardScreen();
-        RewardScene.GoalPopups();
+        UI_DailyLogin daily = DailyLogin();
         GameMaster.FTUEManager.CompleteAllChapters(true);
         EngineHost.Run(0.5f);
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
@@ -139,9 +131,7 @@ public class RewardTests : GameTest
     public void DailyRewardWaitsForTheTutorialAndComesOnceADay()
     {
         Boot.NewWorld();
-        UI_DailyLogin daily = RewardScene.DailyLoginScreen();
-        RewardScene.RewardScreen();
-        RewardScene.GoalPopups();
+        UI_DailyLogin daily = DailyLogin();
 
         // Not during the tutorial.
         Assert.False(UI_DailyLogin.CheckAndGiveDailyReward());
@@ -158,8 +148,8 @@ public class RewardTests : GameTest
         Assert.False(UI_DailyLogin.CheckAndGiveDailyReward());
         Assert.False(Shown(PanelID.DailyRewards));
         PanelManager.Instance.EnableScreen(PanelID.DailyRewards);
-        Assert.False(RewardScene.Find(daily, "Claim").activeSelf);
-        Assert.True(RewardScene.Find(daily, "Exit").activeSelf);
+        Assert.False(Find(daily, "Claim").activeSelf);
+        Assert.True(Find(daily, "Exit").activeSelf);
         PanelManager.Instance.DisableScreenInstant(PanelID.DailyRewards);
         Assert.Equal(1, Server.Misc.loginData.total);
         Assert.Equal(0, Debug.ErrorCount);
@@ -169,7 +159,7 @@ public class RewardTests : GameTest
     public void RewardScreenDealsACardPerRewardAndClaims()
     {
         Boot.NewWorld();
-        UIRewards screen = RewardScene.RewardScreen();
+        UIRewards screen = UIMaster.RewardScreen;
         bool closed = false;
 
         RewardRequest reward = new RewardRequest { coins = 100, gems = 5 };
@@ -179,12 +169,12 @@ public class RewardTests : GameTest
         Assert.True(Shown(PanelID.Rewards));
         UIRewardCard[] cards = Cards(screen);
         Assert.Equal(3, cards.Length);
-        Assert.True(RewardScene.Find(cards[2], "goItemReward").activeSelf);
+        Assert.True(Find(cards[2], "goItemReward").activeSelf);
 
         // A claim before the cards are revealed is ignored; a tap reveals them all.
         screen.ClaimReward();
         Assert.True(Shown(PanelID.Rewards));
-        RewardScene.Tap();
+        TapScreen();
         screen.ClaimReward();
         EngineHost.Run(1f);
 
@@ -198,9 +188,9 @@ public class RewardTests : GameTest
     public void RewardScreenUsesASecondRowOnlyForManyCards()
     {
         Boot.NewWorld();
-        UIRewards screen = RewardScene.RewardScreen();
-        Transform row1 = RewardScene.Find(screen, "Row1").transform;
-        Transform row2 = RewardScene.Find(screen, "Row2Root/Row2").transform;
+        UIRewards screen = UIMaster.RewardScreen;
+        Transform row1 = Find(screen, "Row1").transform;
+        Transform row2 = Find(screen, "Row2Root/Row2").transform;
 
         // Five cards, over the four a row holds: three in the first row, two in the second.
         RewardRequest many = new RewardRequest { coins = 100, gems = 5 };
@@ -226,18 +216,18 @@ public class RewardTests : GameTest
         GameObject go = new GameObject("Notifier");
         go.SetActive(false);
         UI_CoreLoopNotifier notifier = go.AddComponent<UI_CoreLoopNotifier>();
-        Field(notifier, "coreLoopID").SetValue(notifier, "CoreLoop_Giggling");
+        BaseScene.Set(notifier, "coreLoopID", "CoreLoop_Giggling");
         UnityEvent onDismiss = new UnityEvent();
         onDismiss.AddListener(() => dismissed++);
-        Field(notifier, "onDismiss").SetValue(notifier, onDismiss);
+        BaseScene.Set(notifier, "onDismiss", onDismiss);
         go.SetActive(true);
 
         // CoreLoop_Giggling is a three-panel story.
         Assert.True(Shown(PanelID.CoreLoopOverlay));
-        Assert.True(RewardScene.Find(overlay, "Story").activeSelf);
-        Assert.False(RewardScene.Find(overlay, "Loop").activeSelf);
-        Assert.False(RewardScene.Find(overlay, "Story/Story3").activeSelf);
-        UILocLabelBase caption = RewardScene.Find(overlay, "Story/Story0/Label").GetComponent<UILocLabelBase>();
+        Assert.True(Find(overlay, "Story").activeSelf);
+        Assert.False(Find(overlay, "Loop").activeSelf);
+        Assert.False(Find(overlay, "Story/Story3").activeSelf);
+        UILocLabelBase caption = Find(overlay, "Story/Story0/Label").GetComponent<UILocLabelBase>();
         Assert.Equal((int)LocIDs.CoreLoop_Giggling_1, caption.csvLineNo);
 
         overlay.Hide();
@@ -255,14 +245,14 @@ public class RewardTests : GameTest
     {
         HatchiAchievement achievement = GameMaster.AchievementManager.GetAchievement(_type);
         return UIMaster.AchievementsScreen.GetComponentsInChildren<UIAchievementEntry>()
-            .First(e => Field(e, "achievement").GetValue(e) == achievement);
+            .First(e => Get<HatchiAchievement>(e, "achievement") == achievement);
     }
 
     /// <summary>The name of the list root an achievement's entry is under.</summary>
     static string RootOf(AchievementTypes _type)
     {
         Transform parent = Entry(_type).transform.parent;
-        return parent == Field(UIMaster.AchievementsScreen, "collectableRoot").GetValue(UIMaster.AchievementsScreen) as Transform ? "collectableRoot" : "achievementListRoot";
+        return parent == Get<Transform>(UIMaster.AchievementsScreen, "collectableRoot") ? "collectableRoot" : "achievementListRoot";
     }
 
     static UIRewardCard[] Cards(UIRewards _screen)
@@ -270,8 +260,9 @@ public class RewardTests : GameTest
         return _screen.GetComponentsInChildren<UIRewardCard>().ToArray();
     }
 
-    static FieldInfo Field(object _target, string _name)
+    /// <summary>The daily reward screen of the Base scene.</summary>
+    static UI_DailyLogin DailyLogin()
     {
-        return _target.GetType().GetField(_name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+        return PanelManager.Instance.panels[(int)PanelID.DailyRewards].GetComponent<UI_DailyLogin>();
     }
 }

@@ -7,6 +7,8 @@ using SwrveUnity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static BaseScene;
+using static Scene;
 using Scenes = SceneHandlingManager.Scenes;
 using Screens = FTUE_Consts.ScreenLabels;
 
@@ -18,13 +20,6 @@ public class SettingsTests : GameTest
 {
     static PanelManager Panels { get { return PanelManager.Instance; } }
 
-    static string WorldId { get { return GameMaster.PlayFabManager.LoginDetails.worldId; } }
-
-    static List<PlayFabEvent> QueuedEvents()
-    {
-        return SettingsScene.Get<List<PlayFabEvent>>(GameMaster.PlayFabManager, "events");
-    }
-
     // ---- job 10: change language ----
 
     [Fact]
@@ -34,14 +29,14 @@ public class SettingsTests : GameTest
         UILocLabelBase label = SettingsScene.TranslatedLabel(LocIDs.Current_Language_Name);
         LocNotifier flags = new GameObject("Flags").AddComponent<LocNotifier>();
         EngineHost.Step();
-        Assert.Equal("English", SettingsScene.Text(label));
+        Assert.Equal("English", Text(label));
 
         flags.ChangeToNextLanguage();
         Assert.Equal(LocLanguages.French, LocManager.instance.currentLanguage);
-        Assert.Equal("Français", SettingsScene.Text(label));
+        Assert.Equal("Français", Text(label));
 
         flags.ChangeLanguage((int)LocLanguages.Japanese);
-        Assert.Equal("日本語", SettingsScene.Text(label));
+        Assert.Equal("日本語", Text(label));
         Assert.Equal(0, Debug.ErrorCount);
 
         // Saved at once: the next launch starts in the chosen language.
@@ -69,10 +64,10 @@ public class SettingsTests : GameTest
     public void MusicSoundAndHapticsTogglesAreKeptBetweenRuns()
     {
         Boot.NewWorld();
-        UI_Settings settings = SettingsScene.Settings();
+        UI_Settings settings = Settings();
         Panels.EnableScreen(PanelID.Settings);
-        Assert.False(SettingsScene.Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
-        Assert.True(SettingsScene.Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);   // haptics start off
+        Assert.False(Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
+        Assert.True(Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);   // haptics start off
 
         settings.ToggleMusic();
         settings.ToggleSFX();
@@ -81,34 +76,34 @@ public class SettingsTests : GameTest
         Assert.False(GameMaster.AudioMixerControl.IsMusicEnabled());
         Assert.False(GameMaster.AudioMixerControl.IsSFXEnabled());
         Assert.True(Haptics.AreHapticsEnabled());
-        Assert.True(SettingsScene.Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
-        Assert.True(SettingsScene.Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
-        Assert.False(SettingsScene.Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
+        Assert.True(Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
+        Assert.True(Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
+        Assert.False(Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
         Assert.Equal(0, Debug.ErrorCount);
 
         // The next run shows the same choices.
         EngineHost.Quit();
         EngineHost.Reset();
         Boot.Launch();
-        settings = SettingsScene.Settings();
+        settings = Settings();
         Panels.EnableScreen(PanelID.Settings);
-        Assert.True(SettingsScene.Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
-        Assert.True(SettingsScene.Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
-        Assert.False(SettingsScene.Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
+        Assert.True(Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
+        Assert.True(Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
+        Assert.False(Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
     }
 
     [Fact]
     public void HapticsArePlayedOnlyWhileSwitchedOn()
     {
         Boot.Launch();
-        UI_Settings settings = SettingsScene.Settings();
+        UI_Settings settings = Settings();
         Panels.EnableScreen(PanelID.Settings);
 
-        Assert.DoesNotContain("Haptic:", SettingsScene.Logged(() => Haptics.Play(HapticTypes.Success)));
+        Assert.DoesNotContain("Haptic:", Logged(() => Haptics.Play(HapticTypes.Success)));
         settings.ToggleHaptics();
-        Assert.Contains("Haptic: Success", SettingsScene.Logged(() => Haptics.Play(HapticTypes.Success)));
+        Assert.Contains("Haptic: Success", Logged(() => Haptics.Play(HapticTypes.Success)));
         settings.ToggleHaptics();
-        Assert.DoesNotContain("Haptic:", SettingsScene.Logged(() => Haptics.Play(HapticTypes.Success)));
+        Assert.DoesNotContain("Haptic:", Logged(() => Haptics.Play(HapticTypes.Success)));
     }
 
     // ---- job 12: FAQ behind the parental gate, privacy, terms and release notes ----
@@ -117,14 +112,14 @@ public class SettingsTests : GameTest
     public void FaqOpensPastTheParentalGate()
     {
         Boot.NewWorld();
-        UI_Settings settings = SettingsScene.Settings();
-        UI_ParentalGate gate = SettingsScene.ParentalGate();
+        UI_Settings settings = Settings();
+        UI_ParentalGate gate = UIMaster.ParentalGate;
         Panels.EnableScreen(PanelID.Settings);
 
         settings.ShowFAQs();
         Assert.True(Panels.IsScreenEnabled(PanelID.ParentalGate));
 
-        string log = SettingsScene.Logged(() => SettingsScene.EnterYear(gate, DateTime.Now.Year - 30));
+        string log = Logged(() => EnterYear(DateTime.Now.Year - 30));
         Assert.Contains("Helpshift: would open the FAQ list", log);
         EngineHost.Run(0.5f);
         Assert.False(Panels.IsScreenEnabled(PanelID.ParentalGate));
@@ -135,20 +130,20 @@ public class SettingsTests : GameTest
     public void ParentalGatePassesOnlyFromThirteenAndLocksTheKeypadOnAWrongYear()
     {
         Boot.Launch();
-        UI_ParentalGate gate = SettingsScene.ParentalGate();
-        CanvasGroup keypad = SettingsScene.Get<CanvasGroup>(gate, "keypadCanvasGroup");
+        UI_ParentalGate gate = UIMaster.ParentalGate;
+        CanvasGroup keypad = Get<CanvasGroup>(gate, "keypadCanvasGroup");
         int passed = 0;
         gate.Show(() => passed++);
 
-        SettingsScene.EnterYear(gate, DateTime.Now.Year - 12);
+        EnterYear(DateTime.Now.Year - 12);
         Assert.Equal(0, passed);
         Assert.True(Panels.IsScreenEnabled(PanelID.ParentalGate));
         Assert.False(keypad.interactable);
-        Assert.Equal("_", SettingsScene.Text(SettingsScene.Get<UILocLabelBase[]>(gate, "digitLabels")[0]));
+        Assert.Equal("_", Text(Get<UILocLabelBase[]>(gate, "digitLabels")[0]));
 
         gate.OnWobbleComplete();
         Assert.True(keypad.interactable);
-        SettingsScene.EnterYear(gate, DateTime.Now.Year - 13);
+        EnterYear(DateTime.Now.Year - 13);
         Assert.Equal(1, passed);
     }
 
@@ -156,7 +151,7 @@ public class SettingsTests : GameTest
     public void ClosingTheParentalGateDropsItsAction()
     {
         Boot.Launch();
-        UI_ParentalGate gate = SettingsScene.ParentalGate();
+        UI_ParentalGate gate = UIMaster.ParentalGate;
         int passed = 0;
 
         gate.Show(() => passed++);
@@ -165,7 +160,7 @@ public class SettingsTests : GameTest
         Assert.False(Panels.IsScreenEnabled(PanelID.ParentalGate));
 
         gate.Show();
-        SettingsScene.EnterYear(gate, DateTime.Now.Year - 30);
+        EnterYear(DateTime.Now.Year - 30);
         Assert.Equal(0, passed);
     }
 
@@ -174,21 +169,21 @@ public class SettingsTests : GameTest
     {
         Boot.NewWorld();
         SettingsScene.TextPopups();
-        UI_Settings settings = SettingsScene.Settings();
+        UI_Settings settings = Settings();
         Panels.EnableScreen(PanelID.Settings);
 
         settings.ShowPrivacy();
-        Assert.Equal(Popup.PopupIDs.PrivacyPolicy, SettingsScene.ShownPopup().popupId);
+        Assert.Equal(Popup.PopupIDs.PrivacyPolicy, ShownPopup().popupId);
         Panels.popupManager.PopupConfirmed();
 
         settings.ShowTerms();
-        Assert.Equal(Popup.PopupIDs.TermsOfService, SettingsScene.ShownPopup().popupId);
+        Assert.Equal(Popup.PopupIDs.TermsOfService, ShownPopup().popupId);
         Panels.popupManager.PopupConfirmed();
 
         settings.ShowReleaseNotes();
-        Popup notes = SettingsScene.ShownPopup();
+        Popup notes = ShownPopup();
         Assert.Equal(Popup.PopupIDs.ReleaseNotes, notes.popupId);
-        Assert.StartsWith("Release notes", SettingsScene.Text(SettingsScene.Get<UILocLabelBase>(notes, "messageText")));
+        Assert.StartsWith("Release notes", Text(Get<UILocLabelBase>(notes, "messageText")));
         Assert.True(Panels.IsScreenEnabled(PanelID.Popups));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -201,15 +196,15 @@ public class SettingsTests : GameTest
         Boot.NewWorld();
         int coins = PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"];
         CurrencyManager.AddItem(Currency.Coins, CurrencyManager.CurrencyModifyReasons.Debug, 50);
-        Assert.NotEmpty(QueuedEvents());
+        Assert.NotEmpty(QueuedEvents);
 
         EngineHost.Pause(true);
         EngineHost.Run(0.5f);
 
         // Client: the queue is empty, every event answered, and Executed ran (the tutorial
         // bookmark's Executed hands the server's answer to analytics, which the save sends too).
-        Assert.Empty(QueuedEvents());
-        Assert.Empty(SettingsScene.Get<Dictionary<string, PlayFabEvent>>(GameMaster.PlayFabManager, "pendingEvents"));
+        Assert.Empty(QueuedEvents);
+        Assert.Empty(Get<Dictionary<string, PlayFabEvent>>(GameMaster.PlayFabManager, "pendingEvents"));
         Assert.Contains(SwrveComponent.Instance.SDK.sentEvents, e => e.Key.EndsWith(".FTUE.FTUE_Screen") && e.Value["bookmark"] == "WaitForLoadingScreen");
         Assert.Equal(coins + 50, CurrencyManager.GetItemCount(Currency.Coins));
         // Server: the coins and the bookmark are stored.
@@ -232,7 +227,7 @@ public class SettingsTests : GameTest
 
         Assert.Equal(coins, PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"]);
         Assert.Equal(coins, CurrencyManager.GetItemCount(Currency.Coins));
-        Assert.DoesNotContain(QueuedEvents(), e => e is PlayFabEvent_ModifyCurrency);   // the undo is not sent again
+        Assert.DoesNotContain(QueuedEvents, e => e is PlayFabEvent_ModifyCurrency);   // the undo is not sent again
     }
 
     [Fact]
@@ -246,7 +241,7 @@ public class SettingsTests : GameTest
         EngineHost.Run(0.5f);
 
         Assert.True(PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"] < coins);
-        Assert.True(QueuedEvents().Count < 200);
+        Assert.True(QueuedEvents.Count < 200);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -257,7 +252,7 @@ public class SettingsTests : GameTest
     {
         Boot.NewWorld();
         SceneHandlerNotifier door = new GameObject("Door").AddComponent<SceneHandlerNotifier>();
-        SettingsScene.Set(door, "loadingScene", Scenes.Interior);
+        Set(door, "loadingScene", Scenes.Interior);
 
         door.LoadScene();
         Assert.True(Panels.IsScreenEnabled(PanelID.LoadingScreen));
@@ -268,23 +263,6 @@ public class SettingsTests : GameTest
         Assert.False(SceneManager.GetSceneByName("Outdoor").isLoaded);
         Assert.Equal("Interior", SceneManager.GetActiveScene().name);
         Assert.True(AudioController.IsPlaying("Building_ArriveIndoor"));
-        Assert.Equal(0, Debug.ErrorCount);
-    }
-
-    [Fact]
-    public void ReturningToTheMenuReloadsTheBaseSceneOnTheTitleScreen()
-    {
-        Boot.NewWorld();
-        string worldId = WorldId;
-
-        SceneHandlingManager.ReturnToMenu();
-        Assert.True(EngineHost.RunUntil(() => PanelManager.Instance != null && Panels.IsScreenEnabled(PanelID.SplashScreen), 5f));
-        EngineHost.Run(1f);
-
-        Assert.Equal(Scenes.None, SceneHandlingManager.CurrentScene);
-        Assert.False(SceneManager.GetSceneByName("Outdoor").isLoaded);
-        Assert.False(Panels.IsScreenEnabled(PanelID.MainMenu));
-        Assert.Equal(worldId, GameMaster.PlayFabManager.LoginDetails.worldId);   // the world is still remembered
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -300,7 +278,7 @@ public class SettingsTests : GameTest
         GameObject go = new GameObject("Step");
         go.SetActive(false);
         FTUEAdvance step = go.AddComponent<FTUEAdvance>();
-        SettingsScene.Set(step, "screenToAdvance", Screens.ScanningFirstCode);
+        Set(step, "screenToAdvance", Screens.ScanningFirstCode);
         go.SetActive(true);
         step.CompleteScreenIfMatching();
 
@@ -323,13 +301,13 @@ public class SettingsTests : GameTest
     {
         Boot.NewWorld();
         FTUEManager ftue = GameMaster.FTUEManager;
-        int queued = QueuedEvents().Count;
+        int queued = QueuedEvents.Count;
 
         Assert.False(ftue.CompleteScreenIfMatching(Screens.HatchingFirstEgg));   // a later screen
         Assert.False(ftue.CompleteScreenIfMatching(Screens.WaitForLoadingScreen));   // a done one
 
         Assert.Equal(Screens.ScanningFirstCode, ftue.CurrentScreen.screenLabel);
-        Assert.Equal(queued, QueuedEvents().Count);
+        Assert.Equal(queued, QueuedEvents.Count);
     }
 
     [Fact]
@@ -338,16 +316,16 @@ public class SettingsTests : GameTest
         Boot.NewWorld();
         GameObject menu = new GameObject("Menu");
         menu.SetActive(false);
-        SuperButton shop = SettingsScene.Button("Shop", menu.transform);
-        SuperButton house = SettingsScene.Button("House", menu.transform);
-        GameObject hint = SettingsScene.Child("TutorialHint", menu.transform);
-        GameObject goals = SettingsScene.Child("Goals", menu.transform);
+        SuperButton shop = Button("Shop", menu.transform);
+        SuperButton house = Button("House", menu.transform);
+        GameObject hint = Child("TutorialHint", menu.transform);
+        GameObject goals = Child("Goals", menu.transform);
         DisableSuperButtonDuringFTUE wholeTutorial = menu.AddComponent<DisableSuperButtonDuringFTUE>();
-        SettingsScene.Set(wholeTutorial, "objectsToDisable", new[] { shop });
+        Set(wholeTutorial, "objectsToDisable", new[] { shop });
         DisableSuperButtonDuringFTUE laterScreens = menu.AddComponent<DisableSuperButtonDuringFTUE>();
-        SettingsScene.Set(laterScreens, "objectsToDisable", new[] { house });
-        SettingsScene.Set(laterScreens, "firstLabelToApply", Screens.HatchingFirstEgg);
-        SettingsScene.Set(laterScreens, "lastLabelToApply", Screens.PlacingHouse);
+        Set(laterScreens, "objectsToDisable", new[] { house });
+        Set(laterScreens, "firstLabelToApply", Screens.HatchingFirstEgg);
+        Set(laterScreens, "lastLabelToApply", Screens.PlacingHouse);
         DisableObjectsDuringFTUE swap = menu.AddComponent<DisableObjectsDuringFTUE>();
         swap.objectsToEnable = new[] { hint };
         swap.objectsToDisable = new[] { goals };

@@ -1,17 +1,17 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Server;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static BaseScene;
+using static Scene;
 
 /// <summary>
 /// What a scene holds for the social, code and debug jobs, built in code on top of the Base scene:
 /// the profile screen (UI_Social), the code scanning screen, the debug menu and the small
-/// helpers, with the serialized references their code reads. Also the other player's client,
+/// screens, with the serialized references their code reads. Also the other player's client,
 /// for friends and gifts.
 /// </summary>
 public static class SocialScene
@@ -54,13 +54,13 @@ public static class SocialScene
         Set(sticker, "selectedRoot", Child("Selected", sticker.transform));
         Set(social, "stickerSelectPrefab", sticker);
         Set(social, "stickerSelectRoot", Child("StickerRoot", panel.transform).transform);
-        Set(social, "sendStickerButton", Child("SendSticker", panel.transform).AddComponent<SuperButton>());
+        Set(social, "sendStickerButton", Button("SendSticker", panel.transform));
 
         UI_ProfileFriendListItem friend = Prefab<UI_ProfileFriendListItem>("FriendEntry");
         Set(friend, "nameLabel", Label("Name", friend.transform));
         Set(friend, "levelLabel", Label("Level", friend.transform));
-        Set(friend, "mainButton", Child("Main", friend.transform).AddComponent<SuperButton>());
-        Set(friend, "giftButton", Child("Gift", friend.transform).AddComponent<SuperButton>());
+        Set(friend, "mainButton", Button("Main", friend.transform));
+        Set(friend, "giftButton", Button("Gift", friend.transform));
         Set(friend, "pendingHierarchy", Child("Pending", friend.transform));
         Set(social, "friendListItemPrefab", friend);
         Set(social, "friendListParent", Child("FriendList", panel.transform).transform);
@@ -171,17 +171,6 @@ public static class SocialScene
         Set(debug, "enableDuringFTUE", new[] { Child("SkipTutorial", menu.transform) });
         Set(debug, "consoleText", Child("Console", menu.transform).AddComponent<Text>());
         Set(UIMaster.instance, "debugUI", debug);
-
-        // The goal popups: coins added can complete a goal.
-        GameObject goalGo = Child("GoalPopups", PanelManager.Instance.transform, false);
-        UI_GoalPopups goals = goalGo.AddComponent<UI_GoalPopups>();
-        Set(goals, "anim", goalGo.AddComponent<Animator>());
-        Set(goals, "chapterUpdateHierarchy", Child("ChapterUpdate", goalGo.transform));
-        Set(goals, "chapterUpdateTitleLabel", Label("Title", goalGo.transform));
-        Set(goals, "newChapterHierarchy", Child("NewChapter", goalGo.transform));
-        Set(goals, "newChapterTitleLabel", Label("NewTitle", goalGo.transform));
-        Set(goals, "newChapterDescriptionLabel", Label("NewDescription", goalGo.transform));
-        Set(UIMaster.instance, "goalPopups", goals);
         PanelManager.Instance.EnableScreen(PanelID.Debug);
         return debug;
     }
@@ -201,46 +190,15 @@ public static class SocialScene
     /// <summary>The rate-the-app prompt and the Rate popup it shows.</summary>
     public static RateMe Rate()
     {
-        GameObject popupGo = Child("PopupRate", UIMaster.PopupManager.transform, false);
-        Popup popup = popupGo.AddComponent<Popup>();
-        popup.popupId = Popup.PopupIDs.Rate;
-        Set(popup, "titleText", Label("Title", popupGo.transform));
-        Set(popup, "messageText", Label("Message", popupGo.transform));
+        AddPopup<Popup>(Popup.PopupIDs.Rate);
         return Child("RateMe", PanelManager.Instance.transform).AddComponent<RateMe>();
     }
 
-    /// <summary>The currency bar (its VIP button) and the VIP screens it opens.</summary>
-    public static UICurrencyBar CurrencyBar()
+    /// <summary>The VIP screens that the profile button and the currency bar's VIP button open.</summary>
+    public static void VipScreens()
     {
-        GameObject bar = Child("CurrencyBar", PanelManager.Instance.transform, false);
-        UICurrencyBar currencyBar = bar.AddComponent<UICurrencyBar>();
-        currencyBar.enableWhenVIP = Child("VIP", bar.transform);
         Panel(PanelID.BecomeVIP);
         Panel(PanelID.VIPMoment);
-        Set(UIMaster.instance, "currencyBar", currencyBar);
-        return currencyBar;
-    }
-
-    /// <summary>The rewards screen (Rewards panel) with its card prefab.</summary>
-    public static UIRewards Rewards()
-    {
-        GameObject panel = Panel(PanelID.Rewards);
-        UIRewards rewards = panel.AddComponent<UIRewards>();
-        UIRewardCard card = Prefab<UIRewardCard>("RewardCard");
-        Set(card, "animCard", card.gameObject.AddComponent<Animator>());
-        Set(card, "labelReward", Label("Amount", card.transform));
-        foreach (string type in new[] { "goCoinReward", "goGemReward", "goXpReward", "goItemReward" })
-            Set(card, type, Child(type, card.transform));
-        Set(card, "imgItemIcon", Child("Icon", card.transform).AddComponent<Image>());
-        Set(rewards, "sbtnClaim", Child("Claim", panel.transform).AddComponent<SuperButton>());
-        Set(rewards, "cardPoolContainer", Child("CardPool", panel.transform).transform);
-        Set(rewards, "rewardCardPrefab", card);
-        Set(rewards, "rewardCardContainer", Child("Row1", panel.transform).transform);
-        Set(rewards, "rewardCardContainer2", Child("Row2", Child("SecondRow", panel.transform).transform).transform);
-        Set(rewards, "maxRewardCardPerRow", 4);
-        Set(rewards, "chestRoot", Child("Chest", panel.transform).transform);
-        Set(UIMaster.instance, "rewardScreen", rewards);
-        return rewards;
     }
 
     static UI_Social.ProfileHeirarchy Profile(string _name, Transform _parent)
@@ -261,7 +219,7 @@ public static class SocialScene
 
     /// <summary>
     /// The code scanning screen (CodeScanning panel): code options, the tutorial's free-egg
-    /// options, the keypad's ten slots and the camera view, and the egg popup it leads to.
+    /// options, the keypad's ten slots and the camera view.
     /// </summary>
     public static UI_CodeScanning CodeScanning()
     {
@@ -272,9 +230,9 @@ public static class SocialScene
         Set(scanning, "enableWhenFriendCode", new[] { Child("FriendCode", panel.transform) });
         Set(scanning, "howToAnimSmall", Child("HowToSmall", panel.transform));
         Set(scanning, "howToAnimLarge", Child("HowToLarge", panel.transform));
-        Set(scanning, "closeButton", Child("Close", panel.transform).AddComponent<SuperButton>());
+        Set(scanning, "closeButton", Button("Close", panel.transform));
         Set(scanning, "codeOptionsFTUEAnim", Child("FTUEOptions", panel.transform).AddComponent<Animator>());
-        Set(scanning, "codeOptionsFTUEButtons", new[] { Child("HasToy", panel.transform).AddComponent<SuperButton>(), Child("NoToy", panel.transform).AddComponent<SuperButton>() });
+        Set(scanning, "codeOptionsFTUEButtons", new[] { Button("HasToy", panel.transform), Button("NoToy", panel.transform) });
         Set(scanning, "ftueBackToCodeOptionsButton", Child("FTUEBack", panel.transform));
 
         GameObject camera = Child("Camera", panel.transform, false);
@@ -289,17 +247,7 @@ public static class SocialScene
         for (int i = 0; i < slots.Length; i++)
             slots[i] = Child("Char" + i, keypad.transform).AddComponent<Text>();
         Set(scanning, "displayedChars", slots);
-        Set(scanning, "enterManuallyConfirmButton", Child("Confirm", keypad.transform).AddComponent<SuperButton>());
-
-        GameObject egg = Child("PopupEggReceieved", UIMaster.PopupManager.transform, false);
-        Popup eggPopup = egg.AddComponent<Popup>();
-        eggPopup.popupId = Popup.PopupIDs.EggReceieved;
-        Set(eggPopup, "titleText", Label("Title", egg.transform));
-        Set(eggPopup, "messageText", Label("Message", egg.transform));
-
-        // The build menu, closed: rewards that add items ask whether it is open.
-        Set(UIMaster.instance, "buildMenu", Panel(PanelID.InventorySelection).AddComponent<UI_InvSelection>());
-
+        Set(scanning, "enterManuallyConfirmButton", Button("Confirm", keypad.transform));
         Set(UIMaster.instance, "codeScanning", scanning);
         return scanning;
     }
@@ -316,11 +264,14 @@ public static class SocialScene
         return vision;
     }
 
-    /// <summary>Types a code on the keypad, one key a character.</summary>
-    public static void Type(UI_CodeScanning _scanning, string _code)
+    /// <summary>Opens the keypad, types a code on it, one key a character, and scans it.</summary>
+    public static void EnterCode(UI_CodeScanning _scanning, string _code)
     {
+        _scanning.OnEnterManuallyButtonPressed();
         foreach (char c in _code)
             _scanning.AddCharacter(c.ToString());
+        _scanning.ScanCodeNow();
+        EngineHost.Run(0.5f);
     }
 
     // ---- the other player ----
@@ -363,93 +314,5 @@ public static class SocialScene
     {
         PlayFabClientAPI.LoginWithPlayFab(new LoginWithPlayFabRequest { Username = _worldId, Password = _password }, null, null);
         EngineHost.Step();
-    }
-
-    // ---- reading the screen ----
-
-    /// <summary>The loc row of the popup message showing, or None.</summary>
-    public static LocIDs PopupMessage()
-    {
-        Popup popup = ShownPopup();
-        return popup == null ? LocIDs.None : (LocIDs)((UILocLabelBase)Field(popup, "messageText")).csvLineNo;
-    }
-
-    /// <summary>Presses the confirm button of the popup showing.</summary>
-    public static void ConfirmPopup()
-    {
-        typeof(Popup).GetMethod("Confirm", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ShownPopup(), null);
-        EngineHost.Step();
-    }
-
-    static Popup ShownPopup()
-    {
-        foreach (Popup popup in UIMaster.PopupManager.GetComponentsInChildren<Popup>(true))
-            if (popup.gameObject.activeSelf)
-                return popup;
-        return null;
-    }
-
-    public static string Text(UILocLabelBase _label)
-    {
-        return _label.GetComponent<Text>().text;
-    }
-
-    // ---- helpers ----
-
-    /// <summary>A screen under the canvas, known to PanelManager, off until shown.</summary>
-    public static GameObject Panel(PanelID _id)
-    {
-        GameObject go = Child(_id.ToString(), PanelManager.Instance.transform, false);
-        go.AddComponent<Panel>().id = _id;
-        PanelManager manager = PanelManager.Instance;
-        if (manager.panels.Length <= (int)_id)
-            Array.Resize(ref manager.panels, (int)_id + 1);
-        manager.panels[(int)_id] = go.GetComponent<Panel>();
-        return go;
-    }
-
-    /// <summary>A prefab: an inactive object outside the screens, cloned by the pools.</summary>
-    static T Prefab<T>(string _name) where T : Component
-    {
-        GameObject go = new GameObject(_name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
-    public static GameObject Child(string _name, Transform _parent, bool _active = true)
-    {
-        GameObject go = new GameObject(_name);
-        go.transform.SetParent(_parent, false);
-        go.SetActive(_active);
-        return go;
-    }
-
-    public static UILocLabelBase Label(string _name, Transform _parent)
-    {
-        GameObject go = Child(_name, _parent);
-        go.AddComponent<Text>();
-        return go.AddComponent<UILocLabelText>();
-    }
-
-    /// <summary>Sets a serialized field, private or inherited, as a scene file does.</summary>
-    public static void Set(object _target, string _field, object _value)
-    {
-        FindField(_target, _field).SetValue(_target, _value);
-    }
-
-    public static object Field(object _target, string _field)
-    {
-        return FindField(_target, _field).GetValue(_target);
-    }
-
-    static FieldInfo FindField(object _target, string _field)
-    {
-        for (Type t = _target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f;
-        }
-        throw new MissingFieldException(_target.GetType().Name, _field);
     }
 }

@@ -3,6 +3,7 @@ using PlayFab.Server;
 using UnityEngine;
 using Xunit;
 using Zoo;
+using static Scene;
 
 /// <summary>Friends and codes: the profile screen, friend and toy codes, the camera, the debug menu, sharing and rating.</summary>
 public class SocialTests : GameTest
@@ -12,7 +13,7 @@ public class SocialTests : GameTest
     {
         Boot.NewWorld();
         _before?.Invoke();
-        PlayFabServerStandIn.GrantVip(GameMaster.PlayFabManager.LoginDetails.worldId);
+        PlayFabServerStandIn.GrantVip(WorldId);
         EngineHost.Quit();
         EngineHost.Reset();
         Boot.Resume();
@@ -27,11 +28,6 @@ public class SocialTests : GameTest
         return social;
     }
 
-    static ServerPlayer Me()
-    {
-        return PlayFabServerStandIn.FindPlayer(GameMaster.PlayFabManager.LoginDetails.worldId);
-    }
-
     // ---- Job 49: my profile (VIP only) ----
 
     [Fact]
@@ -44,16 +40,16 @@ public class SocialTests : GameTest
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Profile));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
         string code = PlayerDataManager.HatchPlayerData.miscData.friendCode;
-        Assert.Equal(Me().Misc.friendCode, code);
-        Assert.Equal(code, SocialScene.Text((UILocLabelBase)SocialScene.Field(social, "myCodeLabel")));
+        Assert.Equal(Server.Misc.friendCode, code);
+        Assert.Equal(code, Text(Get<UILocLabelBase>(social, "myCodeLabel")));
 
         // The tab swaps when the transition animation calls ApplyPendingTabScreen.
         social.SetTabScreen((int)UI_Social.RightPanelScreens.Inbox);
         social.ApplyPendingTabScreen();
-        Assert.True(((GameObject)SocialScene.Field(social, "inboxScreen")).activeSelf);
-        Assert.False(((GameObject)SocialScene.Field(social, "wallScreen")).activeSelf);
+        Assert.True(Get<GameObject>(social, "inboxScreen").activeSelf);
+        Assert.False(Get<GameObject>(social, "wallScreen").activeSelf);
         PanelManager.Instance.EnableScreen(PanelID.FriendCode);
-        Assert.Equal(code.Insert(5, "\n"), SocialScene.Text(UnityEngine.Object.FindObjectsOfType<UIFriendCode>()[0].GetComponentInChildren<UILocLabelBase>()));
+        Assert.Equal(code.Insert(5, "\n"), Text(UnityEngine.Object.FindObjectsOfType<UIFriendCode>()[0].GetComponentInChildren<UILocLabelBase>()));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -62,7 +58,7 @@ public class SocialTests : GameTest
     {
         Boot.NewWorld();
         SocialScene.Social();
-        SocialScene.CurrencyBar();
+        SocialScene.VipScreens();
 
         UIMaster.MainMenu.GoToSocial();
         EngineHost.Run(0.5f);
@@ -83,14 +79,11 @@ public class SocialTests : GameTest
         UI_CodeScanning scanning = SocialScene.CodeScanning();
 
         social.AddFriendPressed();
-        scanning.OnEnterManuallyButtonPressed();
-        SocialScene.Type(scanning, pal.Misc.friendCode);
-        scanning.ScanCodeNow();
-        EngineHost.Run(0.5f);
+        SocialScene.EnterCode(scanning, pal.Misc.friendCode);
 
-        Assert.Contains(pal.PlayFabId, Me().FriendRequestsSent);
-        Assert.Equal(LocIDs.CodeScanning_CodeRedeemFriendSuccessOneWay, SocialScene.PopupMessage());
-        SocialScene.ConfirmPopup();
+        Assert.Contains(pal.PlayFabId, Server.FriendRequestsSent);
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemFriendSuccessOneWay, PopupMessage());
+        TapPopup();
         EngineHost.Run(0.5f);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Profile));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.CodeScanning));
@@ -102,20 +95,17 @@ public class SocialTests : GameTest
     {
         VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
-        SocialScene.CallAs(pal, "FindFriendCodeHandler", new Dictionary<string, string> { { "code", Me().Misc.friendCode } });
+        SocialScene.CallAs(pal, "FindFriendCodeHandler", new Dictionary<string, string> { { "code", Server.Misc.friendCode } });
         UI_Social social = OpenProfile();
         Assert.Single(social.FriendsList.pending);
         UI_CodeScanning scanning = SocialScene.CodeScanning();
 
         social.AddFriendPressed();
-        scanning.OnEnterManuallyButtonPressed();
-        SocialScene.Type(scanning, pal.Misc.friendCode);
-        scanning.ScanCodeNow();
-        EngineHost.Run(0.5f);
+        SocialScene.EnterCode(scanning, pal.Misc.friendCode);
 
-        Assert.Contains(pal.PlayFabId, Me().Friends);
-        Assert.Contains(Me().PlayFabId, PlayFabServerStandIn.FindPlayer(pal.WorldId).Friends);
-        Assert.Equal(LocIDs.CodeScanning_CodeRedeemFriendSuccessTwoWay, SocialScene.PopupMessage());
+        Assert.Contains(pal.PlayFabId, Server.Friends);
+        Assert.Contains(Server.PlayFabId, PlayFabServerStandIn.FindPlayer(pal.WorldId).Friends);
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemFriendSuccessTwoWay, PopupMessage());
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -127,27 +117,21 @@ public class SocialTests : GameTest
         UI_Social social = OpenProfile();
         UI_CodeScanning scanning = SocialScene.CodeScanning();
         social.AddFriendPressed();
-        scanning.OnEnterManuallyButtonPressed();
 
-        SocialScene.Type(scanning, Me().Misc.friendCode);
-        scanning.ScanCodeNow();
-        EngineHost.Run(0.5f);
-        Assert.Equal(LocIDs.CodeScanning_CodeRedeemInvalid, SocialScene.PopupMessage());
-        Assert.Empty(Me().FriendRequestsSent);
-        SocialScene.ConfirmPopup();
+        SocialScene.EnterCode(scanning, Server.Misc.friendCode);
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemInvalid, PopupMessage());
+        Assert.Empty(Server.FriendRequestsSent);
+        TapPopup();
 
         for (int i = 0; i < 2; i++)
         {
             social.AddFriendPressed();
-            scanning.OnEnterManuallyButtonPressed();
-            SocialScene.Type(scanning, pal.Misc.friendCode);
-            scanning.ScanCodeNow();
-            EngineHost.Run(0.5f);
+            SocialScene.EnterCode(scanning, pal.Misc.friendCode);
             if (i == 0)
-                SocialScene.ConfirmPopup();
+                TapPopup();
         }
-        Assert.Equal(LocIDs.CodeScanning_CodeRedeemDuplicateFriendRequest, SocialScene.PopupMessage());
-        Assert.Single(Me().FriendRequestsSent);
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemDuplicateFriendRequest, PopupMessage());
+        Assert.Single(Server.FriendRequestsSent);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.CodeScanning));
     }
 
@@ -158,22 +142,19 @@ public class SocialTests : GameTest
     {
         Boot.NewWorld();
         UI_CodeScanning scanning = SocialScene.CodeScanning();
-        int items = Me().Inventory.Count;
+        int items = Server.Inventory.Count;
 
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.CodeScanning));
         scanning.FTUE_HasAPlushToy();
-        scanning.OnEnterManuallyButtonPressed();
-        SocialScene.Type(scanning, "abc123xyz");
-        scanning.ScanCodeNow();
-        EngineHost.Run(0.5f);
+        SocialScene.EnterCode(scanning, "abc123xyz");
 
-        Assert.Equal(LocIDs.CodeScanning_CodeRedeemInvalid, SocialScene.PopupMessage());
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemInvalid, PopupMessage());
         Assert.Equal("A8C123XY2", GameMaster.PlayFabManager.lastCodeScanned);
         Assert.Empty(PlayerDataManager.HatchPlayerData.redeemedCodes);
-        Assert.Equal(items, Me().Inventory.Count);
-        Assert.Contains("\"hasCodeAtStart\":true", Me().UserData["PlayerPrefs"]);
+        Assert.Equal(items, Server.Inventory.Count);
+        Assert.Contains("\"hasCodeAtStart\":true", Server.UserData["PlayerPrefs"]);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -189,14 +170,14 @@ public class SocialTests : GameTest
         // The free-egg dialog is dismissed with a tap.
         scanning.FTUE_HasNoPlushToy();
         EngineHost.Run(0.2f);
-        Tap();
+        TapScreen();
         EngineHost.Run(0.5f);
 
-        Assert.True(Me().Misc.openedFTUEEgg);
+        Assert.True(Server.Misc.openedFTUEEgg);
         Assert.True(PlayerDataManager.HatchPlayerData.miscData.openedFTUEEgg);
-        string pet = Me().Inventory.Find(i => i.ItemClass == "Character").ItemInstanceId;
+        string pet = Server.Inventory.Find(i => i.ItemClass == "Character").ItemInstanceId;
         Assert.NotNull(GameMaster.InventoryManager.Get(pet));
-        Assert.Equal(LocIDs.CodeScanning_CodeRedeemSuccess, SocialScene.PopupMessage());
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemSuccess, PopupMessage());
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -209,7 +190,7 @@ public class SocialTests : GameTest
         EngineHost.Run(0.5f);
         scanning.OnFreeEggDialogDismissed();
         EngineHost.Run(0.5f);
-        int pets = Me().Inventory.FindAll(i => i.ItemClass == "Character").Count;
+        int pets = Server.Inventory.FindAll(i => i.ItemClass == "Character").Count;
         EngineHost.Quit();
         EngineHost.Reset();
         Boot.Resume();
@@ -217,13 +198,13 @@ public class SocialTests : GameTest
 
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
-        Assert.False(((Animator)SocialScene.Field(scanning, "codeOptionsFTUEAnim")).gameObject.activeSelf);
-        Assert.True(((SuperButton)SocialScene.Field(scanning, "closeButton")).interactable);
+        Assert.False(Get<Animator>(scanning, "codeOptionsFTUEAnim").gameObject.activeSelf);
+        Assert.True(Get<SuperButton>(scanning, "closeButton").interactable);
         scanning.OnFreeEggDialogDismissed();
         EngineHost.Run(0.5f);
 
-        Assert.Equal(LocIDs.ErrorCode_SomethingWentWrong, SocialScene.PopupMessage());
-        Assert.Equal(pets, Me().Inventory.FindAll(i => i.ItemClass == "Character").Count);
+        Assert.Equal(LocIDs.ErrorCode_SomethingWentWrong, PopupMessage());
+        Assert.Equal(pets, Server.Inventory.FindAll(i => i.ItemClass == "Character").Count);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
     }
 
@@ -240,14 +221,14 @@ public class SocialTests : GameTest
 
         scanning.OnScanButtonPressed();
         EngineHost.Run(0.5f);
-        WebCamTextureToCloudVision camera = (WebCamTextureToCloudVision)SocialScene.Field(scanning, "camTexture");
+        WebCamTextureToCloudVision camera = Get<WebCamTextureToCloudVision>(scanning, "camTexture");
         Assert.True(camera.gameObject.activeInHierarchy);
         scanning.ScanCodeNow();
         EngineHost.Run(0.5f);
 
         Assert.Null(camera.lastScannedText);
-        Assert.StartsWith("Error: 'Cannot resolve destination host'", ((TMPro.TMP_Text)SocialScene.Field(camera, "textMesh")).text);
-        Assert.Equal(LocIDs.CodeScanning_CodeRedeemNoText, SocialScene.PopupMessage());
+        Assert.StartsWith("Error: 'Cannot resolve destination host'", Get<TMPro.TMP_Text>(camera, "textMesh").text);
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemNoText, PopupMessage());
         Assert.Null(GameMaster.PlayFabManager.lastCodeScanned);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
         Assert.Equal(0, Debug.ErrorCount);
@@ -268,10 +249,10 @@ public class SocialTests : GameTest
         entry.OnNamePressed();
         EngineHost.Run(0.5f);
         social.ApplyProfileView();
-        UI_Social.ProfileHeirarchy friend = (UI_Social.ProfileHeirarchy)SocialScene.Field(social, "friendHeirarchy");
+        UI_Social.ProfileHeirarchy friend = Get<UI_Social.ProfileHeirarchy>(social, "friendHeirarchy");
         Assert.True(friend.profileScreen.activeSelf);
-        Assert.Equal("Pal", SocialScene.Text(friend.displayNameLabel));
-        SuperButton send = (SuperButton)SocialScene.Field(social, "sendStickerButton");
+        Assert.Equal("Pal", Text(friend.displayNameLabel));
+        SuperButton send = Get<SuperButton>(social, "sendStickerButton");
         Assert.True(send.gameObject.activeSelf && send.interactable);
 
         social.SetFavoritesScreen((int)UI_Social.FavoritePanels.Sticker);
@@ -282,14 +263,14 @@ public class SocialTests : GameTest
 
         WallRecord stuck = Assert.Single(PlayFabServerStandIn.FindPlayer(pal.WorldId).Profile.wall);
         Assert.Equal((int)StickerTypes.EmojiWow, stuck.sticker);
-        Assert.Equal(Me().PlayFabId, stuck.playerId);
+        Assert.Equal(Server.PlayFabId, stuck.playerId);
         Assert.Single(friend.wallRoot.GetComponentsInChildren<UI_StickerEntry>());
         Assert.False(send.interactable);
 
         // My own sticker on their wall leads back to my profile.
         friend.wallRoot.GetComponentInChildren<UI_StickerEntry>().ViewProfile();
         social.ApplyProfileView();
-        Assert.True(((UI_Social.ProfileHeirarchy)SocialScene.Field(social, "myHeirarchy")).profileScreen.activeSelf);
+        Assert.True(Get<UI_Social.ProfileHeirarchy>(social, "myHeirarchy").profileScreen.activeSelf);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -300,8 +281,7 @@ public class SocialTests : GameTest
         VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         SocialScene.BecomeFriends(pal);
-        SocialScene.CallAs(pal, "SendGiftHandler", new Dictionary<string, string> { { "playerId", Me().PlayFabId } });
-        SocialScene.Rewards();
+        SocialScene.CallAs(pal, "SendGiftHandler", new Dictionary<string, string> { { "playerId", Server.PlayFabId } });
         UI_Social social = OpenProfile();
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
 
@@ -309,15 +289,15 @@ public class SocialTests : GameTest
         friend.GiftPressed();
         EngineHost.Run(0.5f);
         Assert.Single(PlayFabServerStandIn.FindPlayer(pal.WorldId).Profile.gifts);
-        Assert.False(((SuperButton)SocialScene.Field(Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_ProfileFriendListItem>()), "giftButton")).interactable);
+        Assert.False(Get<SuperButton>(Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_ProfileFriendListItem>()), "giftButton").interactable);
 
         Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_MessageEntry>()).Open();
         EngineHost.Run(0.5f);
 
-        Assert.Empty(Me().Profile.gifts);
+        Assert.Empty(Server.Profile.gifts);
         Assert.Empty(social.Gifts);
         Assert.True(CurrencyManager.GetItemCount(Currency.Coins) > coins);
-        Assert.Equal(Me().VirtualCurrency["CO"], CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.Equal(Server.VirtualCurrency["CO"], CurrencyManager.GetItemCount(Currency.Coins));
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -332,7 +312,7 @@ public class SocialTests : GameTest
             EngineHost.Step();
         });
         UI_Social social = OpenProfile();
-        UI_Social.ProfileHeirarchy mine = (UI_Social.ProfileHeirarchy)SocialScene.Field(social, "myHeirarchy");
+        UI_Social.ProfileHeirarchy mine = Get<UI_Social.ProfileHeirarchy>(social, "myHeirarchy");
 
         social.SetFavoritesScreen((int)UI_Social.FavoritePanels.Theme);
         System.Array.Find(UnityEngine.Object.FindObjectsOfType<UI_ThemeSelectEntry>(), e => e.Theme == ThemeTypes.Ocean).Clicked();
@@ -344,9 +324,9 @@ public class SocialTests : GameTest
         social.ApplyFavoriteHatchimal();
         EngineHost.Run(0.5f);
 
-        Assert.Equal((int)ThemeTypes.Ocean, Me().Profile.favoriteTheme);
+        Assert.Equal((int)ThemeTypes.Ocean, Server.Profile.favoriteTheme);
         Assert.Equal(DataLoader.GlobalResources.GetThemeWallpaper(ThemeTypes.Ocean), mine.themeBackground.sprite);
-        Assert.Equal(pet.Hatchimal.InstanceId, Me().Profile.favoriteHatchimalData.hatchimalInstanceId);
+        Assert.Equal(pet.Hatchimal.InstanceId, Server.Profile.favoriteHatchimalData.hatchimalInstanceId);
         Assert.Equal(pet.Hatchimal.InstanceId, PlayerDataManager.HatchPlayerData.profileData.playerData.favoriteHatchimalData.hatchimalInstanceId);
         Assert.NotNull(mine.favoriteHatchiPreview.PreviewItemTrans);
         Assert.Equal(0, Debug.ErrorCount);
@@ -364,9 +344,9 @@ public class SocialTests : GameTest
         profile.RefreshFriends();
         EngineHost.Run(0.5f);
 
-        Assert.Equal(GameMaster.PlayFabManager.LoginDetails.worldName, SocialScene.Text((UILocLabelBase)SocialScene.Field(profile, "usernameText")));
-        Assert.True(((GameObject)SocialScene.Field(profile, "pageProfile")).activeSelf);
-        Assert.Equal(1, ((Transform)SocialScene.Field(profile, "friendListParent")).childCount);
+        Assert.Equal(GameMaster.PlayFabManager.LoginDetails.worldName, Text(Get<UILocLabelBase>(profile, "usernameText")));
+        Assert.True(Get<GameObject>(profile, "pageProfile").activeSelf);
+        Assert.Equal(1, Get<Transform>(profile, "friendListParent").childCount);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -379,8 +359,8 @@ public class SocialTests : GameTest
         Boot.Launch();
         UI_TestAppCodeScanning scanner = SocialScene.TestApp();
         Assert.True(EngineHost.RunUntil(() => GameMaster.ThumbnailGenerator.GenerationComplete, 10f));
-        Assert.Equal("CODETESTAPP", GameMaster.PlayFabManager.LoginDetails.worldId);
-        GameObject blocker = (GameObject)SocialScene.Field(scanner, "spinningBlocker");
+        Assert.Equal("CODETESTAPP", WorldId);
+        GameObject blocker = Get<GameObject>(scanner, "spinningBlocker");
         Assert.False(blocker.activeSelf);
 
         scanner.SetFriendCode(true);
@@ -389,7 +369,7 @@ public class SocialTests : GameTest
 
         Assert.False(blocker.activeSelf);
         Assert.True(scanner.gameObject.activeSelf);
-        Assert.False(((UI_TestAppScanResults)SocialScene.Field(scanner, "testAppScanResults")).gameObject.activeSelf);
+        Assert.False(Get<UI_TestAppScanResults>(scanner, "testAppScanResults").gameObject.activeSelf);
         Assert.Null(GameMaster.PlayFabManager.lastCodeScanned);
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -411,13 +391,13 @@ public class SocialTests : GameTest
         debug.PushAllEvents();
         EngineHost.Run(0.5f);
 
-        Assert.Equal(Me().PlayFabId, ((UnityEngine.UI.Text)SocialScene.Field(debug, "playFabIDLabel")).text);
+        Assert.Equal(Server.PlayFabId, Get<UnityEngine.UI.Text>(debug, "playFabIDLabel").text);
         Assert.Equal(coins + System.Math.Max(coins, 100), CurrencyManager.GetItemCount(Currency.Coins));
-        Assert.Equal(coins + System.Math.Max(coins, 100), Me().VirtualCurrency["CO"]);
+        Assert.Equal(coins + System.Math.Max(coins, 100), Server.VirtualCurrency["CO"]);
         Assert.Equal(level + 1, PlayerProfileManager.CurrentLevel);
-        Assert.Equal(level + 1, Me().Level.level);
+        Assert.Equal(level + 1, Server.Level.level);
         Assert.Equal(1, GameMaster.AchievementManager.GetAchievement(AchievementTypes.HatchiPals).Level);
-        Assert.True(Me().Achievements[((int)AchievementTypes.HatchiPals).ToString()].progress > 0);
+        Assert.True(Server.Achievements[((int)AchievementTypes.HatchiPals).ToString()].progress > 0);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -426,13 +406,13 @@ public class SocialTests : GameTest
     {
         Boot.NewWorld();
         UI_Debug debug = SocialScene.DebugMenu();
-        int claims = Me().Misc.loginData.total;
+        int claims = Server.Misc.loginData.total;
 
         debug.Debug_RewardNextDailyReward();
         EngineHost.Run(0.5f);
 
-        Assert.Equal(LocIDs.ErrorCode_UnknownError, SocialScene.PopupMessage());
-        Assert.Equal(claims, Me().Misc.loginData.total);
+        Assert.Equal(LocIDs.ErrorCode_UnknownError, PopupMessage());
+        Assert.Equal(claims, Server.Misc.loginData.total);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
     }
 
@@ -441,7 +421,7 @@ public class SocialTests : GameTest
     {
         Boot.NewWorld();
         UI_Debug debug = SocialScene.DebugMenu();
-        string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;
+        string worldId = WorldId;
 
         debug.DeleteOfflineData();
 
@@ -457,22 +437,15 @@ public class SocialTests : GameTest
     {
         Boot.NewWorld();
         ShareScreenButton share = SocialScene.Share();
-        System.IO.StringWriter console = new System.IO.StringWriter();
-        System.IO.TextWriter stdout = System.Console.Out;
-        System.Console.SetOut(console);
-        try
+        string log = Logged(() =>
         {
             share.ShareScreenshot();
             EngineHost.Run(0.2f);
-        }
-        finally
-        {
-            System.Console.SetOut(stdout);
-        }
+        });
 
         string file = System.IO.Path.Combine(Application.persistentDataPath, "screenshot.png");
         Assert.True(System.IO.File.Exists(file));
-        Assert.Contains("Share sheet: \"Come and see my world!0 http://play.google.com/store/apps/details?id=" + Application.identifier + "\" with " + file, console.ToString());
+        Assert.Contains("Share sheet: \"Come and see my world!0 http://play.google.com/store/apps/details?id=" + Application.identifier + "\" with " + file, log);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -485,20 +458,12 @@ public class SocialTests : GameTest
         RateMe rate = SocialScene.Rate();
 
         Assert.False(rate.ShowRateMe());
-        Assert.Equal(LocIDs.None, SocialScene.PopupMessage());
+        Assert.Equal(LocIDs.None, PopupMessage());
         rate.InitRateMe();
         Assert.True(rate.ShowRateMe());
 
-        Assert.Equal(LocIDs.RateUs_Enjoying, SocialScene.PopupMessage());
+        Assert.Equal(LocIDs.RateUs_Enjoying, PopupMessage());
         Assert.Equal(RegionDetect.Regions.Unknown, RegionDetect.GetRegion());
         Assert.Equal("", PlayerPrefs.GetString("Reg", "unset"));
-    }
-
-    static void Tap()
-    {
-        Input.SetMouse(new Vector3(1, 1, 0), true);
-        EngineHost.Step();
-        Input.SetMouse(new Vector3(1, 1, 0), false);
-        EngineHost.Step();
     }
 }

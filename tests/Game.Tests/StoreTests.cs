@@ -1,13 +1,11 @@
 using System.Linq;
-using PlayFab.Server;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 /// <summary>The store jobs: buying with coins or gems, buying with real money, and opening the store on a tab.</summary>
 public class StoreTests : GameTest
 {
-    static ServerPlayer Server => PlayFabServerStandIn.FindPlayer(GameMaster.PlayFabManager.LoginDetails.worldId);
-
     static UI_Store OpenStore(UI_Store.Tabs _tab)
     {
         Boot.NewWorld();
@@ -33,7 +31,7 @@ public class StoreTests : GameTest
         Assert.Equal(2, tree.AmountOwned);
         Assert.Equal(25, PlayerProfileManager.CurrentXP);
         Assert.Equal(100, GoalSystem.FindGoal("SpendCoins_1").CurrentAmount);
-        Assert.Equal(Popup.PopupIDs.PurchaseSuccessful, EconomyScene.ShownPopup().popupId);
+        Assert.Equal(Popup.PopupIDs.PurchaseSuccessful, ShownPopup().popupId);
         Assert.Equal(400, Server.VirtualCurrency["CO"]);
         Assert.Equal(2, Server.Inventory.Single(i => i.ItemId == "S1_Forest_Tree").RemainingUses);
         Assert.Equal(0, Debug.ErrorCount);
@@ -46,8 +44,8 @@ public class StoreTests : GameTest
 
         // The egg (50 gems) has no model to preview: a popup asks to confirm.
         store.PurchaseItemPressed(GameMaster.InventoryManager.GetItemDefaults("egg_mystery"));
-        Assert.Equal(Popup.PopupIDs.YesNo, EconomyScene.ShownPopup().popupId);
-        EconomyScene.TapPopup();
+        Assert.Equal(Popup.PopupIDs.YesNo, ShownPopup().popupId);
+        TapPopup();
         EconomyScene.RunUntilIdle();
 
         Assert.Equal(10, CurrencyManager.GetItemCount(Currency.Gems));
@@ -61,7 +59,7 @@ public class StoreTests : GameTest
     static void TapProduct(string _productId)
     {
         OpenStore(UI_Store.Tabs.Gems);
-        UI_ScrollPages page = EconomyScene.Get<UI_ScrollPages>(EconomyScene.Get<GameObject[]>(UIMaster.StoreScreen, "showWhenGems")[0].GetComponent<UI_IAP_Page>(), "scrollPage");
+        UI_ScrollPages page = Get<UI_ScrollPages>(Get<GameObject[]>(UIMaster.StoreScreen, "showWhenGems")[0].GetComponent<UI_IAP_Page>(), "scrollPage");
         page.GetRootsOnPage<UI_StoreIAPButton>().Single(b => b.itemData.ItemId == _productId).Purchase();
     }
 
@@ -70,10 +68,10 @@ public class StoreTests : GameTest
     {
         TapProduct("gems_tiny");
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.ParentalGate));
-        EconomyScene.EnterYear(System.DateTime.Now.Year - 30);
+        EnterYear(System.DateTime.Now.Year - 30);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.ParentalGate));
-        Assert.Equal(LocIDs.Store_PurchaseConfirmation_Body, EconomyScene.PopupMessage());
-        EconomyScene.TapPopup();
+        Assert.Equal(LocIDs.Store_PurchaseConfirmation_Body, PopupMessage());
+        TapPopup();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
 
         // The store takes no payment: the purchase fails and nothing is given.
@@ -89,15 +87,15 @@ public class StoreTests : GameTest
     public void APaidPurchaseWhoseReceiptIsRefusedShowsAnErrorAndGivesNothing()
     {
         TapProduct("gems_tiny");
-        EconomyScene.EnterYear(System.DateTime.Now.Year - 30);
-        EconomyScene.TapPopup();
+        EnterYear(System.DateTime.Now.Year - 30);
+        TapPopup();
 
         // Paid: the receipt goes to the server, which can't validate it.
         Assert.Equal(UnityEngine.Purchasing.PurchaseProcessingResult.Complete, UnityEngine.Purchasing.UnityPurchasing.TestCompletePurchase("gems_tiny"));
         EconomyScene.RunUntilIdle();
 
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
-        Assert.Equal(Popup.PopupIDs.NetworkError, EconomyScene.ShownPopup().popupId);
+        Assert.Equal(Popup.PopupIDs.NetworkError, ShownPopup().popupId);
         Assert.Equal(60, CurrencyManager.GetItemCount(Currency.Gems));
         Assert.Equal(60, Server.VirtualCurrency["GE"]);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
@@ -105,21 +103,21 @@ public class StoreTests : GameTest
     }
 
     [Fact]
-    public void TheParentalGateKeepsAChildOutUntilAnAdultsYear()
+    public void APaidPurchaseWhoseReceiptIsValidatedGivesItsGemsAndShowsThem()
     {
         TapProduct("gems_tiny");
+        EnterYear(System.DateTime.Now.Year - 30);
+        TapPopup();
 
-        // A child's year: the keypad shakes and locks, and no purchase is offered.
-        EconomyScene.EnterYear(System.DateTime.Now.Year - 8);
-        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.ParentalGate));
-        Assert.False(EconomyScene.Get<CanvasGroup>(UIMaster.ParentalGate, "keypadCanvasGroup").interactable);
-        Assert.Null(EconomyScene.ShownPopup());
+        // Paid, and the server takes the receipt: the pack's gems come in with the inventory refresh.
+        PlayFab.Server.PlayFabServerStandIn.TestAcceptNextReceipt();
+        UnityEngine.Purchasing.UnityPurchasing.TestCompletePurchase("gems_tiny");
+        EconomyScene.RunUntilIdle();
 
-        // Once it has shaken, an adult's year lets the same purchase on.
-        UIMaster.ParentalGate.OnWobbleComplete();
-        EconomyScene.EnterYear(System.DateTime.Now.Year - 30);
-        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.ParentalGate));
-        Assert.Equal(LocIDs.Store_PurchaseConfirmation_Body, EconomyScene.PopupMessage());
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        Assert.Equal(110, Server.VirtualCurrency["GE"]);
+        Assert.Equal(110, CurrencyManager.GetItemCount(Currency.Gems));
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -134,19 +132,19 @@ public class StoreTests : GameTest
         store.AcceptPurchasePressed();
         EconomyScene.RunUntilIdle();
         Assert.Equal(200, Server.VirtualCurrency["CO"]);
-        EconomyScene.TapPopup();
+        TapPopup();
 
         // Another one is refused here, and the popup's button goes to the Gems tab.
         EconomyScene.ButtonFor("S1_Forest_House").Purchase();
         store.AcceptPurchasePressed();
         EconomyScene.RunUntilIdle();
-        Assert.Equal(LocIDs.Popup_NoMoney_Description, EconomyScene.PopupMessage());
-        EconomyScene.TapPopup();
+        Assert.Equal(LocIDs.Popup_NoMoney_Description, PopupMessage());
+        TapPopup();
 
         Assert.Equal(200, CurrencyManager.GetItemCount(Currency.Coins));
         Assert.Equal(200, Server.VirtualCurrency["CO"]);
         Assert.Equal(1, Server.Inventory.Single(i => i.ItemId == "S1_Forest_House").RemainingUses);
-        Assert.Equal(UI_Store.Tabs.Gems.ToString(), EconomyScene.Get<UITabGroup>(store, "tabs").SelectedTab.name);
+        Assert.Equal(UI_Store.Tabs.Gems.ToString(), Get<UITabGroup>(store, "tabs").SelectedTab.name);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -162,8 +160,8 @@ public class StoreTests : GameTest
         EngineHost.Step();
 
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Store));
-        Assert.Equal(UI_Store.Tabs.Gems.ToString(), EconomyScene.Get<UITabGroup>(UIMaster.StoreScreen, "tabs").SelectedTab.name);
-        Assert.True(EconomyScene.Get<GameObject[]>(UIMaster.StoreScreen, "showWhenGems")[0].activeSelf);
+        Assert.Equal(UI_Store.Tabs.Gems.ToString(), Get<UITabGroup>(UIMaster.StoreScreen, "tabs").SelectedTab.name);
+        Assert.True(Get<GameObject[]>(UIMaster.StoreScreen, "showWhenGems")[0].activeSelf);
         Assert.Equal(0, Debug.ErrorCount);
     }
 

@@ -2,20 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using PlayFab.Server;
 using Newtonsoft.Json.Linq;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Zoo;
+using static BaseScene;
+using static Scene;
 
 /// <summary>
 /// The Outdoor and Interior scenes, built in code as the scene files would hold them, and what the
-/// world needs that the start's Base scene leaves out: the build menu, the item popup, the
-/// landscape overlays, the giggle tree and daily reward screens, the currency bar, the world's
-/// popups, and the prefabs that the databases name. WorldScene.Register() before Boot.NewWorld()
+/// world needs that the start's Base scene leaves out: the build menu's tabs, pages and trash, the
+/// item popup, the landscape overlays, the giggle tree screen, the world's popups, and the prefabs
+/// that the databases name. WorldScene.Register() before Boot.NewWorld()
 /// makes SceneHandlingManager's loads of "Outdoor" and "Interior" build them; NewWorld() does both
 /// and finishes the tutorial. The rest are the player's steps (drags, holds, taps) and what the
 /// tests read.
@@ -57,20 +56,6 @@ public static class WorldScene
         Assert.True(EngineHost.RunUntil(() => !GameMaster.PinchZoom.IsSnapping(), 5f), "the camera did not get there");
     }
 
-    /// <summary>The items granted on the server, then the inventory refreshed from it.</summary>
-    public static void Give(params string[] _itemIds)
-    {
-        foreach (string id in _itemIds)
-            PlayFabServerStandIn.GrantPaidPurchase(WorldId, id);
-        GameMaster.InventoryManager.RefreshInventory(false);
-        EngineHost.Run(0.2f);
-    }
-
-    public static string WorldId => GameMaster.PlayFabManager.LoginDetails.worldId;
-
-    /// <summary>The server's record of this world's player, fetched again.</summary>
-    public static ServerPlayer Server => PlayFabServerStandIn.FindPlayer(WorldId);
-
     /// <summary>
     /// Time away, before the next launch: the outdoor world's last recorded time in the server's
     /// file moved back by _away (the stand-in reads its file again at launch).
@@ -89,13 +74,6 @@ public static class WorldScene
         GameMaster.InventoryManager.FilterItems(new InventoryFilter()).First(i => i.ItemInfo.ItemId == _itemId && i.AmountUnplaced > 0);
 
     public static InventoryItem Owned(string _itemId) => GameMaster.InventoryManager.GetItemInstanceFromCatalog(_itemId);
-
-    /// <summary>The world's events sent now, as a save sends them, and their answers taken in.</summary>
-    public static void Sync()
-    {
-        GameMaster.PlayFabManager.PushAllEvents();
-        EngineHost.Run(0.2f);
-    }
 
     /// <summary>
     /// Opens the build menu on the item's tab, puts a finger on the item's button, drags it to the
@@ -128,7 +106,7 @@ public static class WorldScene
         UIMaster.InvSelection.HideInventory();
         Tap(house.transform.position + Vector3.up * 0.5f);
         UIMaster.ItemPopupMenu.SkipPressed();
-        ConfirmPopup();
+        TapPopup();
         EngineHost.Run(0.5f);
         Assert.Equal(1, house.Upgrader.CurrentLevel);
         return house;
@@ -178,18 +156,6 @@ public static class WorldScene
         Release();
     }
 
-    /// <summary>The popup showing now, or null.</summary>
-    public static Popup ShownPopup => UIMaster.PopupManager.GetComponentsInChildren<Popup>().FirstOrDefault();
-
-    /// <summary>The confirm button of the popup showing now, tapped.</summary>
-    public static void ConfirmPopup()
-    {
-        Popup popup = ShownPopup;
-        Assert.NotNull(popup);
-        ((Popup.PopupButtonData)GetField(popup, "confirmButton")).button.onClick.Invoke();
-        EngineHost.Step();
-    }
-
     /// <summary>
     /// A ground point of the island from which a dragged item snaps onto grid cell (x, y), for the
     /// cells left of and below the middle (the snap truncates towards zero).
@@ -206,14 +172,10 @@ public static class WorldScene
     public static Landscape Island => GameMaster.PlacementManagerLandscape.GetLandscape(0);
 
     /// <summary>The grid cell an outdoor item stands on.</summary>
-    public static Vector2Int GridPos(PlacementItem _item) => (Vector2Int)GetField(_item, "gridPos");
+    public static Vector2Int GridPos(PlacementItem _item) => Get<Vector2Int>(_item, "gridPos");
 
     /// <summary>The state of the island's cell under an outdoor item.</summary>
     public static Landscape.GridStates CellUnder(PlacementItem _item) => Island.GetGridState(GridPos(_item).x, GridPos(_item).y);
-
-    /// <summary>The events waiting in PlayFabManager's queue.</summary>
-    public static List<PlayFabEvent> QueuedEvents =>
-        (List<PlayFabEvent>)typeof(PlayFabManager).GetField("events", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameMaster.PlayFabManager);
 
     /// <summary>The screen point whose ray from the world camera meets the ground at this point.</summary>
     public static Vector3 ScreenPointOf(Vector3 _world)
@@ -394,7 +356,7 @@ public static class WorldScene
     static void SetWorldPrefabs()
     {
         CharacterDatabase chars = DataLoader.CharacterDatabase;
-        if (GetField(chars, "visitorHatchimal") == null)
+        if (Get<GameObject>(chars, "visitorHatchimal") == null)
         {
             Set(chars, "visitorHatchimal", Prefab("Visitor", go =>
             {
@@ -402,7 +364,7 @@ public static class WorldScene
                 Add<VisitorHatchimalOutdoor>(go);
             }));
         }
-        if (GetField(chars, "outdoorHatchimal") == null)
+        if (Get<GameObject>(chars, "outdoorHatchimal") == null)
         {
             Set(chars, "outdoorHatchimal", Prefab("OutdoorPet", go =>
             {
@@ -494,118 +456,54 @@ public static class WorldScene
     static void AddWorldScreens()
     {
         UIMaster ui = UIMaster.instance;
-        if (GetField(ui, "landscapeInterface") != null)
+        if (UIMaster.UILandscapeInterface != null)
             return;
-        Transform canvas = UIMaster.CanvasRectTransform;
-        Wire(UIMaster.MainMenu);
-        Transform prefabs = Child("WorldScreenPrefabs", canvas).transform;
-        prefabs.gameObject.SetActive(false);
 
         // The overlay icons over the landscape.
-        GameObject overlays = Panel(PanelID.LandscapeInterface, canvas, false);
+        GameObject overlays = Panel(PanelID.LandscapeInterface);
         UILandscapeInterface landscapeInterface = Add<UILandscapeInterface>(overlays);
-        Set(landscapeInterface, "UILandscapeItemPlotPrefab", UIPrefab<UILandscapeItemPlot>(prefabs));
-        Set(landscapeInterface, "UILandscapeItemMoneyGeneratorPrefab", UIPrefab<UILandscapeMoneyGenerator>(prefabs));
-        Set(landscapeInterface, "UILandscapeItemHatchimalPrefab", UIPrefab<UILandscapeItemHatchimal>(prefabs));
-        UILandscapeItemProgressBar bar = UIPrefab<UILandscapeItemProgressBar>(prefabs);
-        UI_ProgressBarStyle style = UIPrefab<UI_ProgressBarStyle>(prefabs);
+        Set(landscapeInterface, "UILandscapeItemPlotPrefab", UIPrefab<UILandscapeItemPlot>());
+        Set(landscapeInterface, "UILandscapeItemMoneyGeneratorPrefab", UIPrefab<UILandscapeMoneyGenerator>());
+        Set(landscapeInterface, "UILandscapeItemHatchimalPrefab", UIPrefab<UILandscapeItemHatchimal>());
+        UILandscapeItemProgressBar bar = UIPrefab<UILandscapeItemProgressBar>();
+        UI_ProgressBarStyle style = UIPrefab<UI_ProgressBarStyle>();
         foreach (string field in new[] { "defaultStyle", "constructStyle", "upgradeStyle" })
             Set(bar, field, style);
         Set(landscapeInterface, "UILandscapeItemProgressBarPrefab", bar);
-        Set(landscapeInterface, "UILandscapeItemAwaitingCompletePrefab", UIPrefab<UILandscapeItemAwaitingComplete>(prefabs));
-        Set(landscapeInterface, "UILandscapeItemGiggleTreePrefab", UIPrefab<UILandscapeItemGiggleTree>(prefabs));
+        Set(landscapeInterface, "UILandscapeItemAwaitingCompletePrefab", UIPrefab<UILandscapeItemAwaitingComplete>());
+        Set(landscapeInterface, "UILandscapeItemGiggleTreePrefab", UIPrefab<UILandscapeItemGiggleTree>());
         Set(ui, "landscapeInterface", landscapeInterface);
 
         // The item popup (house, pet, giggle tree, plot).
-        GameObject popupPanel = Panel(PanelID.BuildingMenuPopup, canvas, false);
+        GameObject popupPanel = Panel(PanelID.BuildingMenuPopup);
         UI_ItemPopupMenuBase popup = Add<UI_ItemPopupMenuBase>(popupPanel);
         Wire(popup);
         Set(ui, "itemPopupMenu", popup);
 
         // The giggle tree screen.
-        GameObject treePanel = Panel(PanelID.GiggleTree, canvas, false);
+        GameObject treePanel = Panel(PanelID.GiggleTree);
         UI_GiggleTree treeScreen = Add<UI_GiggleTree>(treePanel);
         Wire(treeScreen);
         Set(treeScreen, "disableOnMax", new GameObject[0]);
         Set(ui, "giggleTree", treeScreen);
 
-        // The chapter-complete popup, which the main menu checks for when it comes back.
-        if (UIMaster.GoalCompletedPopup == null)
-        {
-            GameObject goalPanel = Panel(PanelID.GoalCompletedPopup, canvas, false);
-            UI_GoalCompletedPopup goalPopup = Add<UI_GoalCompletedPopup>(goalPanel);
-            Wire(goalPopup);
-            Set(ui, "goalCompletedPopup", goalPopup);
-        }
+        // The world's popups.
+        Wire(AddPopup<PopupSellItem>(Popup.PopupIDs.SellItem));
+        Wire(AddPopup<PopupHouseLevelUp>(Popup.PopupIDs.HouseLevelUp));
+        Wire(AddPopup<PopupHouseLevelUp>(Popup.PopupIDs.UnlockPlot));
+        Wire(AddPopup<Popup>(Popup.PopupIDs.Visitors));
 
-        // The world's popups, and buttons for the Base scene's own.
-        Transform popups = UIMaster.PopupManager.transform;
-        NewPopup<PopupSellItem>(Popup.PopupIDs.SellItem, popups);
-        NewPopup<PopupHouseLevelUp>(Popup.PopupIDs.HouseLevelUp, popups);
-        NewPopup<PopupHouseLevelUp>(Popup.PopupIDs.UnlockPlot, popups);
-        NewPopup<Popup>(Popup.PopupIDs.Visitors, popups);
-        foreach (Popup basePopup in popups.GetComponentsInChildren<Popup>(true))
-            Wire(basePopup);
-
-        // Where currency flyouts go: the UI camera (one canvas pixel a screen pixel), the currency
-        // bar's icons, and the award effects.
-        if (UIMaster.UICamera == null)
-        {
-            Camera uiCamera = Add<Camera>(Child("UICamera", canvas));
-            uiCamera.orthographic = true;
-            uiCamera.orthographicSize = Screen.height * 0.5f;
-            uiCamera.transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, -100f);
-            Set(ui, "uiCamera", uiCamera);
-            UI_CurrencyFlyoutManager flyouts = UIMaster.CurrencyFlyoutManager;
-            foreach (string type in new[] { "Coin", "Gem", "XP" })
-            {
-                Set(flyouts, "flyout" + type + "Destination", Child(type + "Icon", canvas).transform);
-                string effect = type.ToLowerInvariant() + "AwardPFX";
-                Transform made = flyouts.transform.Cast<Transform>().First(t => t.name.StartsWith(effect + "Prefab"));
-                Set(flyouts, effect, Add<ParticleSystem>(made.gameObject));
-            }
-        }
-
-        // The goal popups (off until a goal completes): placing, tapping and building complete
-        // goals.
-        if (UIMaster.GoalPopups == null)
-        {
-            GameObject goalPopupsGo = Child("GoalPopups", canvas);
-            goalPopupsGo.SetActive(false);
-            UI_GoalPopups goalPopups = Add<UI_GoalPopups>(goalPopupsGo);
-            Wire(goalPopups);
-            Set(ui, "goalPopups", goalPopups);
-        }
-
-        // The daily reward screen, which the landscape's start shows once a day.
-        GameObject dailyPanel = Panel(PanelID.DailyRewards, canvas, false);
-        UI_DailyLogin daily = Add<UI_DailyLogin>(dailyPanel);
-        Set(daily, "rewardPrefab", UIPrefab<UI_DailyLoginRewardEntry>(prefabs));
-        Set(daily, "rewardPrefabSpecial", UIPrefab<UI_DailyLoginRewardEntry>(prefabs));
-        Set(daily, "rewardRoots", Enumerable.Range(0, 7).Select(i => Child("Day" + i, dailyPanel.transform).transform).ToArray());
-        Wire(daily);
-
-        // The currency bar, under the main menu.
-        if (UIMaster.CurrencyBar == null)
-        {
-            GameObject barGo = Child("CurrencyBar", UIMaster.MainMenu.transform);
-            UICurrencyBar currencyBar = Add<UICurrencyBar>(barGo);
-            Set(currencyBar, "levelSlider", Add<ImageFillFixedDelta>(Child("LevelSlider", barGo.transform)));
-            Wire(currencyBar);
-            Set(ui, "currencyBar", currencyBar);
-        }
-
-        AddBuildMenu(canvas, prefabs);
+        AddBuildMenu();
     }
 
     /// <summary>
-    /// The build menu (UI_InvSelection): a tab a kind of item, the pages of draggable buttons, the
-    /// trash at the bottom right and the dragging icon.
+    /// The Base scene's build menu (UI_InvSelection) filled: a tab a kind of item, the pages of
+    /// draggable buttons, the trash at the bottom right and the dragging icon.
     /// </summary>
-    static void AddBuildMenu(Transform _canvas, Transform _prefabs)
+    static void AddBuildMenu()
     {
-        GameObject panel = Panel(PanelID.InventorySelection, _canvas, false);
-        UI_InvSelection menu = Add<UI_InvSelection>(panel);
+        UI_InvSelection menu = UIMaster.InvSelection;
+        GameObject panel = menu.gameObject;
 
         GameObject tabsGo = Child("Tabs", panel.transform);
         UITabGroup tabs = Add<UITabGroup>(tabsGo);
@@ -626,37 +524,20 @@ public static class WorldScene
         Set(menu, "tabs", tabs);
         Set(menu, "buildingTabs", tabs);
 
-        GameObject pagesGo = Child("Pages", panel.transform);
-        UI_ScrollPages pages = Add<UI_ScrollPages>(pagesGo);
-        GameObject buttonsGo = Child("Buttons", pagesGo.transform);
-        Set(pages, "buttonContainerController", Add<UI_InvButtonCntr>(buttonsGo));
-        Wire(buttonsGo.GetComponent<UI_InvButtonCntr>());
-        Set(pages, "buttonParent", buttonsGo.transform);
-        GameObject button = Child("DraggableButton", _prefabs);
+        GameObject button = Child("DraggableButton", Prefabs);
         Add<CanvasGroup>(button);
         UI_DraggableButton draggable = Add<UI_DraggableButton>(button);
         Set(draggable, "mainCanvasGroup", button.GetComponent<CanvasGroup>());
         Wire(draggable);
-        Set(pages, "buttonPrefab", button);
-        Set(pages, "paginatorDotPrefab", UIPrefab<UI_PageButton>(_prefabs));
-        Wire(pages);
-        Set(menu, "pages", pages);
+        Set(menu, "pages", Pages(button, panel.transform));
 
         GameObject trash = Child("Trash", panel.transform);
         RectTransform trashRect = Add<RectTransform>(trash);
         trashRect.sizeDelta = new Vector2(200f, 200f);
         trashRect.position = TrashScreenPoint;
         Set(menu, "trashIcon", Add<UI_HoverableIcon>(trash));
-        Set(menu, "draggingIconParentCanvas", _canvas.GetComponent<Canvas>());
+        Set(menu, "draggingIconParentCanvas", UIMaster.CanvasRectTransform.GetComponent<Canvas>());
         Wire(menu);
-        Set(UIMaster.instance, "buildMenu", menu);
-    }
-
-    static void NewPopup<T>(Popup.PopupIDs _id, Transform _parent) where T : Popup
-    {
-        GameObject go = Child("Popup" + _id, _parent);
-        go.SetActive(false);
-        Add<T>(go).popupId = _id;
     }
 
     /// <summary>Where the trash of the build menu is on the screen.</summary>
@@ -664,27 +545,19 @@ public static class WorldScene
 
     // ---- helpers ----
 
-    static T UIPrefab<T>(Transform _prefabs) where T : Component
+    static T UIPrefab<T>() where T : Component
     {
-        GameObject go = Child(typeof(T).Name, _prefabs);
+        GameObject go = Child(typeof(T).Name, Prefabs);
         Add<RectTransform>(go);
         T c = Add<T>(go);
         Wire(c);
         return c;
     }
 
-    static GameObject prefabHolder;
-
     /// <summary>An inactive object made by _build, kept as an asset would be (never in the world).</summary>
     static GameObject Prefab(string _name, Action<GameObject> _build)
     {
-        // Kept in the Base scene's canvas, which outlives the world scenes.
-        if (!prefabHolder)
-        {
-            prefabHolder = Child("WorldPrefabs", UIMaster.CanvasRectTransform);
-            prefabHolder.SetActive(false);
-        }
-        GameObject go = Child(_name, prefabHolder.transform);
+        GameObject go = Child(_name, Prefabs);
         _build?.Invoke(go);
         return go;
     }
@@ -694,115 +567,5 @@ public static class WorldScene
         MeshRenderer r = Add<MeshRenderer>(_go);
         r.sharedMaterial = Resources.Load<Material>("World/Default");
         return r;
-    }
-
-    /// <summary>
-    /// Fills the component's serialized references that are still empty with child objects, as
-    /// its prefab would hold them: objects, transforms, labels, images, texts, sliders, buttons,
-    /// animators, renderers and particles (and those of its serialized plain classes).
-    /// </summary>
-    static void Wire(object _target, Transform _parent = null, string _prefix = "")
-    {
-        if (_parent == null)
-            _parent = ((Component)_target).transform;
-        for (Type t = _target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-                    continue;
-                object value = f.GetValue(_target);
-                string name = _prefix + f.Name;
-                Type ft = f.FieldType;
-                if (!typeof(UnityEngine.Object).IsAssignableFrom(ft))
-                {
-                    if (value != null && ft.IsClass && ft.IsSerializable && ft.Assembly == typeof(GameMaster).Assembly)
-                        Wire(value, _parent, name + ".");
-                    continue;
-                }
-                if (value is UnityEngine.Object o && o)
-                    continue;
-                object made = Make(ft, name, _parent);
-                if (made != null)
-                    f.SetValue(_target, made);
-            }
-        }
-    }
-
-    static object Make(Type _type, string _name, Transform _parent)
-    {
-        if (_type == typeof(GameObject))
-            return Child(_name, _parent);
-        if (_type == typeof(Transform))
-            return Child(_name, _parent).transform;
-        if (_type == typeof(RectTransform))
-            return Add<RectTransform>(Child(_name, _parent));
-        if (_type == typeof(UILocLabelBase))
-        {
-            GameObject go = Child(_name, _parent);
-            Add<Text>(go);
-            return Add<UILocLabelText>(go);
-        }
-        if (_type == typeof(SuperButton))
-            return Add<SuperButton>(Child(_name, _parent));
-        if (_type == typeof(TMP_Text))
-            _type = typeof(TextMeshProUGUI);
-        if (_type == typeof(Renderer))
-            _type = typeof(MeshRenderer);
-        bool engine = (_type.Namespace ?? "").StartsWith("UnityEngine") || _type.Namespace == "TMPro";
-        if (!engine || _type.IsAbstract || !typeof(Component).IsAssignableFrom(_type))
-            return null;
-        GameObject child = Child(_name, _parent);
-        Component c = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(_type).Invoke(child, null);
-        if (c is Renderer r)
-            r.sharedMaterial = Resources.Load<Material>("World/Default");
-        return c;
-    }
-
-    static T Add<T>(GameObject _go) where T : Component
-    {
-        return _go.AddComponent<T>();
-    }
-
-    static GameObject Child(string _name, Transform _parent)
-    {
-        GameObject go = new GameObject(_name);
-        go.transform.SetParent(_parent, false);
-        return go;
-    }
-
-    static GameObject Panel(PanelID _id, Transform _parent, bool _active)
-    {
-        GameObject go = Child(_id.ToString(), _parent);
-        Add<Panel>(go).id = _id;
-        go.SetActive(_active);
-        PanelManager panels = PanelManager.Instance;
-        if (panels.panels.Length <= (int)_id)
-            Array.Resize(ref panels.panels, (int)_id + 1);
-        panels.panels[(int)_id] = go.GetComponent<Panel>();
-        return go;
-    }
-
-    /// <summary>Sets a serialized field, private or inherited, as a scene file does.</summary>
-    public static void Set(object _target, string _field, object _value)
-    {
-        FindField(_target, _field).SetValue(_target, _value);
-    }
-
-    public static object GetField(object _target, string _field)
-    {
-        object value = FindField(_target, _field).GetValue(_target);
-        return value is UnityEngine.Object o && !o ? null : value;
-    }
-
-    static FieldInfo FindField(object _target, string _field)
-    {
-        for (Type t = _target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f;
-        }
-        throw new MissingFieldException(_target.GetType().Name, _field);
     }
 }

@@ -3,6 +3,7 @@ using PlayFab.Server;
 using UnityEngine;
 using Xunit;
 using Zoo;
+using static Scene;
 
 /// <summary>The world jobs: load, place, move/store/sell, tap, houses, rooms, plots and the tree, pets.</summary>
 public class WorldTests : GameTest
@@ -46,9 +47,9 @@ public class WorldTests : GameTest
         Assert.Contains(placed, GameMaster.PlacementManager.AllPlacedItems);
         Assert.Equal(0, tree.AmountUnplaced);
         Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(placed));
-        Assert.Equal(new[] { PlayFabEventTypes.PlaceItem, PlayFabEventTypes.MoveItem }, WorldScene.QueuedEvents.Select(e => e.eventType).Where(t => t != PlayFabEventTypes.ProgressAchievement && t != PlayFabEventTypes.ProgressGoal));
-        WorldScene.Sync();
-        ServerPlayer server = WorldScene.Server;
+        Assert.Equal(new[] { PlayFabEventTypes.PlaceItem, PlayFabEventTypes.MoveItem }, QueuedEvents.Select(e => e.eventType).Where(t => t != PlayFabEventTypes.ProgressAchievement && t != PlayFabEventTypes.ProgressGoal));
+        Sync();
+        ServerPlayer server = Server;
         var saved = server.Outdoor.allItems[placed.WorldInstanceID.ToString()];
         Assert.Equal(tree.InstanceId, saved["b"]);
         Assert.Equal(WorldScene.GridPos(placed), HatchiConvert.StringToVector2Int(saved["d"]));
@@ -62,7 +63,7 @@ public class WorldTests : GameTest
         WorldScene.NewWorld("S1_Forest_Tree");
         PlacementItem tree = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Tree"), OnFirstPlot, UI_InvSelection.Tabs.Decor);
         UIMaster.InvSelection.HideInventory();
-        WorldScene.Sync();
+        Sync();
         Vector2Int from = WorldScene.GridPos(tree);
 
         WorldScene.HoldAndDrag(tree, ElsewhereOnFirstPlot);
@@ -71,9 +72,9 @@ public class WorldTests : GameTest
         Assert.NotEqual(from, to);
         Assert.Equal(Landscape.GridStates.Free, WorldScene.Island.GetGridState(from.x, from.y));
         Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(tree));
-        Assert.Contains(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.MoveItem);
-        WorldScene.Sync();
-        Assert.Equal(to, HatchiConvert.StringToVector2Int(WorldScene.Server.Outdoor.allItems[tree.WorldInstanceID.ToString()]["d"]));
+        Assert.Contains(QueuedEvents, e => e.eventType == PlayFabEventTypes.MoveItem);
+        Sync();
+        Assert.Equal(to, HatchiConvert.StringToVector2Int(Server.Outdoor.allItems[tree.WorldInstanceID.ToString()]["d"]));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -83,7 +84,7 @@ public class WorldTests : GameTest
         WorldScene.NewWorld("S1_Forest_Tree");
         InventoryItem owned = WorldScene.Owned("S1_Forest_Tree");
         PlacementItem tree = WorldScene.DragFromBuildMenu(owned, OnFirstPlot, UI_InvSelection.Tabs.Decor);
-        WorldScene.Sync();
+        Sync();
 
         WorldScene.Hold(tree);
         WorldScene.Touch(WorldScene.BuildMenuScreenPoint);
@@ -92,10 +93,10 @@ public class WorldTests : GameTest
         Assert.True(tree == null);
         Assert.Empty(GameMaster.PlacementManager.AllPlacedItems);
         Assert.Equal(1, owned.AmountUnplaced);
-        Assert.Contains(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.RemoveItem);
-        WorldScene.Sync();
-        Assert.Empty(WorldScene.Server.Outdoor.allItems);
-        Assert.False(WorldScene.Server.PlacedCounts.ContainsKey(owned.InstanceId));
+        Assert.Contains(QueuedEvents, e => e.eventType == PlayFabEventTypes.RemoveItem);
+        Sync();
+        Assert.Empty(Server.Outdoor.allItems);
+        Assert.False(Server.PlacedCounts.ContainsKey(owned.InstanceId));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -105,23 +106,23 @@ public class WorldTests : GameTest
         WorldScene.NewWorld("S1_Forest_Tree");
         InventoryItem owned = WorldScene.Owned("S1_Forest_Tree");
         PlacementItem tree = WorldScene.DragFromBuildMenu(owned, OnFirstPlot, UI_InvSelection.Tabs.Decor);
-        WorldScene.Sync();
+        Sync();
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
 
         WorldScene.Hold(tree);
         WorldScene.Touch(WorldScene.TrashScreenPoint);
         WorldScene.Release();
-        Assert.IsType<PopupSellItem>(WorldScene.ShownPopup);
-        WorldScene.ConfirmPopup();
+        Assert.IsType<PopupSellItem>(ShownPopup());
+        TapPopup();
         EngineHost.Run(0.5f);
 
         Assert.Empty(GameMaster.PlacementManager.AllPlacedItems);
         Assert.Null(WorldScene.Owned("S1_Forest_Tree"));
         Assert.Equal(coins + 25, CurrencyManager.GetItemCount(Currency.Coins));
-        WorldScene.Sync();
-        Assert.DoesNotContain(WorldScene.Server.Inventory, i => i.ItemId == "S1_Forest_Tree");
-        Assert.Equal(coins + 25, WorldScene.Server.VirtualCurrency["CO"]);
-        Assert.Empty(WorldScene.Server.Outdoor.allItems);
+        Sync();
+        Assert.DoesNotContain(Server.Inventory, i => i.ItemId == "S1_Forest_Tree");
+        Assert.Equal(coins + 25, Server.VirtualCurrency["CO"]);
+        Assert.Empty(Server.Outdoor.allItems);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -139,7 +140,7 @@ public class WorldTests : GameTest
         WorldScene.Tap(house.transform.position + Vector3.up * 0.5f);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.BuildingMenuPopup));
         UIMaster.ItemPopupMenu.SkipPressed();
-        WorldScene.ConfirmPopup();
+        TapPopup();
         EngineHost.Run(0.5f);
         Assert.Equal(1, house.Upgrader.CurrentLevel);
         Assert.False(house.IsConstructing);
@@ -148,9 +149,9 @@ public class WorldTests : GameTest
         InventoryItem pet = WorldScene.Owned("S1_Draggle");
         WorldScene.DragFromBuildMenu(pet, house.transform.position + Vector3.up * 0.5f, UI_InvSelection.Tabs.Hatchimals);
         Assert.Equal(pet, house.MyHatchimal.InvItem);
-        Assert.Contains(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.HatchimalPlacedInHouse);
-        WorldScene.Sync();
-        ServerPlayer server = WorldScene.Server;
+        Assert.Contains(QueuedEvents, e => e.eventType == PlayFabEventTypes.HatchimalPlacedInHouse);
+        Sync();
+        ServerPlayer server = Server;
         Assert.Equal(pet.InstanceId, server.Outdoor.allItems[house.WorldInstanceID.ToString()]["hatchiId"]);
         Assert.Equal(1, server.Upgrades[house.Upgrader.InstanceID].CurrentLevel);
         Assert.Equal(coins - 100, server.VirtualCurrency["CO"]);
@@ -178,14 +179,14 @@ public class WorldTests : GameTest
         WorldScene.NewWorld("S1_Forest_Tree");
         PlacementItem tree = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Tree"), OnFirstPlot, UI_InvSelection.Tabs.Decor);
         UIMaster.InvSelection.HideInventory();
-        WorldScene.Sync();
+        Sync();
 
         WorldScene.Tap(tree.transform.position + Vector3.up * 0.5f);
 
         Assert.Equal(tree, GameMaster.PlacementManager.SelectedPlacementItem);
         Assert.Equal(1f, GameMaster.AchievementManager.GetAchievement(AchievementTypes.Explorer).Progress);
-        WorldScene.Sync();
-        Assert.Equal(1f, WorldScene.Server.Achievements[((int)AchievementTypes.Explorer).ToString()].progress);
+        Sync();
+        Assert.Equal(1f, Server.Achievements[((int)AchievementTypes.Explorer).ToString()].progress);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -232,8 +233,8 @@ public class WorldTests : GameTest
         Assert.Equal(1, tree.Level);
         Assert.Equal(PlacementItemLandscapePlot.PlotStates.Available, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_03));
 
-        WorldScene.Sync();
-        ServerPlayer server = WorldScene.Server;
+        Sync();
+        ServerPlayer server = Server;
         Assert.Equal(1, server.Upgrades[plot.Upgrader.InstanceID].CurrentLevel);
         Assert.Equal(1, server.Upgrades[tree.Upgrader.InstanceID].CurrentLevel);
         Assert.Equal(coins - 250, server.VirtualCurrency["CO"]);
@@ -270,9 +271,9 @@ public class WorldTests : GameTest
         WorldScene.Register();
         Boot.Resume();
 
-        Popup shown = WorldScene.ShownPopup;
+        Popup shown = ShownPopup();
         Assert.Equal(Popup.PopupIDs.Visitors, shown.popupId);
-        Assert.Equal("4", ((UILocLabelBase)WorldScene.GetField(shown, "messageText")).substituteStrings[0]);
+        Assert.Equal("4", Get<UILocLabelBase>(shown, "messageText").substituteStrings[0]);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -300,8 +301,8 @@ public class WorldTests : GameTest
         Assert.True(pet.CharacterArt.CharAnim.GetBool(CharacterArt.animHashSleep));
         Assert.Equal(bed.transform.position.y + 0.55f, pet.transform.position.y, 2);
 
-        WorldScene.Sync();
-        var saved = WorldScene.Server.Rooms[house.WorldInstanceID.ToString()].allItems;
+        Sync();
+        var saved = Server.Rooms[house.WorldInstanceID.ToString()].allItems;
         Assert.Equal(new[] { paper.WorldInstanceID.ToString(), bed.WorldInstanceID.ToString() }, saved.Keys.OrderBy(k => k));
         Assert.Equal(bed.transform.position, HatchiConvert.StringToVector3(saved[bed.WorldInstanceID.ToString()]["d"]));
         Assert.Equal(0, Debug.ErrorCount);
@@ -321,8 +322,8 @@ public class WorldTests : GameTest
 
         Assert.Null(GameMaster.PlacementManager.TouchedPlacementItem);
         Assert.Equal(3, GameMaster.PlacementManager.AllPlacedItems.Count);
-        Assert.Equal(Popup.PopupIDs.Default, WorldScene.ShownPopup.popupId);
-        Assert.Equal("3", ((UILocLabelBase)WorldScene.GetField(WorldScene.ShownPopup, "messageText")).substituteStrings[0]);
+        Assert.Equal(Popup.PopupIDs.Default, ShownPopup().popupId);
+        Assert.Equal("3", Get<UILocLabelBase>(ShownPopup(), "messageText").substituteStrings[0]);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -339,8 +340,8 @@ public class WorldTests : GameTest
 
         Assert.False(OutdoorMaster.instance.giggleTree.Upgrader.IsUpgrading);
         Assert.Equal(200, CurrencyManager.GetItemCount(Currency.Coins));
-        Assert.Equal(Popup.PopupIDs.YesNo, WorldScene.ShownPopup.popupId);
-        Assert.DoesNotContain(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.UpgradeBuildingStarted && e.data["instanceId"] == OutdoorMaster.instance.giggleTree.Upgrader.InstanceID);
+        Assert.Equal(Popup.PopupIDs.YesNo, ShownPopup().popupId);
+        Assert.DoesNotContain(QueuedEvents, e => e.eventType == PlayFabEventTypes.UpgradeBuildingStarted && e.data["instanceId"] == OutdoorMaster.instance.giggleTree.Upgrader.InstanceID);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -354,8 +355,8 @@ public class WorldTests : GameTest
         GameMaster.PlacementManager.SelectItem(plot);
         UIMaster.ItemPopupMenu.UnlockPressed();
 
-        Assert.Equal(Popup.PopupIDs.Default, WorldScene.ShownPopup.popupId);
-        Assert.Equal("2", ((UILocLabelBase)WorldScene.GetField(WorldScene.ShownPopup, "messageText")).substituteStrings[0]);
+        Assert.Equal(Popup.PopupIDs.Default, ShownPopup().popupId);
+        Assert.Equal("2", Get<UILocLabelBase>(ShownPopup(), "messageText").substituteStrings[0]);
         Assert.False(plot.Upgrader.IsUpgrading);
         Assert.Equal(PlacementItemLandscapePlot.PlotStates.Locked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_03));
         Assert.Equal(coins, CurrencyManager.GetItemCount(Currency.Coins));
@@ -369,7 +370,7 @@ public class WorldTests : GameTest
         PlacementItem first = WorldScene.DragFromBuildMenu(WorldScene.Unplaced("S1_Forest_Tree"), OnFirstPlot, UI_InvSelection.Tabs.Decor);
         PlacementItem second = WorldScene.DragFromBuildMenu(WorldScene.Unplaced("S1_Forest_Tree"), ElsewhereOnFirstPlot, UI_InvSelection.Tabs.Decor);
         UIMaster.InvSelection.HideInventory();
-        WorldScene.Sync();
+        Sync();
         Vector2Int home = WorldScene.GridPos(second);
 
         WorldScene.HoldAndDrag(second, OnFirstPlot);
@@ -377,8 +378,8 @@ public class WorldTests : GameTest
         Assert.Equal(home, WorldScene.GridPos(second));
         Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(second));
         Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(first));
-        WorldScene.Sync();
-        Assert.Equal(home, HatchiConvert.StringToVector2Int(WorldScene.Server.Outdoor.allItems[second.WorldInstanceID.ToString()]["d"]));
+        Sync();
+        Assert.Equal(home, HatchiConvert.StringToVector2Int(Server.Outdoor.allItems[second.WorldInstanceID.ToString()]["d"]));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -395,7 +396,7 @@ public class WorldTests : GameTest
         Assert.Null(house.MyHatchimal);
         Assert.Equal(1, pet.AmountUnplaced);
         Assert.DoesNotContain(GameMaster.PlacementManager.AllPlacedItems, i => i.InvItem == pet);
-        Assert.DoesNotContain(WorldScene.QueuedEvents, e => e.eventType == PlayFabEventTypes.HatchimalPlacedInHouse);
+        Assert.DoesNotContain(QueuedEvents, e => e.eventType == PlayFabEventTypes.HatchimalPlacedInHouse);
         Assert.Equal(0, Debug.ErrorCount);
     }
 

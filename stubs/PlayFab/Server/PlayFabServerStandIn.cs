@@ -274,6 +274,30 @@ namespace PlayFab.Server
         {
             return new Failure(PlayFabErrorCode.InvalidReceipt, "Receipt could not be validated.");
         }
+
+        static bool acceptNextReceipt;
+
+        /// <summary>Test hook: the next Google Play receipt is taken as paid (a test's own purchase).</summary>
+        public static void TestAcceptNextReceipt()
+        {
+            acceptNextReceipt = true;
+        }
+
+        /// <summary>
+        /// Refused, but for the receipt a test's own call marked as paid: then, as PlayFab does, the
+        /// catalog item of the receipt's product is granted.
+        /// </summary>
+        internal static ValidateGooglePlayPurchaseResult ValidateGooglePlayPurchase(string _playFabId, ValidateGooglePlayPurchaseRequest _request)
+        {
+            if (!acceptNextReceipt)
+            {
+                throw ReceiptRefused();
+            }
+            acceptNextReceipt = false;
+            GrantItemOrBundle(PlayerById(_playFabId), (string)JObject.Parse(_request.ReceiptJson)["productId"], new RewardOut());
+            Save();
+            return new ValidateGooglePlayPurchaseResult();
+        }
         #endregion
 
         #region Player views
