@@ -18,7 +18,6 @@ public class ClimateManager : MonoBehaviour
 
     public void Init()
     {
-        instance = this;
         RefreshCurrentTheme();
     }
 

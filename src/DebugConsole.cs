@@ -1,21 +1,19 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The on-device log: lines logged here are kept until Clear, and also go to the Unity log.
+/// The on-device log. Nothing is drawn here, so a line logged goes to the Unity log only.
 /// </summary>
 public static class DebugConsole
 {
-    static readonly List<string> lines = new List<string>();
-
     public static void Log(string _message)
     {
-        lines.Add(_message);
         Debug.Log("[Console] " + _message);
     }
 
+    /// <summary>
+    /// Clears the on-device lines; none are kept here.
+    /// </summary>
     public static void Clear()
     {
-        lines.Clear();
     }
 }

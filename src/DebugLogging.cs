@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A tagged logger for one part of the game: every message is prefixed with the tag. Loggers of
-/// type None are quiet (only errors reach the Unity log); loggers of type Console write to the
-/// Unity log and to the on-device DebugConsole.
+/// type None are quiet (only errors reach the Unity log); loggers of type Console log messages
+/// through the on-device DebugConsole, and warnings and errors to the Unity log.
 /// </summary>
 public class DebugLogging
 {
@@ -11,7 +11,7 @@ public class DebugLogging
     {
         /// <summary>Errors only, to the Unity log.</summary>
         None,
-        /// <summary>The Unity log and the DebugConsole.</summary>
+        /// <summary>Messages, warnings and errors.</summary>
         Console
     }
 
@@ -28,7 +28,6 @@ public class DebugLogging
     {
         if (type == DebugTypes.Console)
         {
-            Debug.Log(tag + " " + _message);
             DebugConsole.Log(tag + " " + _message);
         }
     }
@@ -38,21 +37,11 @@ public class DebugLogging
         if (type == DebugTypes.Console)
         {
             Debug.LogWarning(tag + " " + _message);
-            DebugConsole.Log(tag + " " + _message);
         }
     }
 
     public void LogError(string _message)
     {
         Debug.LogError(tag + " " + _message);
-        ToConsole(_message);
-    }
-
-    private void ToConsole(string _message)
-    {
-        if (type == DebugTypes.Console)
-        {
-            DebugConsole.Log(tag + " " + _message);
-        }
     }
 }

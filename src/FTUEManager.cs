@@ -127,6 +127,7 @@ public class FTUEManager : MonoBehaviour
         }
 
         currentIndex = screens.Length;
+        RefreshCurrentScreen();
         PlayerDataManager.HatchPlayerData.ftueData.allComplete = true;
         if (_markOnServer)
         {
@@ -151,7 +152,6 @@ public class FTUEManager : MonoBehaviour
 
     private void TutorialCompleted()
     {
-        RefreshCurrentScreen();
         if (GameMaster.SwrveManager != null)
         {
             GameMaster.SwrveManager.SwrveEvent(SwrveManager.SwrveEvents.FTUE_Complete);

@@ -12,8 +12,7 @@ using UnityEngine;
 /// writes back), "miscData" (MiscData), "goals" ({"activeChapters": [ChapterSaveData],
 /// "claimedChapters": [ChapterSaveData]}), "achievements" ({key: AchievementSaveData}),
 /// "redeemedCodes" ([string]), "PlayerLevels" ({"Player": LevelSaveData}), "FTUE" (FTUESaveData) and
-/// "upgradesAndMoney"
-/// (as below).
+/// "upgradesAndMoney" (as below).
 /// A world's save comes when its environment is downloaded: allItems is JSON of world instance id
 /// to item save data, instanceData (outdoors) is JSON of the world's custom data dictionary, and
 /// upgradesAndMoney is JSON {"upgrades": {instanceId: UpgraderData}, "moneyGenerators":

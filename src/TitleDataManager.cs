@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -132,67 +131,13 @@ public static class TitleDataManager
     }
 
     /// <summary>
-    /// The rows after the header, blank lines skipped. Cells are split on commas; a cell in double
-    /// quotes may hold commas, and "" inside it is one quote.
+    /// The rows after the header (see MeldaRia.CSV); none for a missing key.
     /// </summary>
     private static List<string[]> ReadCSV(Dictionary<string, string> _titleData, string _key)
     {
-        List<string[]> rows = new List<string[]>();
         string text;
-        if (!_titleData.TryGetValue(_key, out text) || string.IsNullOrEmpty(text))
-        {
-            return rows;
-        }
-
-        string[] lines = text.Replace("\r\n", "\n").Split('\n');
-        for (int i = 1; i < lines.Length; i++)
-        {
-            if (string.IsNullOrWhiteSpace(lines[i]))
-            {
-                continue;
-            }
-
-            List<string> cells = new List<string>();
-            StringBuilder cell = new StringBuilder();
-            bool quoted = false;
-            string line = lines[i];
-            for (int c = 0; c < line.Length; c++)
-            {
-                char ch = line[c];
-                if (quoted)
-                {
-                    if (ch == '"' && c + 1 < line.Length && line[c + 1] == '"')
-                    {
-                        cell.Append('"');
-                        c++;
-                    }
-                    else if (ch == '"')
-                    {
-                        quoted = false;
-                    }
-                    else
-                    {
-                        cell.Append(ch);
-                    }
-                }
-                else if (ch == '"')
-                {
-                    quoted = true;
-                }
-                else if (ch == ',')
-                {
-                    cells.Add(cell.ToString());
-                    cell.Clear();
-                }
-                else
-                {
-                    cell.Append(ch);
-                }
-            }
-            cells.Add(cell.ToString());
-            rows.Add(cells.ToArray());
-        }
-        return rows;
+        _titleData.TryGetValue(_key, out text);
+        return MeldaRia.CSV.PopulateFromCSV(text, true);
     }
     #endregion
 

@@ -96,7 +96,7 @@ public static class Program
 
     // ---- frames ----
 
-    /// <summary>Runs frames until no loading or spinner screen has been up for a second (two minutes at most).</summary>
+    /// <summary>Runs frames until no loading or spinner screen is up a second after the last went (120 tries at most).</summary>
     static void Settle()
     {
         for (int i = 0; i < 120 && !EngineHost.QuitRequested; i++)

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 
 namespace MeldaRia
 {
     /// <summary>
     /// Reads comma-separated text into rows of cells. Blank lines are skipped and cells are
-    /// trimmed; quoting is not supported.
+    /// trimmed; a cell in double quotes may hold commas, and "" inside it is one quote.
     /// </summary>
     public static class CSV
     {
@@ -34,14 +35,40 @@ namespace MeldaRia
                     skip = false;
                     continue;
                 }
-                string[] cells = lines[i].Split(',');
-                for (int j = 0; j < cells.Length; j++)
-                {
-                    cells[j] = cells[j].Trim();
-                }
-                rows.Add(cells);
+                rows.Add(SplitLine(lines[i]));
             }
             return rows;
+        }
+
+        private static string[] SplitLine(string _line)
+        {
+            List<string> cells = new List<string>();
+            StringBuilder cell = new StringBuilder();
+            bool quoted = false;
+            for (int c = 0; c < _line.Length; c++)
+            {
+                char ch = _line[c];
+                if (quoted && ch == '"' && c + 1 < _line.Length && _line[c + 1] == '"')
+                {
+                    cell.Append('"');
+                    c++;
+                }
+                else if (ch == '"')
+                {
+                    quoted = !quoted;
+                }
+                else if (ch == ',' && !quoted)
+                {
+                    cells.Add(cell.ToString().Trim());
+                    cell.Clear();
+                }
+                else
+                {
+                    cell.Append(ch);
+                }
+            }
+            cells.Add(cell.ToString().Trim());
+            return cells.ToArray();
         }
     }
 }

@@ -7,7 +7,6 @@ namespace ClockStone
     public class AudioController : SingletonMonoBehaviour<AudioController>
     {
         readonly List<AudioObject> playing = new List<AudioObject>();
-        readonly Dictionary<string, AudioItem> items = new Dictionary<string, AudioItem>();
 
         public static AudioObject Play(string audioID)
         {
@@ -65,15 +64,12 @@ namespace ClockStone
             return Instance.Playing().Exists(a => a.audioID == audioID);
         }
 
+        /// <summary>
+        /// The stand-in keeps no items: each call gives a blank one, as nothing reads an item back.
+        /// </summary>
         public static AudioItem GetAudioItem(string audioID)
         {
-            AudioController controller = Instance;
-            if (!controller.items.TryGetValue(audioID, out AudioItem item))
-            {
-                item = new AudioItem();
-                controller.items.Add(audioID, item);
-            }
-            return item;
+            return new AudioItem();
         }
 
         public static void SetGlobalVolume(float volume)

@@ -39,10 +39,7 @@ namespace UnityEngine
             {
                 t.m_parent = parent;
                 parent.children.Add(t);
-                List<GameObject> tree = new List<GameObject>();
-                root.CollectTree(tree);
-                foreach (GameObject go in tree)
-                    go.scene = parent.gameObject.scene;
+                root.SetSceneOfTree(parent.gameObject.scene);
             }
             if (position.HasValue)
             {
@@ -124,7 +121,7 @@ namespace UnityEngine
                         f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                         f.SetValue(obj, Activator.CreateInstance(ft));
-                    else if (depth < 7 && !ft.IsValueType && ft.GetConstructor(InstanceFields | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
+                    else if (depth < 7 && !ft.IsValueType && HasParameterlessConstructor(ft))
                     {
                         object value = Activator.CreateInstance(ft, true);
                         FillSerializedDefaults(value, depth + 1);
@@ -132,6 +129,11 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        private static bool HasParameterlessConstructor(Type t)
+        {
+            return t.GetConstructor(InstanceFields, null, Type.EmptyTypes, null) != null;
         }
 
         private static bool IsEngineBase(Type t)
@@ -166,6 +168,12 @@ namespace UnityEngine
                 return IsSerializableType(t.GetGenericArguments()[0]);
             if (t.IsAbstract || t.IsInterface)
                 return false;
+            return IsSerializableClass(t);
+        }
+
+        /// <summary>An engine value type or class, or a [Serializable] one of the game's own: copied field by field.</summary>
+        private static bool IsSerializableClass(Type t)
+        {
             return IsEngineType(t) || (t.IsSerializable && !(t.Namespace ?? "").StartsWith("System"));
         }
 
@@ -200,11 +208,11 @@ namespace UnityEngine
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
                 return Activator.CreateInstance(t, value);
-            if (IsEngineType(t) || (t.IsSerializable && !(t.Namespace ?? "").StartsWith("System")))
+            if (IsSerializableClass(t))
             {
                 if (t.IsValueType && t.Namespace == "UnityEngine")
                     return value;
-                object copy = t.IsValueType || t.GetConstructor(InstanceFields | BindingFlags.Instance, null, Type.EmptyTypes, null) == null
+                object copy = t.IsValueType || !HasParameterlessConstructor(t)
                     ? RuntimeHelpers.GetUninitializedObject(t)
                     : Activator.CreateInstance(t, true);
                 if (!t.IsValueType)

@@ -107,12 +107,7 @@ namespace UnityEngine
         /// <summary>Steps frames until the given scaled time has passed (unscaled while Time.timeScale is 0).</summary>
         public static void Run(float seconds)
         {
-            double passed = 0;
-            while (passed + 1e-6 < seconds)
-            {
-                Step();
-                passed += Time.timeScale > 0f ? Time.frameDelta : FrameStep;
-            }
+            RunUntil(() => false, seconds);
         }
 
         /// <summary>Steps frames until condition is true (checked before each frame); false if maxSeconds passed first.</summary>
@@ -215,15 +210,15 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        /// <summary>Calls the script's own (possibly private, possibly inherited) method of that name; logs what it throws.</summary>
-        internal static object SendMessage(MonoBehaviour mb, string method, params object[] args)
+        /// <summary>Calls the script's or asset's own (possibly private, possibly inherited) method of that name; logs what it throws.</summary>
+        internal static object SendMessage(Object target, string method, params object[] args)
         {
-            MethodInfo m = FindMessage(mb.GetType(), method, args.Length);
+            MethodInfo m = FindMessage(target.GetType(), method, args.Length);
             if (m == null)
                 return null;
             try
             {
-                return m.Invoke(mb, args.Length == 0 ? null : args);
+                return m.Invoke(target, args.Length == 0 ? null : args);
             }
             catch (TargetInvocationException e)
             {
@@ -242,7 +237,7 @@ namespace UnityEngine
             if (messageCache.TryGetValue(key, out MethodInfo found))
                 return found;
             found = null;
-            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && found == null; t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {

@@ -185,6 +185,14 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>Puts this object and all below it in the scene (a child joins its new parent's scene).</summary>
+        internal void SetSceneOfTree(SceneManagement.SceneData value)
+        {
+            scene = value;
+            foreach (Transform child in transform.children)
+                child.gameObject.SetSceneOfTree(value);
+        }
+
         /// <summary>This object and all below it, parents before children.</summary>
         internal void CollectTree(List<GameObject> list)
         {

@@ -60,26 +60,26 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the current frame.</summary>
         public static void Destroy(Object obj)
         {
-            if (!obj)
-                return;
-            if (obj is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not permitted. Destroy the game object instead.");
-                return;
-            }
-            EngineHost.QueueDestroy(obj);
+            if (CanDestroy(obj))
+                EngineHost.QueueDestroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)
         {
+            if (CanDestroy(obj))
+                EngineHost.DestroyNow(obj);
+        }
+
+        private static bool CanDestroy(Object obj)
+        {
             if (!obj)
-                return;
+                return false;
             if (obj is Transform)
             {
                 Debug.LogError("Destroying the transform component is not permitted. Destroy the game object instead.");
-                return;
+                return false;
             }
-            EngineHost.DestroyNow(obj);
+            return true;
         }
 
         /// <summary>Components of type T on active game objects in the loaded scenes.</summary>

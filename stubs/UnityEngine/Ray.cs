@@ -16,7 +16,5 @@ namespace UnityEngine
         public Vector3 origin { get => m_Origin; set => m_Origin = value; }
         /// <summary>Always of length 1: a value set is normalized (so scaling it changes nothing), as in Unity.</summary>
         public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
     }
 }

@@ -22,28 +22,8 @@ namespace UnityEngine
         /// <summary>Awake and OnEnable, sent when the asset comes into being (after its fields are filled, for a loaded one).</summary>
         internal void SendCreated()
         {
-            Send("Awake");
-            Send("OnEnable");
-        }
-
-        private void Send(string method)
-        {
-            for (Type t = GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
-            {
-                System.Reflection.MethodInfo m = t.GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m == null)
-                    continue;
-                try
-                {
-                    m.Invoke(this, null);
-                }
-                catch (System.Reflection.TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException ?? e);
-                }
-                return;
-            }
+            EngineHost.SendMessage(this, "Awake");
+            EngineHost.SendMessage(this, "OnEnable");
         }
     }
 }

@@ -58,10 +58,7 @@ namespace UnityEngine
             if (parent != null)
             {
                 parent.children.Add(this);
-                List<GameObject> tree = new List<GameObject>();
-                gameObject.CollectTree(tree);
-                foreach (GameObject go in tree)
-                    go.scene = parent.gameObject.scene;
+                gameObject.SetSceneOfTree(parent.gameObject.scene);
             }
             if (worldPositionStays)
             {

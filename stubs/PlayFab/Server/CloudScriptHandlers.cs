@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PlayFab.ClientModels;
@@ -195,7 +194,7 @@ namespace PlayFab.Server
 
         static object UnlockPlotHandler(ServerPlayer _player, Dictionary<string, string> _p)
         {
-            JToken cost = EnumKeyed(TitleJson("PlotUnlockData"), "GridPlotIDs", int.Parse(_p["plotId"]));
+            JToken cost = EnumKeyed(TitleJson("PlotUnlockData"), typeof(Landscape.GridPlotIDs), int.Parse(_p["plotId"]));
             if (cost == null)
             {
                 throw Refuse(PlayFabErrorCode.InvalidParams, "No such plot.", "Purchase");
@@ -574,7 +573,7 @@ namespace PlayFab.Server
         static object CollectAchievementHandler(ServerPlayer _player, Dictionary<string, string> _p)
         {
             int type = int.Parse(_p["achievement"]);
-            JToken data = EnumKeyed(TitleJson("AchievementData"), "AchievementTypes", type);
+            JToken data = EnumKeyed(TitleJson("AchievementData"), typeof(Zoo.AchievementTypes), type);
             AchievementRecord record;
             if (data == null || !_player.Achievements.TryGetValue(type.ToString(), out record) || record.progress <= 0)
             {
@@ -710,30 +709,11 @@ namespace PlayFab.Server
             return TitleData.TryGetValue(_key, out string value) && !string.IsNullOrEmpty(value) ? JToken.Parse(value) : null;
         }
 
-        /// <summary>The rows after the header of a CSV title data value (cells split on commas outside double quotes).</summary>
+        /// <summary>The rows after the header of a CSV title data value, as the client reads them (MeldaRia.CSV).</summary>
         static List<string[]> ReadCSV(string _key)
         {
-            List<string[]> rows = new List<string[]>();
-            if (!TitleData.TryGetValue(_key, out string text) || string.IsNullOrEmpty(text)) return rows;
-            string[] lines = text.Replace("\r\n", "\n").Split('\n');
-            for (int i = 1; i < lines.Length; i++)
-            {
-                if (string.IsNullOrWhiteSpace(lines[i])) continue;
-                List<string> cells = new List<string>();
-                string cell = string.Empty;
-                bool quoted = false;
-                for (int c = 0; c < lines[i].Length; c++)
-                {
-                    char ch = lines[i][c];
-                    if (quoted && ch == '"' && c + 1 < lines[i].Length && lines[i][c + 1] == '"') { cell += '"'; c++; }
-                    else if (ch == '"') quoted = !quoted;
-                    else if (ch == ',' && !quoted) { cells.Add(cell); cell = string.Empty; }
-                    else cell += ch;
-                }
-                cells.Add(cell);
-                rows.Add(cells.ToArray());
-            }
-            return rows;
+            TitleData.TryGetValue(_key, out string text);
+            return MeldaRia.CSV.PopulateFromCSV(text, true);
         }
 
         static int Int(string[] _row, int _column)
@@ -760,13 +740,12 @@ namespace PlayFab.Server
         }
 
         /// <summary>The entry of a title data object keyed by an enum of the game (by member name or number).</summary>
-        static JToken EnumKeyed(JToken _table, string _enumName, int _value)
+        static JToken EnumKeyed(JToken _table, Type _enum, int _value)
         {
             if (!(_table is JObject table)) return null;
             JToken byNumber = table[_value.ToString()];
             if (byNumber != null) return byNumber;
-            Type enumType = typeof(PlayFabServerStandIn).Assembly.GetTypes().FirstOrDefault(t => t.IsEnum && t.Name == _enumName);
-            string name = enumType == null ? null : Enum.GetName(enumType, _value);
+            string name = Enum.GetName(_enum, _value);
             return name == null ? null : table[name];
         }
         #endregion

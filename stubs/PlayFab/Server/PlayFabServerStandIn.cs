@@ -119,7 +119,7 @@ namespace PlayFab.Server
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(State, Formatting.Indented));
         }
 
-        static List<CatalogItem> Catalog
+        static CatalogFile CatalogData
         {
             get
             {
@@ -128,9 +128,11 @@ namespace PlayFab.Server
                     string path = Path.Combine(DataFolder, "Catalog.json");
                     catalog = File.Exists(path) ? JsonConvert.DeserializeObject<CatalogFile>(File.ReadAllText(path)) : new CatalogFile();
                 }
-                return catalog.Catalog;
+                return catalog;
             }
         }
+
+        static List<CatalogItem> Catalog { get { return CatalogData.Catalog; } }
 
         /// <summary>The title data file as key -> value (empty when the file is not there).</summary>
         static Dictionary<string, string> TitleData
@@ -221,8 +223,7 @@ namespace PlayFab.Server
             player.Misc.loginData.hasUnclaimed = true;
             player.Statistics["PlayerLevel"] = 0;
             // The starting balances of the catalog file's InitialDeposit.
-            List<CatalogItem> loaded = Catalog;
-            foreach (KeyValuePair<string, int> deposit in catalog.InitialDeposit)
+            foreach (KeyValuePair<string, int> deposit in CatalogData.InitialDeposit)
             {
                 player.VirtualCurrency[deposit.Key] = deposit.Value;
             }
@@ -474,7 +475,7 @@ namespace PlayFab.Server
 
         static long NowMs()
         {
-            return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
         #endregion
     }

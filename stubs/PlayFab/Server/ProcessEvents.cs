@@ -122,12 +122,17 @@ namespace PlayFab.Server
                 return false;
             }
             _world.allItems.Remove(_d["worldInstanceId"]);
-            if (_player.PlacedCounts.TryGetValue(save["b"], out int placed))
-            {
-                if (placed <= 1) _player.PlacedCounts.Remove(save["b"]);
-                else _player.PlacedCounts[save["b"]] = placed - 1;
-            }
+            Unplace(_player, save["b"]);
             return true;
+        }
+
+        /// <summary>The inventory instance is placed once fewer.</summary>
+        static void Unplace(ServerPlayer _player, string _instanceId)
+        {
+            if (_player.PlacedCounts.TryGetValue(_instanceId, out int placed) && placed > 1)
+                _player.PlacedCounts[_instanceId] = placed - 1;
+            else
+                _player.PlacedCounts.Remove(_instanceId);
         }
 
         /// <summary>
@@ -158,7 +163,7 @@ namespace PlayFab.Server
         static bool UpgradeBuildingStarted(ServerPlayer _player, Dictionary<string, string> _d)
         {
             UpgraderRecord upgrader = Upgrader(_player, _d["instanceId"]);
-            JToken levels = EnumKeyed(TitleJson("UpgradeData"), "UpgradeTypes", int.Parse(_d["upgradeType"]))?["LevelData"];
+            JToken levels = EnumKeyed(TitleJson("UpgradeData"), typeof(UpgradeTypes), int.Parse(_d["upgradeType"]))?["LevelData"];
             JToken level = levels == null || upgrader.CurrentLevel >= levels.Count() ? null : levels[upgrader.CurrentLevel];
             string code = _d["currencyCode"];
             string currencyName = code == "GE" ? "Gems" : "Coins";
@@ -274,8 +279,7 @@ namespace PlayFab.Server
             else if (slots[slot] == accessory.ItemInstanceId)
             {
                 slots[slot] = string.Empty;
-                if (placed <= 1) _player.PlacedCounts.Remove(accessory.ItemInstanceId);
-                else _player.PlacedCounts[accessory.ItemInstanceId] = placed - 1;
+                Unplace(_player, accessory.ItemInstanceId);
             }
             pet.CustomData = pet.CustomData ?? new Dictionary<string, string>();
             pet.CustomData["hatAccDress"] = string.Join("|", slots.Take(3));

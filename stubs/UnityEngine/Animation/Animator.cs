@@ -7,16 +7,13 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        public int shortNameHash { get; internal set; }
         /// <summary>As given to Play (0 by default); time does not move it.</summary>
         public float normalizedTime { get; internal set; }
-
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     /// <summary>
-    /// Parameters are kept by hash, so a value set by name reads back by its hash and the other way
-    /// round. A trigger reads back as a true bool. A clone starts with no parameters or states set.
+    /// Parameters are kept by hash, so a value set by name reads back by its hash. A trigger reads
+    /// back as a true bool. A clone starts with no parameters or states set.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -43,7 +40,6 @@ namespace UnityEngine
         {
             layers[layer < 0 ? 0 : layer] = new AnimatorStateInfo
             {
-                shortNameHash = stateNameHash,
                 normalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime,
             };
         }
@@ -69,13 +65,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
         public void SetTrigger(int id) => parameters[id] = true;
 
-        public bool GetBool(string name) => Get<bool>(StringToHash(name));
-        public bool GetBool(int id) => Get<bool>(id);
-        public float GetFloat(string name) => Get<float>(StringToHash(name));
-        public float GetFloat(int id) => Get<float>(id);
-        public int GetInteger(string name) => Get<int>(StringToHash(name));
-        public int GetInteger(int id) => Get<int>(id);
-
-        T Get<T>(int id) => parameters.TryGetValue(id, out object v) && v is T t ? t : default;
+        public bool GetBool(int id) => parameters.TryGetValue(id, out object v) && v is bool b && b;
     }
 }

@@ -1,19 +1,15 @@
-// Stand-in for the Unity engine (UnityEngine): Input (touch, mouse, keys, acceleration) as state the host sets, with Touch, TouchPhase and KeyCode. Reads no device.
+// Stand-in for the Unity engine (UnityEngine): Input (touch, mouse, keys, acceleration) as state the host sets, with Touch and KeyCode. Reads no device.
 
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public enum KeyCode { Escape = 27 }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     /// <summary>

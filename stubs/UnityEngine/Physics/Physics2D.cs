@@ -4,13 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>A body: unless kinematic, gravity pulls it each frame and its velocity moves its transform.</summary>
+    /// <summary>A body: gravity pulls it each frame and its velocity moves its transform.</summary>
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public float gravityScale { get; set; } = 1f;
-        public bool isKinematic { get; set; }
 
         static Rigidbody2D() { Physics2DStep.Hook(); }
 
@@ -80,9 +78,7 @@ namespace UnityEngine
             lastBodies = bodies;
             foreach (Rigidbody2D rb in bodies)
             {
-                if (rb.isKinematic)
-                    continue;
-                rb.velocity += gravity * (rb.gravityScale * dt);
+                rb.velocity += gravity * dt;
                 rb.transform.position += (Vector3)(rb.velocity * dt);
             }
 
