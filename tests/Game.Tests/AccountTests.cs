@@ -192,6 +192,7 @@ public class AccountTests : GameTest
 
         Popup popup = ShownPopup(Popup.PopupIDs.Default);
         Assert.Equal((int)LocIDs.Title_CantDeleteDemoWorld, Get<UILocLabelBase>(popup, "messageText").csvLineNo);
+        Assert.Equal("Title Cant Delete Demo World", Text(Get<UILocLabelBase>(popup, "messageText")));
         Assert.Null(ShownPopup(Popup.PopupIDs.YesNo));
         Assert.NotNull(PlayFabServerStandIn.FindPlayer(PlayFabManager.DemoWorldDetails.worldId));
     }
