@@ -1,16 +1,25 @@
-using ClockStone;
 using UnityEngine;
+using UnityEngine.Audio;
 
 /// <summary>
-/// Music and sound effects on or off, each kept between runs in PlayerPrefs (both start on).
-/// Sound off silences the audio controller; music off stops the music category.
+/// Music and sound effects on or off, each kept between runs in PlayerPrefs (both start on), and
+/// set as the music and sound-effect volumes of the game's audio mixer, which every sound plays
+/// through: a choice holds for every later sound until it is toggled again.
 /// </summary>
 public class AudioMixerControl : MonoBehaviour
 {
     private const string musicEnabledKey = "AudioMusicEnabled";
     private const string sfxEnabledKey = "AudioSFXEnabled";
 
-    [SerializeField] private string musicCategory = "Music";
+    /// <summary>Mixer volumes in decibels: full, and the mixer's silence.</summary>
+    private const float volumeOn = 0f;
+    private const float volumeOff = -80f;
+
+    /// <summary>The mixer's exposed volume parameters.</summary>
+    private const string musicVolumeParameter = "MusicVolume";
+    private const string sfxVolumeParameter = "SFXVolume";
+
+    [SerializeField] private AudioMixer mixer = null;
 
     public void Init()
     {
@@ -43,10 +52,7 @@ public class AudioMixerControl : MonoBehaviour
 
     private void Apply()
     {
-        AudioController.SetGlobalVolume(IsSFXEnabled() ? 1f : 0f);
-        if (!IsMusicEnabled())
-        {
-            AudioController.StopCategory(musicCategory, 0f);
-        }
+        mixer.SetFloat(musicVolumeParameter, IsMusicEnabled() ? volumeOn : volumeOff);
+        mixer.SetFloat(sfxVolumeParameter, IsSFXEnabled() ? volumeOn : volumeOff);
     }
 }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ClockStone;
 using MoreMountains.NiceVibrations;
 using PlayFab.Server;
 using SwrveUnity;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static BaseScene;
@@ -80,16 +82,37 @@ public class SettingsTests : GameTest
         Assert.True(Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
         Assert.False(Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
         Assert.Equal(0, Debug.ErrorCount);
+        Assert.Equal(-80f, MixerVolume("MusicVolume"));
+        Assert.Equal(-80f, MixerVolume("SFXVolume"));
 
-        // The next run shows the same choices.
+        // The main menu shown again keeps both silent.
+        Panels.DisableScreenInstant(PanelID.MainMenu);
+        Panels.EnableScreenInstant(PanelID.MainMenu);
+        Assert.Equal(-80f, MixerVolume("MusicVolume"));
+        Assert.Equal(-80f, MixerVolume("SFXVolume"));
+
+        // The next run shows the same choices, and the mixer starts silent.
         EngineHost.Quit();
         EngineHost.Reset();
         Boot.Launch();
+        Assert.Equal(-80f, MixerVolume("MusicVolume"));
+        Assert.Equal(-80f, MixerVolume("SFXVolume"));
         settings = Settings();
         Panels.EnableScreen(PanelID.Settings);
         Assert.True(Get<GameObject>(settings, "musicMutedHierarchy").activeSelf);
         Assert.True(Get<GameObject>(settings, "sfxMutedHierarchy").activeSelf);
         Assert.False(Get<GameObject>(settings, "hapticsMutedHierarchy").activeSelf);
+
+        settings.ToggleMusic();
+        Assert.Equal(0f, MixerVolume("MusicVolume"));
+        Assert.Equal(-80f, MixerVolume("SFXVolume"));
+    }
+
+    /// <summary>A volume of the game's audio mixer, in decibels.</summary>
+    static float MixerVolume(string _parameter)
+    {
+        Assert.True(Get<AudioMixer>(GameMaster.AudioMixerControl, "mixer").GetFloat(_parameter, out float volume));
+        return volume;
     }
 
     [Fact]
