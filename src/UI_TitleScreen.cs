@@ -443,16 +443,26 @@ public class UI_TitleScreen : MonoBehaviour
 
 	#region Hatchiverse Release Manager
 
+	/// <summary>
+	/// The release notes show by themselves once for each app version, until they are closed.
+	/// </summary>
 	private void CheckShowReleaseNotes()
 	{
+		if (!PlayerPrefs.HasKey(ppReleaseNotesLastShown + Application.version))
+		{
+			ShowReleaseNotes();
+		}
 	}
 
 	public void ShowReleaseNotes()
 	{
+		UIMaster.PopupManager.PopupOrQueue(new Popup.PopupInfo(_data => { ReleaseNotesClosed(); }) { popupId = Popup.PopupIDs.ReleaseNotes });
 	}
 
 	private void ReleaseNotesClosed()
 	{
+		PlayerPrefs.SetInt(ppReleaseNotesLastShown + Application.version, 1);
+		PlayerPrefs.Save();
 	}
 	#endregion
 }

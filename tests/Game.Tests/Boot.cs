@@ -14,7 +14,8 @@ public static class Boot
 {
     /// <summary>
     /// A launch: the game's static state as a new process has it, then the Base scene loaded and
-    /// its first frames run (the title screen is up).
+    /// its first frames run (the title screen is up, with this version's release notes closed
+    /// if it showed them).
     /// </summary>
     public static void Launch()
     {
@@ -23,6 +24,8 @@ public static class Boot
         BaseScene.Register();
         SceneManager.LoadSceneAsync("Base", LoadSceneMode.Single);
         EngineHost.Run(1f);
+        if (Scene.ShownPopup(Popup.PopupIDs.ReleaseNotes) != null)
+            Scene.TapPopup(Popup.PopupIDs.ReleaseNotes);
     }
 
     /// <summary>Launch, tap to play, create a world, and run to the main menu.</summary>

@@ -211,6 +211,28 @@ public class SettingsTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
+    [Fact]
+    public void TheTitleShowsTheReleaseNotesOnceAVersionAndOnItsButton()
+    {
+        // The first launch shows them; Boot closes them with their button, as a player would.
+        Boot.Launch();
+        Popup notes = UIMaster.PopupManager.GetComponentsInChildren<Popup>(true).First(p => p.popupId == Popup.PopupIDs.ReleaseNotes);
+        Assert.StartsWith("Release notes", Text(Get<UILocLabelBase>(notes, "messageText")));
+        Assert.Null(ShownPopup());
+
+        // Closed, they don't show again at the next launch of this version.
+        EngineHost.Quit();
+        EngineHost.Reset();
+        Boot.Launch();
+        notes = UIMaster.PopupManager.GetComponentsInChildren<Popup>(true).First(p => p.popupId == Popup.PopupIDs.ReleaseNotes);
+        Assert.DoesNotContain("Release notes", Text(Get<UILocLabelBase>(notes, "messageText")));   // never shown
+
+        UIMaster.TitleScreen.ShowReleaseNotes();
+        Assert.Same(notes, ShownPopup(Popup.PopupIDs.ReleaseNotes));
+        Assert.StartsWith("Release notes", Text(Get<UILocLabelBase>(notes, "messageText")));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
     // ---- job 13: save and sync ----
 
     [Fact]
