@@ -157,7 +157,14 @@ public class UI_Debug : MonoBehaviour {
         GameMaster.PlayerProfileManager.AddXP(999999999, CurrencyManager.CurrencyModifyReasons.Debug);
     }
 
+    /// <summary>
+    /// Hatches the free egg: the server grants it once per player, then the hatching minigame
+    /// plays it out.
+    /// </summary>
     public void HatchingMinigame() {
+        ShowDebugMenu(false);
+        UIMaster.SpinningBlocker.Show(LocIDs.None);
+        GameMaster.PlayFabManager.AttemptNoCodeHatch(SpecialCodeRedeemed, SpecialCodeFailed);
     }
 
     private void SpecialCodeRedeemed(AttemptHatchResult _result) {
@@ -299,7 +306,13 @@ public class UI_Debug : MonoBehaviour {
 
 
 
+    /// <summary>
+    /// Takes the tutorial's free egg straight into the inventory, without the hatching minigame,
+    /// and finishes the tutorial.
+    /// </summary>
     public void SkipTutorial() {
+        UIMaster.SpinningBlocker.Show(LocIDs.None);
+        GameMaster.PlayFabManager.AttemptNoCodeHatch(SkipTutorialCodeRedeemed, SpecialCodeFailed);
     }
 
 

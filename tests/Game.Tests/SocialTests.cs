@@ -402,6 +402,49 @@ public class SocialTests : GameTest
     }
 
     [Fact]
+    public void DebugHatchFromTheSettingsOpensTheFreeEgg()
+    {
+        Boot.NewWorld();
+        SocialScene.DebugMenu();
+        UI_Settings settings = Settings();
+        PanelManager.Instance.EnableScreen(PanelID.Settings);
+
+        settings.HatchEgg();
+        EngineHost.Run(0.5f);
+
+        Assert.True(Server.Misc.openedFTUEEgg);
+        Assert.NotNull(Server.Misc.pendingHatchData);
+        string pet = Server.Inventory.Find(i => i.ItemClass == "Character").ItemId;
+        Assert.Equal(pet, PlayerDataManager.HatchPlayerData.miscData.pendingHatchData.redeemedRewards.items[0].ItemId);
+        Assert.NotNull(ShownPopup(Popup.PopupIDs.EggReceieved));
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Settings));
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void DebugSkipTutorialGivesTheFreePetAndEndsTheTutorial()
+    {
+        Boot.NewWorld();
+        UI_Debug debug = SocialScene.DebugMenu();
+        Assert.False(GameMaster.FTUEManager.IsFTUECompleted);
+
+        debug.SkipTutorial();
+        EngineHost.Run(0.5f);
+
+        Assert.True(GameMaster.FTUEManager.IsFTUECompleted);
+        Assert.True(Server.Ftue.allComplete);
+        Assert.True(Server.Misc.openedFTUEEgg);
+        Assert.Null(Server.Misc.pendingHatchData);
+        Assert.Null(PlayerDataManager.HatchPlayerData.miscData.pendingHatchData);
+        string pet = Server.Inventory.Find(i => i.ItemClass == "Character").ItemInstanceId;
+        Assert.NotNull(GameMaster.InventoryManager.Get(pet));
+        Assert.Null(ShownPopup());
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
     public void PasswordGatedDebugFunctionIsRefused()
     {
         Boot.NewWorld();
