@@ -322,7 +322,10 @@ public class UI_ProfileScreen : MonoBehaviour
 		hatchimalPreview.gameObject.SetActive(true);
 		for (int i = 0; i < _result.friends.Count; i++)
 		{
-			UnityEngine.Object.Instantiate(friendListItemPrefab, friendListParent);
+			// A row's gift and name buttons act through the profile screen that UIMaster holds; the
+			// server refuses a second gift to a friend on the same day.
+			UI_ProfileFriendListItem item = UnityEngine.Object.Instantiate(friendListItemPrefab, friendListParent);
+			item.Init(UIMaster.SocialScreen, _result.friends[i], true);
 		}
 	}
 
@@ -337,8 +340,23 @@ public class UI_ProfileScreen : MonoBehaviour
 		GameMaster.PlayFabManager.GetProfileDetails(_friendID, GetPlayerProfileSuccess, ShowFriendsListError);
 	}
 
+	/// <summary>
+	/// Shows the friend's name, level and favourite character on the profile page, without the
+	/// buttons that change the player's own favourites; closing returns to the friends page.
+	/// </summary>
 	public void GetPlayerProfileSuccess(GetProfileDetailsResult _result)
 	{
+		viewingFriendsProfile = true;
+		changeHatchimalButton.SetActive(false);
+		changeThemeButton.SetActive(false);
+		usernameText.SetTextDirectly(_result.profile.DisplayName);
+		int level;
+		PlayFabManager.GetStatistic(_result.profile.Statistics, "PlayerLevel", out level);
+		// The stored level is zero-based, as in the friends list.
+		playerLevelText.SetTextDirectly((level + 1).ToString());
+		FavoriteHatchimalData favorite = _result.playerData != null ? _result.playerData.favoriteHatchimalData : null;
+		hatchimalPreview.SetItemPreview(favorite != null ? GameMaster.InventoryManager.GetItemDefaults(favorite.hatchimalId) : null);
+		ShowPage(0);
 	}
 
 	/// <summary>

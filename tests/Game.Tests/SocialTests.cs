@@ -335,10 +335,13 @@ public class SocialTests : GameTest
     [Fact]
     public void OlderProfileScreenListsFriends()
     {
-        Boot.NewWorld();
+        VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         SocialScene.BecomeFriends(pal);
+        pal.Statistics["PlayerLevel"] = 4;
+        OpenProfile();   // the rows' gift and name buttons act through it
         UI_ProfileScreen profile = SocialScene.OlderProfile();
+        Wire(Get<UI_ProfileFriendListItem>(profile, "friendListItemPrefab"));
 
         profile.gameObject.SetActive(true);
         profile.RefreshFriends();
@@ -346,8 +349,23 @@ public class SocialTests : GameTest
 
         Assert.Equal(GameMaster.PlayFabManager.LoginDetails.worldName, Text(Get<UILocLabelBase>(profile, "usernameText")));
         Assert.True(Get<GameObject>(profile, "pageProfile").activeSelf);
-        Assert.Equal(1, Get<Transform>(profile, "friendListParent").childCount);
+        UI_ProfileFriendListItem row = Assert.Single(Get<Transform>(profile, "friendListParent").GetComponentsInChildren<UI_ProfileFriendListItem>());
+        Assert.Equal("Pal", Text(Get<UILocLabelBase>(row, "nameLabel")));
+        Assert.Equal("5", Text(Get<UILocLabelBase>(row, "levelLabel")));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        row.GiftPressed();
+        EngineHost.Run(0.5f);
+        Assert.Single(PlayFabServerStandIn.FindPlayer(pal.WorldId).Profile.gifts);
+
+        // The friend's details, then back to the friends page.
+        profile.LoadProfile(pal.PlayFabId);
+        EngineHost.Run(0.5f);
+        Assert.Equal("Pal", Text(Get<UILocLabelBase>(profile, "usernameText")));
+        Assert.Equal("5", Text(Get<UILocLabelBase>(profile, "playerLevelText")));
+        Assert.False(Get<GameObject>(profile, "changeHatchimalButton").activeSelf);
+        profile.ClosePressed();
+        Assert.True(Get<GameObject>(profile, "pageFriends").activeSelf);
+        Assert.True(profile.gameObject.activeSelf);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
