@@ -111,11 +111,10 @@ public class UI_Goal : MonoBehaviour
 
 	public void SkipWithGemsAccepted()
 	{
-		UnityEngine.Debug.LogWarning("TODO: Skip goal and subtract gems on the PlayFab server! Doing locally for now.");
-
 		// Progress is added only when the gem subtraction succeeds. Adding target minus current
-		// brings the goal exactly to its target; for example 3 of 10 adds 7.
-		if (CurrencyManager.TrySubtractItem(Currency.Gems, CurrencyManager.CurrencyModifyReasons.PlayFabIgnored, goal.skipGems))
+		// brings the goal exactly to its target; for example 3 of 10 adds 7. The gems go to the
+		// server as a currency event.
+		if (CurrencyManager.TrySubtractItem(Currency.Gems, CurrencyManager.CurrencyModifyReasons.None, goal.skipGems))
 		{
 			goal.AddProgressIfRelevant(goal.goalType, goal.targetAmount - goal.CurrentAmount);
 			parentUIGoals.GoalJustSkipped();

@@ -1,4 +1,8 @@
+using System;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
+using System.Threading;
+using Newtonsoft.Json.Linq;
 using PlayFab.Server;
 using UnityEngine;
 using Xunit;
@@ -37,10 +41,11 @@ public class AccountTests : GameTest
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
     }
 
-    /// <summary>Creates a world, closes the app and opens it again on the title screen.</summary>
-    static string NewWorldAndRelaunch()
+    /// <summary>Creates a world (or plays on in the one running), closes the app and opens it again on the title screen.</summary>
+    static string NewWorldAndRelaunch(bool _create = true)
     {
-        Boot.NewWorld();
+        if (_create)
+            Boot.NewWorld();
         string worldId = WorldId;
         EngineHost.Quit();
         EngineHost.Reset();
@@ -51,13 +56,24 @@ public class AccountTests : GameTest
     [Fact]
     public void TitleScreenShowsTheRememberedWorld()
     {
-        string worldId = NewWorldAndRelaunch();
+        // A first session with a second of play; the next sign-in hears its play time.
+        Stopwatch firstSession = Stopwatch.StartNew();
+        Boot.NewWorld();
+        Thread.Sleep(1000);
+        EngineHost.Quit();
+        firstSession.Stop();
+        EngineHost.Reset();
+        Boot.Resume();
+        string worldId = NewWorldAndRelaunch(false);
         string worldName = PlayFabServerStandIn.FindPlayer(worldId).DisplayName;
 
         Assert.Equal(worldId, WorldId);
         Assert.Equal(worldName, TitleLabel("playerNameLabel"));
         Assert.True(TitleObject("worldSettingsRoot").activeSelf);
         Assert.Contains(worldId, TitleLabel("worldDetailsText"));
+        TimeSpan played = TimeSpan.FromTicks(GameMaster.PlayFabManager.LoginDetails.playTime);
+        Assert.InRange(played, TimeSpan.FromSeconds(1), firstSession.Elapsed);
+        Assert.Contains(played.ToString(), TitleLabel("worldDetailsText"));
         Assert.False(NewWorldOffered());
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -310,21 +326,40 @@ public class AccountTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    [Theory]
-    [InlineData(true, true)]
-    [InlineData(false, false)]
-    public void MaintenanceOrAnUnsupportedVersionQuits(bool _maintenance, bool _versionSupported)
+    /// <summary>The server's title data with one value set (a copy of its data folder), while the action runs.</summary>
+    void WithTitleData(string _key, string _value, System.Action _action)
     {
-        Boot.Launch();
+        string served = PlayFabServerStandIn.DataFolder;
+        string folder = Path.Combine(dataPath, "PlayFabData");
+        Directory.CreateDirectory(folder);
+        foreach (string file in Directory.GetFiles(served))
+            File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+        JObject titleData = JObject.Parse(File.ReadAllText(Path.Combine(folder, "TitleData.json")));
+        titleData[_key] = _value;
+        File.WriteAllText(Path.Combine(folder, "TitleData.json"), titleData.ToString());
+        PlayFabServerStandIn.DataFolder = folder;
+        try { _action(); }
+        finally { PlayFabServerStandIn.DataFolder = served; }
+    }
 
-        GameMaster.instance.OnPlayFabLoggedIn(new CheckInitialVersion { isMaintenenceInProgress = _maintenance, isVersionSupported = _versionSupported });
-        Popup popup = ShownPopup(Popup.PopupIDs.Default);
-        LocIDs title = _maintenance ? LocIDs.Popup_Maintenence_Title : LocIDs.Error_UnsupportedVersion_Title;
-        Assert.Equal((int)title, Get<UILocLabelBase>(popup, "titleText").csvLineNo);
-        TapPopup(Popup.PopupIDs.Default);
+    [Theory]
+    [InlineData("Maintenance", "true", LocIDs.Popup_Maintenence_Title)]
+    [InlineData("LowestSupportedDataVersion", "0.1", LocIDs.Error_UnsupportedVersion_Title)]
+    public void MaintenanceOrAnUnsupportedVersionQuits(string _key, string _value, LocIDs _title)
+    {
+        WithTitleData(_key, _value, () =>
+        {
+            Boot.Launch();
+            Title.OnTapToPlayPressed();
+            Title.CreateNewWorldPressed();
+            Assert.True(EngineHost.RunUntil(() => ShownPopup(Popup.PopupIDs.Default) != null, 10f));
 
-        Assert.True(EngineHost.QuitRequested);
-        Assert.Equal(0, Debug.ErrorCount);
+            Assert.Equal((int)_title, Get<UILocLabelBase>(ShownPopup(), "titleText").csvLineNo);
+            TapPopup(Popup.PopupIDs.Default);
+            Assert.True(EngineHost.QuitRequested);
+            Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
+            Assert.Equal(0, Debug.ErrorCount);
+        });
     }
 
     static void PressEscape()

@@ -38,6 +38,7 @@ public class InventoryTests : GameTest
     {
         Boot.NewWorld();
         Buy("egg_mystery");
+        Give("egg_mystery");
         string egg = Inventory.GetItemInstanceFromCatalog("egg_mystery").InstanceId;
 
         Inventory.CheckForForceConsumeItems();
@@ -45,12 +46,14 @@ public class InventoryTests : GameTest
         TapPopup();
         Assert.True(EngineHost.RunUntil(() => ShownPopup()?.popupId == Popup.PopupIDs.EggReceieved, 5f));
 
-        // The egg's first pet that the player doesn't own hatches.
+        // The stack of two is used up; each egg hatches the egg's next pet that the player doesn't own.
         Assert.Null(Inventory.Get(egg));
         Assert.Equal(1, Owned("S1_Draggle"));
-        Assert.Equal("S1_Draggle", PlayerDataManager.PendingHatchData.redeemedRewards.items.Single().ItemId);
+        Assert.Equal(1, Owned("S1_Penguala"));
+        Assert.Equal(new[] { "S1_Draggle", "S1_Penguala" }, PlayerDataManager.PendingHatchData.redeemedRewards.items.Select(i => i.ItemId));
         Assert.DoesNotContain(Server.Inventory, i => i.ItemId == "egg_mystery");
         Assert.Contains(Server.Inventory, i => i.ItemId == "S1_Draggle");
+        Assert.Contains(Server.Inventory, i => i.ItemId == "S1_Penguala");
         Assert.NotNull(Server.Misc.pendingHatchData);
         Assert.Equal(0, Debug.ErrorCount);
     }

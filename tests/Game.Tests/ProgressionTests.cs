@@ -167,15 +167,15 @@ public class ProgressionTests : GameTest
     }
 
     /// <summary>
-    /// Opens the goals screen, skips every goal of the first chapter with gems, and back on the main
-    /// menu claims the chapter from the popup that comes up.
+    /// Opens the goals screen, skips every unfinished goal of the chapter with gems, and back on the
+    /// main menu claims the chapter from the popup that comes up.
     /// </summary>
-    static void SkipAndClaimFirstChapter()
+    static void SkipAndClaimChapter()
     {
         UIMaster.MainMenu.OnGoalsButtonPressed();
         EngineHost.Run(0.5f);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Goals));
-        for (int i = 0; i < 4; i++)
+        while (GoalCards().Any(g => !Get<Goal>(g, "goal").IsCompleted))
         {
             GoalCards().First(g => !Get<Goal>(g, "goal").IsCompleted).OnSkipButtonPressed();
             TapPopup(_button: "gemsButton");
@@ -194,7 +194,7 @@ public class ProgressionTests : GameTest
         World();
 
         // 2 + 3 + 3 + 3 gems; the chapter gives 100 coins, 5 gems and 50 XP.
-        SkipAndClaimFirstChapter();
+        SkipAndClaimChapter();
         EngineHost.Run(1f);
 
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.GoalCompletedPopup));
@@ -206,6 +206,7 @@ public class ProgressionTests : GameTest
         Assert.Equal(50, PlayerProfileManager.CurrentXP);
         Assert.Equal(1, Server.Goals.claimedChapters.Single().chapter);
         Assert.Equal(600, Server.VirtualCurrency["CO"]);
+        Assert.Equal(54, Server.VirtualCurrency["GE"]);
         Assert.Equal(50, Server.Level.xp);
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -276,7 +277,7 @@ public class ProgressionTests : GameTest
     public void TheLevelAfterAClaimedChapterOpensTheNextChapter()
     {
         World();
-        SkipAndClaimFirstChapter();
+        SkipAndClaimChapter();
         UIMaster.RewardScreen.ClaimReward();
         EngineHost.Run(0.5f);
         Assert.Empty(GoalSystem.ActiveGoalChapters);
@@ -292,6 +293,49 @@ public class ProgressionTests : GameTest
         Assert.Equal(new[] { "BuildingCollect_1", "UnlockPlots_1", "GiggleTree_1" }, chapter.goals.Select(g => g.goalId));
         Assert.Equal(2, Server.Goals.activeChapters.Single().chapter);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.PlayerLevelUp));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    /// <summary>XP up to the next level, and the level-up popup closed, which brings the chapters it opens.</summary>
+    static void LevelUp()
+    {
+        GameMaster.PlayerProfileManager.AddXP(PlayerProfileManager.RequiredXP - PlayerProfileManager.CurrentXP, CurrencyManager.CurrencyModifyReasons.StorePurchase);
+        UIMaster.PlayerLevelUp.CloseAndSyncGoals();
+        EconomyScene.RunUntilIdle();
+        EngineHost.Run(2f);
+    }
+
+    [Fact]
+    public void GoalsMetByTheWorldOrTheLevelAsTheirChapterStartsAreClaimedOnTheServer()
+    {
+        // The giggle tree raised to level 1 before chapter 2 opens.
+        WorldScene.NewWorld();
+        EconomyScene.Build();
+        PanelManager.Instance.EnableScreen(PanelID.GiggleTree);
+        UIMaster.GiggleTree.UpgradePressed();
+        OutdoorMaster.instance.giggleTree.AttemptUpgradeSpeedUp();
+        EngineHost.Run(2f);
+        SkipAndClaimChapter();
+        UIMaster.RewardScreen.ClaimReward();
+
+        // Chapter 2: the first plot is unlocked and the tree is at level 1 as it starts.
+        LevelUp();
+        Assert.True(GoalSystem.FindGoal("UnlockPlots_1").IsCompleted);
+        Assert.True(GoalSystem.FindGoal("GiggleTree_1").IsCompleted);
+        SkipAndClaimChapter();
+        UIMaster.RewardScreen.ClaimReward();
+        Assert.Equal(2, Server.Goals.claimedChapters.Last().chapter);
+
+        // Chapter 3 needs level 2, which is its level goal.
+        LevelUp();
+        Assert.True(GoalSystem.FindGoal("PlayerLevel_1").IsCompleted);
+        SkipAndClaimChapter();
+
+        Assert.Equal(new[] { 1, 2, 3 }, Server.Goals.claimedChapters.Select(c => c.chapter));
+        Assert.Empty(GoalSystem.ActiveGoalChapters);
+        Assert.Equal(3, GoalSystem.ClaimedGoalChapters.Count);
+        Assert.Equal(CurrencyManager.GetItemCount(Currency.Gems), Server.VirtualCurrency["GE"]);
+        Assert.Equal(CurrencyManager.GetItemCount(Currency.Coins), Server.VirtualCurrency["CO"]);
         Assert.Equal(0, Debug.ErrorCount);
     }
 

@@ -56,6 +56,11 @@ public class RewardTests : GameTest
         EngineHost.Run(1f);
         Assert.Equal(0, explorer.CollectedLevel);
         Assert.Equal(gems, Server.VirtualCurrency["GE"]);
+        // Nor does the server pay it to a client that asks anyway.
+        HatchiPlayFabError refused = null;
+        GameMaster.PlayFabManager.CollectAchievement(AchievementTypes.Explorer, null, e => refused = e);
+        Assert.True(EngineHost.RunUntil(() => refused != null, 5f));
+        Assert.Equal(gems, Server.VirtualCurrency["GE"]);
 
         // 20 passes two levels (5 and 15) at once; each claim takes one, the reward growing by 5.
         GameMaster.AchievementManager.ProgressAchievement(AchievementTypes.Explorer, 17);
@@ -78,6 +83,30 @@ public class RewardTests : GameTest
         Assert.Equal(gems + 15, CurrencyManager.GetItemCount(Currency.Gems));
         Assert.Equal(gems + 15, Server.VirtualCurrency["GE"]);
         Assert.Equal(20f, Server.Achievements[((int)AchievementTypes.Explorer).ToString()].progress);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void AReachedLevelLeftUnclaimedIsClaimedAfterARelaunch()
+    {
+        Boot.NewWorld();
+        GameMaster.AchievementManager.ProgressAchievement(AchievementTypes.Explorer, 6);
+        int gems = CurrencyManager.GetItemCount(Currency.Gems);
+        EngineHost.Quit();
+        EngineHost.Reset();
+        Boot.Resume();
+        RewardScene.AchievementsScreen();
+
+        HatchiAchievement explorer = GameMaster.AchievementManager.GetAchievement(AchievementTypes.Explorer);
+        Assert.Equal(1, explorer.Level);
+        Assert.True(explorer.HasPendingRewards);
+        PanelManager.Instance.EnableScreen(PanelID.Achievements);
+        EngineHost.Step();
+        Entry(AchievementTypes.Explorer).OnClicked();
+        Assert.True(EngineHost.RunUntil(() => !Busy, 5f));
+
+        Assert.Equal(1, explorer.CollectedLevel);
+        Assert.Equal(gems + 5, Server.VirtualCurrency["GE"]);
         Assert.Equal(0, Debug.ErrorCount);
     }
 

@@ -113,15 +113,17 @@ public class WorldTests : GameTest
         WorldScene.Touch(WorldScene.TrashScreenPoint);
         WorldScene.Release();
         Assert.IsType<PopupSellItem>(ShownPopup());
+        // The popup promises three quarters of the price of 50, and the server pays that.
+        Assert.EndsWith(" 37 Coins", Text(Get<UILocLabelBase>(ShownPopup(), "messageText")));
         TapPopup();
         EngineHost.Run(0.5f);
 
         Assert.Empty(GameMaster.PlacementManager.AllPlacedItems);
         Assert.Null(WorldScene.Owned("S1_Forest_Tree"));
-        Assert.Equal(coins + 25, CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.Equal(coins + 37, CurrencyManager.GetItemCount(Currency.Coins));
         Sync();
         Assert.DoesNotContain(Server.Inventory, i => i.ItemId == "S1_Forest_Tree");
-        Assert.Equal(coins + 25, Server.VirtualCurrency["CO"]);
+        Assert.Equal(coins + 37, Server.VirtualCurrency["CO"]);
         Assert.Empty(Server.Outdoor.allItems);
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -187,6 +189,26 @@ public class WorldTests : GameTest
         Assert.Equal(1f, GameMaster.AchievementManager.GetAchievement(AchievementTypes.Explorer).Progress);
         Sync();
         Assert.Equal(1f, Server.Achievements[((int)AchievementTypes.Explorer).ToString()].progress);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TappingALampSwitchesTheRoomsLights()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Forest_Lamp");
+        PlacementItemLandscapeHouse house = WorldScene.BuildHouse(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2));
+        WorldScene.GoInside(house);
+        PlacementItem lamp = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Lamp"), new Vector3(-2f, 0f, 0f), UI_InvSelection.Tabs.Furniture);
+        UIMaster.InvSelection.HideInventory();
+        EngineHost.Run(1.5f);
+        PlacementManagerIndoor room = GameMaster.PlacementManagerIndoor;
+        Assert.True(Get<bool>(room, "lightsEnabled"));
+
+        WorldScene.Tap(lamp.transform.position + Vector3.up * 0.5f);
+        Assert.False(Get<bool>(room, "lightsEnabled"));
+        EngineHost.Run(1f);
+        WorldScene.Tap(lamp.transform.position + Vector3.up * 0.5f);
+        Assert.True(Get<bool>(room, "lightsEnabled"));
         Assert.Equal(0, Debug.ErrorCount);
     }
 

@@ -29,7 +29,7 @@ namespace PlayFab.Server
 
         internal static ExecuteCloudScriptResult ExecuteCloudScript(string _playFabId, ExecuteCloudScriptRequest _request)
         {
-            ServerPlayer player = PlayerById(_playFabId);
+            ServerPlayer player = Caller(_playFabId);
             Dictionary<string, string> p = _request.FunctionParameter as Dictionary<string, string> ?? new Dictionary<string, string>();
             object answer;
             try
@@ -114,10 +114,18 @@ namespace PlayFab.Server
         }
 
         #region Start
+        /// <summary>
+        /// From the title data: maintenance while "Maintenance" is true, and a data version below
+        /// "LowestSupportedDataVersion" is unsupported. No revision is pinned (version null: the client
+        /// keeps its fallback).
+        /// </summary>
         static object CheckInitialVersion(ServerPlayer _player, Dictionary<string, string> _p)
         {
-            // No revision is pinned (version null: the client keeps its fallback), every data version is supported.
-            return new { version = (int?)null, isVersionSupported = true, isMaintenenceInProgress = false };
+            bool maintenance = TitleData.TryGetValue("Maintenance", out string flag) && bool.TryParse(flag, out bool on) && on;
+            TitleData.TryGetValue("LowestSupportedDataVersion", out string lowest);
+            bool supported = string.IsNullOrEmpty(lowest)
+                || Version.TryParse(_p["dataVersion"], out Version sent) && Version.TryParse(lowest, out Version lowestVersion) && sent >= lowestVersion;
+            return new { version = (int?)null, isVersionSupported = supported, isMaintenenceInProgress = maintenance };
         }
 
         static object PullInitialDataHandler(ServerPlayer _player, Dictionary<string, string> _p)
@@ -252,7 +260,7 @@ namespace PlayFab.Server
             return new { item = granted.Last(), purchaseCost = cost, amountPurchased = amount, bundleReward = (RewardOut)null };
         }
 
-        /// <summary>Selling gives back half the item's price, in its currency.</summary>
+        /// <summary>Selling gives back three quarters of the item's price (what the sell popup offers), in its currency.</summary>
         static object SellItemHandler(ServerPlayer _player, Dictionary<string, string> _p)
         {
             ItemInstance instance = OwnedInstance(_player, _p["itemInstanceId"], "Sale");
@@ -268,7 +276,7 @@ namespace PlayFab.Server
             }
             KeyValuePair<string, uint> price = (item.VirtualCurrencyPrices ?? new Dictionary<string, uint>()).FirstOrDefault(c => c.Key == "CO" || c.Key == "GE");
             string code = price.Key ?? "CO";
-            int profit = (int)price.Value / 2 * amount;
+            int profit = (int)(price.Value * 3 / 4) * amount;
             TakeUses(_player, instance, amount);
             TryAddCurrency(_player, code, profit);
             return new { instanceId = instance.ItemInstanceId, amount, profit, virtualCurrency = code };
@@ -279,7 +287,7 @@ namespace PlayFab.Server
             return new { placedCounts = _player.PlacedCounts, virtualCurrencies = _player.VirtualCurrency, inventory = _player.Inventory };
         }
 
-        /// <summary>Uses up an item; an egg (PostConsumeEvent EggHatch) hatches a pet, a bundle gives its contents.</summary>
+        /// <summary>Uses up an item; each use of an egg (PostConsumeEvent EggHatch) hatches a pet, of a bundle gives its contents.</summary>
         static object ConsumeItemHandler(ServerPlayer _player, Dictionary<string, string> _p)
         {
             ItemInstance instance = OwnedInstance(_player, _p["itemInstanceId"], "Egg");
@@ -293,12 +301,12 @@ namespace PlayFab.Server
             RewardOut reward = new RewardOut();
             if (item != null && CustomData(item).TryGetValue("PostConsumeEvent", out string postEvent) && postEvent == "EggHatch")
             {
-                reward.items.AddRange(GrantItem(_player, PetToHatch(_player, item), 1));
+                for (int i = 0; i < count; i++) reward.items.AddRange(GrantItem(_player, PetToHatch(_player, item), 1));
                 _player.Misc.pendingHatchData = new PendingHatchRecord { redeemedRewards = reward };
             }
             else if (item != null && item.Bundle != null)
             {
-                GrantItemOrBundle(_player, item.ItemId, reward);
+                for (int i = 0; i < count; i++) GrantItemOrBundle(_player, item.ItemId, reward);
             }
             return new
             {
@@ -569,13 +577,16 @@ namespace PlayFab.Server
         #endregion
 
         #region Progress
-        /// <summary>Claims the next level of an achievement: its XP/gem/coin rewards grow per level up to their cap.</summary>
+        /// <summary>
+        /// Claims the next level of an achievement, once reached and not yet collected: its XP/gem/coin
+        /// rewards grow per level up to their cap.
+        /// </summary>
         static object CollectAchievementHandler(ServerPlayer _player, Dictionary<string, string> _p)
         {
             int type = int.Parse(_p["achievement"]);
             JToken data = EnumKeyed(TitleJson("AchievementData"), typeof(Zoo.AchievementTypes), type);
             AchievementRecord record;
-            if (data == null || !_player.Achievements.TryGetValue(type.ToString(), out record) || record.progress <= 0)
+            if (data == null || !_player.Achievements.TryGetValue(type.ToString(), out record) || record.collectedLevel >= record.level)
             {
                 throw Refuse(PlayFabErrorCode.InvalidParams, "Nothing to collect.", "Achievement");
             }
@@ -591,7 +602,6 @@ namespace PlayFab.Server
                 if (t == 2) reward.xp = amount;
             }
             record.collectedLevel++;
-            record.level = Math.Max(record.level, record.collectedLevel);
             TryAddCurrency(_player, "CO", reward.coins);
             TryAddCurrency(_player, "GE", reward.gems);
             AddXP(_player, reward.xp);
@@ -603,7 +613,10 @@ namespace PlayFab.Server
             return new { newChapters = AddAvailableChapters(_player) };
         }
 
-        /// <summary>A chapter whose goals are all done gives its coins, gems and XP, and opens the chapters that follow it.</summary>
+        /// <summary>
+        /// A chapter whose goals are all done gives its coins, gems and XP, and opens the chapters that follow it.
+        /// A goal of plots, the giggle tree or the player level is also done when the player's state reaches it.
+        /// </summary>
         static object ClaimChapterHandler(ServerPlayer _player, Dictionary<string, string> _p)
         {
             string storyId = _p["storyId"];
@@ -618,7 +631,7 @@ namespace PlayFab.Server
             foreach (GoalRecord goal in active.goals)
             {
                 string[] row = goals.FirstOrDefault(g => g[0] == goal.goalId);
-                if (row != null && goal.currentAmount < Int(row, 3))
+                if (row != null && Math.Max(goal.currentAmount, StateAmount(_player, row[2].Trim())) < Int(row, 3))
                 {
                     throw Refuse(PlayFabErrorCode.InvalidParams, "Chapter goals are not complete.", "Goal");
                 }
@@ -630,6 +643,32 @@ namespace PlayFab.Server
             TryAddCurrency(_player, "GE", reward.gems);
             AddXP(_player, reward.xp);
             return new { storyId, chapter, success = true, rewards = Collection(5, reward), newChapters = AddAvailableChapters(_player) };
+        }
+
+        /// <summary>
+        /// What the player's state shows for the goal types that the client takes from it when the goal
+        /// starts: the plots unlocked (the first plot always is), the giggle tree's level, the player
+        /// level; 0 for other types.
+        /// </summary>
+        static int StateAmount(ServerPlayer _player, string _goalType)
+        {
+            Dictionary<string, string> world = _player.Outdoor.customData;
+            switch (_goalType)
+            {
+                case "UnlockPlots":
+                    Dictionary<string, string> plots = world.TryGetValue("Plots", out string plotData) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(plotData) : new Dictionary<string, string>();
+                    return 1 + plots.Count(plot => plot.Key != "Plot_01" && UpgraderLevel(_player, (string)JObject.Parse(plot.Value)["upgraderId"]) >= 1);
+                case "IncreaseGiggleTreeLevel":
+                    return world.TryGetValue("GiggleTree", out string tree) ? UpgraderLevel(_player, (string)JObject.Parse(tree)["upgradeId"]) : 0;
+                case "IncreasePlayerLevel":
+                    return _player.Level.level;
+            }
+            return 0;
+        }
+
+        static int UpgraderLevel(ServerPlayer _player, string _upgraderId)
+        {
+            return _upgraderId != null && _player.Upgrades.TryGetValue(_upgraderId, out UpgraderRecord upgrader) ? upgrader.CurrentLevel : 0;
         }
 
         /// <summary>
@@ -719,6 +758,22 @@ namespace PlayFab.Server
         static int Int(string[] _row, int _column)
         {
             return _column < _row.Length && int.TryParse(_row[_column].Trim(), out int value) ? value : 0;
+        }
+
+        /// <summary>
+        /// The progress that completes this level of an achievement, as the client counts it: the
+        /// AchievementData's initialProgress row, then base^(level + exponent) + addition with its last
+        /// progressValueAccuracy digits zeroed.
+        /// </summary>
+        static int AchievementRequirement(JToken _data, int _level)
+        {
+            JArray initial = _data["initialProgress"] as JArray;
+            if (initial != null && _level < initial.Count)
+            {
+                return (int)initial[_level];
+            }
+            int value = (int)(Math.Pow((double)_data["requirementBase"], _level + (double)_data["requirementExponent"]) + (double)_data["requirementAddition"]);
+            return HatchiUtils.ZeroOutInt(value, (int)_data["progressValueAccuracy"]);
         }
 
         /// <summary>A level track of LevelData ("Player", "Minigame&lt;type&gt;"): entry n holds the XP to pass level n.</summary>

@@ -167,6 +167,23 @@ namespace PlayFab.Server
             }
             return player;
         }
+
+        /// <summary>The signed-in player making a call: the time since their last call of this session is play time.</summary>
+        static ServerPlayer Caller(string _playFabId)
+        {
+            ServerPlayer player = PlayerById(_playFabId);
+            long now = DateTime.UtcNow.Ticks;
+            if (player.LastCall > 0) player.PlayTime += now - player.LastCall;
+            player.LastCall = now;
+            return player;
+        }
+
+        /// <summary>The catalog's real-money price of an item, in US cents ("RM"), or null.</summary>
+        internal static uint? RealMoneyPrice(string _itemId)
+        {
+            CatalogItem item = FindCatalogItem(_itemId);
+            return item?.VirtualCurrencyPrices != null && item.VirtualCurrencyPrices.TryGetValue("RM", out uint cents) ? cents : (uint?)null;
+        }
         #endregion
 
         #region Client API calls
@@ -181,6 +198,9 @@ namespace PlayFab.Server
             {
                 throw new Failure(PlayFabErrorCode.InvalidUsernameOrPassword, "Invalid username or password.");
             }
+            // A new session starts: the time since the last one's last call is not play time.
+            player.LastCall = DateTime.UtcNow.Ticks;
+            Save();
             _signedIn = player.PlayFabId;
             return new LoginResult
             {
@@ -243,7 +263,7 @@ namespace PlayFab.Server
 
         internal static UpdateUserDataResult UpdateUserData(string _playFabId, UpdateUserDataRequest _request)
         {
-            ServerPlayer player = PlayerById(_playFabId);
+            ServerPlayer player = Caller(_playFabId);
             foreach (KeyValuePair<string, string> pair in _request.Data)
             {
                 if (pair.Value == null) player.UserData.Remove(pair.Key);
@@ -255,6 +275,7 @@ namespace PlayFab.Server
 
         internal static GetUserDataResult GetUserReadOnlyData(string _playFabId, GetUserDataRequest _request)
         {
+            Caller(_playFabId);
             ServerPlayer player = PlayerById(string.IsNullOrEmpty(_request.PlayFabId) ? _playFabId : _request.PlayFabId);
             Dictionary<string, string> data = ReadOnlyData(player);
             if (_request.Keys != null)
@@ -295,7 +316,7 @@ namespace PlayFab.Server
                 throw ReceiptRefused();
             }
             acceptNextReceipt = false;
-            GrantItemOrBundle(PlayerById(_playFabId), (string)JObject.Parse(_request.ReceiptJson)["productId"], new RewardOut());
+            GrantItemOrBundle(Caller(_playFabId), (string)JObject.Parse(_request.ReceiptJson)["productId"], new RewardOut());
             Save();
             return new ValidateGooglePlayPurchaseResult();
         }
@@ -305,7 +326,8 @@ namespace PlayFab.Server
         /// <summary>
         /// The read-only data the client gets. Keys: PlayerLevels {"Player": {level, xp, levelForDisplaying}},
         /// PlacedCounts {instanceId: n}, miscData, achievements {type: {...}}, goals {activeChapters,
-        /// claimedChapters}, profileData (ProfilePlayerData), FTUE {bookmarks, allComplete}, upgradesAndMoney.
+        /// claimedChapters}, profileData (ProfilePlayerData), FTUE {bookmarks, allComplete}, upgradesAndMoney,
+        /// playTime (ticks).
         /// </summary>
         static Dictionary<string, string> ReadOnlyData(ServerPlayer _player)
         {
@@ -319,6 +341,7 @@ namespace PlayFab.Server
                 { "profileData", JsonConvert.SerializeObject(_player.Profile) },
                 { "FTUE", JsonConvert.SerializeObject(_player.Ftue) },
                 { "upgradesAndMoney", UpgradesAndMoney(_player) },
+                { "playTime", _player.PlayTime.ToString() },
             };
         }
 

@@ -235,6 +235,7 @@ namespace PlayFab.Server
             return true;
         }
 
+        /// <summary>Adds progress; the level rises past each threshold that the progress reaches.</summary>
         static bool ProgressAchievement(ServerPlayer _player, Dictionary<string, string> _d)
         {
             string type = _d["achievement"];
@@ -244,6 +245,11 @@ namespace PlayFab.Server
                 _player.Achievements[type] = record;
             }
             record.progress += float.Parse(_d["progress"], CultureInfo.InvariantCulture);
+            JToken data = EnumKeyed(TitleJson("AchievementData"), typeof(Zoo.AchievementTypes), record.achievementType);
+            while (data != null && AchievementRequirement(data, record.level) > 0 && record.progress >= AchievementRequirement(data, record.level))
+            {
+                record.level++;
+            }
             return true;
         }
 

@@ -21,6 +21,10 @@ namespace PlayFab.Server
         public Dictionary<string, int> Statistics = new Dictionary<string, int>();
         public int NextInstanceId = 1;
 
+        // Play time: the sessions' time added up, and when this session last called (UTC), in ticks
+        public long PlayTime;
+        public long LastCall;
+
         // Game state kept by CloudScript, sent to the client as read-only data
         public LevelRecord Level = new LevelRecord();
         public Dictionary<string, int> PlacedCounts = new Dictionary<string, int>();
