@@ -25,11 +25,18 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>
-    /// The stand-in store prices every product at $0.01.
+    /// The stand-in store prices a product as the game's catalog does (its real-money price in US
+    /// cents); a product the catalog doesn't price has an empty price.
     /// </summary>
     public class ProductMetadata
     {
-        public string localizedPriceString { get; } = "$0.01";
+        internal ProductMetadata(string id)
+        {
+            uint? cents = PlayFab.Server.PlayFabServerStandIn.RealMoneyPrice(id);
+            localizedPriceString = cents.HasValue ? "$" + (cents.Value / 100m).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "";
+        }
+
+        public string localizedPriceString { get; }
         public string isoCurrencyCode { get; } = "USD";
     }
 
@@ -38,10 +45,11 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
+            metadata = new ProductMetadata(definition.id);
         }
 
         public ProductDefinition definition { get; }
-        public ProductMetadata metadata { get; } = new ProductMetadata();
+        public ProductMetadata metadata { get; }
         public bool availableToPurchase { get; } = true;
 
         /// <summary>

@@ -71,6 +71,8 @@ public class StoreTests : GameTest
         EnterYear(System.DateTime.Now.Year - 30);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.ParentalGate));
         Assert.Equal(LocIDs.Store_PurchaseConfirmation_Body, PopupMessage());
+        // The store's price is the catalog's: 99 US cents.
+        Assert.Contains(" $0.99 ", Text(Get<UILocLabelBase>(ShownPopup(), "messageText")));
         TapPopup();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
 
