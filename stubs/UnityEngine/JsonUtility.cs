@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): JsonUtility (through Newtonsoft.Json), and the field rules it shares with Resources.Load: public and [SerializeField] fields only, no properties.
+// Stand-in for the Unity engine (UnityEngine): JsonUtility (through Newtonsoft.Json), and the field rules it shares with Resources.Load: public and [SerializeField] fields only, no properties; as in Unity, FromJson leaves no list, array or serializable class null.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -16,7 +16,39 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            return JsonConvert.DeserializeObject<T>(json, UnityFieldsResolver.Settings);
+            T result = JsonConvert.DeserializeObject<T>(json, UnityFieldsResolver.Settings);
+            FillEmpty(result, 0);
+            return result;
+        }
+
+        /// <summary>
+        /// Unity's serializer has no null list, array or serializable class: one that the json leaves
+        /// out is empty (down to Unity's depth limit of 10).
+        /// </summary>
+        static void FillEmpty(object obj, int depth)
+        {
+            if (obj == null || obj is Object || depth > 10)
+                return;
+            if (obj is System.Collections.IList list)
+            {
+                foreach (object item in list)
+                    FillEmpty(item, depth + 1);
+                return;
+            }
+            for (Type t = obj.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                        continue;
+                    Type type = f.FieldType;
+                    bool serializableClass = type.IsClass && !type.IsAbstract && !type.IsGenericType && type.Assembly != typeof(object).Assembly
+                        && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type);
+                    bool isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+                    if (f.GetValue(obj) == null && (type.IsArray || isList || serializableClass))
+                        f.SetValue(obj, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true));
+                    if (type.IsArray || isList || serializableClass)
+                        FillEmpty(f.GetValue(obj), depth + 1);
+                }
         }
     }
 

@@ -7,8 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts with a clean engine and its own data folder (PlayerPrefs, save files and the
-/// server stand-in's file).
+/// Each test starts with a clean engine, nothing held up before the camera, and its own data folder
+/// (PlayerPrefs, save files and the server stand-in's file).
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
         dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         EngineHost.Reset();
+        WebCamTexture.HoldUp(null);
     }
 
     public virtual void Dispose()

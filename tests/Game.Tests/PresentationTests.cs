@@ -262,7 +262,9 @@ public class PresentationTests : GameTest
         Sprite pet = ResourceManager.GetIconSprite("S1_Draggle");
         Assert.Same(ThumbnailGenerator.GetThumbnailTexture("S1_Draggle", -1), pet.texture);
         Assert.Same(ThumbnailGenerator.GetThumbnailTexture("S1_Forest_House", 2), ResourceManager.GetIconSprite("S1_Forest_House", 2).texture);
-        Assert.NotNull(ResourceManager.GetIconSprite("Icons/S1_Garden_Hat"));
+        Sprite fromResources = ResourceManager.GetIconSprite("Icons/S1_Garden_Hat");
+        Assert.Same(Resources.Load<Sprite>("Icons/S1_Garden_Hat"), fromResources);
+        Assert.NotSame(ThumbnailGenerator.GetThumbnailTexture("S1_Garden_Hat", -1), fromResources.texture);
         Assert.Equal(0, Debug.ErrorCount);
     }
 

@@ -210,8 +210,41 @@ public class SocialTests : GameTest
 
     // ---- Job 52: the camera ----
 
+    /// <summary>Opens the camera on the code scanning screen, holds the text up before it and scans.</summary>
+    static WebCamTextureToCloudVision ScanWithCamera(UI_CodeScanning _scanning, string _heldUp)
+    {
+        _scanning.OnScanButtonPressed();
+        EngineHost.Run(0.5f);
+        WebCamTextureToCloudVision camera = Get<WebCamTextureToCloudVision>(_scanning, "camTexture");
+        Assert.True(camera.gameObject.activeInHierarchy);
+        WebCamTexture.HoldUp(_heldUp);
+        _scanning.ScanCodeNow();
+        EngineHost.Run(0.5f);
+        return camera;
+    }
+
     [Fact]
-    public void CameraScanWithoutNetworkFindsNoCode()
+    public void AFriendsCodeReadByTheCameraFindsTheFriend()
+    {
+        VipWorld();
+        ServerPlayer pal = SocialScene.OtherPlayer("Pal");
+        UI_Social social = OpenProfile();
+        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        social.AddFriendPressed();
+
+        // The code as it is printed, in two groups.
+        WebCamTextureToCloudVision camera = ScanWithCamera(scanning, pal.Misc.friendCode.Insert(5, " "));
+
+        Assert.Equal(pal.Misc.friendCode.Insert(5, " ") + "\n", camera.lastScannedText);
+        Assert.Equal(pal.Misc.friendCode, GameMaster.PlayFabManager.lastCodeScanned);
+        Assert.Contains(pal.PlayFabId, Server.FriendRequestsSent);
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemFriendSuccessOneWay, PopupMessage());
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TheCameraFindsNoTextWhenNothingIsHeldUpAndAToyCodeReadByItIsRefused()
     {
         Boot.NewWorld();
         UI_CodeScanning scanning = SocialScene.CodeScanning();
@@ -219,17 +252,19 @@ public class SocialTests : GameTest
         EngineHost.Run(0.5f);
         scanning.FTUE_HasAPlushToy();
 
-        scanning.OnScanButtonPressed();
-        EngineHost.Run(0.5f);
-        WebCamTextureToCloudVision camera = Get<WebCamTextureToCloudVision>(scanning, "camTexture");
-        Assert.True(camera.gameObject.activeInHierarchy);
-        scanning.ScanCodeNow();
-        EngineHost.Run(0.5f);
-
+        WebCamTextureToCloudVision camera = ScanWithCamera(scanning, null);
         Assert.Null(camera.lastScannedText);
-        Assert.StartsWith("Error: 'Cannot resolve destination host'", Get<TMPro.TMP_Text>(camera, "textMesh").text);
+        Assert.Equal("[NO TEXT DETECTED]", Get<TMPro.TMP_Text>(camera, "textMesh").text);
         Assert.Equal(LocIDs.CodeScanning_CodeRedeemNoText, PopupMessage());
         Assert.Null(GameMaster.PlayFabManager.lastCodeScanned);
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        TapPopup();
+
+        int items = Server.Inventory.Count;
+        ScanWithCamera(scanning, "abc123xyz");
+        Assert.Equal("A8C123XY2", GameMaster.PlayFabManager.lastCodeScanned);
+        Assert.Equal(LocIDs.CodeScanning_CodeRedeemInvalid, PopupMessage());
+        Assert.Equal(items, Server.Inventory.Count);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
         Assert.Equal(0, Debug.ErrorCount);
     }
@@ -363,14 +398,20 @@ public class SocialTests : GameTest
         GameObject blocker = Get<GameObject>(scanner, "spinningBlocker");
         Assert.False(blocker.activeSelf);
 
+        // A player's friend code held up before the camera: the results show who it finds.
+        ServerPlayer demo = PlayFabServerStandIn.FindPlayer("YOUR_DEMO_WORLD_ID");
         scanner.SetFriendCode(true);
+        WebCamTexture.HoldUp(demo.Misc.friendCode);
         scanner.ScanCodeNow();
         EngineHost.Run(0.5f);
 
         Assert.False(blocker.activeSelf);
-        Assert.True(scanner.gameObject.activeSelf);
-        Assert.False(Get<UI_TestAppScanResults>(scanner, "testAppScanResults").gameObject.activeSelf);
-        Assert.Null(GameMaster.PlayFabManager.lastCodeScanned);
+        Assert.False(scanner.gameObject.activeSelf);
+        UI_TestAppScanResults results = Get<UI_TestAppScanResults>(scanner, "testAppScanResults");
+        Assert.True(results.gameObject.activeSelf);
+        Assert.Equal(demo.Misc.friendCode, GameMaster.PlayFabManager.lastCodeScanned);
+        Assert.Contains("Friend ID: '" + demo.PlayFabId + "'", Get<UnityEngine.UI.Text>(results, "friendText").text);
+        Assert.Contains(demo.PlayFabId, Server.FriendRequestsSent);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -463,7 +504,31 @@ public class SocialTests : GameTest
         Assert.True(rate.ShowRateMe());
 
         Assert.Equal(LocIDs.RateUs_Enjoying, PopupMessage());
-        Assert.Equal(RegionDetect.Regions.Unknown, RegionDetect.GetRegion());
-        Assert.Equal("", PlayerPrefs.GetString("Reg", "unset"));
+    }
+
+    [Fact]
+    public void TheRegionIsTheMachinesAndOnlyAKnownOneIsKept()
+    {
+        Boot.ResetStatics();
+        System.Globalization.CultureInfo machine = System.Globalization.CultureInfo.CurrentCulture;
+        try
+        {
+            // A machine with no region set finds none, and looks again next time.
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            Assert.Equal(RegionDetect.Regions.Unknown, RegionDetect.GetRegion());
+            Assert.Equal("", PlayerPrefs.GetString("Reg", "unset"));
+
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            Assert.Equal(RegionDetect.Regions.GB, RegionDetect.GetRegion());
+            Assert.Equal("GB", PlayerPrefs.GetString("Reg"));
+
+            // Once found, the region stays for the run.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            Assert.Equal(RegionDetect.Regions.GB, RegionDetect.GetRegion());
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = machine;
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): WWW web requests. There is no network here: every request ends on the next frame with an error and no content.
+// Stand-in for the Unity engine (UnityEngine): WWW web requests. There is no network here: a POST to the text recognition service is answered by its stand-in (stubs/CloudVision); every other request ends on the next frame with an error and no content.
 
 using System;
 using System.Collections.Generic;
@@ -9,16 +9,22 @@ namespace UnityEngine
     {
         readonly int startFrame = Time.frameCount;
 
+        /// <summary>The answer of a service stand-in, or null (no host reached).</summary>
+        readonly string answer;
+
         public WWW(string url) { }
 
-        /// <summary>A POST with these headers; nothing is sent.</summary>
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) { }
+        /// <summary>A POST with these headers: answered when a stand-in serves the url.</summary>
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            answer = CloudVision.TextDetection.Answer(url, postData);
+        }
 
         /// <summary>Done from the frame after the request was made.</summary>
         public override bool keepWaiting => Time.frameCount == startFrame;
 
-        public string error => keepWaiting ? null : "Cannot resolve destination host";
-        public string text => "";
+        public string error => keepWaiting || answer != null ? null : "Cannot resolve destination host";
+        public string text => keepWaiting ? "" : answer ?? "";
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 
         public void Dispose() { }
