@@ -7,21 +7,22 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Shared steps for the tests that start from a booted game: launch the app with the Base scene
-/// (start/BaseScene.cs), create a world or resume the remembered one, and run to the main menu.
+/// Shared steps for the tests that start from a booted game: launch the app with the start's scenes
+/// (start/BaseScene.cs registers them), create a world or resume the remembered one, and run to the
+/// main menu.
 /// </summary>
 public static class Boot
 {
     /// <summary>
-    /// A launch: the game's static state as a new process has it, then the Base scene loaded and
-    /// its first frames run (the title screen is up).
+    /// A launch: the game's static state as a new process has it, then the Base scene (or the
+    /// code-test app's, "TestApp") loaded and its first frames run (the title screen is up).
     /// </summary>
-    public static void Launch()
+    public static void Launch(string _scene = "Base")
     {
         ResetStatics();
         PlayFabServerStandIn.Reload();
         BaseScene.Register();
-        SceneManager.LoadSceneAsync("Base", LoadSceneMode.Single);
+        SceneManager.LoadSceneAsync(_scene, LoadSceneMode.Single);
         EngineHost.Run(1f);
     }
 

@@ -103,7 +103,7 @@ public class InventoryTests : GameTest
     public void FilterButtonFiltersTheMenu()
     {
         Boot.NewWorld();
-        UI_Collection menu = RewardScene.CollectionScreen();
+        UI_Collection menu = UIMaster.CollectionMenu;
         UI_InventoryFilter buildings = RewardScene.FilterButton(menu, new ExposedFilterData { ItemTypeFilter = ItemTypes.Building });
         PanelManager.Instance.EnableScreen(PanelID.Collections);
 
@@ -118,7 +118,7 @@ public class InventoryTests : GameTest
     public void FiltersMatchTypeFlagsLevelsAndUnplacedItems()
     {
         Boot.NewWorld();
-        UI_Collection menu = RewardScene.CollectionScreen();
+        UI_Collection menu = UIMaster.CollectionMenu;
         PanelManager.Instance.EnableScreen(PanelID.Collections);
 
         // Decor or roads, level 0 only: the swing (level 1) is left out.
@@ -146,7 +146,7 @@ public class InventoryTests : GameTest
     public void CollectionShowsEveryItemAndWhatIsOwned()
     {
         Boot.NewWorld();
-        UI_Collection menu = RewardScene.CollectionScreen();
+        UI_Collection menu = UIMaster.CollectionMenu;
         PlayFabServerStandIn.GrantPaidPurchase(WorldId, "fpp_01");
         PlayFabServerStandIn.GrantPaidPurchase(WorldId, "fpp_01");
         Refresh();

@@ -342,7 +342,6 @@ public class MinigameTests : GameTest
         GameMaster.PlayFabManager.AttemptNoCodeHatch(r => result = r, null);
         Assert.True(EngineHost.RunUntil(() => result != null, 2f));
         RewardResult reward = result.rewards.GetReward(RewardReason.Hatching);
-        MinigameScene.GiveSpineBone(reward.items[0].ItemId);
         MinigameManager.GoToEggHatch(result.rewards);
         return reward;
     }

@@ -135,7 +135,7 @@ public class PresentationTests : GameTest
 
     static PinchZoom Rig(bool _orthographic = false)
     {
-        PinchZoom cam = PresentationScene.CameraRig(_orthographic);
+        PinchZoom cam = WorldScenes.CameraRig(_orthographic);
         EngineHost.Step();
         return cam;
     }
@@ -319,7 +319,7 @@ public class PresentationTests : GameTest
     [Fact]
     public void EffectsComeFromTheirPoolAndFollowTheirTarget()
     {
-        PresentationScene.Effects(FXTypes.Decor_Interactions);
+        Boot.Launch();
         Transform lamp = new GameObject("Lamp").transform;
 
         // An emitted effect plays where the item is and follows it.

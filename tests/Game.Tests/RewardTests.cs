@@ -20,7 +20,6 @@ public class RewardTests : GameTest
     public void AchievementClaimedFromItsEntryGivesTheReward()
     {
         Boot.NewWorld();
-        RewardScene.AchievementsScreen();
         int gems = CurrencyManager.GetItemCount(Currency.Gems);
 
         // Explorer's first level needs 5 and pays 5 gems.
@@ -43,7 +42,6 @@ public class RewardTests : GameTest
     public void AchievementLevelsAreClaimedOneAtATimeOnceReached()
     {
         Boot.NewWorld();
-        RewardScene.AchievementsScreen();
         int gems = CurrencyManager.GetItemCount(Currency.Gems);
         HatchiAchievement explorer = GameMaster.AchievementManager.GetAchievement(AchievementTypes.Explorer);
 
@@ -210,7 +208,7 @@ public class RewardTests : GameTest
     public void CoreLoopNotifierShowsTheStoryAndHearsItsDismissal()
     {
         Boot.NewWorld();
-        UI_CoreLoopOverlay overlay = RewardScene.CoreLoopOverlay();
+        UI_CoreLoopOverlay overlay = UIMaster.CoreLoopOverlay;
         int dismissed = 0;
 
         GameObject go = new GameObject("Notifier");

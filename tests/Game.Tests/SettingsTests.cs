@@ -168,7 +168,6 @@ public class SettingsTests : GameTest
     public void PrivacyTermsAndReleaseNotesShowTheirPopups()
     {
         Boot.NewWorld();
-        SettingsScene.TextPopups();
         UI_Settings settings = Settings();
         Panels.EnableScreen(PanelID.Settings);
 
@@ -253,6 +252,7 @@ public class SettingsTests : GameTest
         Boot.NewWorld();
         SceneHandlerNotifier door = new GameObject("Door").AddComponent<SceneHandlerNotifier>();
         Set(door, "loadingScene", Scenes.Interior);
+        PlacementManagerIndoor.HouseData.Init(7, 1, string.Empty);
 
         door.LoadScene();
         Assert.True(Panels.IsScreenEnabled(PanelID.LoadingScreen));

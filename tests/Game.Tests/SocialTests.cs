@@ -22,7 +22,7 @@ public class SocialTests : GameTest
     /// <summary>The profile screen opened from the main menu, as GoToSocial leaves it.</summary>
     static UI_Social OpenProfile()
     {
-        UI_Social social = SocialScene.Social();
+        UI_Social social = UIMaster.SocialScreen;
         UIMaster.MainMenu.GoToSocial();
         EngineHost.Run(0.5f);
         return social;
@@ -57,8 +57,6 @@ public class SocialTests : GameTest
     public void ProfileWithoutVipOffersVip()
     {
         Boot.NewWorld();
-        SocialScene.Social();
-        SocialScene.VipScreens();
 
         UIMaster.MainMenu.GoToSocial();
         EngineHost.Run(0.5f);
@@ -76,7 +74,7 @@ public class SocialTests : GameTest
         VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         UI_Social social = OpenProfile();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
 
         social.AddFriendPressed();
         SocialScene.EnterCode(scanning, pal.Misc.friendCode);
@@ -98,7 +96,7 @@ public class SocialTests : GameTest
         SocialScene.CallAs(pal, "FindFriendCodeHandler", new Dictionary<string, string> { { "code", Server.Misc.friendCode } });
         UI_Social social = OpenProfile();
         Assert.Single(social.FriendsList.pending);
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
 
         social.AddFriendPressed();
         SocialScene.EnterCode(scanning, pal.Misc.friendCode);
@@ -115,7 +113,7 @@ public class SocialTests : GameTest
         VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         UI_Social social = OpenProfile();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         social.AddFriendPressed();
 
         SocialScene.EnterCode(scanning, Server.Misc.friendCode);
@@ -141,7 +139,7 @@ public class SocialTests : GameTest
     public void ToyCodeIsRefused()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         int items = Server.Inventory.Count;
 
         UIMaster.MainMenu.ScanCodeButtonPressed();
@@ -163,7 +161,7 @@ public class SocialTests : GameTest
     public void FreeFirstEggHatchesAPet()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
 
@@ -185,7 +183,7 @@ public class SocialTests : GameTest
     public void FreeEggIsNotGivenTwice()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
         scanning.OnFreeEggDialogDismissed();
@@ -194,7 +192,9 @@ public class SocialTests : GameTest
         EngineHost.Quit();
         EngineHost.Reset();
         Boot.Resume();
-        scanning = SocialScene.CodeScanning();
+        // The egg of the first run waits to hatch; its popup is put aside.
+        UIMaster.PopupManager.ForceClosePanel(Popup.PopupIDs.EggReceieved);
+        scanning = UIMaster.CodeScanning;
 
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
@@ -214,7 +214,7 @@ public class SocialTests : GameTest
     public void CameraScanWithoutNetworkFindsNoCode()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
         scanning.FTUE_HasAPlushToy();
@@ -338,7 +338,7 @@ public class SocialTests : GameTest
         Boot.NewWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         SocialScene.BecomeFriends(pal);
-        UI_ProfileScreen profile = SocialScene.OlderProfile();
+        UI_ProfileScreen profile = UIMaster.CanvasRectTransform.GetComponentInChildren<UI_ProfileScreen>(true);
 
         profile.gameObject.SetActive(true);
         profile.RefreshFriends();
@@ -356,8 +356,8 @@ public class SocialTests : GameTest
     [Fact]
     public void TestAppSignsInAndScans()
     {
-        Boot.Launch();
-        UI_TestAppCodeScanning scanner = SocialScene.TestApp();
+        Boot.Launch("TestApp");
+        UI_TestAppCodeScanning scanner = UnityEngine.Object.FindObjectsOfType<UI_TestAppCodeScanning>()[0];
         Assert.True(EngineHost.RunUntil(() => GameMaster.ThumbnailGenerator.GenerationComplete, 10f));
         Assert.Equal("CODETESTAPP", WorldId);
         GameObject blocker = Get<GameObject>(scanner, "spinningBlocker");
@@ -380,7 +380,7 @@ public class SocialTests : GameTest
     public void DebugMenuAddsCoinsLevelsAndAchievements()
     {
         Boot.NewWorld();
-        UI_Debug debug = SocialScene.DebugMenu();
+        UI_Debug debug = UIMaster.DebugUI;
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
         int level = PlayerProfileManager.CurrentLevel;
 
@@ -405,7 +405,7 @@ public class SocialTests : GameTest
     public void PasswordGatedDebugFunctionIsRefused()
     {
         Boot.NewWorld();
-        UI_Debug debug = SocialScene.DebugMenu();
+        UI_Debug debug = UIMaster.DebugUI;
         int claims = Server.Misc.loginData.total;
 
         debug.Debug_RewardNextDailyReward();
@@ -420,7 +420,7 @@ public class SocialTests : GameTest
     public void DeleteOfflineDataReturnsToTitle()
     {
         Boot.NewWorld();
-        UI_Debug debug = SocialScene.DebugMenu();
+        UI_Debug debug = UIMaster.DebugUI;
         string worldId = WorldId;
 
         debug.DeleteOfflineData();
@@ -436,7 +436,7 @@ public class SocialTests : GameTest
     public void ShareScreenshot()
     {
         Boot.NewWorld();
-        ShareScreenButton share = SocialScene.Share();
+        ShareScreenButton share = UnityEngine.Object.FindObjectsOfType<ShareScreenButton>()[0];
         string log = Logged(() =>
         {
             share.ShareScreenshot();
@@ -455,7 +455,7 @@ public class SocialTests : GameTest
     public void RateTheApp()
     {
         Boot.NewWorld();
-        RateMe rate = SocialScene.Rate();
+        RateMe rate = UnityEngine.Object.FindObjectsOfType<RateMe>()[0];
 
         Assert.False(rate.ShowRateMe());
         Assert.Equal(LocIDs.None, PopupMessage());

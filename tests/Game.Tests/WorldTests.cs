@@ -21,7 +21,6 @@ public class WorldTests : GameTest
         EngineHost.Quit();
 
         EngineHost.Reset();
-        WorldScene.Register();
         Boot.Resume();
 
         PlacementItem loaded = Assert.Single(GameMaster.PlacementManager.AllPlacedItems);
@@ -191,6 +190,22 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void TappingAPetOpensItsPopup()
+    {
+        WorldScene.NewWorld("S1_Forest_House", "S1_Draggle");
+        PlacementItemLandscapeHouse house = WorldScene.BuildHouse(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2));
+        WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Draggle"), house.transform.position + Vector3.up * 0.5f, UI_InvSelection.Tabs.Hatchimals);
+        UIMaster.InvSelection.HideInventory();
+        PlacementItemLandscapeHatchimal pet = house.MyHatchimal;
+
+        WorldScene.Tap(pet.transform.position + Vector3.up * 0.5f);
+
+        Assert.Equal(pet, GameMaster.PlacementManager.SelectedPlacementItem);
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.BuildingMenuPopup));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
     public void TappingTheGroundClosesTheHousePopup()
     {
         WorldScene.NewWorld("S1_Forest_House");
@@ -268,7 +283,6 @@ public class WorldTests : GameTest
         WorldScene.SetTimeAway(System.TimeSpan.FromHours(2));
 
         EngineHost.Reset();
-        WorldScene.Register();
         Boot.Resume();
 
         Popup shown = ShownPopup();
