@@ -301,6 +301,7 @@ public class UI_MainMenu : MonoBehaviour
 
 		// Disable this panel and enable the Code Scanning Panel.
 		PanelManager.Instance.SwitchToScreen(PanelID.MainMenu, PanelID.CodeScanning);
+		UIMaster.LoadingScreen.Hide();
 	}
 
 	/// <summary>

@@ -145,6 +145,7 @@ public class SocialTests : GameTest
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.CodeScanning));
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen));
         scanning.FTUE_HasAPlushToy();
         SocialScene.EnterCode(scanning, "abc123xyz");
 
