@@ -342,6 +342,7 @@ public class GameMaster : MonoBehaviour
         PanelManager.Instance.TurnOffScreenImmediately(PanelID.SplashScreen);
         UIMaster.LoadingScreen.SetProgress(1f);
         PanelManager.Instance.EnableScreen(PanelID.MainMenu);
+        PanelManager.Instance.EnableScreen(PanelID.Currency);
     }
     #endregion
 

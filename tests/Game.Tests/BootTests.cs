@@ -11,6 +11,7 @@ public class BootTests : GameTest
         Boot.NewWorld();
 
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Currency));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SplashScreen));
         Assert.Equal(SceneHandlingManager.Scenes.Outdoor, SceneHandlingManager.CurrentScene);
         string worldId = GameMaster.PlayFabManager.LoginDetails.worldId;

@@ -5,18 +5,14 @@ using static Scene;
 
 /// <summary>
 /// What the store and progression tests need around the Base scene's store, goals and level
-/// screens: the currency bar shown, a building with its upgrader and money generator, and the
-/// player's steps on the store.
+/// screens: quicker coins, a building with its upgrader and money generator, and the player's
+/// steps on the store.
 /// </summary>
 public static class EconomyScene
 {
-    /// <summary>
-    /// The currency bar shown, and the coins that buildings drop collecting themselves after a
-    /// second instead of five.
-    /// </summary>
+    /// <summary>The coins that buildings drop collecting themselves after a second instead of five.</summary>
     public static void Build()
     {
-        PanelManager.Instance.EnableScreen(PanelID.Currency);
         Set(GameMaster.Flyout3DManager, "defaultFlyoutInfo", new FlyoutData { lifetime = 1f });
     }
 

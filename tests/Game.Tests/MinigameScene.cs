@@ -1,16 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The minigame tests' steps: the currency bar shown, a minigame loaded as the select screen
-/// does, and taps seen through the game's camera.
+/// The minigame tests' steps: a minigame loaded as the select screen does, and taps seen through
+/// the game's camera.
 /// </summary>
 public static class MinigameScene
 {
-    public static void Setup()
-    {
-        PanelManager.Instance.EnableScreen(PanelID.Currency);
-    }
-
     // ---- the player's side ----
 
     /// <summary>A tap at a world point, seen through the game's camera: press for a frame, release for a frame.</summary>

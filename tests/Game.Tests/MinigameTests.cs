@@ -11,7 +11,6 @@ public class MinigameTests : GameTest
     public MinigameTests()
     {
         Boot.NewWorld();
-        MinigameScene.Setup();
     }
 
     // ---- 42: choose a minigame ----
