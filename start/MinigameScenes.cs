@@ -105,7 +105,10 @@ public static class MinigameScenes
         return game;
     }
 
-    /// <summary>A camera of the game's own, looking at the stage from five units away.</summary>
+    /// <summary>
+    /// A camera of the game's own, looking at the stage from five units away: a portrait screen
+    /// sees 1.6 units either side of the middle and 2.9 above and below.
+    /// </summary>
     static void StageCamera(MinigameBase game)
     {
         Camera camera = Add<Camera>(Child("Camera", game.transform));
@@ -123,7 +126,7 @@ public static class MinigameScenes
         for (int i = 0; i < notes.Length; i++)
         {
             GameObject note = Child("Note" + i, game.transform);
-            note.transform.position = Stage + new Vector3(2f * (i - 1), 0f, 0f);
+            note.transform.position = Stage + new Vector3(1.2f * (i - 1), 0f, 0f);
             Add<BoxCollider>(note);
             notes[i] = Add<DancePartyNote>(note);
             Set(notes[i], "myCharacter", Character("Dancer", note.transform).GetComponent<CharacterArt>());
@@ -200,7 +203,7 @@ public static class MinigameScenes
         for (int i = 0; i < locators.Length; i++)
         {
             GameObject spot = Child("Locator_" + activities[i], game.transform);
-            spot.transform.position = Stage + new Vector3(-2.5f + i, i % 2 == 0 ? 1f : -1f, 0f);
+            spot.transform.position = Stage + new Vector3(-1.25f + 0.5f * i, i % 2 == 0 ? 1f : -1f, 0f);
             locators[i] = Add<EggSittingLocator>(spot);
             Set(locators[i], "activity", activities[i]);
         }

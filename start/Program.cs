@@ -5,19 +5,30 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
-/// The host's part: loads the Base scene, runs frames, and passes the player's taps on. Each line
-/// of standard input is a tap, `Type.Method [args]` (the button's call on the live component of
-/// that type), or `wait S` to let S seconds pass. At the end of input the application quits.
+/// The host's part: registers the scenes (start/BaseScene.cs), loads the Base scene (or, with the
+/// argument `testapp`, the code-test app's), runs frames, and passes the player's input on as a
+/// device would, one line of standard input at a time:
+///   Type.Method [args]   a button's call on the live component of that type
+///   press NAME           a tap on the active button whose object is named NAME
+///   down X Y [X Y ...]   fingers put down (or moved) at these screen points, for one frame
+///   move X Y [X Y ...]   the fingers moved to these points, for one frame
+///   up                   the fingers lifted
+///   drag X1 Y1 X2 Y2     a finger put down at the first point, moved to the second and lifted
+///   key NAME             a key (KeyCode) pressed for one frame, such as Escape
+///   tilt X               the device tilted: the accelerometer's x, in g
+///   wait S               S seconds pass
+/// At the end of input the application quits.
 /// </summary>
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
         BaseScene.Register();
         EngineHost.BeforeUpdate += ReportScreens;
-        SceneManager.LoadSceneAsync("Base", LoadSceneMode.Single);
+        SceneManager.LoadSceneAsync(args.Contains("testapp") ? "TestApp" : "Base", LoadSceneMode.Single);
         Settle();
 
         string line;
@@ -28,16 +39,53 @@ public static class Program
                 continue;
             Console.WriteLine("> " + line);
             string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (parts[0] == "wait")
-                EngineHost.Run(float.Parse(parts[1], CultureInfo.InvariantCulture));
-            else
-                Tap(parts[0], parts.Skip(1).ToArray());
+            string[] rest = parts.Skip(1).ToArray();
+            switch (parts[0])
+            {
+                case "wait":
+                    EngineHost.Run(Number(rest[0]));
+                    break;
+                case "press":
+                    Press(string.Join(" ", rest));
+                    break;
+                case "down":
+                case "move":
+                    // The finger stays on the screen: one frame, so that a hold lasts as long as
+                    // the waits that follow.
+                    Fingers(rest);
+                    continue;
+                case "up":
+                    Fingers(rest);
+                    break;
+                case "drag":
+                    Drag(new Vector2(Number(rest[0]), Number(rest[1])), new Vector2(Number(rest[2]), Number(rest[3])));
+                    break;
+                case "key":
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest[0]);
+                    UnityEngine.Input.SetKey(key, true);
+                    EngineHost.Step();
+                    UnityEngine.Input.SetKey(key, false);
+                    break;
+                case "tilt":
+                    UnityEngine.Input.SetAcceleration(new Vector3(Number(rest[0]), 0f, 0f));
+                    break;
+                default:
+                    Tap(parts[0], rest);
+                    break;
+            }
             Settle();
         }
 
         EngineHost.Quit();
         Console.WriteLine(Debug.ErrorCount == 0 ? "Quit." : "Quit, with " + Debug.ErrorCount + " error(s) logged.");
     }
+
+    static float Number(string text)
+    {
+        return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+
+    // ---- the player's input ----
 
     /// <summary>Invokes the public method on the first live component of the type.</summary>
     static void Tap(string call, string[] args)
@@ -80,18 +128,59 @@ public static class Program
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The scripts of the loaded scenes, active ones first.</summary>
+    /// <summary>A tap on the active button of that name: its onClick, as the event system sends it, if it is interactable.</summary>
+    static void Press(string name)
+    {
+        Button button = LiveComponents<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.gameObject.name == name);
+        if (button == null)
+            Console.WriteLine("  no active button " + name);
+        else if (!button.interactable)
+            Console.WriteLine("  " + name + " is not interactable");
+        else
+            button.onClick.Invoke();
+    }
+
+    /// <summary>The fingers on the screen now, at these x y pairs of screen points (none: lifted), then a frame.</summary>
+    static void Fingers(string[] coordinates)
+    {
+        Touch[] touches = new Touch[coordinates.Length / 2];
+        for (int i = 0; i < touches.Length; i++)
+            touches[i] = new Touch { fingerId = i, position = new Vector2(Number(coordinates[2 * i]), Number(coordinates[2 * i + 1])) };
+        UnityEngine.Input.SetTouches(touches);
+        EngineHost.Step();
+    }
+
+    /// <summary>A finger put down, moved over ten frames to the other point, and lifted.</summary>
+    static void Drag(Vector2 from, Vector2 to)
+    {
+        const int steps = 10;
+        for (int i = 0; i <= steps; i++)
+        {
+            UnityEngine.Input.SetTouches(new Touch { fingerId = 0, position = from + (to - from) * ((float)i / steps) });
+            EngineHost.Step();
+        }
+        UnityEngine.Input.SetTouches();
+        EngineHost.Step();
+    }
+
+    /// <summary>The scripts of the loaded scenes (not the inactive prefab holders), active ones first.</summary>
     static IEnumerable<MonoBehaviour> LiveComponents()
     {
-        List<MonoBehaviour> all = new List<MonoBehaviour>();
-        foreach (string name in Enum.GetNames(typeof(SceneHandlingManager.Scenes)))
+        return LiveComponents<MonoBehaviour>().OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1);
+    }
+
+    static IEnumerable<T> LiveComponents<T>() where T : Component
+    {
+        List<T> all = new List<T>();
+        foreach (string name in Enum.GetNames(typeof(SceneHandlingManager.Scenes)).Append("TestApp"))
         {
             Scene scene = SceneManager.GetSceneByName(name);
             if (scene.IsValid())
                 foreach (GameObject root in scene.GetRootGameObjects())
-                    all.AddRange(root.GetComponentsInChildren<MonoBehaviour>(true));
+                    if (root.activeSelf)
+                        all.AddRange(root.GetComponentsInChildren<T>(true));
         }
-        return all.OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1);
+        return all;
     }
 
     // ---- frames ----
@@ -116,13 +205,13 @@ public static class Program
 
     static string lastScreens = "";
 
-    /// <summary>Prints the screens that are on when they change.</summary>
+    /// <summary>Prints the screens that are shown when they change.</summary>
     static void ReportScreens()
     {
         PanelManager panels = PanelManager.Instance;
         if (panels == null || panels.panels == null)
             return;
-        string screens = string.Join(", ", panels.panels.Where(p => p != null && p.IsEnabled).Select(p => p.id));
+        string screens = string.Join(", ", panels.panels.Where(p => p != null && p.IsEnabled && p.gameObject.activeInHierarchy).Select(p => p.id));
         if (screens != lastScreens)
         {
             lastScreens = screens;

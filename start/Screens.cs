@@ -63,9 +63,9 @@ public static partial class BaseScene
     // ---- the store and progression ----
 
     /// <summary>
-    /// The store: its eight tabs (the item tabs filter the catalog by item type), the page of
-    /// store buttons, the amount preview, the Gems tab's IAP page, and the popups its purchases
-    /// show.
+    /// The store: its eight tabs (the item tabs filter the catalog by item type, pets and eggs on the
+    /// Hatchimals tab), the page of store buttons, the amount preview, the Gems tab's IAP page, and
+    /// the popups its purchases show.
     /// </summary>
     static void Store(Transform _canvas, UIMaster _ui)
     {
@@ -84,7 +84,7 @@ public static partial class BaseScene
 
         GameObject tabRow = Child("Tabs", panel.transform);
         UITabGroup tabs = Add<UITabGroup>(tabRow);
-        ItemTypes[] tabTypes = { ItemTypes.Building, ItemTypes.Decor | ItemTypes.Road, ItemTypes.Clothing, ItemTypes.Wallpaper | ItemTypes.Floorpaper };
+        ItemTypes[] tabTypes = { ItemTypes.Building, ItemTypes.Decor | ItemTypes.Road, ItemTypes.Clothing, ItemTypes.Wallpaper | ItemTypes.Floorpaper, ItemTypes.Character | ItemTypes.NA };
         UITab[] tabList = new UITab[Enum.GetValues(typeof(UI_Store.Tabs)).Length];
         for (int i = 0; i < tabList.Length; i++)
         {
