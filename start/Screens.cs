@@ -431,7 +431,7 @@ public static partial class BaseScene
     }
 
     /// <summary>The camera view: the feed shown on an image, and the scan's text.</summary>
-    public static WebCamTextureToCloudVision CameraView(Transform _parent)
+    internal static WebCamTextureToCloudVision CameraView(Transform _parent)
     {
         GameObject go = Child("CloudVision", _parent);
         WebCamTextureToCloudVision vision = go.AddComponent<WebCamTextureToCloudVision>();

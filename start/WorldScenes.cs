@@ -15,13 +15,13 @@ using static BaseScene;
 public static class WorldScenes
 {
     /// <summary>Layers of the scenes: the landscape surface and the selectable items.</summary>
-    public const int LandscapeLayer = 9, SelectableLayer = 11;
+    internal const int LandscapeLayer = 9, SelectableLayer = 11;
 
     /// <summary>The tint of a room's light with the lights off.</summary>
-    public static readonly Color LightsOffTint = new Color(0.3f, 0.3f, 0.4f, 1f);
+    internal static readonly Color LightsOffTint = new Color(0.3f, 0.3f, 0.4f, 1f);
 
     /// <summary>Where the trash of the build menu is on the screen.</summary>
-    public static Vector3 TrashScreenPoint => new Vector3(Screen.width - 150f, 150f, 0f);
+    internal static Vector3 TrashScreenPoint => new Vector3(Screen.width - 150f, 150f, 0f);
 
     // ---- Outdoor ----
 
@@ -97,7 +97,7 @@ public static class WorldScenes
     /// pivot looking at it, so a larger zoom is closer. Outdoors the camera sees in perspective;
     /// indoors it is orthographic. Pan limits ±10, zoom 12..30 from 20, yaw -60..-20 from -40.
     /// </summary>
-    public static PinchZoom CameraRig(bool _orthographic, Transform _parent = null)
+    internal static PinchZoom CameraRig(bool _orthographic, Transform _parent = null)
     {
         GameObject rig = Child("PinchZoom", _parent, false);
         PinchZoom pinch = rig.AddComponent<PinchZoom>();
