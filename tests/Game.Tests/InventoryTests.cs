@@ -106,7 +106,7 @@ public class InventoryTests : GameTest
     public void FilterButtonFiltersTheMenu()
     {
         Boot.NewWorld();
-        UI_Collection menu = RewardScene.CollectionScreen();
+        UI_Collection menu = UIMaster.CollectionMenu;
         UI_InventoryFilter buildings = RewardScene.FilterButton(menu, new ExposedFilterData { ItemTypeFilter = ItemTypes.Building });
         PanelManager.Instance.EnableScreen(PanelID.Collections);
 
@@ -121,7 +121,7 @@ public class InventoryTests : GameTest
     public void FiltersMatchTypeFlagsLevelsAndUnplacedItems()
     {
         Boot.NewWorld();
-        UI_Collection menu = RewardScene.CollectionScreen();
+        UI_Collection menu = UIMaster.CollectionMenu;
         PanelManager.Instance.EnableScreen(PanelID.Collections);
 
         // Decor or roads, level 0 only: the swing (level 1) is left out.
@@ -149,7 +149,7 @@ public class InventoryTests : GameTest
     public void CollectionShowsEveryItemAndWhatIsOwned()
     {
         Boot.NewWorld();
-        UI_Collection menu = RewardScene.CollectionScreen();
+        UI_Collection menu = UIMaster.CollectionMenu;
         PlayFabServerStandIn.GrantPaidPurchase(WorldId, "fpp_01");
         PlayFabServerStandIn.GrantPaidPurchase(WorldId, "fpp_01");
         Refresh();

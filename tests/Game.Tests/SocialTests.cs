@@ -22,7 +22,7 @@ public class SocialTests : GameTest
     /// <summary>The profile screen opened from the main menu, as GoToSocial leaves it.</summary>
     static UI_Social OpenProfile()
     {
-        UI_Social social = SocialScene.Social();
+        UI_Social social = UIMaster.SocialScreen;
         UIMaster.MainMenu.GoToSocial();
         EngineHost.Run(0.5f);
         return social;
@@ -57,8 +57,6 @@ public class SocialTests : GameTest
     public void ProfileWithoutVipOffersVip()
     {
         Boot.NewWorld();
-        SocialScene.Social();
-        SocialScene.VipScreens();
 
         UIMaster.MainMenu.GoToSocial();
         EngineHost.Run(0.5f);
@@ -76,7 +74,7 @@ public class SocialTests : GameTest
         VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         UI_Social social = OpenProfile();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
 
         social.AddFriendPressed();
         SocialScene.EnterCode(scanning, pal.Misc.friendCode);
@@ -98,7 +96,7 @@ public class SocialTests : GameTest
         SocialScene.CallAs(pal, "FindFriendCodeHandler", new Dictionary<string, string> { { "code", Server.Misc.friendCode } });
         UI_Social social = OpenProfile();
         Assert.Single(social.FriendsList.pending);
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
 
         social.AddFriendPressed();
         SocialScene.EnterCode(scanning, pal.Misc.friendCode);
@@ -115,7 +113,7 @@ public class SocialTests : GameTest
         VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         UI_Social social = OpenProfile();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         social.AddFriendPressed();
 
         SocialScene.EnterCode(scanning, Server.Misc.friendCode);
@@ -141,12 +139,13 @@ public class SocialTests : GameTest
     public void ToyCodeIsRefused()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         int items = Server.Inventory.Count;
 
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.CodeScanning));
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen));
         scanning.FTUE_HasAPlushToy();
         SocialScene.EnterCode(scanning, "abc123xyz");
 
@@ -163,7 +162,7 @@ public class SocialTests : GameTest
     public void FreeFirstEggHatchesAPet()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
 
@@ -185,7 +184,7 @@ public class SocialTests : GameTest
     public void FreeEggIsNotGivenTwice()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
         scanning.OnFreeEggDialogDismissed();
@@ -194,7 +193,9 @@ public class SocialTests : GameTest
         EngineHost.Quit();
         EngineHost.Reset();
         Boot.Resume();
-        scanning = SocialScene.CodeScanning();
+        // The egg of the first run waits to hatch; its popup is put aside.
+        UIMaster.PopupManager.ForceClosePanel(Popup.PopupIDs.EggReceieved);
+        scanning = UIMaster.CodeScanning;
 
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
@@ -229,7 +230,7 @@ public class SocialTests : GameTest
         VipWorld();
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         UI_Social social = OpenProfile();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         social.AddFriendPressed();
 
         // The code as it is printed, in two groups.
@@ -247,7 +248,7 @@ public class SocialTests : GameTest
     public void TheCameraFindsNoTextWhenNothingIsHeldUpAndAToyCodeReadByItIsRefused()
     {
         Boot.NewWorld();
-        UI_CodeScanning scanning = SocialScene.CodeScanning();
+        UI_CodeScanning scanning = UIMaster.CodeScanning;
         UIMaster.MainMenu.ScanCodeButtonPressed();
         EngineHost.Run(0.5f);
         scanning.FTUE_HasAPlushToy();
@@ -375,8 +376,7 @@ public class SocialTests : GameTest
         SocialScene.BecomeFriends(pal);
         pal.Statistics["PlayerLevel"] = 4;
         OpenProfile();   // the rows' gift and name buttons act through it
-        UI_ProfileScreen profile = SocialScene.OlderProfile();
-        Wire(Get<UI_ProfileFriendListItem>(profile, "friendListItemPrefab"));
+        UI_ProfileScreen profile = UIMaster.CanvasRectTransform.GetComponentInChildren<UI_ProfileScreen>(true);
 
         profile.gameObject.SetActive(true);
         profile.RefreshFriends();
@@ -409,8 +409,8 @@ public class SocialTests : GameTest
     [Fact]
     public void TestAppSignsInAndScans()
     {
-        Boot.Launch();
-        UI_TestAppCodeScanning scanner = SocialScene.TestApp();
+        Boot.Launch("TestApp");
+        UI_TestAppCodeScanning scanner = UnityEngine.Object.FindObjectsOfType<UI_TestAppCodeScanning>()[0];
         Assert.True(EngineHost.RunUntil(() => GameMaster.ThumbnailGenerator.GenerationComplete, 10f));
         Assert.Equal("CODETESTAPP", WorldId);
         GameObject blocker = Get<GameObject>(scanner, "spinningBlocker");
@@ -439,7 +439,7 @@ public class SocialTests : GameTest
     public void DebugMenuAddsCoinsLevelsAndAchievements()
     {
         Boot.NewWorld();
-        UI_Debug debug = SocialScene.DebugMenu();
+        UI_Debug debug = UIMaster.DebugUI;
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
         int level = PlayerProfileManager.CurrentLevel;
 
@@ -464,7 +464,6 @@ public class SocialTests : GameTest
     public void DebugHatchFromTheSettingsOpensTheFreeEgg()
     {
         Boot.NewWorld();
-        SocialScene.DebugMenu();
         UI_Settings settings = Settings();
         PanelManager.Instance.EnableScreen(PanelID.Settings);
 
@@ -485,7 +484,7 @@ public class SocialTests : GameTest
     public void DebugSkipTutorialGivesTheFreePetAndEndsTheTutorial()
     {
         Boot.NewWorld();
-        UI_Debug debug = SocialScene.DebugMenu();
+        UI_Debug debug = UIMaster.DebugUI;
         Assert.False(GameMaster.FTUEManager.IsFTUECompleted);
 
         debug.SkipTutorial();
@@ -507,7 +506,7 @@ public class SocialTests : GameTest
     public void PasswordGatedDebugFunctionIsRefused()
     {
         Boot.NewWorld();
-        UI_Debug debug = SocialScene.DebugMenu();
+        UI_Debug debug = UIMaster.DebugUI;
         int claims = Server.Misc.loginData.total;
 
         debug.Debug_RewardNextDailyReward();
@@ -522,7 +521,7 @@ public class SocialTests : GameTest
     public void DeleteOfflineDataReturnsToTitle()
     {
         Boot.NewWorld();
-        UI_Debug debug = SocialScene.DebugMenu();
+        UI_Debug debug = UIMaster.DebugUI;
         string worldId = WorldId;
 
         debug.DeleteOfflineData();
@@ -538,7 +537,7 @@ public class SocialTests : GameTest
     public void ShareScreenshot()
     {
         Boot.NewWorld();
-        ShareScreenButton share = SocialScene.Share();
+        ShareScreenButton share = UnityEngine.Object.FindObjectsOfType<ShareScreenButton>()[0];
         string log = Logged(() =>
         {
             share.ShareScreenshot();
@@ -557,7 +556,7 @@ public class SocialTests : GameTest
     public void RateTheApp()
     {
         Boot.NewWorld();
-        RateMe rate = SocialScene.Rate();
+        RateMe rate = UnityEngine.Object.FindObjectsOfType<RateMe>()[0];
 
         Assert.False(rate.ShowRateMe());
         Assert.Equal(LocIDs.None, PopupMessage());
