@@ -19,6 +19,7 @@ using UnityEngine.UI;
 ///   drag X1 Y1 X2 Y2     a finger put down at the first point, moved to the second and lifted
 ///   key NAME             a key (KeyCode) pressed for one frame, such as Escape
 ///   tilt X               the device tilted: the accelerometer's x, in g
+///   camera TEXT          TEXT held up before the phone's camera (no TEXT: nothing)
 ///   wait S               S seconds pass
 /// At the end of input the application quits.
 /// </summary>
@@ -68,6 +69,9 @@ public static class Program
                     break;
                 case "tilt":
                     UnityEngine.Input.SetAcceleration(new Vector3(Number(rest[0]), 0f, 0f));
+                    break;
+                case "camera":
+                    WebCamTexture.HoldUp(line.Substring("camera".Length).Trim());
                     break;
                 default:
                     Tap(parts[0], rest);
@@ -205,13 +209,21 @@ public static class Program
 
     static string lastScreens = "";
 
+    /// <summary>The popup showing, with its message: "Popups (YesNo: ...)".</summary>
+    static string ShownPopup()
+    {
+        Popup popup = UIMaster.PopupManager.GetComponentsInChildren<Popup>().FirstOrDefault();
+        Text message = popup == null ? null : popup.GetComponentsInChildren<Text>().FirstOrDefault(t => t.name == "Message");
+        return popup == null ? "Popups" : "Popups (" + popup.popupId + (message != null && message.text != "" ? ": " + message.text.Replace('\n', ' ').Trim() : "") + ")";
+    }
+
     /// <summary>Prints the screens that are shown when they change.</summary>
     static void ReportScreens()
     {
         PanelManager panels = PanelManager.Instance;
         if (panels == null || panels.panels == null)
             return;
-        string screens = string.Join(", ", panels.panels.Where(p => p != null && p.IsEnabled && p.gameObject.activeInHierarchy).Select(p => p.id));
+        string screens = string.Join(", ", panels.panels.Where(p => p != null && p.IsEnabled && p.gameObject.activeInHierarchy).Select(p => p.id == PanelID.Popups ? ShownPopup() : p.id.ToString()));
         if (screens != lastScreens)
         {
             lastScreens = screens;
