@@ -312,13 +312,7 @@ public static partial class BaseScene
         Set(social, "stickerSelectRoot", Child("StickerRoot", panel.transform).transform);
         Set(social, "sendStickerButton", Button("SendSticker", panel.transform));
 
-        UI_ProfileFriendListItem friend = Prefab<UI_ProfileFriendListItem>("FriendEntry");
-        Set(friend, "nameLabel", Label("Name", friend.transform));
-        Set(friend, "levelLabel", Label("Level", friend.transform));
-        Set(friend, "mainButton", Button("Main", friend.transform));
-        Set(friend, "giftButton", Button("Gift", friend.transform));
-        Set(friend, "pendingHierarchy", Child("Pending", friend.transform));
-        Set(social, "friendListItemPrefab", friend);
+        Set(social, "friendListItemPrefab", FriendRow());
         Set(social, "friendListParent", Child("FriendList", panel.transform).transform);
         Set(social, "addFriendButton", Child("AddFriend", panel.transform));
         Set(social, "noFriendHierarchy", Child("NoFriends", panel.transform));
@@ -385,12 +379,22 @@ public static partial class BaseScene
         Set(profile, "characterButtonPrefab", Prefab<UI_ButtonBase>("CharacterButton"));
         Set(profile, "changeThemeButton", Child("ChangeTheme", go.transform));
         Set(profile, "changeHatchimalButton", Child("ChangeHatchimal", go.transform));
-        UI_ProfileFriendListItem row = Prefab<UI_ProfileFriendListItem>("FriendEntry");
-        Wire(row);
-        Set(profile, "friendListItemPrefab", row);
+        Set(profile, "friendListItemPrefab", FriendRow());
         Set(profile, "friendListParent", Child("FriendList", go.transform).transform);
         Set(profile, "poolTransform", Child("Pool", go.transform).transform);
         Button("OlderProfile", PanelTransform(_canvas, PanelID.Profile)).onAnimFinish.AddListener(() => go.SetActive(true));
+    }
+
+    /// <summary>A friend's row of the friends lists: name, level, its buttons and the pending mark.</summary>
+    static UI_ProfileFriendListItem FriendRow()
+    {
+        UI_ProfileFriendListItem friend = Prefab<UI_ProfileFriendListItem>("FriendEntry");
+        Set(friend, "nameLabel", Label("Name", friend.transform));
+        Set(friend, "levelLabel", Label("Level", friend.transform));
+        Set(friend, "mainButton", Button("Main", friend.transform));
+        Set(friend, "giftButton", Button("Gift", friend.transform));
+        Set(friend, "pendingHierarchy", Child("Pending", friend.transform));
+        return friend;
     }
 
     static Transform PanelTransform(Transform _canvas, PanelID _id)
