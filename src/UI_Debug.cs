@@ -164,7 +164,18 @@ public class UI_Debug : MonoBehaviour {
     public void HatchingMinigame() {
         ShowDebugMenu(false);
         UIMaster.SpinningBlocker.Show(LocIDs.None);
-        GameMaster.PlayFabManager.AttemptNoCodeHatch(SpecialCodeRedeemed, SpecialCodeFailed);
+        AttemptFreeEgg(SpecialCodeRedeemed);
+    }
+
+    /// <summary>
+    /// Asks the server for the free egg; once it is taken the code screen no longer offers it, as
+    /// after the code screen's own free hatch.
+    /// </summary>
+    private void AttemptFreeEgg(System.Action<AttemptHatchResult> _redeemed) {
+        GameMaster.PlayFabManager.AttemptNoCodeHatch(_result => {
+            PlayerDataManager.HatchPlayerData.miscData.openedFTUEEgg = true;
+            _redeemed(_result);
+        }, SpecialCodeFailed);
     }
 
     private void SpecialCodeRedeemed(AttemptHatchResult _result) {
@@ -312,7 +323,7 @@ public class UI_Debug : MonoBehaviour {
     /// </summary>
     public void SkipTutorial() {
         UIMaster.SpinningBlocker.Show(LocIDs.None);
-        GameMaster.PlayFabManager.AttemptNoCodeHatch(SkipTutorialCodeRedeemed, SpecialCodeFailed);
+        AttemptFreeEgg(SkipTutorialCodeRedeemed);
     }
 
 

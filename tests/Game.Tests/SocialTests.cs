@@ -499,6 +499,11 @@ public class SocialTests : GameTest
         Assert.NotNull(GameMaster.InventoryManager.Get(pet));
         Assert.Null(ShownPopup());
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+
+        // The code screen no longer offers the free egg.
+        UIMaster.MainMenu.ScanCodeButtonPressed();
+        EngineHost.Run(0.5f);
+        Assert.False(Get<Animator>(UIMaster.CodeScanning, "codeOptionsFTUEAnim").gameObject.activeSelf);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
