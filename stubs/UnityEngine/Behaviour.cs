@@ -15,6 +15,8 @@ namespace UnityEngine
                 isEnabled = value;
                 if (this is MonoBehaviour mb)
                     mb.UpdateActiveState();
+                else if (this is Animator animator)
+                    animator.RefreshActive();
             }
         }
 

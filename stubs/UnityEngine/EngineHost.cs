@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): EngineHost, the host's entry point (not Unity API) that runs frames with a fixed step: Time, Start/FixedUpdate/Update/LateUpdate, coroutines, end-of-frame destruction, scene loads. Used by the start program and the tests.
+// Stand-in for the Unity engine (UnityEngine): EngineHost, the host's entry point (not Unity API) that runs frames with a fixed step: Time, Start/FixedUpdate/Update/LateUpdate, coroutines, animation events, end-of-frame destruction, scene loads. Used by the start program and the tests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,6 +42,7 @@ namespace UnityEngine
             pendingStarts.Clear();
             coroutines.Clear();
             pendingDestroy.Clear();
+            Animator.ResetAll();
             SceneManager.ResetAll();
             Resources.ClearCache();
             Time.Reset();
@@ -89,6 +90,7 @@ namespace UnityEngine
 
             Broadcast("Update");
             ResumeCoroutines(false);
+            Animator.UpdateAll();
             Broadcast("LateUpdate");
             ResumeCoroutines(true);
             coroutines.RemoveAll(c => c.done);
@@ -229,6 +231,11 @@ namespace UnityEngine
                 Debug.LogException(e);
             }
             return null;
+        }
+
+        internal static bool Receives(Object target, string method, int argCount)
+        {
+            return FindMessage(target.GetType(), method, argCount) != null;
         }
 
         private static MethodInfo FindMessage(Type type, string method, int argCount)

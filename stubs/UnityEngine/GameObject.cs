@@ -73,6 +73,8 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour mb)
                     mb.UpdateActiveState();
+                else if (c is Animator animator)
+                    animator.RefreshActive();
             if (isDestroyed)
                 return;
             foreach (Transform child in transform.children.ToArray())
