@@ -30,13 +30,11 @@ namespace UnityEngine
 
         // ---- host entry points ----
 
-        /// <summary>Destroys every object and scene, forgets registered scenes and prefabs, resets Time and re-reads PlayerPrefs.</summary>
+        /// <summary>Destroys every object and scene (see DestroyAll), forgets registered scenes and prefabs, resets Time and re-reads PlayerPrefs.</summary>
         public static void Reset()
         {
             deferred = null;
-            foreach (GameObject go in gameObjects.ToArray())
-                if (!go.isDestroyed && go.transform.parent == null)
-                    DestroyNow(go);
+            DestroyAll();
             gameObjects.Clear();
             behaviours.Clear();
             pendingStarts.Clear();
@@ -126,12 +124,13 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Sends OnApplicationQuit to every live script and saves PlayerPrefs.</summary>
+        /// <summary>Sends OnApplicationQuit to every live script, destroys every object and saves PlayerPrefs.</summary>
         public static void Quit()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (!mb.isDestroyed && mb.awoken)
                     SendMessage(mb, "OnApplicationQuit");
+            DestroyAll();
             PlayerPrefs.Save();
         }
 
@@ -165,6 +164,19 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> AllGameObjects()
         {
             return gameObjects.ToArray();
+        }
+
+        /// <summary>Unloads the scenes, the last loaded first, then destroys what is left.</summary>
+        private static void DestroyAll()
+        {
+            SceneManager.UnloadAll();
+            DestroyTogether(Roots(null));
+        }
+
+        /// <summary>The live root objects of the scene (of every scene when null).</summary>
+        internal static List<GameObject> Roots(SceneManagement.SceneData scene)
+        {
+            return gameObjects.FindAll(go => !go.isDestroyed && go.transform.parent == null && (scene == null || go.scene == scene));
         }
 
         internal static SceneManagement.SceneData SceneForNewObject()
@@ -328,17 +340,22 @@ namespace UnityEngine
             if (!obj)
                 return;
             if (obj is GameObject go)
-                DestroyGameObject(go);
+                DestroyTogether(new List<GameObject> { go });
             else if (obj is Component c && c.gameObject != null)
                 DestroyComponent(c);
             else
                 obj.isDestroyed = true;
         }
 
-        private static void DestroyGameObject(GameObject root)
+        /// <summary>
+        /// Destroys these objects with their children, together as a scene unload or the app's end
+        /// does: every script of them gets OnDisable before any gets OnDestroy.
+        /// </summary>
+        internal static void DestroyTogether(List<GameObject> roots)
         {
             List<GameObject> tree = new List<GameObject>();
-            root.CollectTree(tree);
+            foreach (GameObject root in roots)
+                root.CollectTree(tree);
             foreach (GameObject go in tree)
                 go.beingDestroyed = true;
             foreach (GameObject go in tree)
@@ -349,9 +366,8 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour mb && mb.awoken && !mb.isDestroyed)
                         SendMessage(mb, "OnDestroy");
-            Transform parent = root.transform.parent;
-            if (parent != null)
-                parent.children.Remove(root.transform);
+            foreach (GameObject root in roots)
+                root.transform.parent?.children.Remove(root.transform);
             foreach (GameObject go in tree)
             {
                 foreach (Component c in go.components)

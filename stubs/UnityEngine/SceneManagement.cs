@@ -128,9 +128,7 @@ namespace UnityEngine.SceneManagement
         {
             if (!scene.isLoaded)
                 return;
-            foreach (GameObject go in EngineHost.AllGameObjects())
-                if (go.scene == scene && go.transform.parent == null && !go.isDestroyed)
-                    EngineHost.DestroyNow(go);
+            EngineHost.DestroyTogether(EngineHost.Roots(scene));
             scene.isLoaded = false;
             loaded.Remove(scene);
             if (active == scene)
@@ -157,6 +155,13 @@ namespace UnityEngine.SceneManagement
             operations.Clear();
             foreach (Action op in ops)
                 op();
+        }
+
+        internal static void UnloadAll()
+        {
+            for (int i = loaded.Count - 1; i >= 0; i--)
+                if (i < loaded.Count)
+                    Unload(loaded[i]);
         }
 
         internal static void ResetAll()

@@ -298,6 +298,9 @@ public class AccountTests : GameTest
     {
         Boot.NewWorld();
         string worldId = WorldId;
+        // Left with the daily reward offered: its screen is torn down with the rest.
+        GameMaster.FTUEManager.CompleteAllChapters(true);
+        Assert.True(UI_DailyLogin.CheckAndGiveDailyReward());
 
         Settings().ReturnToTitle();
         TapPopup(Popup.PopupIDs.YesNo);

@@ -266,7 +266,7 @@ public class SettingsTests : GameTest
         CurrencyManager.AddItem(Currency.Coins, CurrencyManager.CurrencyModifyReasons.Debug, -(coins + 10));
         Assert.Equal(-10, CurrencyManager.GetItemCount(Currency.Coins));
 
-        EngineHost.Quit();
+        EngineHost.Pause(true);
         EngineHost.Run(0.5f);
 
         Assert.Equal(coins, PlayFabServerStandIn.FindPlayer(WorldId).VirtualCurrency["CO"]);

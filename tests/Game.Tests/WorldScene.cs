@@ -38,13 +38,13 @@ public static class WorldScene
     }
 
     /// <summary>
-    /// Time away, before the next launch: the outdoor world's last recorded time in the server's
+    /// Time away, before the next launch: the world's outdoor last recorded time in the server's
     /// file moved back by _away (the stand-in reads its file again at launch).
     /// </summary>
-    public static void SetTimeAway(TimeSpan _away)
+    public static void SetTimeAway(string _worldId, TimeSpan _away)
     {
         JObject file = JObject.Parse(File.ReadAllText(PlayFabServerStandIn.FilePath));
-        JToken player = file["Players"].First(p => (string)p["WorldId"] == WorldId);
+        JToken player = file["Players"].First(p => (string)p["WorldId"] == _worldId);
         long then = (long)(DateTime.UtcNow - _away - PlayFabManager.EpochTime).TotalMilliseconds;
         player["Outdoor"]["customData"]["LastRecordedTime"] = then.ToString();
         File.WriteAllText(PlayFabServerStandIn.FilePath, file.ToString());

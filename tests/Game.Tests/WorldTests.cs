@@ -301,8 +301,9 @@ public class WorldTests : GameTest
     {
         WorldScene.NewWorld("S1_Forest_Swing");
         WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Swing"), WorldScene.Ground(2, 2), UI_InvSelection.Tabs.Decor);
+        string worldId = WorldId;
         EngineHost.Quit();
-        WorldScene.SetTimeAway(System.TimeSpan.FromHours(2));
+        WorldScene.SetTimeAway(worldId, System.TimeSpan.FromHours(2));
 
         EngineHost.Reset();
         Boot.Resume();
