@@ -65,6 +65,7 @@ public static class MinigameScenes
             nutrition.auraFX = Child("Aura", Prefabs);
         GameObject chest = Child("Chest", Prefabs);
         Set(Add<AnimationEventRelay>(chest), "eventRelays", new UnityEvent[] { new UnityEvent() });
+        Add<Animator>(chest).AddClipEvent(null, 1f, "RelayEvent", 0);
         foreach (GlobalResourcesDatabase.ChestData data in global.chestData)
             data.openAnim = chest;
     }
@@ -243,6 +244,7 @@ public static class MinigameScenes
         GameObject hierarchy = Child("Egg", game.transform, false);
         Set(game, "eggHierarchy", hierarchy);
         EggHatchingArt egg = Add<EggHatchingArt>(hierarchy);
+        Set(egg, "eggAnim", Add<Animator>(hierarchy).AddClipEvent("Intro", 1.5f, "IntroAnimComplete").AddClipEvent("Hatching", 1f, "FinishReveal"));
         egg.mainCollider = Add<BoxCollider>(Child("EggCollider", hierarchy.transform));
         egg.mainCollider.transform.position = Stage;
         egg.mainCollider.GetComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 1f);

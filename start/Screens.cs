@@ -210,7 +210,7 @@ public static partial class BaseScene
         Add<Animator>(star);
         GameObject entry = Child("AchievementEntry", Prefabs);
         UIAchievementEntry entryScript = Add<UIAchievementEntry>(entry);
-        Set(entryScript, "animator", Add<Animator>(entry));
+        Set(entryScript, "animator", Add<Animator>(entry).AddClipEvent("Reset", 0.5f, "ResetAnimComplete"));
         Set(entryScript, "achievementNameText", Label("Name", entry.transform));
         Set(entryScript, "achievementDescriptionText", Label("Description", entry.transform));
         Set(entryScript, "achievementProgressSlider", Add<Slider>(Child("Progress", entry.transform)));
@@ -288,7 +288,8 @@ public static partial class BaseScene
             Child("Tab" + i, tabs.transform).AddComponent<UITab>();
         Set(social, "tabs", tabs);
         Set(social, "myCodeLabel", Label("MyCode", panel.transform));
-        Set(social, "anim", panel.AddComponent<Animator>());
+        Set(social, "anim", panel.AddComponent<Animator>().AddClipEvent("Transition", 0.25f, "ApplyPendingTabScreen")
+            .AddClipEvent("friendProfileOn", 0.25f, "ApplyProfileView").AddClipEvent("friendProfileOff", 0.25f, "ApplyProfileView"));
         Set(social, "friendProfileOn", "friendProfileOn");
         Set(social, "friendProfileOff", "friendProfileOff");
 

@@ -239,7 +239,7 @@ public static class WorldScenes
         if (item.ItemClass == ItemTypes.Character)
         {
             CharacterArt character = Add<CharacterArt>(go);
-            Set(character, "charAnim", Add<Animator>(go));
+            Set(character, "charAnim", Add<Animator>(go).AddClipEvent("Swing_Entry", 1f, "FinishInteractionAnimation"));
             Transform joints = Child("Joints", go.transform).transform;
             Set(character, "jointsRoot", joints);
             // The spine bone, which the hatching camera looks at, and a locator a clothing type.

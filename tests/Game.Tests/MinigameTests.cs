@@ -354,8 +354,7 @@ public class MinigameTests : GameTest
         Assert.True(EngineHost.RunUntil(() => MinigameManager.CurrentMinigameBase is MinigameHatching
             && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f));
         MinigameHatching game = (MinigameHatching)MinigameManager.CurrentMinigameBase;
-        EngineHost.Run(0.5f);
-        Get<EggHatchingArt>(game, "egg").IntroAnimComplete();
+        EngineHost.RunUntil(() => game.RoundState == MinigameBase.MinigameState.InProgress, 3f);
         Assert.Equal(MinigameBase.MinigameState.InProgress, game.RoundState);
         return game;
     }
@@ -417,9 +416,11 @@ public class MinigameTests : GameTest
         // Next, then the rewards (a chest, opened by its animation), claimed: back to the world.
         SuperButton next = Get<SuperButton>(UIMaster.MinigameHatching, "nextButton");
         Assert.True(EngineHost.RunUntil(() => next.gameObject.activeSelf, 5f));
+        Assert.False(Get<GameObject>(Get<EggHatchingArt>(game, "egg"), "eggArt").activeSelf);   // the shell gone at the reveal
         UIMaster.MinigameHatching.HatchingRewards();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
-        UIMaster.RewardScreen.GetComponentInChildren<AnimationEventRelay>().RelayEvent(0);
+        EngineHost.Run(1.5f);
+        Assert.NotEmpty(UIMaster.RewardScreen.GetComponentsInChildren<UIRewardCard>());
         MinigameScene.Tap(Vector3.zero);
         UIMaster.RewardScreen.ClaimReward();
         Assert.True(EngineHost.RunUntil(() => SceneHandlingManager.CurrentScene == SceneHandlingManager.Scenes.Outdoor

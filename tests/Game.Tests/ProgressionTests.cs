@@ -260,9 +260,9 @@ public class ProgressionTests : GameTest
         GoalSystem.ProgressGoals(Goal.GoalTypes.TapItems, 5);
         Assert.True(GoalSystem.FindGoal("TapItems_1").IsCompleted);
         Assert.True(UIMaster.GoalPopups.gameObject.activeSelf);
-        UIMaster.GoalPopups.OnGoalPopupAnimComplete();
+        EngineHost.Run(2.5f);
         Assert.True(UIMaster.GoalPopups.gameObject.activeSelf);
-        UIMaster.GoalPopups.OnGoalPopupAnimComplete();
+        EngineHost.Run(2f);
         Assert.False(UIMaster.GoalPopups.gameObject.activeSelf);
 
         Sync();

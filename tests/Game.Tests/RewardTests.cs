@@ -70,8 +70,9 @@ public class RewardTests : GameTest
         Assert.True(EngineHost.RunUntil(() => !Busy, 5f));
         Assert.True(explorer.HasPendingRewards);
         Assert.Equal(10, explorer.RewardAmount);
-        UIMaster.AchievementsScreen.Refresh();
-        EngineHost.Step();
+        // The entry's reset animation rebuilds the screen, the claim button live again.
+        EngineHost.Run(1f);
+        Assert.True(Get<SuperButton>(Entry(AchievementTypes.Explorer), "claimButton").interactable);
         Entry(AchievementTypes.Explorer).OnClicked();
         Assert.True(EngineHost.RunUntil(() => !Busy, 5f));
         EngineHost.Run(2f);

@@ -164,7 +164,7 @@ public class SettingsTests : GameTest
         Assert.False(keypad.interactable);
         Assert.Equal("_", Text(Get<UILocLabelBase[]>(gate, "digitLabels")[0]));
 
-        gate.OnWobbleComplete();
+        EngineHost.Run(1f);   // the refusal's wobble plays out
         Assert.True(keypad.interactable);
         EnterYear(DateTime.Now.Year - 13);
         Assert.Equal(1, passed);

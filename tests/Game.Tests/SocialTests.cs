@@ -45,7 +45,7 @@ public class SocialTests : GameTest
 
         // The tab swaps when the transition animation calls ApplyPendingTabScreen.
         social.SetTabScreen((int)UI_Social.RightPanelScreens.Inbox);
-        social.ApplyPendingTabScreen();
+        EngineHost.Run(0.5f);
         Assert.True(Get<GameObject>(social, "inboxScreen").activeSelf);
         Assert.False(Get<GameObject>(social, "wallScreen").activeSelf);
         PanelManager.Instance.EnableScreen(PanelID.FriendCode);
@@ -284,7 +284,6 @@ public class SocialTests : GameTest
         // The view swaps when the friendProfileOn animation calls ApplyProfileView.
         entry.OnNamePressed();
         EngineHost.Run(0.5f);
-        social.ApplyProfileView();
         UI_Social.ProfileHeirarchy friend = Get<UI_Social.ProfileHeirarchy>(social, "friendHeirarchy");
         Assert.True(friend.profileScreen.activeSelf);
         Assert.Equal("Pal", Text(friend.displayNameLabel));
@@ -305,7 +304,7 @@ public class SocialTests : GameTest
 
         // My own sticker on their wall leads back to my profile.
         friend.wallRoot.GetComponentInChildren<UI_StickerEntry>().ViewProfile();
-        social.ApplyProfileView();
+        EngineHost.Run(0.5f);
         Assert.True(Get<UI_Social.ProfileHeirarchy>(social, "myHeirarchy").profileScreen.activeSelf);
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
         Assert.Equal(0, Debug.ErrorCount);

@@ -38,6 +38,22 @@ public class StoreTests : GameTest
     }
 
     [Fact]
+    public void TheNextPageButtonTurnsToTheTabsFurtherItems()
+    {
+        UI_Store store = OpenStore(UI_Store.Tabs.Decor);
+        UI_ScrollPages pages = Get<UI_ScrollPages>(store, "pages");
+        Assert.Null(EconomyScene.ButtonFor("S1_Forest_Swing"));
+
+        // The page changes as the page's turning-off animation ends.
+        Get<UnityEngine.UI.Button>(pages, "nextPageButton").onClick.Invoke();
+        EngineHost.Run(1f);
+
+        Assert.Equal(1, pages.PageNo);
+        Assert.NotNull(EconomyScene.ButtonFor("S1_Forest_Swing"));
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
     public void AnItemWithNoAmountChoiceIsBoughtThroughTheConfirmPopupAndGivesXPForItsPrice()
     {
         UI_Store store = OpenStore(UI_Store.Tabs.Hatchimals);

@@ -60,11 +60,12 @@ namespace UnityEngine
         /// played on an active and enabled Animator, function is sent to the scripts of its
         /// GameObject (with parameter, if given) once time seconds of the clip have played (scaled
         /// time, times speed), unless another state is played on that layer or the Animator goes
-        /// inactive first.
+        /// inactive first. Gives the Animator, for the next event.
         /// </summary>
-        public void AddClipEvent(string state, float time, string function, object parameter = null)
+        public Animator AddClipEvent(string state, float time, string function, object parameter = null)
         {
             clipEvents.Add(new ClipEvent { state = state == null ? 0 : StringToHash(state), time = time, function = function, parameter = parameter });
+            return this;
         }
 
         public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
