@@ -132,16 +132,27 @@ public static class Program
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>A tap on the active button of that name: its onClick, as the event system sends it, if it is interactable.</summary>
+    /// <summary>
+    /// A tap on the active button of that name: the button under the pointer, a finger on it for a
+    /// frame (at the screen's bottom left corner, as nothing is laid out) and lifted for a frame,
+    /// then its onClick, as the event system sends it, if it is still active and interactable.
+    /// </summary>
     static void Press(string name)
     {
         Button button = LiveComponents<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.gameObject.name == name);
         if (button == null)
+        {
             Console.WriteLine("  no active button " + name);
-        else if (!button.interactable)
+            return;
+        }
+        GraphicRaycaster.UnderPointer = button.gameObject;
+        Fingers(new[] { "0", "0" });
+        Fingers(new string[0]);
+        if (!button.gameObject.activeInHierarchy || !button.interactable)
             Console.WriteLine("  " + name + " is not interactable");
         else
             button.onClick.Invoke();
+        GraphicRaycaster.UnderPointer = null;
     }
 
     /// <summary>The fingers on the screen now, at these x y pairs of screen points (none: lifted), then a frame.</summary>

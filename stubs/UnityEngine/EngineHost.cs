@@ -41,6 +41,7 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroy.Clear();
             Animator.ResetAll();
+            UI.GraphicRaycaster.UnderPointer = null;
             SceneManager.ResetAll();
             Resources.ClearCache();
             Time.Reset();

@@ -182,6 +182,12 @@ public class WorldTests : GameTest
         UIMaster.InvSelection.HideInventory();
         Sync();
 
+        // A tap on the main menu over the tree stays with the UI.
+        UnityEngine.UI.GraphicRaycaster.UnderPointer = UIMaster.MainMenu.gameObject;
+        WorldScene.Tap(tree.transform.position + Vector3.up * 0.5f);
+        UnityEngine.UI.GraphicRaycaster.UnderPointer = null;
+        Assert.Null(GameMaster.PlacementManager.SelectedPlacementItem);
+
         WorldScene.Tap(tree.transform.position + Vector3.up * 0.5f);
 
         Assert.Equal(tree, GameMaster.PlacementManager.SelectedPlacementItem);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.UI): Button. A tap is button.onClick.Invoke(). Draws nothing.
+// Stand-in for the Unity engine (UnityEngine.UI): Button. A tap's click is button.onClick.Invoke(). Draws nothing.
 using System;
 using UnityEngine.Events;
 
@@ -13,7 +13,7 @@ namespace UnityEngine.UI
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        /// <summary>The host or a test presses the button with onClick.Invoke().</summary>
+        /// <summary>The host or a test clicks the button with onClick.Invoke().</summary>
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
     }
 }
