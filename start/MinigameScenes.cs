@@ -21,7 +21,7 @@ public static class MinigameScenes
         UIMinigameRewardEntry entry = Prefab<UIMinigameRewardEntry>("RewardEntry");
         Wire(entry);
         Add<RectTransform>(entry.gameObject);
-        Screen<UIMinigameCommon>(_canvas, _ui, PanelID.MinigameBase, "minigameCommon", c =>
+        UIMinigameCommon common = Screen<UIMinigameCommon>(_canvas, _ui, PanelID.MinigameBase, "minigameCommon", c =>
         {
             Add<Animator>(c.gameObject);
             UI_CurrencyFlyoutManager flyouts = Add<UI_CurrencyFlyoutManager>(Child("Flyouts", c.transform));
@@ -39,9 +39,22 @@ public static class MinigameScenes
         Screen<UIMinigameDanceParty>(_canvas, _ui, PanelID.MinigameDanceParty, "minigameDanceParty", null);
         Screen<UIMinigameFruitCatching>(_canvas, _ui, PanelID.MinigameFruitCatching, "minigameFruitCatching", null);
         Screen<UIMinigameEggSitting>(_canvas, _ui, PanelID.MinigameEggSitting, "minigameEggSitting", null);
-        Screen<UIMinigameHatching>(_canvas, _ui, PanelID.MinigameHatching, "minigameHatching", null);
+        UIMinigameHatching hatching = Screen<UIMinigameHatching>(_canvas, _ui, PanelID.MinigameHatching, "minigameHatching", null);
         Screen<UI_MinigameSelect>(_canvas, _ui, PanelID.MiniGameSelect, null, null);
+
+        // The screens' buttons: pause (with its resume and quit), close and next on the common
+        // screen, next after a hatch.
+        Field<SuperButton>(common, "pauseButton").onAnimFinish.AddListener(common.Pause);
+        Transform pause = Field<GameObject>(common, "ScreenPause").transform;
+        pause.gameObject.SetActive(false);
+        Button("Resume", pause).onAnimFinish.AddListener(common.Resume);
+        Button("Quit", pause).onAnimFinish.AddListener(common.Quit);
+        Field<SuperButton>(common, "closeButton").onAnimFinish.AddListener(common.BackButtonPressed);
+        Field<SuperButton>(common, "nextButton").onAnimFinish.AddListener(common.OnNextPressed);
+        Field<SuperButton>(hatching, "nextButton").onAnimFinish.AddListener(hatching.HatchingRewards);
     }
+
+    static T Field<T>(object _target, string _field) => (T)BaseScene.Field(_target, _field).GetValue(_target);
 
     /// <summary>A screen of the Base UI: a Panel with its script, off, known to UIMaster.</summary>
     static T Screen<T>(Transform _canvas, UIMaster _ui, PanelID id, string uiMasterField, Action<T> setup) where T : MonoBehaviour

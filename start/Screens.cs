@@ -27,10 +27,27 @@ public static partial class BaseScene
         CodeScanning(_canvas, _ui);
         DebugMenu(_canvas, _ui);
         Customise(_canvas, _ui);
-        Panel(PanelID.BecomeVIP, _canvas, false);
-        Panel(PanelID.VIPMoment, _canvas, false);
+        CloseButton(Panel(PanelID.BecomeVIP, _canvas, false), PanelID.BecomeVIP);
+        CloseButton(Panel(PanelID.VIPMoment, _canvas, false), PanelID.VIPMoment);
         Share(_canvas);
-        Add<RateMe>(Child("RateMe", _canvas));
+        // The rate popup's Yes opens the app's store page.
+        RateMe rate = Add<RateMe>(Child("RateMe", _canvas));
+        Popup ratePopup = _canvas.GetComponentsInChildren<Popup>(true).First(p => p.popupId == Popup.PopupIDs.Rate);
+        ((Popup.PopupButtonData)Field(ratePopup, "confirmButton").GetValue(ratePopup)).button.onClick.AddListener(rate.OpenAppStore);
+    }
+
+    /// <summary>
+    /// A screen's Close button, hiding it; if _toMainMenu, the main menu comes back too, however
+    /// the screen was opened (switched to from the main menu or shown over it).
+    /// </summary>
+    internal static void CloseButton(GameObject _panel, PanelID _id, bool _toMainMenu = false)
+    {
+        Button("Close", _panel.transform).onAnimFinish.AddListener(() =>
+        {
+            PanelManager.Instance.DisableScreen(_id);
+            if (_toMainMenu)
+                PanelManager.Instance.ReturnToScreen(PanelID.MainMenu);
+        });
     }
 
     /// <summary>The main menu's share button and the screenshot camera it asks (a camera that only renders when asked).</summary>
@@ -55,7 +72,9 @@ public static partial class BaseScene
         Set(settings, "musicMutedHierarchy", Child("MusicMuted", go.transform));
         Set(settings, "sfxMutedHierarchy", Child("SfxMuted", go.transform));
         Set(settings, "hapticsMutedHierarchy", Child("HapticsMuted", go.transform));
-        Set(settings, "hapticsButton", Button("Haptics", go.transform));
+        SuperButton haptics = Button("Haptics", go.transform);
+        haptics.onAnimFinish.AddListener(settings.ToggleHaptics);
+        Set(settings, "hapticsButton", haptics);
         // The language flags.
         Add<LocNotifier>(Child("Flags", go.transform));
     }
@@ -101,7 +120,10 @@ public static partial class BaseScene
         }
         Set(tabs, "tabs", tabList);
         Set(store, "tabs", tabs);
-        Set(store, "pages", Pages(StoreButton<UI_StoreButton>(), panel.transform));
+        UI_ScrollPages itemPages = Pages(StoreButton<UI_StoreButton>(), panel.transform);
+        Set(store, "pages", itemPages);
+        Set(store, "showWhenNotIAP", new[] { itemPages.gameObject });
+        CloseButton(panel, PanelID.Store, true);
 
         GameObject gemsPage = Child("GemsPage", panel.transform, false);
         UI_IAP_Page iapPage = Add<UI_IAP_Page>(gemsPage);
@@ -112,10 +134,16 @@ public static partial class BaseScene
         Set(_ui, "storeScreen", store);
         Transform popups = _ui.GetComponentInChildren<PopupManager>(true).transform;
         NewPopup<Popup>(Popup.PopupIDs.PurchaseSuccessful, popups);
-        // The coins-or-gems popup, with its gems and cancel buttons.
-        PopupHouseLevelUp coinsOrGems = NewPopup<PopupHouseLevelUp>(Popup.PopupIDs.PurchaseConfirmation, popups);
+        CoinsOrGemsPopup(Popup.PopupIDs.PurchaseConfirmation, popups);
+    }
+
+    /// <summary>A coins-or-gems popup (PopupHouseLevelUp), with its gems and cancel buttons.</summary>
+    internal static PopupHouseLevelUp CoinsOrGemsPopup(Popup.PopupIDs _id, Transform _popups)
+    {
+        PopupHouseLevelUp coinsOrGems = NewPopup<PopupHouseLevelUp>(_id, _popups);
         Set(coinsOrGems, "gemsButton", new Popup.PopupButtonData { button = Button("Gems", coinsOrGems.transform) });
         Set(coinsOrGems, "cancelButton", new Popup.PopupButtonData { button = Button("Cancel", coinsOrGems.transform) });
+        return coinsOrGems;
     }
 
     /// <summary>A store button prefab: the item's icon, name, cost and lock.</summary>
@@ -147,17 +175,23 @@ public static partial class BaseScene
         Set(chapterScript, "titleLabel", Label("Title", chapter.transform));
         Set(chapterScript, "chapterLabel", Label("Chapter", chapter.transform));
         Set(chapterScript, "showWhenNew", Child("New", chapter.transform));
-        Set(chapterScript, "mainButton", Button("Select", chapter.transform));
+        SuperButton select = Button("Select", chapter.transform);
+        OnTap(select, chapterScript, nameof(UI_GoalChapter.OnGoalChapterSelected));
+        Set(chapterScript, "mainButton", select);
 
         GameObject goal = Child("Goal", Prefabs);
         UI_Goal goalScript = Add<UI_Goal>(goal);
         Set(goalScript, "goalTitleLabel", Label("Title", goal.transform));
         Set(goalScript, "goalDescriptionLabel", Label("Description", goal.transform));
         Set(goalScript, "iconImage", Add<Image>(Child("Icon", goal.transform)));
-        Set(goalScript, "mainButton", Button("Go", goal.transform));
+        SuperButton go = Button("Go", goal.transform);
+        OnTap(go, goalScript, nameof(UI_Goal.OnMainButtonPressed));
+        Set(goalScript, "mainButton", go);
         Set(goalScript, "goalProgressLabel", Label("Progress", goal.transform));
         Set(goalScript, "goalProgressSlider", Add<Slider>(Child("ProgressBar", goal.transform)));
-        Set(goalScript, "skipButtonHierarchy", Child("Skip", goal.transform));
+        SuperButton skip = Button("Skip", goal.transform);
+        OnTap(skip, goalScript, nameof(UI_Goal.OnSkipButtonPressed));
+        Set(goalScript, "skipButtonHierarchy", skip.gameObject);
         Set(goalScript, "skipAmountLabel", Label("SkipGems", goal.transform));
 
         GameObject panel = Panel(PanelID.Goals, _canvas, false);
@@ -184,6 +218,7 @@ public static partial class BaseScene
         LevelLabels(levelScript, level.transform);
         Set(levelScript, "availItemsParent", Child("Items", level.transform).transform);
         Set(levelScript, "availItemsListItemPrefab", itemScript);
+        CloseButton(level, PanelID.PlayerLevel, true);
 
         GameObject levelUp = Panel(PanelID.PlayerLevelUp, _canvas, false);
         UI_PlayerLevelUp levelUpScript = Add<UI_PlayerLevelUp>(levelUp);
@@ -215,7 +250,9 @@ public static partial class BaseScene
         Set(entryScript, "achievementDescriptionText", Label("Description", entry.transform));
         Set(entryScript, "achievementProgressSlider", Add<Slider>(Child("Progress", entry.transform)));
         Set(entryScript, "txtRewardAmount", Label("Reward", entry.transform));
-        Set(entryScript, "claimButton", Button("Claim", entry.transform));
+        SuperButton claim = Button("Claim", entry.transform);
+        OnTap(claim, entryScript, nameof(UIAchievementEntry.OnClicked));
+        Set(entryScript, "claimButton", claim);
         Set(entryScript, "completedRoot", Child("Completed", entry.transform));
         Set(entryScript, "prestigeRoot", Child("Prestige", entry.transform));
         Set(entryScript, "medalImage", Add<Image>(Child("Medal", entry.transform)));
@@ -310,7 +347,9 @@ public static partial class BaseScene
         Set(sticker, "selectedRoot", Child("Selected", sticker.transform));
         Set(social, "stickerSelectPrefab", sticker);
         Set(social, "stickerSelectRoot", Child("StickerRoot", panel.transform).transform);
-        Set(social, "sendStickerButton", Button("SendSticker", panel.transform));
+        SuperButton sendSticker = Button("SendSticker", panel.transform);
+        sendSticker.onAnimFinish.AddListener(social.AddStickerToWall);
+        Set(social, "sendStickerButton", sendSticker);
 
         Set(social, "friendListItemPrefab", FriendRow());
         Set(social, "friendListParent", Child("FriendList", panel.transform).transform);
@@ -376,7 +415,10 @@ public static partial class BaseScene
         Set(profile, "hatchimalPreview", Child("Preview", go.transform).AddComponent<UI_3DPreview>());
         Set(profile, "characterSelectRoot", Child("CharacterSelect", go.transform));
         Set(profile, "characterButtonsRoot", Child("CharacterButtons", go.transform).transform);
-        Set(profile, "characterButtonPrefab", Prefab<UI_ButtonBase>("CharacterButton"));
+        UI_ButtonBase characterButton = Prefab<UI_ButtonBase>("CharacterButton");
+        Set(characterButton, "icon", Add<Image>(Child("Icon", characterButton.transform)));
+        Set(characterButton, "nameLabel", Label("Name", characterButton.transform));
+        Set(profile, "characterButtonPrefab", characterButton);
         Set(profile, "changeThemeButton", Child("ChangeTheme", go.transform));
         Set(profile, "changeHatchimalButton", Child("ChangeHatchimal", go.transform));
         Set(profile, "friendListItemPrefab", FriendRow());
@@ -391,8 +433,11 @@ public static partial class BaseScene
         UI_ProfileFriendListItem friend = Prefab<UI_ProfileFriendListItem>("FriendEntry");
         Set(friend, "nameLabel", Label("Name", friend.transform));
         Set(friend, "levelLabel", Label("Level", friend.transform));
-        Set(friend, "mainButton", Button("Main", friend.transform));
-        Set(friend, "giftButton", Button("Gift", friend.transform));
+        SuperButton main = Button("Main", friend.transform), gift = Button("Gift", friend.transform);
+        OnTap(main, friend, nameof(UI_ProfileFriendListItem.OnNamePressed));
+        OnTap(gift, friend, nameof(UI_ProfileFriendListItem.GiftPressed));
+        Set(friend, "mainButton", main);
+        Set(friend, "giftButton", gift);
         Set(friend, "pendingHierarchy", Child("Pending", friend.transform));
         return friend;
     }
@@ -415,9 +460,14 @@ public static partial class BaseScene
         Set(scanning, "enableWhenFriendCode", new[] { Child("FriendCode", panel.transform) });
         Set(scanning, "howToAnimSmall", Child("HowToSmall", panel.transform));
         Set(scanning, "howToAnimLarge", Child("HowToLarge", panel.transform));
-        Set(scanning, "closeButton", Button("Close", panel.transform));
+        SuperButton close = Button("Close", panel.transform);
+        close.onAnimFinish.AddListener(scanning.ReturnToPreviousScreen);
+        Set(scanning, "closeButton", close);
         Set(scanning, "codeOptionsFTUEAnim", Child("FTUEOptions", panel.transform).AddComponent<Animator>());
-        Set(scanning, "codeOptionsFTUEButtons", new[] { Button("HasToy", panel.transform), Button("NoToy", panel.transform) });
+        SuperButton hasToy = Button("HasToy", panel.transform), noToy = Button("NoToy", panel.transform);
+        hasToy.onAnimFinish.AddListener(scanning.FTUE_HasAPlushToy);
+        noToy.onAnimFinish.AddListener(scanning.FTUE_HasNoPlushToy);
+        Set(scanning, "codeOptionsFTUEButtons", new[] { hasToy, noToy });
         Set(scanning, "ftueBackToCodeOptionsButton", Child("FTUEBack", panel.transform));
 
         GameObject camera = Child("Camera", panel.transform, false);
@@ -432,7 +482,9 @@ public static partial class BaseScene
         for (int i = 0; i < slots.Length; i++)
             slots[i] = Child("Char" + i, keypad.transform).AddComponent<Text>();
         Set(scanning, "displayedChars", slots);
-        Set(scanning, "enterManuallyConfirmButton", Button("Confirm", keypad.transform));
+        SuperButton confirm = Button("Confirm", keypad.transform);
+        confirm.onAnimFinish.AddListener(scanning.ScanCodeNow);
+        Set(scanning, "enterManuallyConfirmButton", confirm);
         Set(_ui, "codeScanning", scanning);
     }
 

@@ -406,13 +406,14 @@ public static class WorldScenes
         UI_GiggleTree treeScreen = Add<UI_GiggleTree>(treePanel);
         Wire(treeScreen);
         Set(treeScreen, "disableOnMax", new GameObject[0]);
+        CloseButton(treePanel, PanelID.GiggleTree);
         Set(_ui, "giggleTree", treeScreen);
 
         // The world's popups.
         Transform popups = _ui.GetComponentInChildren<PopupManager>(true).transform;
         Wire(NewPopup<PopupSellItem>(Popup.PopupIDs.SellItem, popups));
-        Wire(NewPopup<PopupHouseLevelUp>(Popup.PopupIDs.HouseLevelUp, popups));
-        Wire(NewPopup<PopupHouseLevelUp>(Popup.PopupIDs.UnlockPlot, popups));
+        MessageRow(CoinsOrGemsPopup(Popup.PopupIDs.HouseLevelUp, popups), LocIDs.Upgrade);
+        MessageRow(CoinsOrGemsPopup(Popup.PopupIDs.UnlockPlot, popups), LocIDs.UnlockPlot_Message);
         Wire(NewPopup<Popup>(Popup.PopupIDs.Visitors, popups));
 
         BuildMenu(Get<UI_InvSelection>(_ui, "buildMenu"));

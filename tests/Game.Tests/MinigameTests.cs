@@ -417,7 +417,7 @@ public class MinigameTests : GameTest
         // Next, then the rewards (a chest, opened by its animation), claimed: back to the world.
         SuperButton next = Get<SuperButton>(UIMaster.MinigameHatching, "nextButton");
         Assert.True(EngineHost.RunUntil(() => next.gameObject.activeSelf, 5f));
-        UIMaster.MinigameHatching.HatchingRewards();
+        next.onClick.Invoke();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
         UIMaster.RewardScreen.GetComponentInChildren<AnimationEventRelay>().RelayEvent(0);
         MinigameScene.Tap(Vector3.zero);

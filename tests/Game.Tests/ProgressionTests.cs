@@ -177,7 +177,7 @@ public class ProgressionTests : GameTest
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Goals));
         while (GoalCards().Any(g => !Get<Goal>(g, "goal").IsCompleted))
         {
-            GoalCards().First(g => !Get<Goal>(g, "goal").IsCompleted).OnSkipButtonPressed();
+            Get<GameObject>(GoalCards().First(g => !Get<Goal>(g, "goal").IsCompleted), "skipButtonHierarchy").GetComponent<SuperButton>().onClick.Invoke();
             TapPopup(_button: "gemsButton");
             EngineHost.Step();
         }
@@ -233,7 +233,7 @@ public class ProgressionTests : GameTest
         GameMaster.FTUEManager.CompleteAllChapters(true);
         EngineHost.Run(0.5f);
         PanelManager.Instance.SwitchToScreen(PanelID.MainMenu, PanelID.Goals);
-        GoalCard("PlaceOutdoor_1").OnMainButtonPressed();
+        Get<SuperButton>(GoalCard("PlaceOutdoor_1"), "mainButton").onClick.Invoke();
         EngineHost.Step();
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Goals));
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Store));

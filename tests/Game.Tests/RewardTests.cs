@@ -26,7 +26,7 @@ public class RewardTests : GameTest
         GameMaster.AchievementManager.ProgressAchievement(AchievementTypes.Explorer, 5);
         PanelManager.Instance.EnableScreen(PanelID.Achievements);
         EngineHost.Step();
-        Entry(AchievementTypes.Explorer).OnClicked();
+        Get<SuperButton>(Entry(AchievementTypes.Explorer), "claimButton").onClick.Invoke();
         Assert.True(EngineHost.RunUntil(() => !Busy, 5f));
         EngineHost.Run(2f);
 

@@ -73,7 +73,7 @@ public class SettingsTests : GameTest
 
         settings.ToggleMusic();
         settings.ToggleSFX();
-        settings.ToggleHaptics();
+        Get<SuperButton>(settings, "hapticsButton").onClick.Invoke();
 
         Assert.False(GameMaster.AudioMixerControl.IsMusicEnabled());
         Assert.False(GameMaster.AudioMixerControl.IsSFXEnabled());
@@ -178,7 +178,7 @@ public class SettingsTests : GameTest
         int passed = 0;
 
         gate.Show(() => passed++);
-        gate.OnClosePressed();
+        Get<SuperButton>(gate, "closeButton").onClick.Invoke();
         EngineHost.Run(0.5f);
         Assert.False(Panels.IsScreenEnabled(PanelID.ParentalGate));
 
@@ -196,10 +196,12 @@ public class SettingsTests : GameTest
 
         settings.ShowPrivacy();
         Assert.Equal(Popup.PopupIDs.PrivacyPolicy, ShownPopup().popupId);
+        Assert.Equal(LocIDs.Privacy_Policy, PopupMessage());
         Panels.popupManager.PopupConfirmed();
 
         settings.ShowTerms();
         Assert.Equal(Popup.PopupIDs.TermsOfService, ShownPopup().popupId);
+        Assert.Equal(LocIDs.Terms_Of_Service, PopupMessage());
         Panels.popupManager.PopupConfirmed();
 
         settings.ShowReleaseNotes();

@@ -16,7 +16,7 @@ public static class SocialScene
         _scanning.OnEnterManuallyButtonPressed();
         foreach (char c in _code)
             _scanning.AddCharacter(c.ToString());
-        _scanning.ScanCodeNow();
+        Scene.Get<SuperButton>(_scanning, "enterManuallyConfirmButton").onClick.Invoke();
         EngineHost.Run(0.5f);
     }
 

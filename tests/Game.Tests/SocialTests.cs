@@ -63,6 +63,9 @@ public class SocialTests : GameTest
 
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.BecomeVIP));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Profile));
+        Find(PanelManager.Instance.panels[(int)PanelID.BecomeVIP], "Close").GetComponent<SuperButton>().onClick.Invoke();
+        EngineHost.Run(0.5f);
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.BecomeVIP));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -282,7 +285,7 @@ public class SocialTests : GameTest
         UI_ProfileFriendListItem entry = Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_ProfileFriendListItem>());
 
         // The view swaps when the friendProfileOn animation calls ApplyProfileView.
-        entry.OnNamePressed();
+        Get<SuperButton>(entry, "mainButton").onClick.Invoke();
         EngineHost.Run(0.5f);
         social.ApplyProfileView();
         UI_Social.ProfileHeirarchy friend = Get<UI_Social.ProfileHeirarchy>(social, "friendHeirarchy");
@@ -294,7 +297,7 @@ public class SocialTests : GameTest
         social.SetFavoritesScreen((int)UI_Social.FavoritePanels.Sticker);
         UI_StickerSelectEntry wow = System.Array.Find(UnityEngine.Object.FindObjectsOfType<UI_StickerSelectEntry>(), e => e.sticker == StickerTypes.EmojiWow);
         wow.Clicked();
-        social.AddStickerToWall();
+        send.onClick.Invoke();
         EngineHost.Run(0.5f);
 
         WallRecord stuck = Assert.Single(PlayFabServerStandIn.FindPlayer(pal.WorldId).Profile.wall);
@@ -322,7 +325,7 @@ public class SocialTests : GameTest
         int coins = CurrencyManager.GetItemCount(Currency.Coins);
 
         UI_ProfileFriendListItem friend = Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_ProfileFriendListItem>());
-        friend.GiftPressed();
+        Get<SuperButton>(friend, "giftButton").onClick.Invoke();
         EngineHost.Run(0.5f);
         Assert.Single(PlayFabServerStandIn.FindPlayer(pal.WorldId).Profile.gifts);
         Assert.False(Get<SuperButton>(Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_ProfileFriendListItem>()), "giftButton").interactable);
@@ -371,7 +374,7 @@ public class SocialTests : GameTest
     [Fact]
     public void OlderProfileScreenListsFriends()
     {
-        VipWorld();
+        VipWorld(() => Give("S1_Draggle"));
         ServerPlayer pal = SocialScene.OtherPlayer("Pal");
         SocialScene.BecomeFriends(pal);
         pal.Statistics["PlayerLevel"] = 4;
@@ -388,6 +391,9 @@ public class SocialTests : GameTest
         Assert.Equal("Pal", Text(Get<UILocLabelBase>(row, "nameLabel")));
         Assert.Equal("5", Text(Get<UILocLabelBase>(row, "levelLabel")));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        // The pet picker: a button a pet.
+        profile.ShowCharacterSelect();
+        Assert.Single(Get<Transform>(profile, "characterButtonsRoot").GetComponentsInChildren<UI_ButtonBase>());
         row.GiftPressed();
         EngineHost.Run(0.5f);
         Assert.Single(PlayFabServerStandIn.FindPlayer(pal.WorldId).Profile.gifts);

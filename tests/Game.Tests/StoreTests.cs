@@ -164,6 +164,13 @@ public class StoreTests : GameTest
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Store));
         Assert.Equal(UI_Store.Tabs.Gems.ToString(), Get<UITabGroup>(UIMaster.StoreScreen, "tabs").SelectedTab.name);
         Assert.True(Get<GameObject[]>(UIMaster.StoreScreen, "showWhenGems")[0].activeSelf);
+        Assert.False(Get<UI_ScrollPages>(UIMaster.StoreScreen, "pages").gameObject.activeSelf);
+
+        // Its Close leaves it for the main menu.
+        Find(UIMaster.StoreScreen, "Close").GetComponent<SuperButton>().onClick.Invoke();
+        EngineHost.Run(0.5f);
+        Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Store));
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
         Assert.Equal(0, Debug.ErrorCount);
     }
 

@@ -251,8 +251,10 @@ public class WorldTests : GameTest
         PlacementItemLandscapePlot plot = WorldScene.Outdoor.GetPlotLocator(Landscape.GridPlotIDs.Plot_02);
         int gems = CurrencyManager.GetItemCount(Currency.Gems);
 
-        // The next plot, paid in gems, is unlocked at once.
-        plot.AttemptUnlock(Currency.Gems);
+        // The next plot, paid in gems on its popup, is unlocked at once.
+        plot.ShowUnlockPopup();
+        Assert.Equal(LocIDs.UnlockPlot_Message, PopupMessage());
+        TapPopup(Popup.PopupIDs.UnlockPlot, "gemsButton");
         Assert.Equal(PlacementItemLandscapePlot.PlotStates.Unlocked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_02));
         Assert.Equal(gems - 10, CurrencyManager.GetItemCount(Currency.Gems));
         Assert.Equal(PlacementItemLandscapePlot.PlotStates.Locked, WorldScene.Outdoor.GetPlotUnlockedStatus(Landscape.GridPlotIDs.Plot_03));
