@@ -170,8 +170,7 @@ public static class MinigameScenes
                 fruits.Add(Fruit(id));
         Set(game, "fruitPrefabs", fruits.ToArray());
         Set(game, "difficultyLevels", new[] { 100, 300 });
-        // One row of the kit a game.
-        Set(game, "spawnInterval", 1000f);
+        Set(game, "spawnInterval", 1f);
         return game.gameObject;
     }
 

@@ -88,6 +88,7 @@ public static class WorldScenes
         Set(pm, "landscapes", new[] { landscape });
         Set(pm, "highlightArrowPrefab", HighlightArrowsPrefab());
         Set(pm, "gridBlockPrefab", GridBlockPrefab());
+        Set(pm, "accessoryArtPrefab", AccessoryRoomPrefab());
         master.placementManagerLandscape = pm;
     }
 
@@ -157,9 +158,15 @@ public static class WorldScenes
             pinchZoomLimitsView = new PinchZoom.CameraLimits(),
             pinchZoomLimitsEdit = new PinchZoom.CameraLimits(),
         }).ToArray();
+        Set(pm, "accessoryArtPrefab", AccessoryRoomPrefab());
+    }
+
+    /// <summary>The room where a pet is dressed, with its preview.</summary>
+    static AccessoryRoom AccessoryRoomPrefab()
+    {
         AccessoryRoom accessoryRoom = BaseScene.Prefab<AccessoryRoom>("AccessoryRoom");
         accessoryRoom.hatchimalPreview = Child("Preview", accessoryRoom.transform).AddComponent<UI_3DPreview>();
-        Set(pm, "accessoryArtPrefab", accessoryRoom);
+        return accessoryRoom;
     }
 
     static InteriorRoomArt RoomArtPrefab()
@@ -170,8 +177,10 @@ public static class WorldScenes
             GameObject floor = Child("Floor", go.transform);
             floor.layer = (int)Layers.Interior_Location_Floor;
             art.colliderItemPlane = Add<BoxCollider>(floor);
-            art.colliderItemPlane.center = new Vector3(0f, -0.05f, 0f);
-            art.colliderItemPlane.size = new Vector3(10f, 0.1f, 6f);
+            // The plane that items are carried on, above the floor, so that an item let go over
+            // another falls onto it.
+            art.colliderItemPlane.center = new Vector3(0f, 1f, -3f);
+            art.colliderItemPlane.size = new Vector3(10f, 0.1f, 12f);
             art.meshFloor = (MeshRenderer)Renderer(floor);
             GameObject wall = Child("Wall", go.transform);
             wall.layer = (int)Layers.Interior_Location_Wall;
@@ -440,7 +449,7 @@ public static class WorldScenes
             GameObject tabGo = Child("Tab" + type, tabsGo.transform);
             Wire(Add<UITab>(tabGo));
             UI_InventoryFilter filter = Add<UI_InventoryFilter>(tabGo);
-            Set(filter, "filterData", new ExposedFilterData { ItemTypeFilter = type, EnvironmentTypeFilter = env });
+            Set(filter, "filterData", new ExposedFilterData { ItemTypeFilter = type, EnvironmentTypeFilter = env, UnplacedOnly = true });
             Set(filter, "associatedMenu", _menu);
         }
         Set(_menu, "tabs", tabs);

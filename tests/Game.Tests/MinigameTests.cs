@@ -144,10 +144,14 @@ public class MinigameTests : GameTest
 
     // ---- 45: fruit catching ----
 
-    /// <summary>Loads Fruit Catching, presses Play and runs until the opening row of fruit has fallen.</summary>
+    /// <summary>
+    /// Loads Fruit Catching with one row of fruit a game (so that a test's own fruit falls alone),
+    /// presses Play and runs until that row has fallen.
+    /// </summary>
     static MinigameFruitCatching StartFruitCatching()
     {
         MinigameFruitCatching game = MinigameScene.Load<MinigameFruitCatching>(MinigameTypes.FruitCatching);
+        BaseScene.Set(game, "spawnInterval", 1000f);
         UIMaster.MinigameCommon.PlayPressed();
         Assert.True(EngineHost.RunUntil(() => game.RoundState == MinigameBase.MinigameState.InProgress, 10f));
         EngineHost.Run(2.5f);

@@ -143,6 +143,12 @@ public static class WorldScene
     /// </summary>
     public static Vector3 Ground(int _x, int _y) => new Vector3(_x - 8.5f, 0f, _y - 7.5f);
 
+    /// <summary>
+    /// The point of a room's item plane (the top of its collider, 1.05 above the floor) over the
+    /// floor point (x, z): an item carried there is let go over that point.
+    /// </summary>
+    public static Vector3 InRoom(float _x, float _z) => new Vector3(_x, 1.05f, _z);
+
     /// <summary>A point of the open build menu (the bottom quarter of the screen).</summary>
     public static Vector3 BuildMenuScreenPoint => new Vector3(Screen.width * 0.5f, 100f, 0f);
 

@@ -45,6 +45,8 @@ public class WorldTests : GameTest
 
         Assert.Contains(placed, GameMaster.PlacementManager.AllPlacedItems);
         Assert.Equal(0, tree.AmountUnplaced);
+        // With none left to place, its button leaves the build menu.
+        Assert.DoesNotContain(UIMaster.InvSelection.GetComponentsInChildren<UI_DraggableButton>(), b => b.invItem == tree);
         Assert.Equal(Landscape.GridStates.Occupied, WorldScene.CellUnder(placed));
         Assert.Equal(new[] { PlayFabEventTypes.PlaceItem, PlayFabEventTypes.MoveItem }, QueuedEvents.Select(e => e.eventType).Where(t => t != PlayFabEventTypes.ProgressAchievement && t != PlayFabEventTypes.ProgressGoal));
         Sync();
@@ -197,7 +199,7 @@ public class WorldTests : GameTest
         WorldScene.NewWorld("S1_Forest_House", "S1_Forest_Lamp");
         PlacementItemLandscapeHouse house = WorldScene.BuildHouse(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2));
         WorldScene.GoInside(house);
-        PlacementItem lamp = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Lamp"), new Vector3(-2f, 0f, 0f), UI_InvSelection.Tabs.Furniture);
+        PlacementItem lamp = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Lamp"), WorldScene.InRoom(-2f, 0f), UI_InvSelection.Tabs.Furniture);
         UIMaster.InvSelection.HideInventory();
         EngineHost.Run(1.5f);
         PlacementManagerIndoor room = GameMaster.PlacementManagerIndoor;
@@ -224,6 +226,10 @@ public class WorldTests : GameTest
 
         Assert.Equal(pet, GameMaster.PlacementManager.SelectedPlacementItem);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.BuildingMenuPopup));
+
+        // Its Customise opens the dressing room.
+        UIMaster.ItemPopupMenu.OnCustomisePressed();
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Customise));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -330,11 +336,11 @@ public class WorldTests : GameTest
         Assert.Equal(((PlacementItemIndoorPolyvinylChloride)paper).material.name, room.GetComponentInChildren<InteriorRoomArt>().meshWall.sharedMaterial.name);
 
         // A bed, and the house's pet put on it to sleep.
-        PlacementItem bed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Bed"), new Vector3(-2f, 0f, 0f), UI_InvSelection.Tabs.Furniture);
+        PlacementItem bed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Bed"), WorldScene.InRoom(-2f, 0f), UI_InvSelection.Tabs.Furniture);
         UIMaster.InvSelection.HideInventory();
         EngineHost.Run(1.5f);
         PlacementItemIndoorHatchimal pet = room.AssignedHatchimal;
-        WorldScene.HoldAndDrag(pet, bed.transform.position + Vector3.up * 0.5f);
+        WorldScene.HoldAndDrag(pet, WorldScene.InRoom(bed.transform.position.x, bed.transform.position.z));
         EngineHost.Run(1.5f);
         Assert.True(pet.CharacterArt.CharAnim.GetBool(CharacterArt.animHashSleep));
         Assert.Equal(bed.transform.position.y + 0.55f, pet.transform.position.y, 2);
@@ -441,14 +447,18 @@ public class WorldTests : GameTest
     [Fact]
     public void ARoomIsLoadedWithItsFurnitureAndPaper()
     {
-        WorldScene.NewWorld("S1_Forest_House", "S1_Forest_Wallpaper", "S1_Forest_Bed");
+        WorldScene.NewWorld("S1_Forest_House", "S1_Forest_Wallpaper", "S1_Forest_Bed", "S1_Forest_Lamp");
         PlacementItemLandscapeHouse house = WorldScene.BuildHouse(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2));
         WorldScene.GoInside(house);
         PlacementItem paper = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Wallpaper"), new Vector3(0f, 0f, 1f), UI_InvSelection.Tabs.WallPaper);
-        PlacementItem bed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Bed"), new Vector3(-2f, 0f, 0f), UI_InvSelection.Tabs.Furniture);
+        PlacementItem bed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Bed"), WorldScene.InRoom(-2f, 0f), UI_InvSelection.Tabs.Furniture);
         EngineHost.Run(1.5f);
-        Vector3 bedAt = bed.transform.position;
-        int paperId = paper.WorldInstanceID, bedId = bed.WorldInstanceID, houseId = house.WorldInstanceID;
+        // A lamp let go over the bed stands on it.
+        PlacementItem lamp = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Lamp"), WorldScene.InRoom(-2f, 0f), UI_InvSelection.Tabs.Furniture);
+        EngineHost.Run(1.5f);
+        Vector3 bedAt = bed.transform.position, lampAt = lamp.transform.position;
+        Assert.Equal(bedAt.y + 0.55f, lampAt.y, 2);
+        int paperId = paper.WorldInstanceID, bedId = bed.WorldInstanceID, lampId = lamp.WorldInstanceID, houseId = house.WorldInstanceID;
         UIMaster.MainMenu.LoadOutdoorScene();
         Boot.RunToMainMenu();
 
@@ -458,7 +468,8 @@ public class WorldTests : GameTest
         Assert.Equal(paperId, room.GetAppliedPaper(PaperingTypes.Wall).WorldInstanceID);
         Assert.Equal(room.GetAppliedPaper(PaperingTypes.Wall).material.name, room.GetComponentInChildren<InteriorRoomArt>().meshWall.sharedMaterial.name);
         Assert.Equal(bedAt, room.GetRegisteredItem(bedId).transform.position);
-        Assert.Equal(2, room.AllPlacedItems.Count);
+        Assert.Equal(lampAt, room.GetRegisteredItem(lampId).transform.position);
+        Assert.Equal(3, room.AllPlacedItems.Count);
         Assert.Equal(0, Debug.ErrorCount);
     }
 }
