@@ -11,7 +11,8 @@ using UnityEngine.UI;
 /// The host's part: registers the scenes (start/BaseScene.cs), loads the Base scene (or, with the
 /// argument `testapp`, the code-test app's), runs frames, and passes the player's input on as a
 /// device would, one line of standard input at a time:
-///   Type.Method [args]   a button's call on the live component of that type
+///   Type.Method [args]   a button's call on the live component of that type (Type#N: the Nth),
+///                        or a public static method of a type that is no component
 ///   press NAME           a tap on the active button whose object is named NAME
 ///   down X Y [X Y ...]   fingers put down (or moved) at these screen points, for one frame
 ///   move X Y [X Y ...]   the fingers moved to these points, for one frame
@@ -29,6 +30,8 @@ public static class Program
     {
         BaseScene.Register();
         EngineHost.BeforeUpdate += ReportScreens;
+        if (args.Contains("testapp"))
+            EngineHost.BeforeUpdate += ReportTestApp;
         SceneManager.LoadSceneAsync(args.Contains("testapp") ? "TestApp" : "Base", LoadSceneMode.Single);
         Settle();
 
@@ -91,24 +94,32 @@ public static class Program
 
     // ---- the player's input ----
 
-    /// <summary>Invokes the public method on the first live component of the type.</summary>
+    /// <summary>
+    /// Invokes the public method on the first live component of the type (Type#N: the Nth, from
+    /// 1), or else the public static method of the game's type of that name; a result is printed.
+    /// </summary>
     static void Tap(string call, string[] args)
     {
         int dot = call.LastIndexOf('.');
         string typeName = dot > 0 ? call.Substring(0, dot) : call;
         string methodName = call.Substring(dot + 1);
+        int hash = typeName.IndexOf('#');
+        int index = hash > 0 ? int.Parse(typeName.Substring(hash + 1)) : 1;
+        typeName = hash > 0 ? typeName.Substring(0, hash) : typeName;
 
-        MonoBehaviour target = LiveComponents().FirstOrDefault(c => c.GetType().Name == typeName);
-        if (target == null)
+        MonoBehaviour target = LiveComponents().Where(c => c.GetType().Name == typeName).Skip(index - 1).FirstOrDefault();
+        Type type = target != null ? target.GetType()
+            : typeof(GameMaster).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && !typeof(Component).IsAssignableFrom(t));
+        if (type == null)
         {
-            Console.WriteLine("  no live " + typeName);
+            Console.WriteLine("  no live " + typeName + (index > 1 ? " #" + index : ""));
             return;
         }
-        MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+        MethodInfo method = type.GetMethods(target != null ? BindingFlags.Instance | BindingFlags.Public : BindingFlags.Static | BindingFlags.Public)
             .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
         if (method == null)
         {
-            Console.WriteLine("  " + typeName + " has no public " + methodName + " taking " + args.Length + " argument(s)");
+            Console.WriteLine("  " + typeName + " has no public " + (target == null ? "static " : "") + methodName + " taking " + args.Length + " argument(s)");
             return;
         }
         ParameterInfo[] parameters = method.GetParameters();
@@ -117,7 +128,9 @@ public static class Program
             values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
         try
         {
-            method.Invoke(target, values);
+            object result = method.Invoke(target, values);
+            if (method.ReturnType != typeof(void))
+                Console.WriteLine("  = " + result);
         }
         catch (TargetInvocationException e)
         {
@@ -215,6 +228,31 @@ public static class Program
         Popup popup = UIMaster.PopupManager.GetComponentsInChildren<Popup>().FirstOrDefault();
         Text message = popup == null ? null : popup.GetComponentsInChildren<Text>().FirstOrDefault(t => t.name == "Message");
         return popup == null ? "Popups" : "Popups (" + popup.popupId + (message != null && message.text != "" ? ": " + message.text.Replace('\n', ' ').Trim() : "") + ")";
+    }
+
+    static string lastApp = "";
+
+    /// <summary>
+    /// The code-test app's screens (plain objects under UI_TestApp) shown, with their texts,
+    /// printed when they change: "[app: Results (ABC123, Name, ...)]".
+    /// </summary>
+    static void ReportTestApp()
+    {
+        UI_TestApp app = LiveComponents<UI_TestApp>().FirstOrDefault();
+        if (app == null)
+            return;
+        string shown = string.Join(", ", app.transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t =>
+        {
+            string[] texts = t.GetComponentsInChildren<Text>().Select(x => x.text)
+                .Concat(t.GetComponentsInChildren<TMPro.TMP_Text>().Select(x => x.text))
+                .Where(x => !string.IsNullOrEmpty(x)).Select(x => x.Replace('\n', ' ').Trim()).ToArray();
+            return t.name + (texts.Length > 0 ? " (" + string.Join(", ", texts) + ")" : "");
+        }));
+        if (shown != lastApp)
+        {
+            lastApp = shown;
+            Console.WriteLine("[app: " + shown + "]");
+        }
     }
 
     /// <summary>Prints the screens that are shown when they change.</summary>
