@@ -144,10 +144,14 @@ public class MinigameTests : GameTest
 
     // ---- 45: fruit catching ----
 
-    /// <summary>Loads Fruit Catching, presses Play and runs until the opening row of fruit has fallen.</summary>
+    /// <summary>
+    /// Loads Fruit Catching with one row of fruit a game (so that a test's own fruit falls alone),
+    /// presses Play and runs until that row has fallen.
+    /// </summary>
     static MinigameFruitCatching StartFruitCatching()
     {
         MinigameFruitCatching game = MinigameScene.Load<MinigameFruitCatching>(MinigameTypes.FruitCatching);
+        BaseScene.Set(game, "spawnInterval", 1000f);
         UIMaster.MinigameCommon.PlayPressed();
         Assert.True(EngineHost.RunUntil(() => game.RoundState == MinigameBase.MinigameState.InProgress, 10f));
         EngineHost.Run(2.5f);
@@ -417,7 +421,7 @@ public class MinigameTests : GameTest
         SuperButton next = Get<SuperButton>(UIMaster.MinigameHatching, "nextButton");
         Assert.True(EngineHost.RunUntil(() => next.gameObject.activeSelf, 5f));
         Assert.False(Get<GameObject>(Get<EggHatchingArt>(game, "egg"), "eggArt").activeSelf);   // the shell gone at the reveal
-        UIMaster.MinigameHatching.HatchingRewards();
+        next.onClick.Invoke();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
         EngineHost.Run(1.5f);
         Assert.NotEmpty(UIMaster.RewardScreen.GetComponentsInChildren<UIRewardCard>());
