@@ -88,6 +88,7 @@ public static class WorldScenes
         Set(pm, "landscapes", new[] { landscape });
         Set(pm, "highlightArrowPrefab", HighlightArrowsPrefab());
         Set(pm, "gridBlockPrefab", GridBlockPrefab());
+        Set(pm, "accessoryArtPrefab", AccessoryRoomPrefab());
         master.placementManagerLandscape = pm;
     }
 
@@ -157,9 +158,15 @@ public static class WorldScenes
             pinchZoomLimitsView = new PinchZoom.CameraLimits(),
             pinchZoomLimitsEdit = new PinchZoom.CameraLimits(),
         }).ToArray();
+        Set(pm, "accessoryArtPrefab", AccessoryRoomPrefab());
+    }
+
+    /// <summary>The room where a pet is dressed, with its preview.</summary>
+    static AccessoryRoom AccessoryRoomPrefab()
+    {
         AccessoryRoom accessoryRoom = BaseScene.Prefab<AccessoryRoom>("AccessoryRoom");
         accessoryRoom.hatchimalPreview = Child("Preview", accessoryRoom.transform).AddComponent<UI_3DPreview>();
-        Set(pm, "accessoryArtPrefab", accessoryRoom);
+        return accessoryRoom;
     }
 
     static InteriorRoomArt RoomArtPrefab()
