@@ -9,10 +9,22 @@ using UnityEngine;
 /// </summary>
 public class FTUEManager : MonoBehaviour
 {
+    [Serializable]
     public class FTUEScreen
     {
         public FTUE_Consts.ScreenLabels screenLabel;
+
+        /// <summary>
+        /// What the tutorial's panel shows on this screen (its prompt), active only while it is
+        /// the current screen.
+        /// </summary>
+        public GameObject screenObject;
     }
+
+    /// <summary>
+    /// The screens that show something of their own; the others only wait for the game.
+    /// </summary>
+    [SerializeField] FTUEScreen[] shownScreens = new FTUEScreen[0];
 
     private static readonly FTUE_Consts.ScreenLabels[] screens = GetScreens();
 
@@ -164,7 +176,12 @@ public class FTUEManager : MonoBehaviour
 
     private void RefreshCurrentScreen()
     {
-        CurrentScreen = IsFTUECompleted ? null : new FTUEScreen() { screenLabel = screens[currentIndex] };
+        CurrentScreen = IsFTUECompleted ? null
+            : Array.Find(shownScreens, s => s.screenLabel == screens[currentIndex]) ?? new FTUEScreen() { screenLabel = screens[currentIndex] };
+        foreach (FTUEScreen screen in shownScreens)
+        {
+            screen.screenObject.SetActive(screen == CurrentScreen);
+        }
     }
 
     private static FTUE_Consts.ScreenLabels[] GetScreens()

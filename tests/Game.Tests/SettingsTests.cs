@@ -314,27 +314,68 @@ public class SettingsTests : GameTest
     // ---- job 15: tutorial steps ----
 
     [Fact]
-    public void TutorialStepsAreCompletedSavedAndResumed()
+    public void TheTutorialGoesOnThroughItsScreensObjectsAndKeepsTheMenuLockedUntilItEnds()
     {
         Boot.NewWorld();
         FTUEManager ftue = GameMaster.FTUEManager;
-        Assert.Equal(Screens.ScanningFirstCode, ftue.CurrentScreen.screenLabel);   // the loading screen's step is done
+        UI_MainMenu menu = UIMaster.MainMenu;
+        SuperButton profile = Get<SuperButton>(menu, "btnProfile"), achievements = Get<SuperButton>(menu, "btnAchievements");
+        GameObject offer = Get<SuperButton>(menu, "btnFPP").gameObject;
+        EngineHost.Step();
+        Assert.False(profile.interactable);
+        Assert.False(achievements.interactable);
+        Assert.False(offer.activeSelf);
+        Assert.True(Get<SuperButton>(menu, "btnCodeScanning").interactable);   // the tutorial's first step
 
-        GameObject go = new GameObject("Step");
-        go.SetActive(false);
-        FTUEAdvance step = go.AddComponent<FTUEAdvance>();
-        Set(step, "screenToAdvance", Screens.ScanningFirstCode);
-        go.SetActive(true);
-        step.CompleteScreenIfMatching();
-
-        Assert.Equal(Screens.HatchingFirstEgg, ftue.CurrentScreen.screenLabel);
-        Assert.Contains("ScanningFirstCode", PlayerDataManager.HatchPlayerData.ftueData.bookmarks);
-        EngineHost.Pause(true);
+        // The main menu's prompt dresses the hatched pet; closing the customiser goes on.
+        Give("S1_Draggle");
+        ftue.CompleteAllScreensTo(Screens.WaitForCustomiseClose);
+        Find(menu, "CustomisePet").GetComponent<SuperButton>().onClick.Invoke();
+        Assert.True(Panels.IsScreenEnabled(PanelID.Customise));
+        UIMaster.CustomiseScreen.Apply();
         EngineHost.Run(0.5f);
-        Assert.Equal(new[] { "WaitForLoadingScreen", "ScanningFirstCode" }, PlayFabServerStandIn.FindPlayer(WorldId).Ftue.bookmarks);
-        Assert.Equal(0, Debug.ErrorCount);
+        Assert.Equal(Screens.PlacingHouse, ftue.CurrentScreen.screenLabel);
+        Assert.False(Find(menu, "CustomisePet").activeSelf);
 
-        // The next run picks the tutorial up where it was left.
+        // Once the house is being built the tutorial's prompt goes on; its core loop story shows
+        // with its screen, and closing it goes on.
+        ftue.CompleteAllScreensTo(Screens.HouseBuilt);
+        UI_CoreLoopNotifier coreLoop = Panels.GetComponentsInChildren<UI_CoreLoopNotifier>(true).Single();
+        Find(coreLoop.transform.parent, "Continue").GetComponent<SuperButton>().onClick.Invoke();
+        Assert.Equal(Screens.SelectHouse, ftue.CurrentScreen.screenLabel);
+        ftue.CompleteAllScreensTo(Screens.WaitForCoreLoopDismiss);
+        Assert.True(Panels.IsScreenEnabled(PanelID.CoreLoopOverlay));
+        UIMaster.CoreLoopOverlay.Hide();
+        Assert.Equal(Screens.WaitForGoalSelection, ftue.CurrentScreen.screenLabel);
+
+        // The minigames button goes on as it opens them; leaving them ends the tutorial.
+        ftue.CompleteAllScreensTo(Screens.WaitForMinigameSelect_Open);
+        Get<SuperButton>(menu, "btnMinigames").onClick.Invoke();
+        EngineHost.Run(0.5f);
+        Assert.True(Panels.IsScreenEnabled(PanelID.MiniGameSelect));
+        Assert.Equal(Screens.WaitForMinigameSelect_ChooseGame, ftue.CurrentScreen.screenLabel);
+        ftue.CompleteAllScreensTo(Screens.WaitForMinigameSelect_Close);
+        Panels.GetComponentInChildren<UI_MinigameSelect>().BackButtonPressed();
+        EngineHost.Run(0.5f);
+
+        Assert.True(ftue.IsFTUECompleted);
+        Assert.False(Panels.IsScreenEnabled(PanelID.FTUE));
+        Assert.True(profile.interactable);
+        Assert.True(achievements.interactable);
+        Assert.True(offer.activeSelf);
+        Sync();
+        Assert.Equal(Enum.GetNames(typeof(Screens)).Skip(1), Server.Ftue.bookmarks);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TheTutorialIsPickedUpWhereItWasLeft()
+    {
+        Boot.NewWorld();
+        Assert.Equal(Screens.ScanningFirstCode, GameMaster.FTUEManager.CurrentScreen.screenLabel);   // the loading screen's step is done
+        GameMaster.FTUEManager.CompleteScreenIfMatching(Screens.ScanningFirstCode);
+        Sync();
+
         EngineHost.Quit();
         EngineHost.Reset();
         Boot.Resume();
@@ -353,42 +394,5 @@ public class SettingsTests : GameTest
 
         Assert.Equal(Screens.ScanningFirstCode, ftue.CurrentScreen.screenLabel);
         Assert.Equal(queued, QueuedEvents.Count);
-    }
-
-    [Fact]
-    public void ButtonsAndObjectsAreDisabledDuringTheTutorial()
-    {
-        Boot.NewWorld();
-        GameObject menu = new GameObject("Menu");
-        menu.SetActive(false);
-        SuperButton shop = Button("Shop", menu.transform);
-        SuperButton house = Button("House", menu.transform);
-        GameObject hint = Child("TutorialHint", menu.transform);
-        GameObject goals = Child("Goals", menu.transform);
-        DisableSuperButtonDuringFTUE wholeTutorial = menu.AddComponent<DisableSuperButtonDuringFTUE>();
-        Set(wholeTutorial, "objectsToDisable", new[] { shop });
-        DisableSuperButtonDuringFTUE laterScreens = menu.AddComponent<DisableSuperButtonDuringFTUE>();
-        Set(laterScreens, "objectsToDisable", new[] { house });
-        Set(laterScreens, "firstLabelToApply", Screens.HatchingFirstEgg);
-        Set(laterScreens, "lastLabelToApply", Screens.PlacingHouse);
-        DisableObjectsDuringFTUE swap = menu.AddComponent<DisableObjectsDuringFTUE>();
-        swap.objectsToEnable = new[] { hint };
-        swap.objectsToDisable = new[] { goals };
-
-        menu.SetActive(true);
-        EngineHost.Step();
-        Assert.False(shop.interactable);
-        Assert.True(house.interactable);   // its screens are not reached yet
-        Assert.True(hint.activeSelf);
-        Assert.False(goals.activeSelf);
-
-        GameMaster.FTUEManager.CompleteAllChapters(true);
-        menu.SetActive(false);
-        menu.SetActive(true);
-        EngineHost.Run(0.5f);
-        Assert.True(shop.interactable);
-        Assert.False(hint.activeSelf);
-        Assert.True(goals.activeSelf);
-        Assert.True(PlayFabServerStandIn.FindPlayer(WorldId).Ftue.allComplete);
     }
 }
