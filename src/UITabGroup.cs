@@ -43,6 +43,17 @@ public class UITabGroup : MonoBehaviour
         initialised = true;
     }
 
+    /// <summary>
+    /// A group that no one has chosen a tab for yet opens on its first tab.
+    /// </summary>
+    private void Start()
+    {
+        if (SelectedTab == null && Tabs.Length > 0)
+        {
+            SelectTab(0);
+        }
+    }
+
     public void SelectTab(int _index)
     {
         SelectTab(Tabs[_index]);

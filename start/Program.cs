@@ -21,7 +21,7 @@ using UnityEngine.UI;
 ///   key NAME             a key (KeyCode) pressed for one frame, such as Escape
 ///   tilt X               the device tilted: the accelerometer's x, in g
 ///   camera TEXT          TEXT held up before the phone's camera (no TEXT: nothing)
-///   wait S               S seconds pass
+///   wait S               S seconds pass (on the clock too)
 /// At the end of input the application quits.
 /// </summary>
 public static class Program
@@ -47,7 +47,12 @@ public static class Program
             switch (parts[0])
             {
                 case "wait":
+                    // The game's building, upgrade and coin timers read the clock, so the seconds
+                    // pass in real time too.
+                    DateTime until = DateTime.UtcNow.AddSeconds(Number(rest[0]));
                     EngineHost.Run(Number(rest[0]));
+                    if (until > DateTime.UtcNow)
+                        System.Threading.Thread.Sleep(until - DateTime.UtcNow);
                     break;
                 case "press":
                     Press(string.Join(" ", rest));

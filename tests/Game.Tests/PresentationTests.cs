@@ -63,7 +63,12 @@ public class PresentationTests : GameTest
         List<InventoryItem> owned = Own("S1_Draggle", "S1_Garden_Hat");
         PlacementManagerIndoor room = PresentationScene.EnterRoom(7, (InventoryItem_Hatchimal)owned[0]);
 
-        Dress(ClothingTypes.Hat, "S1_Garden_Hat");
+        // The screen opens on its first tab, the hats.
+        UIMaster.MainMenu.ShowAccessoryCustomization();
+        EngineHost.Step();
+        PresentationScene.AccessoryButton("S1_Garden_Hat").Pickup();
+        UIMaster.CustomiseScreen.Apply();
+        EngineHost.Run(0.5f);
 
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Customise));
         Assert.True(room.AssignedHatchimal.gameObject.activeSelf);
