@@ -224,6 +224,7 @@ public static partial class BaseScene
         UI_PlayerLevelUp levelUpScript = Add<UI_PlayerLevelUp>(levelUp);
         LevelLabels(levelUpScript, levelUp.transform);
         Set(levelUpScript, "scrollPage", Pages(item, levelUp.transform));
+        Button("Close", levelUp.transform).onAnimFinish.AddListener(levelUpScript.CloseAndSyncGoals);
         Set(_ui, "playerLevelUp", levelUpScript);
     }
 
