@@ -196,6 +196,8 @@ public class MinigameHatching : MinigameBase
         else
         {
             UIMaster.MainMenu.SetButtonsState(UI_MainMenu.ButtonStates.Enabled, UI_MainMenu.Buttons.Currency_PlayerLvl | UI_MainMenu.Buttons.Currency_Visitors | UI_MainMenu.Buttons.Currency_Regular | UI_MainMenu.Buttons.Currency_Premiums | UI_MainMenu.Buttons.Currency_VIP, true);
+            // UIMinigameCommon.Begin hid the bar, and a hatch has no common end of round to show it again.
+            PanelManager.Instance.EnableScreenInstant(PanelID.Currency);
         }
     }
 

@@ -612,7 +612,6 @@ public class PlayFabManager : MonoBehaviour
                 var _error = GenerateHatchiPlayFabError(_e);
                 LoginFailed(_error, _details);
                 _failed?.Invoke(GenerateHatchiPlayFabError(_e));
-                HatchiErrorUtils.DisplayError(_error, null);
             });
     }
 

@@ -121,7 +121,7 @@ public class UI_Goal : MonoBehaviour
 		}
 		else
 		{
-			UnityEngine.Debug.LogError("Not enough gems, need to show Popup dialog and send the user to the Store");
+			UI_Store.NotEnoughGemPopup();
 		}
 	}
 }

@@ -312,8 +312,15 @@ public class UI_Store : UI_FilterableMenu
     else
     {
       previewRoot.SetActive(false);
-      // This shows the coins message even when the item is priced in gems.
-      NotEnoughCoinsPopup();
+      // The message of the item's own currency.
+      if (purchasePreview.PurchaseType == Currency.Gems)
+      {
+        NotEnoughGemPopup();
+      }
+      else
+      {
+        NotEnoughCoinsPopup();
+      }
     }
   }
 

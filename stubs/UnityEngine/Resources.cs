@@ -90,7 +90,8 @@ namespace UnityEngine
 
         /// <summary>
         /// The prefab the host's code makes for the path (once), kept under an inactive holder so
-        /// that, like an asset, it never runs; its clones do.
+        /// that, like an asset, it never runs; its clones do. The holder is in no loaded scene, so
+        /// like an asset it outlives every scene change.
         /// </summary>
         private static GameObject Prefab(string path)
         {
@@ -105,6 +106,7 @@ namespace UnityEngine
                 {
                     prefabHolder = new GameObject("Resources (prefabs)");
                     prefabHolder.SetActive(false);
+                    prefabHolder.SetSceneOfTree(new SceneManagement.SceneData { name = "Resources", isLoaded = true });
                 }
                 // Built with activation held back until it sits under the holder.
                 EngineHost.BuildDeferred(() =>

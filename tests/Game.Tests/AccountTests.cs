@@ -296,10 +296,17 @@ public class AccountTests : GameTest
     [Fact]
     public void ReturnToTitleKeepsTheWorld()
     {
-        Boot.NewWorld();
+        WorldScene.NewWorld();
         string worldId = WorldId;
+        UIMaster.StoreScreen.OpenOnTab(UI_Store.Tabs.Buildings);
+        EngineHost.Step();
+        EconomyScene.ButtonFor("S1_Forest_House").Purchase();
+        UIMaster.StoreScreen.AcceptPurchasePressed();
+        EconomyScene.RunUntilIdle();
+        TapPopup(Popup.PopupIDs.PurchaseSuccessful);
+        WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_House"), WorldScene.FirstPlotCentre, UI_InvSelection.Tabs.Buildings);
+        UIMaster.InvSelection.HideInventory();
         // Left with the daily reward offered: its screen is torn down with the rest.
-        GameMaster.FTUEManager.CompleteAllChapters(true);
         Assert.True(UI_DailyLogin.CheckAndGiveDailyReward());
 
         Settings().ReturnToTitle();
@@ -311,6 +318,11 @@ public class AccountTests : GameTest
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Outdoor").isLoaded);
         Assert.Equal(worldId, WorldId);
         Assert.False(NewWorldOffered());
+
+        // Played again without a relaunch: the placed item's prefab outlived the scenes.
+        Title.OnTapToPlayPressed();
+        Boot.RunToMainMenu();
+        Assert.Equal("S1_Forest_House", Assert.Single(GameMaster.PlacementManager.AllPlacedItems).InvItem.ItemInfo.ItemId);
         Assert.Equal(0, Debug.ErrorCount);
     }
 

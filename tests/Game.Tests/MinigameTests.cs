@@ -430,6 +430,7 @@ public class MinigameTests : GameTest
         Assert.True(EngineHost.RunUntil(() => SceneHandlingManager.CurrentScene == SceneHandlingManager.Scenes.Outdoor
             && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Currency));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
