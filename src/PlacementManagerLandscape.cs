@@ -38,6 +38,11 @@ public class PlacementManagerLandscape : PlacementManager
 
   private int housesRemoved = 0;
   private List<VisitorHatchimal> visitors = new List<VisitorHatchimal>();
+  /// <summary>
+  /// The time away found in the save, spent in PostLoad, once the items have started and their
+  /// money generators hear the interactions.
+  /// </summary>
+  private TimeSpan afkTime = TimeSpan.Zero;
 
   Dictionary<Landscape.GridPlotIDs, OutdoorMaster.PlotObjects> plotObjects
   {
@@ -192,6 +197,8 @@ public class PlacementManagerLandscape : PlacementManager
   protected override void PostLoad()
   {
     base.PostLoad();
+    SimulateAFKTime(afkTime);
+    afkTime = TimeSpan.Zero;
     UpdateBuildingCount();
     SpawnVisitors();
 
@@ -842,7 +849,7 @@ public class PlacementManagerLandscape : PlacementManager
       // skipping this logic if time is 0, aka new server data
       if (save != null && lastSavedTime.ToBinary() > 0)
       {
-        SimulateAFKTime(PlayFabManager.ServerNowTime - lastSavedTime);
+        afkTime = PlayFabManager.ServerNowTime - lastSavedTime;
       }
     }
 

@@ -233,8 +233,8 @@ public static class WorldScenes
     /// An item's prefab (Resources/PlacementItems/...), which no file holds here: the catalog item
     /// whose resource it is gets a plain object with its kind of PlacementItem (or CharacterArt),
     /// an art child, and what its kind needs in the world (a box that taps hit, a house's upgrader,
-    /// coin generator and levels, a swing's seat, a floor item's top, a paper's material, a pet's
-    /// clothing locators and spine bone).
+    /// coin generator and levels, a swing's seat and coin generator, a floor item's top, a paper's
+    /// material, a pet's clothing locators and spine bone).
     /// </summary>
     internal static GameObject ItemPrefab(string path)
     {
@@ -300,8 +300,10 @@ public static class WorldScenes
         }
         if (placement is PlacementItemLandscapeSwing)
         {
-            // The seat that roaming pets use.
+            // The seat that roaming pets use, and the coins their play on it earns (a swing is no
+            // small decoration).
             Add<RoamingInteractionObject>(go);
+            Set(Add<MoneyGenerator>(go), "_type", GenerateCurrencyTypes.LargeDecor);
         }
         if (placement is PlacementItemLandscapeHouse house)
         {

@@ -311,6 +311,23 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void APetsPlayOnTheSwingEarnsCoins()
+    {
+        Random.InitState(1);
+        WorldScene.NewWorld("S1_Forest_Swing");
+        WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Swing"), WorldScene.Ground(2, 2), UI_InvSelection.Tabs.Decor);
+        UIMaster.InvSelection.HideInventory();
+        int coins = CurrencyManager.GetItemCount(Currency.Coins);
+
+        // A play on the swing pays its coins (2, as a large decoration's), which fly to the balance.
+        Assert.True(EngineHost.RunUntil(() => CurrencyManager.GetItemCount(Currency.Coins) >= coins + 2, 90f), "the swing earned nothing");
+        Sync();
+        Assert.Equal(coins + 2, CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.Equal(coins + 2, Server.VirtualCurrency["CO"]);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
     public void TimeAwayIsSpentOnTheSwing()
     {
         WorldScene.NewWorld("S1_Forest_Swing");
@@ -325,6 +342,8 @@ public class WorldTests : GameTest
         Popup shown = ShownPopup();
         Assert.Equal(Popup.PopupIDs.Visitors, shown.popupId);
         Assert.Equal("4", Get<UILocLabelBase>(shown, "messageText").substituteStrings[0]);
+        // Each of those plays earned the swing its coins, for the next play to collect.
+        Assert.Equal(4 * 2, Assert.Single(GameMaster.PlacementManager.AllPlacedItems).MoneyGenerator.ValueGenerated);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
