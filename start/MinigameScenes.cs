@@ -35,15 +35,20 @@ public static class MinigameScenes
             Set(c, "initialWait", 0.5f);
             Set(c, "genericRewardWait", 0.5f);
             Set(c, "levelUpTime", 0.5f);
+            // The end of round's next button, on the end of round's screen.
+            GameObject eor = Child("screenEOR", c.transform);
+            Set(c, "screenEOR", eor);
+            Set(c, "eorNextButton", Button("eorNextButton", eor.transform).gameObject);
         });
         Screen<UIMinigameDanceParty>(_canvas, _ui, PanelID.MinigameDanceParty, "minigameDanceParty", null);
         Screen<UIMinigameFruitCatching>(_canvas, _ui, PanelID.MinigameFruitCatching, "minigameFruitCatching", null);
         Screen<UIMinigameEggSitting>(_canvas, _ui, PanelID.MinigameEggSitting, "minigameEggSitting", null);
         UIMinigameHatching hatching = Screen<UIMinigameHatching>(_canvas, _ui, PanelID.MinigameHatching, "minigameHatching", null);
-        Screen<UI_MinigameSelect>(_canvas, _ui, PanelID.MiniGameSelect, null, null);
+        UI_MinigameSelect select = Screen<UI_MinigameSelect>(_canvas, _ui, PanelID.MiniGameSelect, null, null);
 
-        // The screens' buttons: pause (with its resume and quit), close and next on the common
-        // screen, next after a hatch.
+        // The screens' buttons: play, pause (with its resume and quit), close, next and the end of
+        // round's next on the common screen, next after a hatch, the select's games and back.
+        Button("Play", Field<GameObject>(common, "screenStart").transform).onAnimFinish.AddListener(common.PlayPressed);
         Field<SuperButton>(common, "pauseButton").onAnimFinish.AddListener(common.Pause);
         Transform pause = Field<GameObject>(common, "ScreenPause").transform;
         pause.gameObject.SetActive(false);
@@ -51,7 +56,11 @@ public static class MinigameScenes
         Button("Quit", pause).onAnimFinish.AddListener(common.Quit);
         Field<SuperButton>(common, "closeButton").onAnimFinish.AddListener(common.BackButtonPressed);
         Field<SuperButton>(common, "nextButton").onAnimFinish.AddListener(common.OnNextPressed);
+        Field<GameObject>(common, "eorNextButton").GetComponent<SuperButton>().onAnimFinish.AddListener(common.OnNextPressed);
         Field<SuperButton>(hatching, "nextButton").onAnimFinish.AddListener(hatching.HatchingRewards);
+        Button("DanceParty", select.transform).onAnimFinish.AddListener(select.OnDancePartySelected);
+        Button("FruitCatching", select.transform).onAnimFinish.AddListener(select.OnFruitCatchingSelected);
+        Button("Back", select.transform).onAnimFinish.AddListener(select.BackButtonPressed);
     }
 
     static T Field<T>(object _target, string _field) => (T)BaseScene.Field(_target, _field).GetValue(_target);
@@ -197,6 +206,7 @@ public static class MinigameScenes
         Set(fruit, "nutritionType", bad ? MinigameFruit.NutritionTypes.Bad : MinigameFruit.NutritionTypes.Good);
         Set(fruit, "fruitID", id);
         Set(fruit, "pointValue", bad ? 0 : 10);
+        Set(fruit, "catchAudio", bad ? "MG_EmoteSad" : "MG_EmoteHappy");
         GameObject body = Child("Body", go.transform);
         Add<Rigidbody2D>(body);
         Add<BoxCollider2D>(body);
@@ -249,6 +259,13 @@ public static class MinigameScenes
         Set(game, "timeBetweenMinigames", 0.5f);
         Set(game, "nearTiltTargetThreshold", 5f);
         Set(game, "winTiltCount", 2);
+        // The sounds, by the audio database's names: the pet calling from the egg while it is
+        // tended, a round won, the hatch, and the pet landing happy, whatever its rarity.
+        Set(game, "audioGlobalAura", "Generic_HatchimalsHello");
+        Set(game, "audioEggRoundUp", "MG_RoundUp");
+        Set(game, "audioEggHatch", "MG_Perfect");
+        foreach (string reveal in new[] { "audioEggRevealCommon", "audioEggRevealRare", "audioEggRevealEpic" })
+            Set(game, reveal, "MG_EmoteHappy");
         StageCamera(game);
         GameObject rollTarget = Child("RollTarget", game.transform);
         Set(game, "rollTarget", rollTarget);

@@ -32,6 +32,7 @@ public static partial class BaseScene
         Share(_canvas);
         // The rate popup's Yes opens the app's store page.
         RateMe rate = Add<RateMe>(Child("RateMe", _canvas));
+        rate.InitRateMe();
         Popup ratePopup = _canvas.GetComponentsInChildren<Popup>(true).First(p => p.popupId == Popup.PopupIDs.Rate);
         ((Popup.PopupButtonData)Field(ratePopup, "confirmButton").GetValue(ratePopup)).button.onClick.AddListener(rate.OpenAppStore);
     }
@@ -202,6 +203,7 @@ public static partial class BaseScene
         Set(goals, "goalsRoot", Child("Goals", panel.transform).transform);
         Set(goals, "chapterTitleLabel", Label("ChapterTitle", panel.transform));
         Set(goals, "chapterIntroLabel", Label("ChapterIntro", panel.transform));
+        CloseButton(panel, PanelID.Goals, true);
         Set(_ui, "goals", goals);
     }
 
@@ -266,6 +268,7 @@ public static partial class BaseScene
         Set(screen, "collectableRoot", Child("Collectable", panel.transform).transform);
         Set(screen, "achievementListRoot", Child("List", panel.transform).transform);
         Set(screen, "achievementEntryPrefab", entryScript);
+        CloseButton(panel, PanelID.Achievements, true);
         Set(_ui, "achievementScreen", screen);
     }
 
@@ -298,6 +301,7 @@ public static partial class BaseScene
         Set(overlay, "storyHierarchy", story);
         Set(overlay, "loopPanels", Enumerable.Range(0, 3).Select(i => CoreLoopPanel("Loop" + i, loop.transform)).ToArray());
         Set(overlay, "storyPanels", Enumerable.Range(0, 4).Select(i => CoreLoopPanel("Story" + i, story.transform)).ToArray());
+        Button("Close", panel.transform).onAnimFinish.AddListener(overlay.Hide);
         Set(_ui, "coreLoopOverlay", overlay);
     }
 
@@ -551,6 +555,8 @@ public static partial class BaseScene
         Set(button, "icon", button.gameObject.AddComponent<Image>());
         Set(button, "selectedHierarchy", Child("Selected", button.transform));
         Set(customise, "pages", Pages(button.gameObject, panel.transform));
+        Button("Apply", panel.transform).onAnimFinish.AddListener(customise.Apply);
+        Button("Quit", panel.transform).onAnimFinish.AddListener(customise.Quit);
 
         Set(_ui, "customiseScreen", customise);
     }

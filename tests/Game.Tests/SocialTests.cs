@@ -568,9 +568,7 @@ public class SocialTests : GameTest
         Boot.NewWorld();
         RateMe rate = UnityEngine.Object.FindObjectsOfType<RateMe>()[0];
 
-        Assert.False(rate.ShowRateMe());
-        Assert.Equal(LocIDs.None, PopupMessage());
-        rate.InitRateMe();
+        // The game initialises it as it starts.
         Assert.True(rate.ShowRateMe());
 
         Assert.Equal(LocIDs.RateUs_Enjoying, PopupMessage());
