@@ -84,8 +84,8 @@ public static partial class BaseScene
 
     /// <summary>
     /// The store: its eight tabs (the item tabs filter the catalog by item type, pets and eggs on the
-    /// Hatchimals tab), the page of store buttons, the amount preview, the Gems tab's IAP page, and
-    /// the popups its purchases show.
+    /// Hatchimals tab), the page of store buttons (shown on every tab, the eggs tab too), the amount
+    /// preview, the Gems tab's IAP page over them, and the popups its purchases show.
     /// </summary>
     static void Store(Transform _canvas, UIMaster _ui)
     {
@@ -123,7 +123,6 @@ public static partial class BaseScene
         Set(store, "tabs", tabs);
         UI_ScrollPages itemPages = Pages(StoreButton<UI_StoreButton>(), panel.transform);
         Set(store, "pages", itemPages);
-        Set(store, "showWhenNotIAP", new[] { itemPages.gameObject });
         CloseButton(panel, PanelID.Store, true);
 
         GameObject gemsPage = Child("GemsPage", panel.transform, false);

@@ -58,8 +58,9 @@ public class StoreTests : GameTest
     {
         UI_Store store = OpenStore(UI_Store.Tabs.Hatchimals);
 
-        // The egg (50 gems) has no model to preview: a popup asks to confirm.
-        store.PurchaseItemPressed(GameMaster.InventoryManager.GetItemDefaults("egg_mystery"));
+        // The egg (50 gems), shown on its tab, has no model to preview: a popup asks to confirm.
+        Assert.True(Get<UI_ScrollPages>(store, "pages").gameObject.activeInHierarchy);
+        EconomyScene.ButtonFor("egg_mystery").Purchase();
         Assert.Equal(Popup.PopupIDs.YesNo, ShownPopup().popupId);
         TapPopup();
         EconomyScene.RunUntilIdle();
@@ -180,7 +181,6 @@ public class StoreTests : GameTest
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Store));
         Assert.Equal(UI_Store.Tabs.Gems.ToString(), Get<UITabGroup>(UIMaster.StoreScreen, "tabs").SelectedTab.name);
         Assert.True(Get<GameObject[]>(UIMaster.StoreScreen, "showWhenGems")[0].activeSelf);
-        Assert.False(Get<UI_ScrollPages>(UIMaster.StoreScreen, "pages").gameObject.activeSelf);
 
         // Its Close leaves it for the main menu.
         Find(UIMaster.StoreScreen, "Close").GetComponent<SuperButton>().onClick.Invoke();
