@@ -273,7 +273,10 @@ public static class MinigameScenes
         GameObject hierarchy = Child("Egg", game.transform, false);
         Set(game, "eggHierarchy", hierarchy);
         EggHatchingArt egg = Add<EggHatchingArt>(hierarchy);
-        Set(egg, "eggAnim", Add<Animator>(hierarchy).AddClipEvent("Intro", 1.5f, "IntroAnimComplete").AddClipEvent("Hatching", 1f, "FinishReveal"));
+        // The hatch's clip lands the pet (its sound through the AudioHandler) and ends the reveal.
+        Add<AudioHandler>(hierarchy);
+        Set(egg, "eggAnim", Add<Animator>(hierarchy).AddClipEvent("Intro", 1.5f, "IntroAnimComplete")
+            .AddClipEvent("Hatching", 0.8f, "VO_Hatch_Land").AddClipEvent("Hatching", 1f, "FinishReveal"));
         egg.mainCollider = Add<BoxCollider>(Child("EggCollider", hierarchy.transform));
         egg.mainCollider.transform.position = Stage;
         egg.mainCollider.GetComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 1f);
