@@ -1061,7 +1061,8 @@ public abstract class PlacementManager : MonoBehaviour
 
     public virtual void ExitAccessoryCustomisation()
     {
-        BGMusicManager.SetMusic(BGMusicManager.Music.Indoor);
+        // Back to the music of the world the pet was dressed in.
+        BGMusicManager.SetMusic(this is PlacementManagerIndoor ? BGMusicManager.Music.Indoor : BGMusicManager.Music.Outdoor);
 
         accessoryScene.gameObject.SetActive(false);
         Set3DWorldVisibility(true);

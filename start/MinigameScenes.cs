@@ -54,7 +54,10 @@ public static class MinigameScenes
         pause.gameObject.SetActive(false);
         Button("Resume", pause).onAnimFinish.AddListener(common.Resume);
         Button("Quit", pause).onAnimFinish.AddListener(common.Quit);
-        Field<SuperButton>(common, "closeButton").onAnimFinish.AddListener(common.BackButtonPressed);
+        SuperButton close = Field<SuperButton>(common, "closeButton");
+        close.onAnimFinish.AddListener(common.BackButtonPressed);
+        // Close is on the screen shown before and after a round, not during it.
+        close.transform.SetParent(Field<GameObject>(common, "screenGeneric").transform, false);
         Field<SuperButton>(common, "nextButton").onAnimFinish.AddListener(common.OnNextPressed);
         Field<GameObject>(common, "eorNextButton").GetComponent<SuperButton>().onAnimFinish.AddListener(common.OnNextPressed);
         Field<SuperButton>(hatching, "nextButton").onAnimFinish.AddListener(hatching.HatchingRewards);

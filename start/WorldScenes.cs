@@ -409,6 +409,16 @@ public static class WorldScenes
         // The item popup (house, pet, giggle tree, plot).
         GameObject popupPanel = Panel(PanelID.BuildingMenuPopup, _canvas, false);
         UI_ItemPopupMenuBase popup = Add<UI_ItemPopupMenuBase>(popupPanel);
+        // Its buttons, each calling the popup's own method.
+        foreach ((string field, Action call) in new (string, Action)[] { ("upgradeButton", popup.UpgradePressed),
+            ("unlockButton", popup.UnlockPressed), ("skipButton", popup.SkipPressed), ("collectButton", popup.CollectPressed),
+            ("enterHouseButton", popup.GoInsidePressed), ("hatchimalButton", popup.AssignPressed),
+            ("customizeHatchimalButton", popup.OnCustomisePressed), ("glitterBombButton", popup.ToggleHouseGlitter) })
+        {
+            SuperButton button = Button(field, popupPanel.transform);
+            button.onAnimFinish.AddListener(() => call());
+            Set(popup, field, button.gameObject);
+        }
         Wire(popup);
         Set(_ui, "itemPopupMenu", popup);
 

@@ -233,9 +233,12 @@ public class WorldTests : GameTest
         Assert.Equal(pet, GameMaster.PlacementManager.SelectedPlacementItem);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.BuildingMenuPopup));
 
-        // Its Customise opens the dressing room.
-        UIMaster.ItemPopupMenu.OnCustomisePressed();
+        // Its Customise opens the dressing room, and leaving it brings the island's music back.
+        Find(UIMaster.ItemPopupMenu, "customizeHatchimalButton").GetComponent<SuperButton>().onClick.Invoke();
+        EngineHost.Run(0.5f);
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Customise));
+        UIMaster.CustomiseScreen.Apply();
+        Assert.Equal(BGMusicManager.Music.Outdoor, typeof(BGMusicManager).GetField("music", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
