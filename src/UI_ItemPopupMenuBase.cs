@@ -539,7 +539,11 @@ public class UI_ItemPopupMenuBase : MonoBehaviour
     {
         PopupHouseLevelUp.ReturnData data = (PopupHouseLevelUp.ReturnData)_upgradeData;
 
-        data.house.AttemptUpgrade();
+        // As the giggle tree does, too few coins are told.
+        if (data.house.AttemptUpgrade() == ItemUpgrade.UpgradeResults.NotEnoughMoney)
+        {
+            UI_Store.NotEnoughCoinsPopup();
+        }
 
         Hide();
     }

@@ -252,10 +252,12 @@ public static partial class BaseScene
         Set(entryScript, "achievementDescriptionText", Label("Description", entry.transform));
         Set(entryScript, "achievementProgressSlider", Add<Slider>(Child("Progress", entry.transform)));
         Set(entryScript, "txtRewardAmount", Label("Reward", entry.transform));
-        SuperButton claim = Button("Claim", entry.transform);
+        // Claim is on the part shown while a level's reward waits.
+        GameObject completed = Child("Completed", entry.transform);
+        Set(entryScript, "completedRoot", completed);
+        SuperButton claim = Button("Claim", completed.transform);
         OnTap(claim, entryScript, nameof(UIAchievementEntry.OnClicked));
         Set(entryScript, "claimButton", claim);
-        Set(entryScript, "completedRoot", Child("Completed", entry.transform));
         Set(entryScript, "prestigeRoot", Child("Prestige", entry.transform));
         Set(entryScript, "medalImage", Add<Image>(Child("Medal", entry.transform)));
         Set(entryScript, "rewardImage", Add<Image>(Child("RewardIcon", entry.transform)));

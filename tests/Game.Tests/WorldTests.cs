@@ -243,6 +243,22 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void AHouseUpgradeWithTooFewCoinsSaysSo()
+    {
+        WorldScene.NewWorld("S1_Forest_House");
+        PlacementItemLandscapeHouse house = WorldScene.BuildHouse(WorldScene.Owned("S1_Forest_House"), WorldScene.Ground(2, 2));
+        WorldScene.Tap(house.transform.position + Vector3.up * 0.5f);
+
+        // 400 coins left, short of the second level's 500.
+        UIMaster.ItemPopupMenu.UpgradePressed();
+        TapPopup(Popup.PopupIDs.HouseLevelUp);
+
+        Assert.Equal(LocIDs.Popup_NoMoney_Description, PopupMessage());
+        Assert.False(house.Upgrader.IsUpgrading);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
     public void TappingTheGroundClosesTheHousePopup()
     {
         WorldScene.NewWorld("S1_Forest_House");
