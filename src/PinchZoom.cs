@@ -586,7 +586,7 @@ public class PinchZoom : MonoBehaviour
 
         Vector3 newPos = Position + myTrans.TransformVector(worldPanDelta);
 
-        Vector3 finalPos = Quaternion.Euler(Consts.Vec3Forward) * (newPos - Position) + Position;
+        Vector3 finalPos = newPos;
 
         Position = LimitPos(finalPos);
         myTrans.position = Position;

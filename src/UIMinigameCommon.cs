@@ -762,7 +762,7 @@ public class UIMinigameCommon : UIMinigame
 
 		// Shown as a running total across levels: XP banked in earlier levels plus XP in the
 		// current level, capped at this level's total.
-		progressValue = (int)currentXP;
+		progressValue = Mathf.RoundToInt(currentXP);
 			
 		if (currentLevel > 0)
 		{

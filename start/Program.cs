@@ -151,13 +151,14 @@ public static class Program
     }
 
     /// <summary>
-    /// A tap on the active button of that name: the button under the pointer, a finger on it for a
+    /// A tap on the active button of that name (of two, the one drawn on top: the later in the
+    /// hierarchy): the button under the pointer, a finger on it for a
     /// frame (at the screen's bottom left corner, as nothing is laid out) and lifted for a frame,
     /// then its onClick, as the event system sends it, if it is still active and interactable.
     /// </summary>
     static void Press(string name)
     {
-        Button button = LiveComponents<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.gameObject.name == name);
+        Button button = LiveComponents<Button>().LastOrDefault(b => b.gameObject.activeInHierarchy && b.gameObject.name == name);
         if (button == null)
         {
             Console.WriteLine("  no active button " + name);
@@ -169,7 +170,11 @@ public static class Program
         if (!button.gameObject.activeInHierarchy || !button.interactable)
             Console.WriteLine("  " + name + " is not interactable");
         else
-            button.onClick.Invoke();
+        {
+            // The event system logs a handler's exception and goes on.
+            try { button.onClick.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
         GraphicRaycaster.UnderPointer = null;
     }
 

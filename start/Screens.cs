@@ -249,7 +249,11 @@ public static partial class BaseScene
         UIAchievementEntry entryScript = Add<UIAchievementEntry>(entry);
         Set(entryScript, "animator", Add<Animator>(entry).AddClipEvent("Reset", 0.5f, "ResetAnimComplete"));
         Set(entryScript, "achievementNameText", Label("Name", entry.transform));
-        Set(entryScript, "achievementDescriptionText", Label("Description", entry.transform));
+        // The description is a translated label: it reads its row again as it starts, with the
+        // substitutes that Refresh sets after the row.
+        UILocLabelBase description = Label("Description", entry.transform);
+        description.isTranslated = true;
+        Set(entryScript, "achievementDescriptionText", description);
         Set(entryScript, "achievementProgressSlider", Add<Slider>(Child("Progress", entry.transform)));
         Set(entryScript, "txtRewardAmount", Label("Reward", entry.transform));
         // Claim is on the part shown while a level's reward waits.
@@ -354,9 +358,6 @@ public static partial class BaseScene
         Set(sticker, "selectedRoot", Child("Selected", sticker.transform));
         Set(social, "stickerSelectPrefab", sticker);
         Set(social, "stickerSelectRoot", Child("StickerRoot", panel.transform).transform);
-        SuperButton sendSticker = Button("SendSticker", panel.transform);
-        sendSticker.onAnimFinish.AddListener(social.AddStickerToWall);
-        Set(social, "sendStickerButton", sendSticker);
 
         Set(social, "friendListItemPrefab", FriendRow());
         Set(social, "friendListParent", Child("FriendList", panel.transform).transform);
@@ -375,7 +376,13 @@ public static partial class BaseScene
         Set(wallEntry, "sender", Label("Sender", wallEntry.transform));
         Set(social, "stickerPrefab", wallEntry);
         Set(social, "myHeirarchy", Profile("MyProfile", panel.transform));
-        Set(social, "friendHeirarchy", Profile("FriendProfile", panel.transform));
+        UI_Social.ProfileHeirarchy friend = Profile("FriendProfile", panel.transform);
+        Set(social, "friendHeirarchy", friend);
+        friend.profileScreen.SetActive(false);
+        // The sticker button is a part of the friend's profile, so it shows only in a friend's view.
+        SuperButton sendSticker = Button("SendSticker", friend.profileScreen.transform);
+        sendSticker.onAnimFinish.AddListener(social.AddStickerToWall);
+        Set(social, "sendStickerButton", sendSticker);
         Set(social, "noWallHeirarchy", Child("NoWall", panel.transform));
 
         GameObject codePanel = Panel(PanelID.FriendCode, _canvas, false);

@@ -94,9 +94,9 @@ public static class WorldScenes
 
     /// <summary>
     /// The world's camera rig: PinchZoom and its ShakeEffect on the root (pan and yaw), a tilt
-    /// pivot, the zoom along the pivot's z, the shake offset and the camera 50 units behind the
-    /// pivot looking at it, so a larger zoom is closer. Outdoors the camera sees in perspective;
-    /// indoors it is orthographic. Pan limits ±10, zoom 12..30 from 20, yaw -60..-20 from -40.
+    /// pivot, the zoom along the pivot's z, the shake offset, the view that a room places and the
+    /// camera 50 units behind it looking at the pivot, so a larger zoom is closer. Outdoors the
+    /// camera sees in perspective; indoors it is orthographic. Pan limits ±10, zoom 12..30 from 20, yaw -60..-20 from -40.
     /// </summary>
     internal static PinchZoom CameraRig(bool _orthographic, Transform _parent = null)
     {
@@ -105,7 +105,8 @@ public static class WorldScenes
         Transform tilt = Child("Tilt", rig.transform).transform;
         Transform zoom = Child("Zoom", tilt).transform;
         Transform shake = Child("Shake", zoom).transform;
-        Camera cam = Child("Camera", shake).AddComponent<Camera>();
+        // A room places the camera's parent (PlacementManagerIndoor), which sits under the shake.
+        Camera cam = Child("Camera", Child("View", shake).transform).AddComponent<Camera>();
         cam.transform.localPosition = new Vector3(0f, 0f, -50f);
         cam.orthographic = _orthographic;
         rig.GetComponent<ShakeEffect>().shakeTransform = shake;
@@ -427,6 +428,8 @@ public static class WorldScenes
         UI_GiggleTree treeScreen = Add<UI_GiggleTree>(treePanel);
         Wire(treeScreen);
         Set(treeScreen, "disableOnMax", new GameObject[0]);
+        // The audio database's tree sound plays while the screen is up.
+        Set(treeScreen, "ambientSound", "Category_TapOn_OutdoorTree");
         CloseButton(treePanel, PanelID.GiggleTree);
         Set(_ui, "giggleTree", treeScreen);
 

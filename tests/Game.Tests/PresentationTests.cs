@@ -155,6 +155,7 @@ public class PresentationTests : GameTest
         // A finger dragged right moves the view with it: the camera goes left.
         PresentationScene.Drag(new[] { left }, new[] { left + V(200f, 0f) });
         Assert.True(cam.transform.position.x < -0.05f);
+        Assert.Equal(0f, cam.transform.position.y);
 
         // Fingers spread apart zoom in; turned, they turn the camera.
         PresentationScene.Drag(new[] { left, right }, new[] { left - V(50f, 0f), right + V(50f, 0f) });

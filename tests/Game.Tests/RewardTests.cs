@@ -50,6 +50,7 @@ public class RewardTests : GameTest
         PanelManager.Instance.EnableScreen(PanelID.Achievements);
         EngineHost.Step();
         Assert.NotEqual("collectableRoot", RootOf(AchievementTypes.Explorer));
+        Assert.Equal("Achieve Desc Explorer 5", Text(Get<UILocLabelBase>(Entry(AchievementTypes.Explorer), "achievementDescriptionText")));
         Entry(AchievementTypes.Explorer).OnClicked();
         EngineHost.Run(1f);
         Assert.Equal(0, explorer.CollectedLevel);

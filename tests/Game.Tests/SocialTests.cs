@@ -42,6 +42,8 @@ public class SocialTests : GameTest
         string code = PlayerDataManager.HatchPlayerData.miscData.friendCode;
         Assert.Equal(Server.Misc.friendCode, code);
         Assert.Equal(code, Text(Get<UILocLabelBase>(social, "myCodeLabel")));
+        // No sticker is sent to oneself: the button is on the friend's profile.
+        Assert.False(Get<SuperButton>(social, "sendStickerButton").gameObject.activeInHierarchy);
 
         // The tab swaps when the transition animation calls ApplyPendingTabScreen.
         social.SetTabScreen((int)UI_Social.RightPanelScreens.Inbox);
@@ -572,6 +574,11 @@ public class SocialTests : GameTest
         Assert.True(rate.ShowRateMe());
 
         Assert.Equal(LocIDs.RateUs_Enjoying, PopupMessage());
+
+        // No declines: the popup closes and no store page opens.
+        string log = Logged(() => Find(ShownPopup(), "No").GetComponent<SuperButton>().onClick.Invoke());
+        Assert.Null(ShownPopup());
+        Assert.DoesNotContain("OpenURL", log);
     }
 
     [Fact]

@@ -375,6 +375,11 @@ public class WorldTests : GameTest
         WorldScene.GoInside(house);
         PlacementManagerIndoor room = GameMaster.PlacementManagerIndoor;
 
+        // The build menu's edit view; the drops' shakes leave it where it is.
+        UIMaster.InvSelection.OpenOnTab(UI_InvSelection.Tabs.WallPaper);
+        EngineHost.Run(1f);
+        Vector3 view = GameMaster.PinchZoom.ChildCamera.transform.position;
+
         // The wallpaper dragged into the room papers the wall.
         PlacementItem paper = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Wallpaper"), new Vector3(0f, 0f, 1f), UI_InvSelection.Tabs.WallPaper);
         Assert.Equal(paper, room.GetAppliedPaper(PaperingTypes.Wall));
@@ -382,6 +387,8 @@ public class WorldTests : GameTest
 
         // A bed, and the house's pet put on it to sleep.
         PlacementItem bed = WorldScene.DragFromBuildMenu(WorldScene.Owned("S1_Forest_Bed"), WorldScene.InRoom(-2f, 0f), UI_InvSelection.Tabs.Furniture);
+        EngineHost.Run(1f);
+        Assert.Equal(view, GameMaster.PinchZoom.ChildCamera.transform.position);
         UIMaster.InvSelection.HideInventory();
         EngineHost.Run(1.5f);
         PlacementItemIndoorHatchimal pet = room.AssignedHatchimal;
