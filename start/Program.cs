@@ -152,9 +152,9 @@ public static class Program
 
     /// <summary>
     /// A tap on the active button of that name (of two, the one drawn on top: the later in the
-    /// hierarchy): the button under the pointer, a finger on it for a
-    /// frame (at the screen's bottom left corner, as nothing is laid out) and lifted for a frame,
-    /// then its onClick, as the event system sends it, if it is still active and interactable.
+    /// hierarchy): the button under the pointer, a finger on it for a frame (at the screen's
+    /// bottom left corner, as nothing is laid out) and lifted for a frame, then its onClick, as
+    /// the event system sends it, if it is still active and interactable.
     /// </summary>
     static void Press(string name)
     {

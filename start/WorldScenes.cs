@@ -96,7 +96,8 @@ public static class WorldScenes
     /// The world's camera rig: PinchZoom and its ShakeEffect on the root (pan and yaw), a tilt
     /// pivot, the zoom along the pivot's z, the shake offset, the view that a room places and the
     /// camera 50 units behind it looking at the pivot, so a larger zoom is closer. Outdoors the
-    /// camera sees in perspective; indoors it is orthographic. Pan limits ±10, zoom 12..30 from 20, yaw -60..-20 from -40.
+    /// camera sees in perspective; indoors it is orthographic. Pan limits ±10, zoom 12..30 from
+    /// 20, yaw -60..-20 from -40.
     /// </summary>
     internal static PinchZoom CameraRig(bool _orthographic, Transform _parent = null)
     {
