@@ -151,14 +151,16 @@ public static class Program
     }
 
     /// <summary>
-    /// A tap on the active button of that name (of two, the one drawn on top: the later in the
-    /// hierarchy): the button under the pointer, a finger on it for a frame (at the screen's
-    /// bottom left corner, as nothing is laid out) and lifted for a frame, then its onClick, as
-    /// the event system sends it, if it is still active and interactable.
+    /// A tap on the active button of that name (of two on different screens, the one on the
+    /// screen drawn on top, the later in the hierarchy; on one screen, the first): the button
+    /// under the pointer, a finger on it for a frame (at the screen's bottom left corner, as
+    /// nothing is laid out) and lifted for a frame, then its onClick, as the event system sends
+    /// it, if it is still active and interactable.
     /// </summary>
     static void Press(string name)
     {
-        Button button = LiveComponents<Button>().LastOrDefault(b => b.gameObject.activeInHierarchy && b.gameObject.name == name);
+        List<Button> named = LiveComponents<Button>().Where(b => b.gameObject.activeInHierarchy && b.gameObject.name == name).ToList();
+        Button button = named.FirstOrDefault(b => ScreenOf(b) == ScreenOf(named.Last()));
         if (button == null)
         {
             Console.WriteLine("  no active button " + name);
@@ -176,6 +178,15 @@ public static class Program
             catch (Exception e) { Debug.LogException(e); }
         }
         GraphicRaycaster.UnderPointer = null;
+    }
+
+    /// <summary>The screen a button is on: its ancestor just under the scene's root (the canvas).</summary>
+    static Transform ScreenOf(Component _button)
+    {
+        Transform t = _button.transform;
+        while (t.parent != null && t.parent.parent != null)
+            t = t.parent;
+        return t;
     }
 
     /// <summary>The fingers on the screen now, at these x y pairs of screen points (none: lifted), then a frame.</summary>
