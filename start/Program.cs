@@ -160,7 +160,8 @@ public static class Program
     static void Press(string name)
     {
         List<Button> named = LiveComponents<Button>().Where(b => b.gameObject.activeInHierarchy && b.gameObject.name == name).ToList();
-        Button button = named.FirstOrDefault(b => ScreenOf(b) == ScreenOf(named.Last()));
+        Transform top = named.Count > 0 ? ScreenOf(named[named.Count - 1]) : null;
+        Button button = named.FirstOrDefault(b => ScreenOf(b) == top);
         if (button == null)
         {
             Console.WriteLine("  no active button " + name);

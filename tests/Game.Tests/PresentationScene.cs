@@ -12,7 +12,7 @@ public static class PresentationScene
     /// <summary>The rig's zoom: the orthographic size, or the zoom pivot's distance.</summary>
     public static float Zoom(PinchZoom _pinch)
     {
-        return _pinch.ChildCamera.orthographic ? _pinch.ChildCamera.orthographicSize : _pinch.ChildCamera.transform.parent.parent.parent.localPosition.z;
+        return _pinch.ChildCamera.orthographic ? _pinch.ChildCamera.orthographicSize : Scene.Get<Transform>(_pinch, "zoomTransform").localPosition.z;
     }
 
     /// <summary>The fingers on the screen now (none: all lifted), then a frame.</summary>
