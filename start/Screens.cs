@@ -342,7 +342,8 @@ public static partial class BaseScene
 
         Set(social, "themeSelectScreen", Child("ThemeSelect", panel.transform, false));
         Set(social, "hatchimalSelectScreen", Child("HatchimalSelect", panel.transform, false));
-        Set(social, "stickerSelectScreen", Child("StickerSelect", panel.transform, false));
+        GameObject stickerSelect = Child("StickerSelect", panel.transform, false);
+        Set(social, "stickerSelectScreen", stickerSelect);
         UI_ThemeSelectEntry theme = Prefab<UI_ThemeSelectEntry>("ThemeEntry");
         Set(theme, "themeIcon", theme.gameObject.AddComponent<Image>());
         Set(theme, "selectedRoot", Child("Selected", theme.transform));
@@ -379,8 +380,10 @@ public static partial class BaseScene
         UI_Social.ProfileHeirarchy friend = Profile("FriendProfile", panel.transform);
         Set(social, "friendHeirarchy", friend);
         friend.profileScreen.SetActive(false);
-        // The sticker button is a part of the friend's profile, so it shows only in a friend's view.
-        SuperButton sendSticker = Button("SendSticker", friend.profileScreen.transform);
+        // The sticker button is a part of the sticker picker, whose opening chooses a sticker, so a
+        // send always has one; ApplyProfileDetails shows it only in a friend's view.
+        SuperButton sendSticker = Button("SendSticker", stickerSelect.transform);
+        sendSticker.gameObject.SetActive(false);
         sendSticker.onAnimFinish.AddListener(social.AddStickerToWall);
         Set(social, "sendStickerButton", sendSticker);
         Set(social, "noWallHeirarchy", Child("NoWall", panel.transform));

@@ -42,7 +42,7 @@ public class SocialTests : GameTest
         string code = PlayerDataManager.HatchPlayerData.miscData.friendCode;
         Assert.Equal(Server.Misc.friendCode, code);
         Assert.Equal(code, Text(Get<UILocLabelBase>(social, "myCodeLabel")));
-        // No sticker is sent to oneself: the button is on the friend's profile.
+        // No sticker is sent to oneself: the button is in the picker, shown on a friend's profile.
         Assert.False(Get<SuperButton>(social, "sendStickerButton").gameObject.activeInHierarchy);
 
         // The tab swaps when the transition animation calls ApplyPendingTabScreen.
@@ -293,9 +293,11 @@ public class SocialTests : GameTest
         Assert.True(friend.profileScreen.activeSelf);
         Assert.Equal("Pal", Text(friend.displayNameLabel));
         SuperButton send = Get<SuperButton>(social, "sendStickerButton");
-        Assert.True(send.gameObject.activeSelf && send.interactable);
+        // The button is in the sticker picker, which is closed until opened.
+        Assert.True(send.gameObject.activeSelf && send.interactable && !send.gameObject.activeInHierarchy);
 
         social.SetFavoritesScreen((int)UI_Social.FavoritePanels.Sticker);
+        Assert.True(send.gameObject.activeInHierarchy);
         UI_StickerSelectEntry wow = System.Array.Find(UnityEngine.Object.FindObjectsOfType<UI_StickerSelectEntry>(), e => e.sticker == StickerTypes.EmojiWow);
         wow.Clicked();
         send.onClick.Invoke();
