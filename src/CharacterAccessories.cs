@@ -196,7 +196,7 @@ public class CharacterAccessories : MonoBehaviour
                 equipmentData[clothingType].AppliedItem = invItem;
             }
 
-            if (OnAccessoryApplied != null)
+            if (OnAccessoryApplied != null && equipmentData.ContainsKey(clothingType))
                 OnAccessoryApplied(clothingType, equipmentData[clothingType].AppliedItem);
         }
     }
