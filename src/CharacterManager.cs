@@ -113,6 +113,9 @@ public class CharacterManager : MonoBehaviour {
     void TryInteractWithInteractionPoints() {
 
         for (int i = 0; i < subscribedRoamers.Count; i++) {
+            if (!subscribedRoamers[i]) {
+                continue;
+            }
             // Clears the swim request for this frame. It is set again only if the roamer is still
             // within swim range of a swimmable object, so leaving the water ends swimming on the
             // next frame.
@@ -181,6 +184,9 @@ public class CharacterManager : MonoBehaviour {
 
                 CharacterRoam roaming1 = subscribedRoamers[i];
                 CharacterRoam roaming2 = subscribedRoamers[j];
+                if (!roaming1 || !roaming2) {
+                    continue;
+                }
 
 
                 //INFO: Check if either character is in a incompatible state
