@@ -133,9 +133,8 @@ public static class RewardManager
 	}
 
 	public static void ShowAllRewards(RewardReason _reason, ChestTypes _chest = ChestTypes.None, System.Action _shownAction = null) {
-		// Indexing a reason that was never queued throws KeyNotFoundException, because the null
-		// check runs after the lookup. Each pass removes one item, so the loop ends.
-		while (rewardQueue[_reason] != null && rewardQueue[_reason].Count > 0) {
+		// A reason that was never queued does nothing. Each pass removes one item, so the loop ends.
+		while (rewardQueue.ContainsKey(_reason) && rewardQueue[_reason] != null && rewardQueue[_reason].Count > 0) {
 			ShowNextReward(_reason, _chest, _shownAction);
 		}
 	}
@@ -145,7 +144,7 @@ public static class RewardManager
 	}
 
 	public static void ShowNextReward(RewardReason _reason, ChestTypes _chest = ChestTypes.None, System.Action _shownAction = null) {
-		if (rewardQueue[_reason] != null && rewardQueue[_reason].Count > 0) {
+		if (rewardQueue.ContainsKey(_reason) && rewardQueue[_reason] != null && rewardQueue[_reason].Count > 0) {
 			ShowReward(rewardQueue[_reason][0], _chest, _shownAction);
 			// The first item is removed after it is handed to the screen, so the queue keeps
 			// first-in, first-out order.
