@@ -43,5 +43,14 @@ public class DisableSuperButtonDuringFTUE : MonoBehaviour
                 objectsToDisable[i].interactable = false;
             }
         }
+        else if (apply)
+        {
+            for (int i = 0; i < objectsToDisable.Length; i++)
+            {
+                objectsToDisable[i].interactable = true;
+            }
+
+            this.enabled = false;
+        }
     }
 }

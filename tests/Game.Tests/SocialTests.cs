@@ -508,6 +508,10 @@ public class SocialTests : GameTest
         Assert.NotNull(GameMaster.InventoryManager.Get(pet));
         Assert.Null(ShownPopup());
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
+        // The menu still on screen unlocks the profile and achievements.
+        Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainMenu));
+        Assert.True(Get<SuperButton>(UIMaster.MainMenu, "btnProfile").interactable);
+        Assert.True(Get<SuperButton>(UIMaster.MainMenu, "btnAchievements").interactable);
 
         // The code screen no longer offers the free egg.
         UIMaster.MainMenu.ScanCodeButtonPressed();
