@@ -65,6 +65,11 @@ public class EggHatchMinigameRubbing : EggHatchMinigame
         {
             isDragging = true;
         }
+        else if(isDragging && !Input.GetMouseButton(0))
+        {
+            isDragging = false;
+            lastMousePos = Vector3.zero;
+        }
 
         base.UpdateMinigame(_dTime);
 
