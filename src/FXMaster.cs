@@ -42,7 +42,10 @@ public class FXMaster : MonoBehaviour
     void OnDestroy()
     {
         if (instance == this)
+        {
             instance = null;
+            fxDict.Clear();
+        }
     }
     #endregion
     #region Pool Stuff
