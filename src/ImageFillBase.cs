@@ -40,6 +40,7 @@ public class ImageFillBase : MonoBehaviour
 		if( !image ) {
 			image = GetComponent<UnityEngine.UI.Image>();
 		}
+		currentFill = _value;
 		image.fillAmount = _value;
 	}
 

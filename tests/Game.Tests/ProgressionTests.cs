@@ -400,6 +400,17 @@ public class ProgressionTests : GameTest
         Transform items = Get<Transform>(screen, "availItemsParent");
         Assert.Equal(new[] { "S1_Forest_Swing" }, items.GetComponentsInChildren<UI_ButtonBase>().Select(b => b.itemData.ItemId));
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Currency));
+
+        // After a relaunch the top bar's level bar starts at the kept XP, and more XP fills on from there.
+        Sync();
+        EngineHost.Quit();
+        EngineHost.Reset();
+        Boot.Resume();
+        UnityEngine.UI.Image bar = Find(UIMaster.CurrencyBar, "LevelBar").GetComponent<UnityEngine.UI.Image>();
+        Assert.Equal(0.3f, bar.fillAmount, 3);
+        GameMaster.PlayerProfileManager.AddXP(1, CurrencyManager.CurrencyModifyReasons.StorePurchase);
+        EngineHost.Step();
+        Assert.InRange(bar.fillAmount, 0.3f, 0.31f);
         Assert.Equal(0, Debug.ErrorCount);
     }
 }
