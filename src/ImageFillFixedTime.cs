@@ -14,5 +14,5 @@ public class ImageFillFixedTime : ImageFillBase
 	//-----------------------------------------------------------------------------------
 	// Implements Base Class
 	//-----------------------------------------------------------------------------------
-	protected override float Delta => (Time.deltaTime * desiredFill) / fillTime;
+	protected override float Delta => (Time.deltaTime * (desiredFill > 0f ? desiredFill : 1f)) / fillTime;
 }
