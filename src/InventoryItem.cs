@@ -89,7 +89,10 @@ public class InventoryItem
         {
             amountOwned = value;
             if (cachedFilterSettings != null)
+            {
                 cachedFilterSettings[FilterSetting.PlacedAll] = PlacedAll;
+                cachedFilterSettings[FilterSetting.AmountOwned] = AmountOwned;
+            }
         }
     }
     public bool CanOwnMultiple
