@@ -185,9 +185,11 @@ public class ItemData
         // Only one price is stored; Add throws if PurchaseType already has an entry.
         VirtualCurrencies.Add(PurchaseType, itemValue);
 
-        // This constructor builds no filter cache, so GetFilterSetting would fail on a null
-        // dictionary for CSV-built items.
         SetTags();
+
+        // The filter cache is built last so it holds the parsed CSV values.
+        cachedFilterSettings = new Dictionary<FilterSetting, IComparable>();
+        GenerateFilterDictionary(cachedFilterSettings);
     }
 
     public int ItemId_Hash { get; private set; }
