@@ -147,10 +147,10 @@ public class Landscape : MonoBehaviour
             localPos.z--;
         }
 
-        float minX = boundsMin.x + _item.gridBounds[0].x * gridBlockSize.x;
-        float minY = boundsMin.y + _item.gridBounds[0].y * gridBlockSize.y;
-        float maxX = boundsMax.x + _item.gridBounds[1].x * gridBlockSize.x;
-        float maxY = boundsMax.y + _item.gridBounds[1].y * gridBlockSize.y;
+        float minX = boundsMin.x - _item.gridBounds[0].x * gridBlockSize.x;
+        float minY = boundsMin.y - _item.gridBounds[0].y * gridBlockSize.y;
+        float maxX = boundsMax.x - _item.gridBounds[1].x * gridBlockSize.x;
+        float maxY = boundsMax.y - _item.gridBounds[1].y * gridBlockSize.y;
         if (localPos.x < minX)
         {
             localPos.x = minX;
