@@ -307,6 +307,12 @@ public class LandscapeGiggleTree : LandscapeSelectableItem
             myProgressBar = null;
         }
 
+        if (upgradingAudio != null)
+        {
+            upgradingAudio.Stop();
+            upgradingAudio = null;
+        }
+
         // The effect is hidden even when no bar existed.
         upgradingPFX.SetActive(false);
     }
