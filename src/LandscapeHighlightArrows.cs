@@ -69,11 +69,15 @@ public class LandscapeHighlightArrows : MonoBehaviour
     private void SetArrowPositions(PlacementItemLandscape _item)
     {
         Vector3 offset = MeldaRia.Consts.Vec3Zero;
-        // Even-width items get a half-cell offset on x and z, and the same offset applies to the
-        // grid. y is zeroed on the next line.
+        // Even-width items get a half-cell offset on x, even-depth items on z, and the same offset
+        // applies to the grid. y is zeroed below.
         if (_item.gridSize.x % 2 == 0)
         {
-            offset = MeldaRia.Consts.Vec3One * 0.5f;
+            offset.x = 0.5f;
+        }
+        if (_item.gridSize.y % 2 == 0)
+        {
+            offset.z = 0.5f;
         }
         offset.y = 0;
 
