@@ -99,7 +99,7 @@ public class LocManager : MonoBehaviour
             string line = lines[i];
             // Blank lines are dropped and do not count, so row N is the Nth kept line, not the Nth
             // line of the file.
-            if (line == " " || string.IsNullOrEmpty(line.Trim()) == false)
+            if (line != " " && string.IsNullOrEmpty(line.Trim()) == false)
             {
                 // Drops the first column (the key). With no tab, IndexOf gives -1, so the whole
                 // line is kept. "KEY\tHello\tHola" gives {"Hello","Hola"}.
