@@ -100,8 +100,7 @@ public class MinigameBase : MonoBehaviour
 	{
 		get
 		{
-			// Measured from roundStartTime, which only Begin sets (to zero), so this equals the
-			// whole elapsed minigame time.
+			// Measured from roundStartTime, which is set each time a round enters InProgress.
 			return this.minigameTimeElapsed - this.roundStartTime;
 		}
 	}
@@ -472,6 +471,10 @@ public class MinigameBase : MonoBehaviour
 		// Every stage's timer starts from the moment it is entered, used by the intro and outro
 		// exit checks.
 		this.roundStateStartTime = this.minigameTimeElapsed;
+		if (_newState == MinigameBase.MinigameState.InProgress)
+		{
+			this.roundStartTime = this.minigameTimeElapsed;
+		}
 		if (_newState == MinigameBase.MinigameState.InitialCountdown)
 		{
 			base.StartCoroutine(this.CountdownRoutine());
