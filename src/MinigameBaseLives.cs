@@ -18,6 +18,7 @@ public class MinigameBaseLives : MinigameBase
 
 	public override void Begin()
 	{
+		this.lives = this.livesPerGame;
 		base.Begin();
 	}
 
