@@ -182,10 +182,9 @@ public class MinigameFruitCatching : MinigameBase
 
                 break;
             case MinigameState.InProgress:
-                // Spawning is scheduled from this moment, but the Update loop compares against
-                // ElapsedRoundTime, so the two clocks need to agree for the first row to come on
-                // time.
-                nextSpawnTime = this.ElapsedMinigameTime;
+                // Spawning is scheduled from this moment, on ElapsedRoundTime, the same clock the
+                // Update loop compares against, so the first row comes on time.
+                nextSpawnTime = this.ElapsedRoundTime;
                 break;
             default:
                 break;
@@ -379,14 +378,14 @@ public class MinigameFruitCatching : MinigameBase
             LoadNextKit();
         }
 
-        // Reads kit cells as fruitKit[width*i + (height - rowsSpawned - 1)], so rows come out
-        // bottom row of the layout first. The index uses width as the column stride, which lines
-        // up with the kit layout only when the layout fits that stride.
+        // Reads kit cells as fruitKit[height*i + (height - rowsSpawned - 1)], so rows come out
+        // bottom row of the layout first. Each column holds height cells, so height is the
+        // column stride.
         int width = currentFruitKit.kitSize.x;
         int height = currentFruitKit.kitSize.y;
         for (int i = 0; i < width; ++i)
         {
-            MinigameFruit fruit = this.SpawnFruit((MinigameFruit.FruitIDs)currentFruitKit.fruitKit[width * i + (height - rowsSpawned - 1)],
+            MinigameFruit fruit = this.SpawnFruit((MinigameFruit.FruitIDs)currentFruitKit.fruitKit[height * i + (height - rowsSpawned - 1)],
                 Vector3.Lerp(minVec3, maxVec3, (float)i / (float)width));
             // Null for empty or unknown cells.
             if (fruit)
