@@ -46,7 +46,7 @@ public class PS_ParentConstraint : MonoBehaviour
 		if(targetParent && parent && t)
         {
             targetPos = Vector3.Lerp(parent.position, targetParent.position, weight);
-            targetRot = Vector3.Lerp(parent.eulerAngles, targetParent.eulerAngles, weight);
+            targetRot = Quaternion.Slerp(parent.rotation, targetParent.rotation, weight).eulerAngles;
 
             t.position = targetPos;
 			t.eulerAngles = targetRot;
