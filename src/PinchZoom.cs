@@ -311,7 +311,7 @@ public class PinchZoom : MonoBehaviour
             }
             else
             {
-                diff.y = diff.z - 0.5f;
+                diff.y -= 0.5f;
                 diff.z = 0f;
             }
 
@@ -609,7 +609,7 @@ public class PinchZoom : MonoBehaviour
                 ResetPanHistory();
                 ResetZoomMomentum();
                 touchStartRotation = orbitEuler.y;
-                touchStartZoom = currentZoom;
+                touchStartZoom = CurrentZoom;
                 touchStateTwoFingers = TouchStates.Down;
 
                 oldTouchPositions[0] = newTouchPositions[0];
@@ -630,7 +630,7 @@ public class PinchZoom : MonoBehaviour
                 float newTouchDistance = newTouchVector.magnitude * touchZoomSpeed * screenDpiMult;
 
                 CurrentDeltaRotation = orbitEuler.y - touchStartRotation;
-                CurrentDeltaZoom = currentZoom - touchStartZoom;
+                CurrentDeltaZoom = CurrentZoom - touchStartZoom;
 
                 // touchStartZoom is re-based every frame, so CurrentDeltaZoom is the change since
                 // the last frame, while CurrentDeltaRotation counts from the start of the gesture.
