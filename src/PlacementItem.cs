@@ -607,13 +607,13 @@ public abstract class PlacementItem : MonoBehaviour, ISelectable
         }
 
         // Theme sound and category sound are independent. Either, both or neither may play.
-        string audioName = DataLoader.AudioDatabase.GetAudioTapOn(InvItem.ItemInfo.Theme);
+        string audioName = InvItem != null ? DataLoader.AudioDatabase.GetAudioTapOn(InvItem.ItemInfo.Theme) : null;
         if (!string.IsNullOrEmpty(audioName))
         {
             AudioController.Play(audioName);
         }
 
-        audioName = DataLoader.AudioDatabase.GetAudioCategoriesTapOn(ItemCategory);
+        audioName = InvItem != null ? DataLoader.AudioDatabase.GetAudioCategoriesTapOn(ItemCategory) : null;
         if (!string.IsNullOrEmpty(audioName))
         {
             AudioController.Play(audioName);
@@ -624,9 +624,10 @@ public abstract class PlacementItem : MonoBehaviour, ISelectable
             FXMaster.EmitFX(onTappedFXType, artRoot.transform.position, artRoot.transform);
         }
 
-        if (ItemCategory == ItemCategories.IndoorWallLamp
+        if (InvItem != null
+            && (ItemCategory == ItemCategories.IndoorWallLamp
             || ItemCategory == ItemCategories.IndoorHangingLamp
-            || ItemCategory == ItemCategories.IndoorStandingLamp)
+            || ItemCategory == ItemCategories.IndoorStandingLamp))
         {
             GameMaster.PlacementManagerIndoor.ToggleLights();
         }
