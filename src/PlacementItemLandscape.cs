@@ -202,8 +202,8 @@ public class PlacementItemLandscape : PlacementItem
 			var landscape = _hitData.transform.GetComponent<Landscape>();
 
 			// The ray may hit a different landscape, so the item moves over to it before the point
-			// is applied. A hit without a Landscape component passes null here.
-			if(landscape != parentLandscape)
+			// is applied. A hit without a Landscape component keeps the current landscape.
+			if(landscape && landscape != parentLandscape)
 			{
 				UpdateTargetLandscape(landscape);
 			}
