@@ -196,7 +196,11 @@ public class PlacementItemLandscapeHouse : PlacementItemLandscape
     public override void PutBackInInventory()
     {
         // The hatchimal is released first so it is not left linked to a house that leaves the
-        // landscape.
+        // landscape: it goes back to inventory, and its own PutBackInInventory unlinks it here.
+        if (MyHatchimal)
+        {
+            MyHatchimal.PutBackInInventory();
+        }
         SetHatchimal(null);
         base.PutBackInInventory();
 

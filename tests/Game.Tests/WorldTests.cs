@@ -173,6 +173,13 @@ public class WorldTests : GameTest
         Assert.Equal(SceneHandlingManager.Scenes.Outdoor, SceneHandlingManager.CurrentScene);
         house = (PlacementItemLandscapeHouse)GameMaster.PlacementManager.GetRegisteredItem(houseId);
         Assert.Equal(pet, house.MyHatchimal.InvItem);
+
+        // The house stored back in the build menu (confirmed) takes its pet back to the inventory too.
+        WorldScene.Hold(house);
+        WorldScene.Touch(WorldScene.BuildMenuScreenPoint);
+        WorldScene.Release();
+        TapPopup();
+        Assert.Empty(GameMaster.PlacementManager.AllPlacedItems);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
