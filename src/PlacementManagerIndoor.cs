@@ -278,10 +278,8 @@ public class PlacementManagerIndoor : PlacementManager
 		// carry on without a jump.
 		float delta = (viewOrth - cameraTarget.orthographicSize) / (viewOrth - editOrth);
 		// Going to view mode the interpolation runs from edit to view, so the progress is 1 minus
-		// the fraction. The timer stores it as -fraction, and the fraction 0.5 gives -0.5. Note
-		// this relies on the leading minus being handled by UpdateZoom's lerps clamping below
-		// zero.
-		delta += _zoomedEdit ? 0 : -1;
+		// the fraction, and the fraction 0.25 gives 0.75.
+		delta = _zoomedEdit ? delta : 1 - delta;
 		// Timer is in seconds, so the remaining transition is scaled by zoomTime. zoomTime of zero
 		// would make UpdateZoom divide by zero.
 		zoomTimer = delta * zoomTime;
@@ -665,9 +663,8 @@ public class PlacementManagerIndoor : PlacementManager
 
 		public void ChangeHatchimalIfNecessary(InventoryItem_Hatchimal _hatchimalInvItem)
 		{
-			// An event is sent only when the house changes between having a pet and having none.
-			// Swapping one pet for another leaves the id and sends nothing.
-			if((_hatchimalInvItem == null) != string.IsNullOrEmpty(hatchimalInstanceId))
+			// An event is sent only when the house's pet changes, including to or from having none.
+			if((_hatchimalInvItem == null) ? !string.IsNullOrEmpty(hatchimalInstanceId) : _hatchimalInvItem.InstanceId != hatchimalInstanceId)
 			{
 				hatchimalInstanceId = _hatchimalInvItem == null ? null : _hatchimalInvItem.InstanceId;
 				PlayFabManager.AddEvent(new PlayFabEvent_HatchimalPlacedInHouse(houseInstanceId, hatchimalInstanceId, null));

@@ -63,9 +63,14 @@ public class PresentationTests : GameTest
         List<InventoryItem> owned = Own("S1_Draggle", "S1_Garden_Hat");
         PlacementManagerIndoor room = PresentationScene.EnterRoom(7, (InventoryItem_Hatchimal)owned[0]);
 
-        // The screen opens on its first tab, the hats.
+        // The screen opens on its first tab, the hats; the room camera, settled at the view size,
+        // stays there.
+        EngineHost.Run(1f);
+        Assert.Equal(room.viewOrth, GameMaster.PinchZoom.ChildCamera.orthographicSize);
         UIMaster.MainMenu.ShowAccessoryCustomization();
         EngineHost.Step();
+        EngineHost.Step();
+        Assert.Equal(room.viewOrth, GameMaster.PinchZoom.ChildCamera.orthographicSize);
         PresentationScene.AccessoryButton("S1_Garden_Hat").Pickup();
         UIMaster.CustomiseScreen.Apply();
         EngineHost.Run(0.5f);
