@@ -718,7 +718,11 @@ public class PlacementManagerLandscape : PlacementManager
     }
 
     // customData is cleared and refilled, so the item's own dictionary now holds only the
-    // serialized snapshot under "f". A null customData reaches Clear and throws.
+    // serialized snapshot under "f". A null customData is replaced with a new dictionary.
+    if (customData == null)
+    {
+      customData = new Dictionary<string, string>();
+    }
     customData.Clear();
     customData["f"] = serializedCustomData;
 
