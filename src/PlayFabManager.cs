@@ -133,6 +133,7 @@ public class PlayFabManager : MonoBehaviour
         }
         playerProfile = _result.combinedInfo.PlayerProfile;
 
+        statistics.Clear();
         for (int i = 0; i < _result.combinedInfo.PlayerStatistics.Count; i++)
         {
             StatisticValue _value = _result.combinedInfo.PlayerStatistics[i];
