@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class RateMe : MonoBehaviour
@@ -89,6 +90,11 @@ public class RateMe : MonoBehaviour
             {
 				string jsonString = request.text;
 				iTunesJSON.Rootobject r = JsonUtility.FromJson<iTunesJSON.Rootobject>(jsonString);
+				if (r == null || r.results == null || !r.results.Any())
+				{
+					yield return new WaitForSeconds(30.0f);
+					continue;
+				}
 				Debug.Log("APPid = " + r.results[0].trackId);
 				// Caching under Rate_AppID lets later launches skip the request.
 				appID = r.results[0].trackId.ToString();
@@ -135,6 +141,11 @@ public class RateMe : MonoBehaviour
 
     public void OpenAppStore()
     {
+        if(Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            Application.OpenURL("itms-apps://itunes.apple.com/app/id" + appID);
+            return;
+        }
         Application.OpenURL("market://details?id=" + appID);
     }
 
