@@ -24,7 +24,8 @@ public class RegionDetect
         // detection runs again on the next call.
         if (currentRegion == Regions.Unknown)
         {
-            GetAndroidRegion();
+            if (Application.platform == RuntimePlatform.Android)
+                GetAndroidRegion();
             string language = PlayerPrefs.GetString(playerPrefsKey_Region).ToUpper();
             for (Regions i = Regions.US; i < Regions.Count; i++)
             {
