@@ -271,7 +271,9 @@ public class ThumbnailGenerator : MonoBehaviour {
 	{
 		yield return StartCoroutine( GenerateThumbnailAsync( _thumbData ) );
 		// Not forced here, so this reads the file written by the line before.
-		yield return StartCoroutine( CacheThumbnailTextureFromDisk( _thumbData ) );
+		if( File.Exists( GetThumnailPath( _thumbData.thumbID ) ) ) {
+			yield return StartCoroutine( CacheThumbnailTextureFromDisk( _thumbData ) );
+		}
 
 		if( _onGeneratedTexturesComplete != null ) {
 			_onGeneratedTexturesComplete();
@@ -289,6 +291,7 @@ public class ThumbnailGenerator : MonoBehaviour {
 		encodedTex.Apply();
 
 		byte[] bytes = encodedTex.EncodeToPNG();
+		Destroy( encodedTex );
 		var path = GetThumnailPath( _thumbID );
 		File.WriteAllBytes( path, bytes );
 	}
@@ -332,8 +335,8 @@ public class ThumbnailGenerator : MonoBehaviour {
 
 		// Check to see either we forced a texture regen or if we couldnt find the textures
 		if( loadedThumbnailTex == null ) {
-			// If generation fails to write a file, the reload inside GenerateThumbnail finds
-			// nothing and generates again, so this recursion only ends once a file exists.
+			// If generation fails to write a file, GenerateThumbnail skips the reload, so no
+			// texture is cached for this ID.
 			yield return StartCoroutine( GenerateThumbnail( _thumbData, null ) );
 		} else {
 			// Check to see if loaded thumbnail texture is null since it should be returned in the out param
@@ -396,7 +399,7 @@ public class ThumbnailGenerator : MonoBehaviour {
 			// Save thumbnail to a file for future load times
 			SaveThumbnail( generatedThumbnail, _thumbData.thumbID );
 		} else {
-			// Nothing is saved in this branch, and the caller then tries again from disk.
+			// Nothing is saved in this branch, and the caller then skips the reload from disk.
 			if(instance.debugMode) {
 				Debug.LogError( "Failed to generate thumbnail for " + _thumbData.thumbID );
 			}
