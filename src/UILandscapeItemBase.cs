@@ -56,6 +56,7 @@ public abstract class UILandscapeItemBase : MonoBehaviour
         offsetUI = _targetInitData.offsetVec3;
 
         OnTouchedDown = _targetInitData.OnTouchedDown;
+        OnTouchedUp = _targetInitData.OnTouchedUp;
 
         UpdateItem();
     }
