@@ -48,14 +48,15 @@ public class UILandscapeItemGiggleTree : UILandscapeItemBase
 
     public override bool UpdateStateUI(int _state, bool _force = false)
     {
+        bool stateUpdated = base.UpdateStateUI(_state, _force);
+
         if (myImage)
         {
-            // Set before the base call, so it reflects the state held before _state is applied and
-            // lags one update behind a change.
+            // Set after the base call, so it reflects the state held once _state is applied.
             myImage.enabled = (giggleTreeState != UIGiggleTreeStates.None);
         }
 
-        if (base.UpdateStateUI(_state, _force))
+        if (stateUpdated)
         {
             switch (giggleTreeState)
             {
