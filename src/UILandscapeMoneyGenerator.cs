@@ -46,8 +46,8 @@ public class UILandscapeMoneyGenerator : UILandscapeItemBase
 
     public override bool UpdateStateUI(int _state, bool _force = false)
     {
-        // Uses the state from before the base call applies _state.
-        myImage.enabled = (generatorState != UIMoneyGeneratorState.None);
+        // Uses the incoming _state, since the base call has not applied it yet.
+        myImage.enabled = ((UIMoneyGeneratorState)_state != UIMoneyGeneratorState.None);
 
         if (base.UpdateStateUI(_state, _force))
         {
