@@ -633,6 +633,7 @@ public class UIMinigameCommon : UIMinigame
 			case EORState.GenericRewardsComplete:
 				if (currentLevelReq == null)
 				{
+					eorData.genericReward.AddItemsToAccount(genericCoinObject.transform.position);
 					SetEORState(EORState.Complete);
 				}
 				else

@@ -494,13 +494,13 @@ public class MinigameTests : GameTest
 
     // ---- 48: rewards and levels ----
 
-    /// <summary>Quits, then steps through the reward screen with its Next button until it closes.</summary>
-    static void QuitAndCollect()
+    /// <summary>Quits, then steps through the reward screen with its Next button until it closes (one press when no level is left).</summary>
+    static void QuitAndCollect(int _presses = 2)
     {
         UIMaster.MinigameCommon.Quit();
         Assert.True(EngineHost.RunUntil(() => MinigameManager.CurrentState == MinigameStates.EOR, 5f));
         GameObject next = Get<GameObject>(UIMaster.MinigameCommon, "eorNextButton");
-        for (int presses = 0; presses < 2; presses++)
+        for (int presses = 0; presses < _presses; presses++)
         {
             Assert.True(EngineHost.RunUntil(() => next.activeSelf, 10f), "no Next button");
             UIMaster.MinigameCommon.OnNextPressed();
@@ -526,6 +526,24 @@ public class MinigameTests : GameTest
         Assert.Equal(30, player.Statistics["Minigame1XP"]);
         Assert.Contains("\"DanceParty\":30", player.UserData["PlayerPrefs"].Replace(" ", ""));
         Assert.Equal(MinigameStates.EOR, MinigameManager.CurrentState);
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void AtTheLastMinigameLevelTheRoundsCoinsAreStillAdded()
+    {
+        // Dance Party (Minigame1) is at its fifth and last level: the round gives coins, no level.
+        Server.Statistics["Minigame1Level"] = 5;
+        int coins = CurrencyManager.GetItemCount(Currency.Coins);
+        MinigameDanceParty game = StartDanceParty();
+        PlayTune(game, Tune(game));
+
+        QuitAndCollect(1);
+
+        Assert.Equal(3, MinigameManager.EORData.genericReward.coins);
+        Assert.Equal(coins + 3, CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.Equal(Server.VirtualCurrency["CO"], CurrencyManager.GetItemCount(Currency.Coins));
+        Assert.Equal(5, Server.Statistics["Minigame1Level"]);
         Assert.Equal(0, Debug.ErrorCount);
     }
 
