@@ -77,8 +77,8 @@ public class UIMinigameRewardEntry : MonoBehaviour
 	/// </summary>
 	public void SetState(RewardEntryState _rewardState, bool _instant = false)
 	{
-		nextHierarchy.SetActive(state == RewardEntryState.Next);
-		claimedHierarchy.SetActive(state == RewardEntryState.Claimed);
+		nextHierarchy.SetActive(_rewardState == RewardEntryState.Next);
+		claimedHierarchy.SetActive(_rewardState == RewardEntryState.Claimed);
 		state = _rewardState;
 		switch (state)
 		{
