@@ -569,6 +569,13 @@ public class UI_CodeScanning : MonoBehaviour
 	private void NoCodeHatchFailed(HatchiPlayFabError _error)
 	{
 		UIMaster.SpinningBlocker.Hide();
+
+		for (int i = 0; i < codeOptionsFTUEButtons.Length; i++)
+		{
+			codeOptionsFTUEButtons[i].interactable = true;
+		}
+
+		codeOptionsFTUEAnim.Play("On");
 		HatchiErrorUtils.DisplayGenericCategorizedError(_error);
 	}
 
