@@ -74,9 +74,10 @@ public class UI_CoreLoopOverlay : MonoBehaviour
 			PanelManager.Instance.DisableScreen(PanelID.CoreLoopOverlay);
 			GameMaster.FTUEManager.CompleteScreenIfMatching(FTUE_Consts.ScreenLabels.WaitForCoreLoopDismiss);
 
-			dismissCallback?.Invoke();
-			// Cleared after invoking so a later Hide or Show cannot fire a stale callback.
+			Action callback = dismissCallback;
+			// Cleared before invoking so a later Hide or Show cannot fire a stale callback.
 			dismissCallback = null;
+			callback?.Invoke();
 		}
 	}
 }
