@@ -117,7 +117,10 @@ public class UI_InvSelection : UI_FilterableMenu
 			InventoryFilter inventoryFilter = uITab.GetFilter();
 			// The placed-state filter is dropped before matching so that an item counts toward a
 			// tab whether or not it is placed.
-			inventoryFilter.RemoveFilter(FilterSetting.PlacedAll);
+			if (inventoryFilter != null)
+			{
+				inventoryFilter.RemoveFilter(FilterSetting.PlacedAll);
+			}
 			if (inventoryFilter != null && inventoryFilter.CompareTo(_item))
 			{
 				// Indexes by tab position, so tabUnplacedCounts must have as many entries as
@@ -137,7 +140,10 @@ public class UI_InvSelection : UI_FilterableMenu
 		{
 			UITab uITab = tabs.Tabs[i];
 			InventoryFilter inventoryFilter = uITab.GetFilter();
-			inventoryFilter.RemoveFilter(FilterSetting.PlacedAll);
+			if (inventoryFilter != null)
+			{
+				inventoryFilter.RemoveFilter(FilterSetting.PlacedAll);
+			}
 			if (inventoryFilter != null && inventoryFilter.CompareTo(_item))
 			{
 				tabUnplacedCounts[i] -= _amount;
@@ -161,9 +167,9 @@ public class UI_InvSelection : UI_FilterableMenu
 			InventoryFilter inventoryFilter = uITab.GetFilter();
 			// Unlike the event handlers, the filter is narrowed to unplaced items here before
 			// counting.
-			inventoryFilter.SetUnplacedOnlyFilter(true);
 			if (inventoryFilter != null)
 			{
+				inventoryFilter.SetUnplacedOnlyFilter(true);
 				List<InventoryItem> list = GameMaster.InventoryManager.FilterItems(inventoryFilter);
 				foreach (InventoryItem item in list)
 				{
@@ -286,11 +292,11 @@ public class UI_InvSelection : UI_FilterableMenu
 			return;
 		}
 		// Walks backwards so RemoveAt does not shift entries still to be visited.
-		for (int num = items.Count - 1; num >= 0; num--)
+		for (int num = filteredItems.Count - 1; num >= 0; num--)
 		{
-			if (GameMaster.PlacementManager.FindPlacementItemByItemDataID(items[num].ItemInfo.ItemId) != null)
+			if (GameMaster.PlacementManager.FindPlacementItemByInvID(filteredItems[num].InstanceId) != null)
 			{
-				items.RemoveAt(num);
+				filteredItems.RemoveAt(num);
 			}
 		}
 	}
@@ -306,7 +312,7 @@ public class UI_InvSelection : UI_FilterableMenu
 			InventoryFilter filter = tabs.SelectedTab.GetFilter();
 			// Without force, the cache is only updated when the selected tab does not match the
 			// dragged item.
-			if (_force || !filter.CompareTo(draggingItemData))
+			if (filter != null && (_force || !filter.CompareTo(draggingItemData)))
 			{
 				filter.GetFilterValue(FilterSetting.ItemType, 0, out itemTypeCache);
 				filter.GetFilterValue(FilterSetting.Environment, 0, out envTypeCache);
