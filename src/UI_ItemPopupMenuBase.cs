@@ -578,7 +578,7 @@ public class UI_ItemPopupMenuBase : MonoBehaviour
             return;
         }
 
-        if (selectedHatchimal != null)
+        if (selectedHatchimal != null && popupType == PopupTypes.Hatchimal)
         {
             PlacementManagerIndoor.SetSelectedHouseData(selectedHatchimal.MyHouse);
         }
