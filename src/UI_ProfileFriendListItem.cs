@@ -84,7 +84,7 @@ public class UI_ProfileFriendListItem : MonoBehaviour
 		giftButton.interactable = _data.canSendGift && !_data.pending;
 		if (pendingHierarchy != null)
 		{
-			pendingHierarchy.SetActive(false);
+			pendingHierarchy.SetActive(_data.pending);
 		}
 	}
 

@@ -101,6 +101,9 @@ public class SocialTests : GameTest
         SocialScene.CallAs(pal, "FindFriendCodeHandler", new Dictionary<string, string> { { "code", Server.Misc.friendCode } });
         UI_Social social = OpenProfile();
         Assert.Single(social.FriendsList.pending);
+        // The request's row shows as pending.
+        UI_ProfileFriendListItem row = Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_ProfileFriendListItem>());
+        Assert.True(Get<GameObject>(row, "pendingHierarchy").activeSelf);
         UI_CodeScanning scanning = UIMaster.CodeScanning;
 
         social.AddFriendPressed();
