@@ -101,6 +101,8 @@ public class UI_ProfileScreen : MonoBehaviour
 
 	private List<UI_ButtonBase> activeCharacterButtons = new List<UI_ButtonBase>();
 
+	private InventoryItem favoriteCharacter;
+
 	private ObjectPool<UI_ButtonBase> characterButtonPool = new ObjectPool<UI_ButtonBase>();
 
 	/// <summary>
@@ -211,6 +213,7 @@ public class UI_ProfileScreen : MonoBehaviour
 
 	public void SelectFavoriteCharacter(InventoryItem _character)
 	{
+		favoriteCharacter = _character;
 		hatchimalPreview.SetItemPreview(_character.ItemInfo);
 		characterNameText.SetTextDirectly(LocManager.instance.Get(_character.ItemInfo.DisplayName));
 		// Accessories need the art component wired in after the preview model has been spawned by
@@ -226,6 +229,10 @@ public class UI_ProfileScreen : MonoBehaviour
 	public void HideCharacterSelect()
 	{
 		RemoveAllCharacterButtons(ButtonsType.CharacterButtons);
+		if (characterSelectRoot.activeSelf && favoriteCharacter != null)
+		{
+			SelectFavoriteCharacter(favoriteCharacter);
+		}
 		characterSelectRoot.SetActive(false);
 	}
 
