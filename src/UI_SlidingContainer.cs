@@ -53,8 +53,11 @@ public class UI_SlidingContainer : MonoBehaviour
 				progress = targetProgress;
 				enabled = false;
 
-				// Only slide-off has a completion callback; sliding on gives no notice.
-				slideOffCompleteCallback?.Invoke();
+				// Only slide-off has a completion callback; sliding on gives no notice. It runs once:
+				// it is cleared before it is invoked.
+				System.Action callback = slideOffCompleteCallback;
+				slideOffCompleteCallback = null;
+				callback?.Invoke();
 			}
 		}
 
