@@ -113,8 +113,8 @@ public class UI_InvSelection : UI_FilterableMenu
 	{
 		for (int i = 0; i < tabs.Tabs.Length; i++)
 		{
-			UITab uITab = tabs.Tabs[i];
-			InventoryFilter inventoryFilter = uITab.GetFilter();
+			UITab tab = tabs.Tabs[i];
+			InventoryFilter inventoryFilter = tab.GetFilter();
 			// The placed-state filter is dropped before matching so that an item counts toward a
 			// tab whether or not it is placed.
 			if (inventoryFilter != null)
@@ -127,7 +127,7 @@ public class UI_InvSelection : UI_FilterableMenu
 				// tabs.Tabs.
 				tabUnplacedCounts[i] += _amount;
 			}
-			uITab.SetTabCounter(tabUnplacedCounts[i]);
+			tab.SetTabCounter(tabUnplacedCounts[i]);
 		}
 	}
 
@@ -138,8 +138,8 @@ public class UI_InvSelection : UI_FilterableMenu
 	{
 		for (int i = 0; i < tabs.Tabs.Length; i++)
 		{
-			UITab uITab = tabs.Tabs[i];
-			InventoryFilter inventoryFilter = uITab.GetFilter();
+			UITab tab = tabs.Tabs[i];
+			InventoryFilter inventoryFilter = tab.GetFilter();
 			if (inventoryFilter != null)
 			{
 				inventoryFilter.RemoveFilter(FilterSetting.PlacedAll);
@@ -148,7 +148,7 @@ public class UI_InvSelection : UI_FilterableMenu
 			{
 				tabUnplacedCounts[i] -= _amount;
 			}
-			uITab.SetTabCounter(tabUnplacedCounts[i]);
+			tab.SetTabCounter(tabUnplacedCounts[i]);
 		}
 	}
 
@@ -162,9 +162,9 @@ public class UI_InvSelection : UI_FilterableMenu
 		tabUnplacedCounts.Clear();
 		for (int i = 0; i < tabs.Tabs.Length; i++)
 		{
-			int num = 0;
-			UITab uITab = tabs.Tabs[i];
-			InventoryFilter inventoryFilter = uITab.GetFilter();
+			int unplacedCount = 0;
+			UITab tab = tabs.Tabs[i];
+			InventoryFilter inventoryFilter = tab.GetFilter();
 			// Unlike the event handlers, the filter is narrowed to unplaced items here before
 			// counting.
 			if (inventoryFilter != null)
@@ -173,13 +173,13 @@ public class UI_InvSelection : UI_FilterableMenu
 				List<InventoryItem> list = GameMaster.InventoryManager.FilterItems(inventoryFilter);
 				foreach (InventoryItem item in list)
 				{
-					num += item.AmountUnplaced;
+					unplacedCount += item.AmountUnplaced;
 				}
 			}
 			// A count is added even when the tab has no filter, keeping the list aligned with the
 			// tabs.
-			tabUnplacedCounts.Add(num);
-			uITab.SetTabCounter(num);
+			tabUnplacedCounts.Add(unplacedCount);
+			tab.SetTabCounter(unplacedCount);
 		}
 	}
 
@@ -292,11 +292,11 @@ public class UI_InvSelection : UI_FilterableMenu
 			return;
 		}
 		// Walks backwards so RemoveAt does not shift entries still to be visited.
-		for (int num = filteredItems.Count - 1; num >= 0; num--)
+		for (int i = filteredItems.Count - 1; i >= 0; i--)
 		{
-			if (GameMaster.PlacementManager.FindPlacementItemByInvID(filteredItems[num].InstanceId) != null)
+			if (GameMaster.PlacementManager.FindPlacementItemByInvID(filteredItems[i].InstanceId) != null)
 			{
-				filteredItems.RemoveAt(num);
+				filteredItems.RemoveAt(i);
 			}
 		}
 	}
@@ -332,31 +332,31 @@ public class UI_InvSelection : UI_FilterableMenu
 	public bool ItemDroppedInWorld(InventoryItem _item)
 	{
 		UI_ButtonBase buttonForItem = GetButtonForItem(_item);
-		UI_DraggableButton uI_DraggableButton = buttonForItem as UI_DraggableButton;
+		UI_DraggableButton draggableButton = buttonForItem as UI_DraggableButton;
 		// On the character tab the button is disabled once dropped, in either environment.
 		if (currentItemType == ItemTypes.Character)
 		{
 			if (GameMaster.PlacementManager.CurrentEnvironmentType == EnvironmentTypes.Outdoor)
 			{
-				if (uI_DraggableButton != null)
+				if (draggableButton != null)
 				{
-					uI_DraggableButton.SetState(UI_DraggableButton.States.Idle);
-					uI_DraggableButton.Interactable = false;
+					draggableButton.SetState(UI_DraggableButton.States.Idle);
+					draggableButton.Interactable = false;
 				}
 			}
-			else if (GameMaster.PlacementManager.CurrentEnvironmentType == EnvironmentTypes.Indoor && uI_DraggableButton != null)
+			else if (GameMaster.PlacementManager.CurrentEnvironmentType == EnvironmentTypes.Indoor && draggableButton != null)
 			{
-				uI_DraggableButton.SetState(UI_DraggableButton.States.Idle);
-				uI_DraggableButton.Interactable = false;
+				draggableButton.SetState(UI_DraggableButton.States.Idle);
+				draggableButton.Interactable = false;
 			}
 		}
-		else if (uI_DraggableButton != null)
+		else if (draggableButton != null)
 		{
 			// Other items stay available while some amount remains; at zero the entry is removed
 			// and the list re-filtered.
-			if (uI_DraggableButton.UpdateAmount() > 0)
+			if (draggableButton.UpdateAmount() > 0)
 			{
-				uI_DraggableButton.SetState(UI_DraggableButton.States.Idle);
+				draggableButton.SetState(UI_DraggableButton.States.Idle);
 			}
 			else
 			{
@@ -412,7 +412,7 @@ public class UI_InvSelection : UI_FilterableMenu
 	{
 		// The trash stays hidden until the tutorial is finished; the null checks let this run
 		// while GameMaster or FTUEManager is being torn down.
-		if ((bool)GameMaster.instance && (bool)GameMaster.FTUEManager && !GameMaster.FTUEManager.IsFTUECompleted)
+		if (GameMaster.instance && GameMaster.FTUEManager && !GameMaster.FTUEManager.IsFTUECompleted)
 		{
 			_enabled = false;
 		}
@@ -452,12 +452,12 @@ public class UI_InvSelection : UI_FilterableMenu
 		}
 		for (int i = 0; i < allFilters.Length; i++)
 		{
-			UI_InventoryFilter uI_InventoryFilter = allFilters[i];
-			bool flag = _environmentType == EnvironmentTypes.NA || uI_InventoryFilter.FilterData.EnvironmentTypeFilter == _environmentType;
-			if (uI_InventoryFilter.DoesFilterContainItemType(_itemType) && flag)
+			UI_InventoryFilter inventoryFilter = allFilters[i];
+			bool environmentMatches = _environmentType == EnvironmentTypes.NA || inventoryFilter.FilterData.EnvironmentTypeFilter == _environmentType;
+			if (inventoryFilter.DoesFilterContainItemType(_itemType) && environmentMatches)
 			{
-				UITab component = uI_InventoryFilter.GetComponent<UITab>();
-				buildingTabs.SelectTab(component);
+				UITab tab = inventoryFilter.GetComponent<UITab>();
+				buildingTabs.SelectTab(tab);
 				// Stops on the last page with false if the button never appears.
 				while (draggingItemData != null && GetButtonForItem(draggingItemData) == null)
 				{
@@ -536,7 +536,7 @@ public class UI_InvSelection : UI_FilterableMenu
 		base.PopulatePagesItem(_instances, _itemIndex);
 		// The button is built from filteredItems, which must be the same list GetPagesItemCount
 		// reports.
-		UI_DraggableButton component = _instances.GetComponent<UI_DraggableButton>();
-		component.Init(new UI_ButtonBase.ButtonInitData(filteredItems[_itemIndex], filteredItems[_itemIndex].ItemInfo, GameMaster.PlacementManager.FindPlacementItemByInvID(filteredItems[_itemIndex].InstanceId)));
+		UI_DraggableButton button = _instances.GetComponent<UI_DraggableButton>();
+		button.Init(new UI_ButtonBase.ButtonInitData(filteredItems[_itemIndex], filteredItems[_itemIndex].ItemInfo, GameMaster.PlacementManager.FindPlacementItemByInvID(filteredItems[_itemIndex].InstanceId)));
 	}
 }
