@@ -335,19 +335,19 @@ public class UI_ScrollPages : MonoBehaviour
         // Keeps pages within numCachedPages/2 of the current one, e.g. page 4 with 3 cached keeps
         // pages 3 to 5; unloading runs first so buttons go back to the pool before new ones are
         // taken.
-        int num = PageNo - numCachedPages / 2;
-        int num2 = PageNo + numCachedPages / 2;
+        int firstCachedPage = PageNo - numCachedPages / 2;
+        int lastCachedPage = PageNo + numCachedPages / 2;
         int numPages = GetNumPages();
         for (int i = 0; i < numPages; i++)
         {
-            if (i < num || i > num2)
+            if (i < firstCachedPage || i > lastCachedPage)
             {
                 UnloadPage(i);
             }
         }
         for (int j = 0; j < numPages; j++)
         {
-            if (j >= num && j <= num2)
+            if (j >= firstCachedPage && j <= lastCachedPage)
             {
                 LoadPage(j);
             }
@@ -361,11 +361,11 @@ public class UI_ScrollPages : MonoBehaviour
             loadedPages.Add(_page, new List<GameObject>());
             // Covers items page*itemsPerPage up to the next page's start, cut at the item count,
             // so a page past the end loads empty.
-            int num = Mathf.Min(GetItemCount(), (_page + 1) * itemsPerPage);
-            int num2 = Mathf.Min(_page * itemsPerPage, num);
-            for (int i = num2; i < num; i++)
+            int endItem = Mathf.Min(GetItemCount(), (_page + 1) * itemsPerPage);
+            int startItem = Mathf.Min(_page * itemsPerPage, endItem);
+            for (int i = startItem; i < endItem; i++)
             {
-                AddButtonToPage(_page, i, i - num2);
+                AddButtonToPage(_page, i, i - startItem);
             }
         }
     }
