@@ -521,14 +521,14 @@ public class MinigameBase : MonoBehaviour
 			}, null);
 		}
 		// Indexer throws if no highscore entry exists for the current minigame.
-		int num = PlayerDataManager.HatchPlayerData.playerPrefs.highscores[MinigameManager.CurrentMinigame];
-		if (this.Score > num)
+		int highscore = PlayerDataManager.HatchPlayerData.playerPrefs.highscores[MinigameManager.CurrentMinigame];
+		if (this.Score > highscore)
 		{
 			PlayerDataManager.HatchPlayerData.playerPrefs.highscores[MinigameManager.CurrentMinigame] = this.Score;
 			// Saved only on a new best. The UI below still receives the previous best.
 			PlayerDataManager.PushPlayerData("PlayerPrefs", false, null, null);
 		}
-		UIMaster.MinigameCommon.UpdateHighscore(num);
+		UIMaster.MinigameCommon.UpdateHighscore(highscore);
 	}
 
 	public bool HasCondition(MinigameBase.MinigameConditions _condition)
@@ -584,10 +584,10 @@ public class MinigameBase : MonoBehaviour
 		Transform transform = FXMaster.EmitFX(FXTypes.Flyout_Feedback_Score, Consts.Vec3Zero, null, null).transform;
 		transform.SetParent(UIMaster.MinigameCommon.transform);
 		transform.localScale = Consts.Vec3One;
-		Vector3 vector = GameMaster.ActiveCamera.WorldToViewportPoint(_worldPos);
+		Vector3 viewportPos = GameMaster.ActiveCamera.WorldToViewportPoint(_worldPos);
 		// Viewport coordinates (0..1) scaled by the reference resolution. Example: 0.5,0.5 at
 		// 1080x1920 gives 540,960.
-		transform.GetComponent<RectTransform>().anchoredPosition = (Vector2)vector * UIMaster.CanvasScaler.referenceResolution;
+		transform.GetComponent<RectTransform>().anchoredPosition = (Vector2)viewportPos * UIMaster.CanvasScaler.referenceResolution;
 		Vector3 localPosition = transform.localPosition + _offset2D;
 		// Flatten z so the flyout stays on the canvas plane after the offset is added.
 		localPosition.z = 0f;
