@@ -148,12 +148,12 @@ public class UI_ProfileScreen : MonoBehaviour
 
 	public void SwitchPageArt()
 	{
-		int num = -1;
+		int page = -1;
 		screenTabGroup.SelectTab(0);
-		if (num >= 0)
+		if (page >= 0)
 		{
-			ShowPage(num);
-			if (num == 0)
+			ShowPage(page);
+			if (page == 0)
 			{
 				RefreshPlayerData();
 			}
@@ -220,7 +220,7 @@ public class UI_ProfileScreen : MonoBehaviour
 		// SetItemPreview.
 		CharacterAccessories accessories = hatchimalPreview.PreviewItemTrans.GetComponent<CharacterAccessories>();
 		CharacterArt art = hatchimalPreview.PreviewItemTrans.GetComponent<CharacterArt>();
-		if ((bool)accessories)
+		if (accessories)
 		{
 			accessories.SetArt(art);
 		}
