@@ -55,7 +55,7 @@ public class Portrait3D : MonoBehaviour
 		cameraTrans.localRotation = _cameraRot;
 		if (_itemData != null)
 		{
-			if ((bool)portraitArt)
+			if (portraitArt)
 			{
 				UnityEngine.Object.Destroy(portraitArt.gameObject);
 			}
@@ -65,9 +65,9 @@ public class Portrait3D : MonoBehaviour
 			{
 				portraitArt = UnityEngine.Object.Instantiate(DataLoader.CharacterDatabase.manniquinHatchimal, artContainer);
 				HatchiUtils.ChangeLayersRecursively(portraitArt, portraitLayer);
-				CharacterAccessories component = portraitArt.GetComponent<CharacterAccessories>();
-				component.SetArt(portraitArt.GetComponent<CharacterArt>());
-				component.SpawnAccessory(_cosmeticData[0].PlacementData.ClothingType, _cosmeticData[0]);
+				CharacterAccessories accessories = portraitArt.GetComponent<CharacterAccessories>();
+				accessories.SetArt(portraitArt.GetComponent<CharacterArt>());
+				accessories.SpawnAccessory(_cosmeticData[0].PlacementData.ClothingType, _cosmeticData[0]);
 			}
 			else
 			{
