@@ -91,9 +91,9 @@ public class AudioHandler : MonoBehaviour
 	{
 		// Casts without a type check, so this event must only fire while the hatching minigame is
 		// current.
-		if ((bool)MinigameManager.CurrentMinigameBase)
+		if (MinigameManager.CurrentMinigameBase)
 		{
-			((MinigameHatching)(object)MinigameManager.CurrentMinigameBase).HatchimalHasLanded();
+			((MinigameHatching)MinigameManager.CurrentMinigameBase).HatchimalHasLanded();
 		}
 	}
 

@@ -489,9 +489,9 @@ public abstract class PlacementItem : MonoBehaviour, ISelectable
             PutBackInInventory();
         }
 
-        // The sell popup delivers its own ReturnData. The cast through object assumes this
-        // callback is only ever wired to PopupInfoSellItem.
-        PopupSellItem.ReturnData returnData = (PopupSellItem.ReturnData)(object)_data;
+        // The sell popup delivers its own ReturnData. The cast assumes this callback is only ever
+        // wired to PopupInfoSellItem.
+        PopupSellItem.ReturnData returnData = (PopupSellItem.ReturnData)_data;
         SellItem(returnData.amountToSell);
     }
 

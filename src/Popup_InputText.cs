@@ -29,7 +29,7 @@ public class Popup_InputText : Popup
 		inputField.text = string.Empty;
 		confirmButton.button.gameObject.SetActive(false);
 		requiredInput = popupInfoInputString.requirementString;
-		if ((bool)cancelButton.button)
+		if (cancelButton.button)
 		{
 			// Listeners are cleared first so that reusing the popup does not stack Cancel
 			// handlers.
