@@ -13,7 +13,7 @@ public class MinigameTests : GameTest
         Boot.NewWorld();
     }
 
-    // ---- 42: choose a minigame ----
+    // ---- choose a minigame ----
 
     [Fact]
     public void ChoosingAMinigameLoadsItsSceneAndScreens()
@@ -33,7 +33,7 @@ public class MinigameTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- 43: play, pause, quit and leave ----
+    // ---- play, pause, quit and leave ----
 
     [Fact]
     public void PlayPauseQuitAndLeaveAMinigame()
@@ -72,7 +72,7 @@ public class MinigameTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- 44: dance party ----
+    // ---- dance party ----
 
     static void PlayTune(MinigameDanceParty game, IEnumerable<int> tune)
     {
@@ -142,7 +142,7 @@ public class MinigameTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- 45: fruit catching ----
+    // ---- fruit catching ----
 
     /// <summary>
     /// Loads Fruit Catching with one row of fruit a game (so that a test's own fruit falls alone),
@@ -237,7 +237,7 @@ public class MinigameTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- 46: egg sitting ----
+    // ---- egg sitting ----
 
     static MinigameEggSitting StartEggSitting()
     {
@@ -336,7 +336,7 @@ public class MinigameTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- 47: hatch an egg ----
+    // ---- hatch an egg ----
 
     /// <summary>Gets the free egg from the server, as the first code screen does, and hands it to GoToEggHatch.</summary>
     static RewardResult ReceiveEgg()
@@ -492,7 +492,7 @@ public class MinigameTests : GameTest
         }
     }
 
-    // ---- 48: rewards and levels ----
+    // ---- rewards and levels ----
 
     /// <summary>Quits, then steps through the reward screen with its Next button until it closes (one press when no level is left).</summary>
     static void QuitAndCollect(int _presses = 2)

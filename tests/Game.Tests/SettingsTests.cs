@@ -22,7 +22,7 @@ public class SettingsTests : GameTest
 {
     static PanelManager Panels { get { return PanelManager.Instance; } }
 
-    // ---- job 10: change language ----
+    // ---- change language ----
 
     [Fact]
     public void ChangingLanguageRefreshesLabelsAndIsKept()
@@ -60,7 +60,7 @@ public class SettingsTests : GameTest
         Assert.Equal(LocLanguages.English, LocManager.instance.currentLanguage);
     }
 
-    // ---- job 11: music, sound and haptics ----
+    // ---- music, sound and haptics ----
 
     [Fact]
     public void MusicSoundAndHapticsTogglesAreKeptBetweenRuns()
@@ -129,7 +129,7 @@ public class SettingsTests : GameTest
         Assert.DoesNotContain("Haptic:", Logged(() => Haptics.Play(HapticTypes.Success)));
     }
 
-    // ---- job 12: FAQ behind the parental gate, privacy, terms and release notes ----
+    // ---- FAQ behind the parental gate, privacy, terms and release notes ----
 
     [Fact]
     public void FaqOpensPastTheParentalGate()
@@ -234,7 +234,7 @@ public class SettingsTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- job 13: save and sync ----
+    // ---- save and sync ----
 
     [Fact]
     public void PausingSendsTheQueuedEventsToTheServer()
@@ -291,7 +291,7 @@ public class SettingsTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- job 14: change scene ----
+    // ---- change scene ----
 
     [Fact]
     public void SwitchingSceneGoesThroughTheLoadingScreen()
@@ -313,7 +313,7 @@ public class SettingsTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- job 15: tutorial steps ----
+    // ---- tutorial steps ----
 
     [Fact]
     public void TheTutorialGoesOnThroughItsScreensObjectsAndKeepsTheMenuLockedUntilItEnds()

@@ -28,7 +28,7 @@ public class SocialTests : GameTest
         return social;
     }
 
-    // ---- Job 49: my profile (VIP only) ----
+    // ---- my profile (VIP only) ----
 
     [Fact]
     public void VipOpensMyProfile()
@@ -71,7 +71,7 @@ public class SocialTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- Job 50: add a friend by code ----
+    // ---- add a friend by code ----
 
     [Fact]
     public void AddFriendByCodeSendsARequest()
@@ -141,7 +141,7 @@ public class SocialTests : GameTest
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.CodeScanning));
     }
 
-    // ---- Job 51: toy codes and the free first egg ----
+    // ---- toy codes and the free first egg ----
 
     [Fact]
     public void ToyCodeIsRefused()
@@ -217,7 +217,7 @@ public class SocialTests : GameTest
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.SpinningBlocker));
     }
 
-    // ---- Job 52: the camera ----
+    // ---- the camera ----
 
     /// <summary>Opens the camera on the code scanning screen, holds the text up before it and scans.</summary>
     static WebCamTextureToCloudVision ScanWithCamera(UI_CodeScanning _scanning, string _heldUp)
@@ -278,7 +278,7 @@ public class SocialTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- Job 53: a friend's profile, stickers, gifts, favourites, the older profile screen ----
+    // ---- a friend's profile, stickers, gifts, favourites, the older profile screen ----
 
     [Fact]
     public void ViewFriendAndSendSticker()
@@ -416,7 +416,7 @@ public class SocialTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- Job 54: the code-test app ----
+    // ---- the code-test app ----
 
     [Fact]
     public void TestAppSignsInAndScans()
@@ -445,7 +445,7 @@ public class SocialTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- Job 55: the debug menu ----
+    // ---- the debug menu ----
 
     [Fact]
     public void DebugMenuAddsCoinsLevelsAndAchievements()
@@ -552,7 +552,7 @@ public class SocialTests : GameTest
         Assert.NotNull(PlayFabServerStandIn.FindPlayer(worldId));
     }
 
-    // ---- Job 56: share a screenshot ----
+    // ---- share a screenshot ----
 
     [Fact]
     public void ShareScreenshot()
@@ -571,7 +571,7 @@ public class SocialTests : GameTest
         Assert.Equal(0, Debug.ErrorCount);
     }
 
-    // ---- Job 57: rate the app, region ----
+    // ---- rate the app, region ----
 
     [Fact]
     public void RateTheApp()
