@@ -13,7 +13,7 @@ public class InputManager : MonoBehaviour
     private GraphicRaycaster graphicRaycaster;
 
     [Header("Raycasting")]
-    [SerializeField] private LayerMask layerMaskItem = (1 << 11) | (1 << 14);
+    [SerializeField] private LayerMask layerMaskItem = (1 << 11) | (1 << (int)Layers.Landscape_Selectable);
     [SerializeField] private float raycastDistance = 100;
     [SerializeField] private float raycastHoldOffset = 1;
 

@@ -10,8 +10,8 @@ public enum Layers
     Interior_Location_Wall = 12,
     Interior_Location_Stackable = 13,
     /// <summary>
-    /// Houses: tapped through InputManager's item mask (11 and 14) and the target of a pet being
-    /// moved (PlacementItemLandscapeHatchimal's mask 1 &lt;&lt; 14).
+    /// Houses: tapped through InputManager's item mask and the target of a pet being moved
+    /// (PlacementItemLandscapeHatchimal's mask).
     /// </summary>
     Landscape_Selectable = 14,
     Interior_Hatchimal_Bedding = 15,

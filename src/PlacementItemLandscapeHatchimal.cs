@@ -19,8 +19,8 @@ public class PlacementItemLandscapeHatchimal : PlacementItemLandscape
 	public PlacementItemLandscapeHouse MyHouse { get; private set; }
 
 	protected override LayerMask TargetLayerMask {
-		// Only layer 14 is hit while moving a character.
-		get { return 1 << 14; }
+		// Only the selectable layer (the houses) is hit while moving a character.
+		get { return 1 << (int)Layers.Landscape_Selectable; }
 	}
 
 	public override bool SnapToGrid {
