@@ -117,10 +117,7 @@ public class UI_InvSelection : UI_FilterableMenu
 			InventoryFilter inventoryFilter = tab.GetFilter();
 			// The placed-state filter is dropped before matching so that an item counts toward a
 			// tab whether or not it is placed.
-			if (inventoryFilter != null)
-			{
-				inventoryFilter.RemoveFilter(FilterSetting.PlacedAll);
-			}
+			inventoryFilter?.RemoveFilter(FilterSetting.PlacedAll);
 			if (inventoryFilter != null && inventoryFilter.CompareTo(_item))
 			{
 				// Indexes by tab position, so tabUnplacedCounts must have as many entries as
@@ -140,10 +137,7 @@ public class UI_InvSelection : UI_FilterableMenu
 		{
 			UITab tab = tabs.Tabs[i];
 			InventoryFilter inventoryFilter = tab.GetFilter();
-			if (inventoryFilter != null)
-			{
-				inventoryFilter.RemoveFilter(FilterSetting.PlacedAll);
-			}
+			inventoryFilter?.RemoveFilter(FilterSetting.PlacedAll);
 			if (inventoryFilter != null && inventoryFilter.CompareTo(_item))
 			{
 				tabUnplacedCounts[i] -= _amount;
