@@ -334,11 +334,6 @@ public class LandscapeGiggleTree : LandscapeSelectableItem
             };
         GameMaster.SwrveManager.SwrveEvent(SwrveManager.SwrveEvents.Giggle_Tree_Upgrade, opts);
         UIMaster.ItemPopupMenu.OnGiggleTreeUpgradeComplete(this);
-        if (upgradingAudio != null)
-        {
-            upgradingAudio.Stop();
-            upgradingAudio = null;
-        }
         AudioController.Play("UI_UpgradeBuilding_Skip");
         // ShowGiggleTreeUI calls UpdateStateUI(0, true) itself, so the next line repeats it even
         // when the indicator was just created.
