@@ -70,7 +70,7 @@ public class UILandscapeSubscriber : MonoBehaviour
 
     protected UILandscapeItemBase Subscribe()
     {
-        // Every icon type receives the base init data, not a subclass of it.
+        // Every icon type but the giggle tree's receives the base init data, not a subclass of it.
         UILandscapeItemBase.UILandscapeInitData initData = new UILandscapeItemBase.UILandscapeInitData
         {
             targetTrans = targetTransform
@@ -89,9 +89,9 @@ public class UILandscapeSubscriber : MonoBehaviour
             case LandscapeObjectType.AwaitingComplete:
                 return Subscribe<UILandscapeItemAwaitingComplete>(initData);
             case LandscapeObjectType.GiggleTree:
-                // GiggleTree Init casts to its own init data type, so subscribing it with this
-                // base data throws.
-                return Subscribe<UILandscapeItemGiggleTree>(initData);
+                // GiggleTree Init casts to its own init data type, which carries the upgrader
+                // beside this subscriber.
+                return Subscribe<UILandscapeItemGiggleTree>(new UILandscapeItemGiggleTree.UILandscapeInitDataGiggleTree { targetTrans = targetTransform, itemUpgrader = GetComponent<ItemUpgrade>() });
         }
 
         return null;
