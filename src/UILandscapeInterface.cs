@@ -85,11 +85,10 @@ public class UILandscapeInterface : MonoBehaviour
     {
         subscribedTransforms.Remove(_subscriber);
         GetUsedList<T>().Remove(_uiObject);
-        // Queued even when destroyed; the null check below only guards deactivation, so a
-        // destroyed item can later be dequeued.
-        GetUnusedQueue<T>().Enqueue(_uiObject);
+        // A destroyed item is not queued, so it is never dequeued again.
         if (_uiObject)
         {
+            GetUnusedQueue<T>().Enqueue(_uiObject);
             _uiObject.gameObject.SetActive(false);
         }
     }
