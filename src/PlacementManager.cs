@@ -1115,7 +1115,7 @@ public abstract class PlacementManager : MonoBehaviour
     }
     private void DownloadInstanceFailed(HatchiPlayFabError _error)
     {
-        
+        HatchiErrorUtils.DisplayGenericCategorizedError(_error);
     }
 
 
