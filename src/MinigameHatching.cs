@@ -167,8 +167,9 @@ public class MinigameHatching : MinigameBase
             // Begin look at character
             egg.SetCameraLookTarget(characterArt.AllBones["c_spine_00_JNT_SKL"]);
 
-            // Determine if the hatchling is a new species, and set the animation accordingly
-            bool isNew = GameMaster.InventoryManager.GetDefaultOwnedCount(targetUnlockChracter.ItemId_Hash) <= 0;
+            // Determine if the hatchling is a new species, and set the animation accordingly. The
+            // hatchling is already in the inventory, so a new species is owned once.
+            bool isNew = GameMaster.InventoryManager.GetDefaultOwnedCount(targetUnlockChracter.ItemId_Hash) <= 1;
             egg.SetRarity(targetUnlockChracter.Rarity, isNew);
         }
 

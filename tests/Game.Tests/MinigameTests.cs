@@ -421,6 +421,7 @@ public class MinigameTests : GameTest
         SuperButton next = Get<SuperButton>(UIMaster.MinigameHatching, "nextButton");
         Assert.True(EngineHost.RunUntil(() => next.gameObject.activeSelf, 5f));
         Assert.False(Get<GameObject>(Get<EggHatchingArt>(game, "egg"), "eggArt").activeSelf);   // the shell gone at the reveal
+        Assert.True(EngineHost.RunUntil(() => Get<GameObject>(Get<EggHatchingArt>(game, "egg"), "newPin").activeSelf, 2f));   // a species new to the player
         next.onClick.Invoke();
         Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.Rewards));
         EngineHost.Run(1.5f);
