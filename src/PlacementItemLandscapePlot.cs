@@ -127,6 +127,8 @@ public class PlacementItemLandscapePlot : MonoBehaviour, ISelectable
         if (uiSubscriber)
         {
             uiSubscriber.Unsubscribe<UILandscapeItemPlot>();
+            uiSubscriber.Unsubscribe<UILandscapeItemProgressBar>();
+            uiSubscriber.Unsubscribe<UILandscapeItemAwaitingComplete>();
         }
     }
 

@@ -449,6 +449,27 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void APlotBuildingInCoinsKeepsOneProgressBarAfterAMinigame()
+    {
+        WorldScene.NewWorld();
+        WorldScene.Outdoor.GetPlotLocator(Landscape.GridPlotIDs.Plot_02).ShowUnlockPopup();
+        TapPopup(Popup.PopupIDs.UnlockPlot);
+        EngineHost.Run(0.5f);
+        Assert.Single(UIMaster.UILandscapeInterface.GetComponentsInChildren<UILandscapeItemProgressBar>());
+
+        // The bar leaves with the world and comes back once with it.
+        PanelManager.Instance.EnableScreen(PanelID.MiniGameSelect);
+        Object.FindObjectsOfType<UI_MinigameSelect>()[0].OnDancePartySelected();
+        Assert.True(EngineHost.RunUntil(() => SceneHandlingManager.CurrentScene == SceneHandlingManager.Scenes.Minigames
+            && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f));
+        Assert.Empty(UIMaster.UILandscapeInterface.GetComponentsInChildren<UILandscapeItemProgressBar>());
+        UIMaster.MainMenu.LoadOutdoorScene();
+        Boot.RunToMainMenu();
+        Assert.Single(UIMaster.UILandscapeInterface.GetComponentsInChildren<UILandscapeItemProgressBar>());
+        Assert.Equal(0, Debug.ErrorCount);
+    }
+
+    [Fact]
     public void APlotPastTheGiggleTreesLimitStaysLocked()
     {
         WorldScene.NewWorld();
