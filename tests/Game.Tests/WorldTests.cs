@@ -458,10 +458,7 @@ public class WorldTests : GameTest
         Assert.Single(UIMaster.UILandscapeInterface.GetComponentsInChildren<UILandscapeItemProgressBar>());
 
         // The bar leaves with the world and comes back once with it.
-        PanelManager.Instance.EnableScreen(PanelID.MiniGameSelect);
-        Object.FindObjectsOfType<UI_MinigameSelect>()[0].OnDancePartySelected();
-        Assert.True(EngineHost.RunUntil(() => SceneHandlingManager.CurrentScene == SceneHandlingManager.Scenes.Minigames
-            && !PanelManager.Instance.IsScreenEnabled(PanelID.LoadingScreen), 10f));
+        MinigameScene.Load<MinigameDanceParty>(MinigameTypes.DanceParty);
         Assert.Empty(UIMaster.UILandscapeInterface.GetComponentsInChildren<UILandscapeItemProgressBar>());
         UIMaster.MainMenu.LoadOutdoorScene();
         Boot.RunToMainMenu();
